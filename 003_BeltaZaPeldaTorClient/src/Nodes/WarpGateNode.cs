@@ -1,0 +1,7 @@
+namespace BeltaZa.PeldaTor.Client.Nodes;
+
+using Godot;
+
+public partial class WarpGateNode : Area3D
+{
+}

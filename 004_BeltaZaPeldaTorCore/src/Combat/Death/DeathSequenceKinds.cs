@@ -1,0 +1,25 @@
+namespace BeltaZa.PeldaTor.Core.Combat.Death;
+
+/// <summary>
+/// Explicit values keep each effect stable wherever it is stored as a number.
+/// </summary>
+public enum DeathEffectKind
+{
+    StandardExplosion = 0,
+    GoldenNovaExplosion = 1,
+    SpectralVioletImplosion = 2,
+    CapitalMultiStageDetonation = 3,
+    GroundTurretCraterCollapse = 4,
+    PlayerFrameCriticalEjection = 5
+}
+
+/// <summary>
+/// Phases run in value order from Inactive to Completed.
+/// </summary>
+public enum DeathSequencePhase
+{
+    Inactive = 0,
+    CatastrophicTumble = 1,
+    Detonation = 2,
+    Completed = 3
+}

@@ -1,0 +1,34 @@
+using System;
+
+namespace BeltaZa.PeldaTor.Core.Frames;
+
+using System.Numerics;
+using BeltaZa.PeldaTor.Core.Frames.Strategies;
+using BeltaZa.PeldaTor.Core.Kinematics;
+using BeltaZa.PeldaTor.Core.Simulation;
+
+
+/// <summary>Immutable snapshot of a frame's tactical role, active state, locomotion domain and orientations.</summary>
+public readonly record struct FrameTacticalContext(
+    FrameRole Role,
+    TacticalStateKind ActiveStateKind,
+    LocomotionDomain ActiveDomain,
+    Quaternion TurretWorldOrientation,
+    bool HasEvasiveImmunityFrames,
+    float StateRemainingSeconds,
+    Quaternion FlightPathOrientation = default)
+{
+    /// <summary>
+    /// Both orientations are normalized from the same input, so a fresh frame starts with its
+    /// turret and flight path aligned, in aerial normal flight with no state time left.
+    /// </summary>
+    public static FrameTacticalContext CreateDefault(FrameRole role, Quaternion initialOrientation) =>
+        new(
+            Role: role,
+            ActiveStateKind: TacticalStateKind.NormalFlight,
+            ActiveDomain: LocomotionDomain.Aerial,
+            TurretWorldOrientation: Quaternion.Normalize(initialOrientation),
+            HasEvasiveImmunityFrames: false,
+            StateRemainingSeconds: 0f,
+            FlightPathOrientation: Quaternion.Normalize(initialOrientation));
+}

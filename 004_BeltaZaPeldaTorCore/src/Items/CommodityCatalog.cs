@@ -1,0 +1,86 @@
+using System;
+using BeltaZa.PeldaTor.Core.Inventory;
+
+namespace BeltaZa.PeldaTor.Core.Items;
+
+/// <summary>
+/// Fixed table of tradeable items. Ids are unique within the table; TryGetCommodity returns the
+/// first match, so a duplicate id would hide the later entry.
+/// </summary>
+public static class CommodityCatalog
+{
+    /// <summary>
+    /// Refined minerals are in the 9001 range, raw ores in 9101 and quest items in 9501;
+    /// consumables use 8001 and have no named constants.
+    /// </summary>
+    public const uint RefinedTitaniumOreId = 9001;
+    public const uint SilicateCrystalId = 9002;
+    public const uint CobaltiteHeavyOreId = 9003;
+    public const uint HyperAlloyScrapId = 9004;
+    public const uint DarkMatterResidueId = 9005;
+
+    public const uint RawCobaltiteOreId = 9101;
+    public const uint RawSilicateOreId = 9102;
+    public const uint RawTitaniumOreId = 9103;
+    public const uint ScrapMetalChunkId = 9104;
+    public const uint IndustrialSlagByproductId = 9105;
+
+    /// <summary>
+    /// The array is private and is exposed only as a read-only span, so callers cannot replace
+    /// entries.
+    /// </summary>
+    private static readonly InventoryItemData[] Commodities =
+    {
+        // Consumables
+        InventoryItemData.CreateConsumable(8001, "Nanite Repair Kit", weight: 1.0f, maxStack: 99),
+        InventoryItemData.CreateConsumable(8002, "Shield Battery Cell", weight: 1.5f, maxStack: 99),
+        InventoryItemData.CreateConsumable(8003, "Emergency Hull Patch", weight: 2.0f, maxStack: 99),
+        InventoryItemData.CreateConsumable(8004, "Spirit Overdrive Injector", weight: 0.5f, maxStack: 99),
+        InventoryItemData.CreateConsumable(8005, "Auxiliary Fuel Cell", weight: 1.0f, maxStack: 99),
+        InventoryItemData.CreateConsumable(8006, "20mm Vulcan Ammo Pack", weight: 5.0f, maxStack: 50),
+        InventoryItemData.CreateConsumable(8007, "Micro-Missile Resupply Pod", weight: 10.0f, maxStack: 20),
+
+        // Minerals
+        InventoryItemData.CreateMineral(RefinedTitaniumOreId, "Refined Titanium Ore", weight: 0.5f, maxStack: 999),
+        InventoryItemData.CreateMineral(SilicateCrystalId, "Silicate Crystal", weight: 0.3f, maxStack: 999),
+        InventoryItemData.CreateMineral(CobaltiteHeavyOreId, "Cobaltite Heavy Ore", weight: 1.0f, maxStack: 999),
+        InventoryItemData.CreateMineral(HyperAlloyScrapId, "Hyper-Alloy Scrap", weight: 0.8f, maxStack: 999),
+        InventoryItemData.CreateMineral(DarkMatterResidueId, "Dark Matter Residue", weight: 0.1f, maxStack: 99),
+
+        InventoryItemData.CreateMineral(RawCobaltiteOreId, "Raw Cobaltite Ore", weight: 1.0f, maxStack: 999),
+        InventoryItemData.CreateMineral(RawSilicateOreId, "Raw Silicate Ore", weight: 0.4f, maxStack: 999),
+        InventoryItemData.CreateMineral(RawTitaniumOreId, "Raw Titanium Ore", weight: 0.6f, maxStack: 999),
+        InventoryItemData.CreateMineral(ScrapMetalChunkId, "Scrap Metal Chunk", weight: 0.8f, maxStack: 999),
+        InventoryItemData.CreateMineral(IndustrialSlagByproductId, "Industrial Slag Byproduct", weight: 0.2f, maxStack: 999),
+
+        // Quest / Story Items (No stacking)
+        new InventoryItemData(9501, "Decrypted Syndicate Flight Recorder", InventoryItemType.QuestItem, weight: 2.0f, maxStackSize: 1),
+        new InventoryItemData(9502, "Directorate Security Keycard", InventoryItemType.QuestItem, weight: 0.1f, maxStackSize: 1),
+        new InventoryItemData(9503, "Recon Drone Black Box", InventoryItemType.QuestItem, weight: 3.0f, maxStackSize: 1),
+    };
+
+    /// <summary>
+    /// The span covers the whole static array without copying; it holds 20 entries, 7 consumables,
+    /// 10 minerals and 3 quest items.
+    /// </summary>
+    public static ReadOnlySpan<InventoryItemData> AllCommodities => Commodities;
+
+    /// <summary>
+    /// Linear scan, at most 20 comparisons. On a miss item is default and the result is false, so
+    /// callers must check the return value before using item.
+    /// </summary>
+    public static bool TryGetCommodity(uint itemId, out InventoryItemData item)
+    {
+        for (var i = 0; i < Commodities.Length; i++)
+        {
+            if (Commodities[i].ItemId == itemId)
+            {
+                item = Commodities[i];
+                return true;
+            }
+        }
+
+        item = default;
+        return false;
+    }
+}

@@ -1,0 +1,287 @@
+using BeltaZa.PeldaTor.Core.Buffs;
+using BeltaZa.PeldaTor.Core.Combat;
+using BeltaZa.PeldaTor.Core.Frames;
+using BeltaZa.PeldaTor.Core.Inventory;
+using BeltaZa.PeldaTor.Core.Items;
+using BeltaZa.PeldaTor.Core.Kinematics;
+using BeltaZa.PeldaTor.Core.Skills;
+
+namespace BeltaZa.PeldaTor.Core.Progression;
+
+/// <summary>
+/// Orchestrates attribute allocations, skill activation, equipment loadouts
+/// and inventory for a pilot.
+///
+/// Consumes ActiveBuffManager, FrameLoadout, InventoryBag, and PilotSkillTreeState.
+/// Resolves final flight, vitals and damage figures via Buff + Equipment modifiers.
+/// </summary>
+public sealed class PilotRpgCoordinator
+{
+    private readonly ActiveBuffManager _buffs = new();
+    private readonly PilotSkillTreeState _skills = new();
+
+    public PilotProgressionState Progression { get; private set; } = PilotProgressionState.CreateInitial();
+    public FrameLoadout Loadout { get; private set; } = FrameLoadout.Empty;
+    public InventoryBag Inventory { get; private set; } = new(36);
+    public FrameRole ActiveRole { get; set; } = FrameRole.Interceptor;
+
+    public void SetLoadout(FrameLoadout loadout) => Loadout = loadout;
+
+    public void UpdateMountedItem(EquipmentItem item)
+    {
+        Loadout = Loadout.Equip(item, out _);
+    }
+
+    // --- MODULARIZED ACCESSORS ---
+
+    /// <summary>Gets the active buff manager tracking timed temporal multipliers.</summary>
+    public ActiveBuffManager Buffs => _buffs;
+
+    /// <summary>Gets the allocated skill tree state and point pools.</summary>
+    public PilotSkillTreeState Skills => _skills;
+
+    /// <summary>Steps buff expiry to the given network tick.</summary>
+    public void StepTick(uint currentTick)
+    {
+        _buffs.StepTick(currentTick);
+    }
+
+    // --- PROGRESSION & ALLOCATION ---
+
+    /// <summary>Awards mission XP and evaluates level-up bonuses.</summary>
+    public void AddExperience(ulong expGained, out int levelsGained)
+    {
+        Progression = Progression.AddExperience(expGained, out levelsGained);
+    }
+
+    /// <summary>Allocates an attribute point if available.</summary>
+    public bool TryAllocateAttribute(PilotAttributeKind attribute)
+    {
+        if (!Progression.TryAllocate(attribute, 1, out var next)) return false;
+        Progression = next;
+        return true;
+    }
+
+    /// <summary>Resets all allocated attributes.</summary>
+    public void ResetAllocatedAttributes()
+    {
+        Progression = Progression.ResetAllocations();
+    }
+
+    // --- EQUIPMENT & INVENTORY LOADOUT CONTROLS ---
+
+    /// <summary>Attempts to equip an item directly from the inventory.</summary>
+    public bool TryEquipFromInventory(int slotIndex, out EquipmentItem? displacedEquipment)
+    {
+        displacedEquipment = null;
+        if (slotIndex < 0 || slotIndex >= Inventory.Capacity) return false;
+
+        var slot = Inventory.GetSlot(slotIndex);
+        if (slot.IsEmpty || !slot.Item.EquipmentData.HasValue) return false;
+
+        var equipment = slot.Item.EquipmentData.Value;
+
+        // Level check
+        if (!equipment.CanEquip(Progression.Level)) return false;
+
+        // Attempt to remove from inventory
+        if (!Inventory.TryRemoveItem(equipment.ItemId, 1)) return false;
+
+        // Equip to loadout
+        Loadout = Loadout.Equip(equipment, out displacedEquipment);
+
+        // Return displaced item to inventory slot
+        if (displacedEquipment.HasValue)
+        {
+            _ = Inventory.TryAddItem(InventoryItemData.FromEquipment(displacedEquipment.Value), 1, out _);
+        }
+
+        return true;
+    }
+
+    /// <summary>Attempts to unequip an item and return it to inventory.</summary>
+    public bool TryUnequipToInventory(EquipmentSlotKind slotKind, out EquipmentItem? unequippedItem)
+    {
+        unequippedItem = null;
+        var currentEq = Loadout.GetSlot(slotKind);
+        if (!currentEq.HasValue) return false;
+
+        var inventoryData = InventoryItemData.FromEquipment(currentEq.Value);
+        if (!Inventory.TryAddItem(inventoryData, 1, out _)) return false;
+
+        Loadout = Loadout.Unequip(slotKind, out unequippedItem);
+        return true;
+    }
+
+    /// <summary>Activates a skill for the active frame role.</summary>
+    public bool TryActivateSkill(
+        SkillId skillId,
+        ref float currentEnergy,
+        uint currentTick,
+        out SkillDefinition definition)
+    {
+        return _skills.TryActivate(skillId, ActiveRole, ref currentEnergy, currentTick, _buffs, out definition);
+    }
+
+    /// <summary>Computes resolved flight hull speed profiles after applying modules, attributes, and weight penalties.</summary>
+    public FlightHullProfile ComputeEffectiveProfile(FlightHullProfile baseProfile)
+    {
+        // 1. Apply loadout items and allocated attribute bonuses
+        var loadoutApplied = Loadout.ApplyToProfile(baseProfile, Progression.Attributes);
+
+        // 2. Resolve speed multipliers from active temporal buffs
+        float thrustBuffMult = _buffs.ComputeMultiplier(BuffEffectKind.ThrustSpeedMultiplier);
+        float afterburnerBuffMult = _buffs.ComputeMultiplier(BuffEffectKind.AfterburnerSpeedMultiplier);
+
+        // 3. Evaluate capacity inventory overweight penalty
+        // We assume base carry weight capacity of 1500 kg, resolved by Agility attribute
+        float maxCarryWeight = PilotAttributeEffectResolver.ComputeMaxCarryWeightKg(1500f, Progression.Attributes.Agility);
+        Inventory.EvaluateOverweightPenalty(maxCarryWeight, out float movementPenaltyFactor);
+
+        float weightFactor = 1f - movementPenaltyFactor;
+
+        return loadoutApplied with
+        {
+            CruiseSpeedMetersPerSec = loadoutApplied.CruiseSpeedMetersPerSec * thrustBuffMult * weightFactor,
+            AfterburnerSpeedMetersPerSec = loadoutApplied.AfterburnerSpeedMetersPerSec * afterburnerBuffMult * weightFactor
+        };
+    }
+
+    /// <summary>Computes resolved vitals capacities and dynamic damage resistance multipliers.</summary>
+    public FrameVitalsState ComputeEffectiveVitals(FrameVitalsState baseVitals)
+    {
+        var loadoutApplied = Loadout.ApplyToVitals(baseVitals, Progression.Attributes);
+
+        float defenseBuff = _buffs.ComputeMultiplier(BuffEffectKind.DefenseMultiplier);
+        float evasionBuff = _buffs.ComputeMultiplier(BuffEffectKind.EvasionMultiplier);
+        float chargeBuff = _buffs.ComputeMultiplier(BuffEffectKind.ShieldRechargeRateMultiplier);
+
+        return new FrameVitalsState(
+            shieldPoints: loadoutApplied.ShieldPoints,
+            maxShieldPoints: loadoutApplied.MaxShieldPoints,
+            hullIntegrity: loadoutApplied.HullIntegrity,
+            maxHullIntegrity: loadoutApplied.MaxHullIntegrity,
+            defenseRating: loadoutApplied.DefenseRating * defenseBuff,
+            evasionRating: loadoutApplied.EvasionRating * evasionBuff,
+            shieldRechargeRatePerSecond: loadoutApplied.ShieldRechargeRatePerSecond * chargeBuff,
+            shieldRechargeDelayTicks: loadoutApplied.ShieldRechargeDelayTicks,
+            shieldRechargeDelayBaseTicks: loadoutApplied.ShieldRechargeDelayBaseTicks);
+    }
+
+    /// <summary>Resolves raw weapon damage multiplier scaling based on the Attack attribute & combat buffs.</summary>
+    public float ComputeEffectiveDamageMultiplier()
+    {
+        float attrMult = PilotAttributeEffectResolver.ComputeDamageMultiplier(Progression.Attributes.Attack);
+        float buffMult = _buffs.ComputeMultiplier(BuffEffectKind.DamageMultiplier);
+        return attrMult * buffMult;
+    }
+
+    /// <summary>Resolves flat armor penetration points.</summary>
+    public float ComputeEffectivePierceBonus()
+    {
+        float attrPierce = PilotAttributeEffectResolver.ComputePierceBonus(Progression.Attributes.Attack);
+        float buffPierce = _buffs.ComputeFlatSum(BuffEffectKind.PierceFlat);
+        return attrPierce + buffPierce;
+    }
+
+    /// <summary>Creates a default starter pilot state.</summary>
+    public static PilotRpgCoordinator CreateDefaultStarter(FrameRole initialRole = FrameRole.Interceptor)
+    {
+        var coordinator = new PilotRpgCoordinator
+        {
+            ActiveRole = initialRole
+        };
+
+        // Equip a basic starter loadout
+        var primaryWeapon = new EquipmentItem(
+            itemId: 1001,
+            displayName: "Standard Vulcan Mk I",
+            slotKind: EquipmentSlotKind.StandardPrimaryWeapon,
+            rarity: ItemRarity.Standard,
+            requiredLevel: 1,
+            stats: new EquipmentStats(0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 120f));
+
+        var secondaryWeapon = new EquipmentItem(
+            itemId: 2001,
+            displayName: "Twin Missile Rack Mk I",
+            slotKind: EquipmentSlotKind.AdvancedSecondaryWeapon,
+            rarity: ItemRarity.Standard,
+            requiredLevel: 1,
+            stats: new EquipmentStats(0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 240f));
+
+        var thruster = new EquipmentItem(
+            itemId: 3001,
+            displayName: "Ion Thruster Mk I",
+            slotKind: EquipmentSlotKind.EngineThruster,
+            rarity: ItemRarity.Standard,
+            requiredLevel: 1,
+            stats: new EquipmentStats(0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 10f, 25f, 0f, 0f, 0f, 0f, 350f));
+
+        var armor = new EquipmentItem(
+            itemId: 4001,
+            displayName: "Titanium Armor Mk I",
+            slotKind: EquipmentSlotKind.ArmorPlating,
+            rarity: ItemRarity.Standard,
+            requiredLevel: 1,
+            stats: new EquipmentStats(0f, 0f, 20f, 0f, 100f, 150f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 400f));
+
+        var radar = new EquipmentItem(
+            itemId: 5001,
+            displayName: "Pulse Avionics Mk I",
+            slotKind: EquipmentSlotKind.RadarAvionics,
+            rarity: ItemRarity.Standard,
+            requiredLevel: 1,
+            stats: new EquipmentStats(0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 80f));
+
+        var cpu = new EquipmentItem(
+            itemId: 6001,
+            displayName: "Tactical CPU Mk I",
+            slotKind: EquipmentSlotKind.CpuComputer,
+            rarity: ItemRarity.Standard,
+            requiredLevel: 1,
+            stats: new EquipmentStats(0f, 0f, 0f, 0f, 0f, 0f, 20f, 2f, 0f, 0f, 0f, 0f, 0f, 0f, 50f));
+
+        var countermeasure = new EquipmentItem(
+            itemId: 7001,
+            displayName: "Chaff Pod Mk I",
+            slotKind: EquipmentSlotKind.AccessoryCountermeasure,
+            rarity: ItemRarity.Standard,
+            requiredLevel: 1,
+            stats: new EquipmentStats(0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 60f));
+
+        coordinator.Loadout = coordinator.Loadout
+            .Equip(primaryWeapon, out _)
+            .Equip(secondaryWeapon, out _)
+            .Equip(thruster, out _)
+            .Equip(armor, out _)
+            .Equip(radar, out _)
+            .Equip(cpu, out _)
+            .Equip(countermeasure, out _);
+
+        // Populate default inventory items
+        coordinator.Inventory.TryAddItem(
+            InventoryItemData.CreateConsumable(itemId: 8001, displayName: "Nanite Repair Kit", weightPerUnitKg: 1.0f, maxStackSize: 99),
+            quantity: 10,
+            out _);
+        coordinator.Inventory.TryAddItem(
+            InventoryItemData.CreateConsumable(itemId: 8002, displayName: "Shield Battery Cell", weightPerUnitKg: 1.5f, maxStackSize: 99),
+            quantity: 5,
+            out _);
+        coordinator.Inventory.TryAddItem(
+            InventoryItemData.CreateMineral(itemId: 9001, displayName: "Refined Titanium Ore", weightPerUnitKg: 0.5f, maxStackSize: 999),
+            quantity: 20,
+            out _);
+
+        // Store an extra engine in inventory
+        var spareEngine = new EquipmentItem(
+            itemId: 3002,
+            displayName: "Hyper Overdrive Thruster",
+            slotKind: EquipmentSlotKind.EngineThruster,
+            rarity: ItemRarity.Rare,
+            requiredLevel: 5,
+            stats: new EquipmentStats(0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 60f, 0f, 0f, 0f, 0f, 280f));
+        coordinator.Inventory.TryAddItem(InventoryItemData.FromEquipment(spareEngine), quantity: 1, out _);
+
+        return coordinator;
+    }
+}
