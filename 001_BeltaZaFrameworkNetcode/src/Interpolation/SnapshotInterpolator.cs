@@ -56,7 +56,7 @@ public sealed class SnapshotInterpolator
 
         // Whole render tick plus a fraction clamped to 0..1, e.g. tick 200 with alpha 0.4 gives
         // 200.4.
-        float exactTick = renderTick + Math.Clamp(subTickAlpha, 0f, 1f);
+        float exactTick = renderTick + System.Math.Clamp(subTickAlpha, 0f, 1f);
         bool hasA = TryFindSnapshotBefore(renderTick, out var snapA);
 
         if (!hasA)
@@ -128,7 +128,7 @@ public sealed class SnapshotInterpolator
         float tickDiff = snapB.ServerTick - snapA.ServerTick;
         // Alpha is how far the render time lies between the two snapshot ticks, clamped to 0..1;
         // e.g. A=100, B=104, target 102.5 gives 0.625. Equal ticks give 0.
-        float alpha = tickDiff > 0.0001f ? Math.Clamp((targetTick - snapA.ServerTick) / tickDiff, 0f, 1f) : 0f;
+        float alpha = tickDiff > 0.0001f ? System.Math.Clamp((targetTick - snapA.ServerTick) / tickDiff, 0f, 1f) : 0f;
 
         // Hermite tangents are velocities scaled by the real gap in seconds, so 4 ticks apart
         // gives dt = 4/60 s.
