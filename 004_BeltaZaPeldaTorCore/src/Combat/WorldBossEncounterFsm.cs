@@ -3,36 +3,6 @@ using System;
 namespace BeltaZa.PeldaTor.Core.Combat;
 
 /// <summary>
-/// Outlines the current operational phase of a global world boss encounter.
-/// </summary>
-public enum WorldBossPhase
-{
-    /// <summary>Opening combat: drone waves deployed alongside flak barrages.</summary>
-    OuterDefenseScreen,
-    /// <summary>Thermal radiators alternate between 15 seconds closed and 25 seconds exposed.</summary>
-    ThermalRadiatorVulnerability,
-    /// <summary>Critical failure sequence initiated: faster attack cycles.</summary>
-    CoreOverload,
-    /// <summary>Reactor core destroyed or hull depleted.</summary>
-    Defeated
-}
-
-/// <summary>
-/// Outlines the specific signature attack or behavioral action taken by the world boss on this tick.
-/// </summary>
-public enum BossAttackKind : ushort
-{
-    None,
-    DeployDroneWing,
-    BroadsideFlakBarrage,
-    ThermalVentCycleToggle,
-    SweepingPlasmaBeam,
-    MultiLockMissileSwarm,
-    RadialBulletHellWave,
-    CoreDetonation
-}
-
-/// <summary>
 /// Encapsulates the instructions dictating which attack the world boss performs on a given tick along with its parameters.
 /// </summary>
 public readonly record struct BossAttackCommand(

@@ -15,4 +15,8 @@ public readonly record struct CraftingRecipe(
     int RequiredEnergyCores,
     int RequiredPilotLevel,
     int RequiredEventTokens = 0,
-    uint EventTokenItemId = 0);
+    uint EventTokenItemId = 0,
+    int RequiredSilicateCrystal = 0,
+    int RequiredCobaltiteOre = 0,
+    int RequiredHyperAlloyScrap = 0,
+    int RequiredDarkMatterResidue = 0);

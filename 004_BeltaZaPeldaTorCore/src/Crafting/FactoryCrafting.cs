@@ -4,18 +4,6 @@ using System;
 using Inventory;
 using Items;
 
-public readonly record struct CraftingRecipe(
-    uint RecipeId,
-    string DisplayName,
-    EquipmentItem OutputItem,
-    int RequiredTitaniumOre,
-    int RequiredHyperAlloy,
-    int RequiredMicrochips,
-    int RequiredEnergyCores,
-    int RequiredPilotLevel,
-    int RequiredEventTokens = 0,
-    uint EventTokenItemId = 0);
-
 /// <summary>
 /// Fixed recipe table; recipe ids are looked up by linear scan, so ids should stay unique or only
 /// the first match is ever returned.

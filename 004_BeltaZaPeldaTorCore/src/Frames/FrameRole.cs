@@ -8,7 +8,11 @@ public enum FrameRole
     Interceptor,
     Bomber,
     SupportVtol,
-    AssaultHybrid
+    AssaultHybrid,
+    /// <summary>
+    /// Any role: a requirement or item that fits every frame.
+    /// </summary>
+    Universal
 }
 
 public enum TacticalStateKind

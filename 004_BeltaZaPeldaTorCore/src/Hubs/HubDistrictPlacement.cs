@@ -3,19 +3,6 @@ using System.Numerics;
 
 namespace BeltaZa.PeldaTor.Core.Hubs;
 
-/// <summary>Concourse zone taxonomy for MVP gameplay routing (doors, landmarks, shops, logistics).</summary>
-public enum HubConcourseDistrictKind : byte
-{
-    /// <summary>
-    /// Explicit byte values let persisted or networked values stay stable if members are reordered.
-    /// </summary>
-    Bulkhead = 0,
-    CommandBridge = 1,
-    ArmoryWing = 2,
-    Broker = 3,
-    Logistics = 4,
-}
-
 /// <summary>
 /// Placement of a concourse district: its centre, half extents, facing and the piece keys used to dress it.
 /// </summary>

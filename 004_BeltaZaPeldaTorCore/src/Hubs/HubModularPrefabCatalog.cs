@@ -4,24 +4,6 @@ using System.Numerics;
 namespace BeltaZa.PeldaTor.Core.Hubs;
 
 /// <summary>
-/// No explicit values are given, so members are numbered 0 to 9 in declaration order, and inserting
-/// a member shifts every later value.
-/// </summary>
-public enum HubModularPieceCategory
-{
-    FloorPlate,
-    BulkheadWall,
-    StructuralColumn,
-    TerminalKiosk,
-    CargoContainer,
-    BlastDoor,
-    CatwalkStair,
-    IndustrialPipe,
-    LightingFixture,
-    TurretTargetDummy,
-}
-
-/// <summary>
 /// ColliderHalfExtents are half sizes, so a floor plate of (2, 0.15, 2) spans 4 by 0.3 by 4.
 /// Entries with HasStaticCollider false still carry extents.
 /// </summary>

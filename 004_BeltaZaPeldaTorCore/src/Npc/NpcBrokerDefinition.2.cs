@@ -7,29 +7,6 @@ using System.Runtime.CompilerServices;
 namespace BeltaZa.PeldaTor.Core.Npc;
 
 /// <summary>
-/// Outlines server-authoritative merchant, quartermaster, and agent anchors populated within inn and station hub scenes.
-/// </summary>
-/// <param name="TraderId">Unique merchant identifier code.</param>
-/// <param name="Name">Display name of the broker.</param>
-/// <param name="Title">Job title or designation.</param>
-/// <param name="Role">General categorization of broker service type.</param>
-/// <param name="Position">Standing location coordinates within the sector block.</param>
-/// <param name="InteractionRadiusMeters">Maximum proximity range to trigger player dialogues.</param>
-/// <param name="DialogueLine">Personality text preview banner.</param>
-/// <param name="DialogueScriptId">Branching backend script core identifier.</param>
-/// <param name="InteractionPromptText">Contextual keyboard tooltip.</param>
-public readonly record struct NpcBrokerDefinition(
-    TraderId TraderId,
-    string Name,
-    string Title,
-    NpcRole Role,
-    Vector3 Position,
-    float InteractionRadiusMeters,
-    string DialogueLine,
-    string DialogueScriptId,
-    string InteractionPromptText);
-
-/// <summary>
 /// Interaction prompt describing the broker a player can currently talk to, if any.
 /// </summary>
 /// <param name="HasTarget">Determines whether a nearby broker anchor is currently close enough for interaction.</param>

@@ -28,3 +28,34 @@ public readonly record struct PersistentSquadronMemberRecord(
     string Callsign,
     byte RoleId,
     long ContributionPoints);
+
+/// <summary>
+/// One item instance as stored in a profile, mailbox, vault or buyback list.
+/// </summary>
+public readonly record struct PersistentItemRecord(
+    ulong InstanceId,
+    uint ItemId,
+    int SlotIndex,
+    int UpgradeLevel,
+    uint AcquiredSector,
+    uint AcquiredShipClass,
+    long AcquiredUtcUnix,
+    int Durability,
+    int Quantity);
+
+/// <summary>
+/// One write-ahead log line: the pilot, the kind of change ("LevelUp", "AddCredits") and its payload.
+/// </summary>
+public readonly record struct WalTransactionEntry(
+    ulong PilotId,
+    string TransactionType,
+    string PayloadJson);
+
+/// <summary>
+/// One gear or cargo slot of a saved pilot.
+/// </summary>
+public readonly record struct PilotGearSlotRecord(
+    int SlotIndex,
+    uint ItemId,
+    int UpgradeLevel,
+    int Quantity);

@@ -26,12 +26,3 @@ public interface IMobAiBehavior
         float fireCooldownSeconds,
         float fixedDeltaTimeSeconds);
 }
-
-/// <summary>
-/// Explicit values keep each domain stable wherever it is stored as a number.
-/// </summary>
-public enum MobOperationalDomain
-{
-    Aerial = 0,
-    Ground = 1
-}

@@ -7,6 +7,7 @@ using BeltaZa.PeldaTor.Core.Frames.Strategies;
 using BeltaZa.PeldaTor.Core.Guidance;
 using BeltaZa.PeldaTor.Core.Kinematics;
 using BeltaZa.PeldaTor.Core.Progression;
+using BeltaZa.PeldaTor.Core.Radar;
 using BeltaZa.PeldaTor.Core.Skills;
 using BeltaZa.PeldaTor.Core.Weapons;
 

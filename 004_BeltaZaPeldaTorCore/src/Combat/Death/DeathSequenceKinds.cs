@@ -12,14 +12,3 @@ public enum DeathEffectKind
     GroundTurretCraterCollapse = 4,
     PlayerFrameCriticalEjection = 5
 }
-
-/// <summary>
-/// Phases run in value order from Inactive to Completed.
-/// </summary>
-public enum DeathSequencePhase
-{
-    Inactive = 0,
-    CatastrophicTumble = 1,
-    Detonation = 2,
-    Completed = 3
-}

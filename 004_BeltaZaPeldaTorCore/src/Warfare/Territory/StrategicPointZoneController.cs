@@ -1,7 +1,6 @@
 using System;
 using System.Numerics;
 using BeltaZa.PeldaTor.Core.Persistence;
-using BeltaZa.PeldaTor.Core.Warfare.Factions;
 using BeltaZa.PeldaTor.Core.Zones;
 
 namespace BeltaZa.PeldaTor.Core.Warfare.Territory
