@@ -201,15 +201,15 @@ public sealed class CombatIntensityCalculator
         float wetUtilityWetnessRatio = Math.Clamp((intensity - 0.50f) * 1.70f, 0f, 0.85f);
 
         return new CombatIntensityState(
-            RawIntensity: intensity,
+            NormalizedIntensity: intensity,
             Phase: phase,
-            ContinuousDrone: 1.0f, // Fully sustained looping drone layer
-            DarbukaGroove: darbukaGroove,
-            CrisisPipaEntryBoost: crisisPipaEntryBoost,
-            DynamicDriveGain: dynamicDriveGain,
+            BaseStemGain: 1.0f, // Fully sustained looping drone layer
+            SkirmishStemGain: darbukaGroove,
+            ClimaxStemGain: crisisPipaEntryBoost,
+            BreakbeatChopDensity: dynamicDriveGain,
             ReeseCutoffHz: reeseCutoff,
-            WetUtilityWetnessRatio: wetUtilityWetnessRatio,
-            InCrisis: inCrisis
+            DistortionDrive: wetUtilityWetnessRatio,
+            IsInCrisis: inCrisis
         );
     }
 }

@@ -225,12 +225,11 @@ public sealed class DockingTransitionCoordinator
 
         initialLaunchKinematics = FlightKinematics.CreateInitial(
             ActiveHub.LaunchExitPoint,
-            System.Numerics.Quaternion.Identity,
-            speedInitialMps: 100.0f
+            System.Numerics.Quaternion.Identity
         );
-        // This overwrites the velocity set by CreateInitial's speedInitialMps, so the launch
-        // starts at the hub's LaunchSpeedMps along -Z.
-        initialLaunchKinematics.LinearVelocity = departureVector * ActiveHub.LaunchSpeedMps;
+        // CreateInitial starts at rest, so the launch velocity is set here: the hub's
+        // LaunchSpeedMps along -Z.
+        initialLaunchKinematics = initialLaunchKinematics with { LinearVelocity = departureVector * ActiveHub.LaunchSpeedMps };
 
         return true;
     }

@@ -71,7 +71,7 @@ public readonly record struct HubHolotableConflictSummary(
                     directorate++;
                     break;
 
-                case ZoneFaction.FrontierSyndicate:
+                case ZoneFaction.SovereignSyndicate:
                     syndicate++;
                     break;
 

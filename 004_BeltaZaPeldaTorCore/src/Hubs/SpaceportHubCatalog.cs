@@ -28,7 +28,7 @@ public static class SpaceportHubCatalog
     public static readonly SpaceportHubDefinition RustworksFoundry = new(
         HubId: SpaceportHubId.RustworksFoundry,
         HubName: "Rustworks Foundry Frontier Outpost",
-        Faction: ZoneFaction.FrontierSyndicate,
+        Faction: ZoneFaction.SovereignSyndicate,
         FlightZoneId: 20,
         HubZoneId: 200,
         ApproachPoint: new Vector3(0, 70, -600),

@@ -50,7 +50,7 @@ internal static class OnFootStateResolver
             MathF.Sqrt((velocity.X * velocity.X) + (velocity.Z * velocity.Z)) > StopSpeedThresholdMps;
         if (crouching)
         {
-            return moving ? OnFootMotionState.CrouchMoving : OnFootMotionState.Crouching;
+            return moving ? OnFootMotionState.CrouchWalk : OnFootMotionState.CrouchIdle;
         }
 
         if (!moving)
@@ -58,8 +58,8 @@ internal static class OnFootStateResolver
             return OnFootMotionState.Idle;
         }
 
-        return input.WantsSprint ? OnFootMotionState.Sprinting
-            : input.WantsWalk ? OnFootMotionState.Walking
-            : OnFootMotionState.Jogging;
+        return input.WantsSprint ? OnFootMotionState.Sprint
+            : input.WantsWalk ? OnFootMotionState.Walk
+            : OnFootMotionState.Jog;
     }
 }

@@ -37,9 +37,9 @@ public sealed class SquadronVaultCoordinator
 
     public bool TryWithdrawCredits(uint pilotId, SquadronRole actorRole, ulong amount, ulong timestampUtc)
     {
-        // Only Officer and higher ranks may withdraw, and a withdrawal never takes Credits below
+        // Only FlightOfficer and higher ranks may withdraw, and a withdrawal never takes Credits below
         // zero; a rejected call leaves no log entry.
-        if (actorRole < SquadronRole.Officer || amount == 0 || Credits < amount)
+        if (actorRole < SquadronRole.FlightOfficer || amount == 0 || Credits < amount)
             return false;
 
         Credits -= amount;
@@ -80,7 +80,7 @@ public sealed class SquadronVaultCoordinator
 
     public bool TryWithdrawMinerals(uint pilotId, SquadronRole actorRole, uint hyperium, uint titanium, uint plasma, ulong timestampUtc)
     {
-        if (actorRole < SquadronRole.Officer) return false;
+        if (actorRole < SquadronRole.FlightOfficer) return false;
         // All three balances are checked before any is reduced, so a withdrawal either applies in
         // full or changes nothing.
         if (HyperiumOre < hyperium || TitaniumAlloy < titanium || PlasmaCores < plasma)
@@ -120,7 +120,7 @@ public sealed class SquadronVaultCoordinator
 
     public bool TryWithdrawBlueprint(uint pilotId, SquadronRole actorRole, uint blueprintId, uint tier, uint quantity, ulong timestampUtc)
     {
-        if (actorRole < SquadronRole.Officer) return false;
+        if (actorRole < SquadronRole.FlightOfficer) return false;
         if (!_archive.TryWithdraw(blueprintId, tier, quantity)) return false;
 
         var entry = new SquadronVaultLogEntry(timestampUtc, pilotId, SquadronVaultActionType.WithdrawBlueprint, blueprintId, -(long)quantity);

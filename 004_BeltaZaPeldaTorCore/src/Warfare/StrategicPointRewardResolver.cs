@@ -9,8 +9,8 @@ public static class StrategicPointRewardResolver
         ZoneFaction playerFaction,
         ZoneFaction victoriousFaction)
     {
-        // Only a finished battle, Secured or Captured, pays out; every other state gets nothing.
-        if (state is not (StrategicPointStateKind.Secured or StrategicPointStateKind.Captured))
+        // Only a finished battle, Defended or Captured, pays out; every other state gets nothing.
+        if (state is not (StrategicPointStateKind.Defended or StrategicPointStateKind.Captured))
         {
             return StrategicPointRewardBundle.None;
         }

@@ -259,7 +259,7 @@ public sealed class StrategicPointSimulator
             // is never counted, so they cannot be credited with a capture.
             _victoriousFaction = _directorateDamageTotal >= _syndicateDamageTotal
                 ? ZoneFaction.BeltaZaDirectorate
-                : ZoneFaction.FrontierSyndicate;
+                : ZoneFaction.SovereignSyndicate;
             // The capturer becomes the controller, so its later damage is ignored as friendly.
             _controllingFaction = _victoriousFaction;
         }
@@ -283,7 +283,7 @@ public sealed class StrategicPointSimulator
     {
         if (faction == ZoneFaction.BeltaZaDirectorate)
             _directorateDamageTotal += damage;
-        else if (faction == ZoneFaction.FrontierSyndicate)
+        else if (faction == ZoneFaction.SovereignSyndicate)
             _syndicateDamageTotal += damage;
     }
 

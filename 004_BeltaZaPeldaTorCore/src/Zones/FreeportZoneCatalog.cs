@@ -12,16 +12,16 @@ public static class FreeportZoneCatalog
     /// Index 30: Freeport Citadel.
     /// </summary>
     public static readonly ZoneDefinition FreeportCitadel = new ZoneDefinition(
-        indexNumber: 30u,
-        pveZoneName: "Freeport Citadel",
-        airspaceBounds: new AirspaceBounds(
-            lowerBounds: new Vector3(-4500f, 0f, -4500f), // Y starts at the ground surface
-            upperBounds: new Vector3(4500f, 3000f, 4500f),
-            borderTransitionThreshold: 300f
+        ZoneId: 30u,
+        ZoneName: "Freeport Citadel",
+        Bounds: new AirspaceBounds(
+            Min: new Vector3(-4500f, 0f, -4500f), // Y starts at the ground surface
+            Max: new Vector3(4500f, 3000f, 4500f),
+            WarningMarginMeters: 300f
         ),
-        ownerFaction: ZoneFaction.Neutral,
-        biome: ZoneBiome.OrbitalStation,
-        inboundWarpGates: new WarpGateDefinition[]
+        FactionTerritory: ZoneFaction.Neutral,
+        Biome: ZoneBiome.OrbitalStation,
+        WarpGates: new WarpGateDefinition[]
         {
             // Sector 12.
             new WarpGateDefinition(3010u, "Warp Corridor Citadel Spires", 30u, 12u, 1230u, new Vector3(-3500f, 250f, 0f), Quaternion.Identity, 65f, 1.047f, 45f, 1.5f, 5f, 120f, 0.35f),
@@ -31,7 +31,7 @@ public static class FreeportZoneCatalog
             new WarpGateDefinition(3050u, "Warp Corridor Frontier (Sector 42)", 30u, 50u, 5030u, new Vector3(0f, 400f, 3800f), Quaternion.Identity, 65f, 1.047f, 50f, 1.5f, 5f, 120f, 0.35f)
         },
         "[8] FREEPORT",
-        prototypeOwnerIndex: 8
+        PrototypeOwnerIndex: 8
     );
 
     /// <summary>

@@ -12,51 +12,51 @@ public static class SpaceportHubZoneCatalog {
     /// runs from -10 to 100, and the 20-unit transition band is a tenth of the 200-unit half-width.
     /// </summary>
     private static readonly AirspaceBounds ConcourseBounds = new AirspaceBounds(
-        lowerBounds: new Vector3(-200f, -10f, -200f), // Anchored below ground plane
-        upperBounds: new Vector3(200f, 100f, 200f),
-        borderTransitionThreshold: 20f
+        Min: new Vector3(-200f, -10f, -200f), // Anchored below ground plane
+        Max: new Vector3(200f, 100f, 200f),
+        WarningMarginMeters: 20f
     );
 
     /// <summary>
     /// Fixed hub-shell zone for AeroBase Apex Citadel.
     /// </summary>
     public static readonly ZoneDefinition AeroBaseApexHub = new ZoneDefinition(
-        indexNumber: 100u,
-        pveZoneName: "AeroBase Apex City Hub",
-        airspaceBounds: ConcourseBounds,
-        ownerFaction: ZoneFaction.BeltaZaDirectorate,
-        biome: ZoneBiome.SpaceportHub,
-        inboundWarpGates: Array.Empty<WarpGateDefinition>(),
-        pvpCorporationName: "[HUB] APEX",
-        prototypeOwnerIndex: -1 // Hubs are unowned (-1)
+        ZoneId: 100u,
+        ZoneName: "AeroBase Apex City Hub",
+        Bounds: ConcourseBounds,
+        FactionTerritory: ZoneFaction.BeltaZaDirectorate,
+        Biome: ZoneBiome.SpaceportHub,
+        WarpGates: Array.Empty<WarpGateDefinition>(),
+        PvpCorporationName: "[HUB] APEX",
+        PrototypeOwnerIndex: -1 // Hubs are unowned (-1)
     );
 
     /// <summary>
     /// Fixed hub-shell zone for Rustworks Foundry Scrap-Belt.
     /// </summary>
     public static readonly ZoneDefinition RustworksFoundryHub = new ZoneDefinition(
-        indexNumber: 200u,
-        pveZoneName: "Rustworks Foundry City Hub",
-        airspaceBounds: ConcourseBounds,
-        ownerFaction: ZoneFaction.FrontierSyndicate,
-        biome: ZoneBiome.SpaceportHub,
-        inboundWarpGates: Array.Empty<WarpGateDefinition>(),
-        pvpCorporationName: "[HUB] RUST",
-        prototypeOwnerIndex: -1
+        ZoneId: 200u,
+        ZoneName: "Rustworks Foundry City Hub",
+        Bounds: ConcourseBounds,
+        FactionTerritory: ZoneFaction.SovereignSyndicate,
+        Biome: ZoneBiome.SpaceportHub,
+        WarpGates: Array.Empty<WarpGateDefinition>(),
+        PvpCorporationName: "[HUB] RUST",
+        PrototypeOwnerIndex: -1
     );
 
     /// <summary>
     /// Fixed hub-shell zone for Freeport Citadel neutral exchange hub.
     /// </summary>
     public static readonly ZoneDefinition FreeportCitadelHub = new ZoneDefinition(
-        indexNumber: 300u,
-        pveZoneName: "Freeport Citadel City Hub",
-        airspaceBounds: ConcourseBounds,
-        ownerFaction: ZoneFaction.Neutral,
-        biome: ZoneBiome.SpaceportHub,
-        inboundWarpGates: Array.Empty<WarpGateDefinition>(),
-        pvpCorporationName: "[HUB] FREE",
-        prototypeOwnerIndex: -1
+        ZoneId: 300u,
+        ZoneName: "Freeport Citadel City Hub",
+        Bounds: ConcourseBounds,
+        FactionTerritory: ZoneFaction.Neutral,
+        Biome: ZoneBiome.SpaceportHub,
+        WarpGates: Array.Empty<WarpGateDefinition>(),
+        PvpCorporationName: "[HUB] FREE",
+        PrototypeOwnerIndex: -1
     );
 
     /// <summary>

@@ -13,7 +13,30 @@ namespace BeltaZa.PeldaTor.Core.Zones
         AirspaceBounds Bounds,
         ZoneFaction FactionTerritory,
         ZoneBiome Biome,
-        ReadOnlyMemory<WarpGateDefinition> WarpGates);
+        ReadOnlyMemory<WarpGateDefinition> WarpGates,
+        string PvpCorporationName = "",
+        int PrototypeOwnerIndex = -1)
+    {
+        /// <summary>
+        /// Finds the gate with the given id among this zone's gates; with duplicate GateIds the
+        /// earliest entry wins.
+        /// </summary>
+        public bool TryGetWarpGate(uint gateId, out WarpGateDefinition gate)
+        {
+            var gates = WarpGates.Span;
+            for (int i = 0; i < gates.Length; i++)
+            {
+                if (gates[i].GateId == gateId)
+                {
+                    gate = gates[i];
+                    return true;
+                }
+            }
+
+            gate = default;
+            return false;
+        }
+    }
 
     /// <summary>
     /// Read-only registry mapping zone identifiers to immutable definitions.

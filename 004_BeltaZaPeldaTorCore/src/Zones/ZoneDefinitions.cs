@@ -40,7 +40,8 @@ public enum ZoneBiome
     AsteroidBelt,
     OrbitalStation,
     VolcanicFoundry,
-    GlacialHollows
+    GlacialHollows,
+    SpaceportHub
 }
 
 /// <summary>

@@ -27,7 +27,7 @@ public static class UnderdogCompensationResolver
         }
 
         // The lower score is the underdog; a tie never gets here because the gap would be 0.
-        ZoneFaction underdog = directorateScore < syndicateScore ? ZoneFaction.BeltaZaDirectorate : ZoneFaction.FrontierSyndicate;
+        ZoneFaction underdog = directorateScore < syndicateScore ? ZoneFaction.BeltaZaDirectorate : ZoneFaction.SovereignSyndicate;
         // Always at least 3 here, so the smallest gap that grants anything lands in MinorDeficit
         // (3 to 4).
         int deficit = Math.Abs(directorateScore - syndicateScore);

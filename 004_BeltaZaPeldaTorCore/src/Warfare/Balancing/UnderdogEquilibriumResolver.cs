@@ -48,7 +48,7 @@ public static class UnderdogEquilibriumResolver
         // Check for Syndicate being Underdog
         if (synRatio < ParityThresholdRatio)
         {
-            return BuildUnderdogState(dirPilots, synPilots, dirRatio, synRatio, ZoneFaction.FrontierSyndicate, synRatio);
+            return BuildUnderdogState(dirPilots, synPilots, dirRatio, synRatio, ZoneFaction.SovereignSyndicate, synRatio);
         }
 
         // Parity / No underdog

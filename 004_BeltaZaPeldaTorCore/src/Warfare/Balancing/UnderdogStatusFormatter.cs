@@ -40,7 +40,7 @@ namespace BeltaZa.PeldaTor.Core.Warfare.Balancing {
                 };
             }
 
-            if (package.BeneficiaryFaction == BeltaZa.PeldaTor.Core.Zones.ZoneFaction.FrontierSyndicate) {
+            if (package.BeneficiaryFaction == BeltaZa.PeldaTor.Core.Zones.ZoneFaction.SovereignSyndicate) {
                 return package.Tier switch {
                     UnderdogTensionTier.MinorDeficit => SyndicateMinor,
                     UnderdogTensionTier.SevereDeficit => SyndicateSevere,

@@ -62,7 +62,7 @@ public static class MothershipCatalog
 
         return new MothershipConfig(
             ClassName: "KR-88 Goliath Flagship",
-            Faction: ZoneFaction.FrontierSyndicate,
+            Faction: ZoneFaction.SovereignSyndicate,
             MaxShieldPoints: 110000f,
             MaxHullPoints: 200000f,
             ShieldRechargeRatePerSec: 400f,

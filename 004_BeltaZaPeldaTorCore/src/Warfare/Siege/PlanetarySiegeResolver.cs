@@ -55,7 +55,7 @@ public static class PlanetarySiegeResolver
         if (outcome == PlanetaryWarOutcome.SyndicateVictory)
         {
             return new PlanetaryVictoryWarChest(
-                ZoneFaction.FrontierSyndicate,
+                ZoneFaction.SovereignSyndicate,
                 outcome,
                 VictoryCredits,
                 VictoryAlloy,

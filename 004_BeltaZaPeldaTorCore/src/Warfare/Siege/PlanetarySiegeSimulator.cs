@@ -222,7 +222,7 @@ public sealed class PlanetarySiegeSimulator
             // Directorate strike attacking Syndicate Mothership
             _syndicateMothership.ApplyDamageToHull(proj.DirectDamage, proj.FiringFaction);
         }
-        else if (proj.FiringFaction == ZoneFaction.FrontierSyndicate)
+        else if (proj.FiringFaction == ZoneFaction.SovereignSyndicate)
         {
             // Syndicate strike attacking Directorate Mothership
             _directorateMothership.ApplyDamageToHull(proj.DirectDamage, proj.FiringFaction);

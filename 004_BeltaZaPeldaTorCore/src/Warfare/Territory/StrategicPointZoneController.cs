@@ -68,17 +68,17 @@ namespace BeltaZa.PeldaTor.Core.Warfare.Territory
             _remainingStateTicks = definition.PeaceDurationSeconds * TicksPerSecond;
 
             // The simulator is keyed by ZoneId, while the persisted snapshot uses OutpostId.
-            // Emitter, turret and bunker health are fixed numbers that are not taken from the
+            // Shield regeneration and emitter health are fixed numbers that are not taken from the
             // definition.
             var config = new StrategicPointCoreConfig(
-                OutpostId: definition.ZoneId,
-                Position: definition.CorePosition,
+                ZoneId: definition.ZoneId,
+                CoreWorldPosition: definition.CorePosition,
                 MaxShield: definition.MaxShield,
                 MaxHull: definition.MaxHull,
-                TotalSiegeTicksRequired: definition.SiegeDurationSeconds * TicksPerSecond,
-                EmitterBaseHealth: 150.0f,
-                PerimeterTurretBaseHealth: 100.0f,
-                BunkerMaxIntegrity: 2500.0f);
+                SkirmishDurationTicks: definition.SiegeDurationSeconds * TicksPerSecond,
+                BaseShieldRegenPerSec: 150.0f,
+                EmitterShieldRegenBonusPerSec: 100.0f,
+                EmitterMaxHealth: 2500.0f);
 
             _simulator.Initialize(in config, _controllingFaction);
         }
@@ -241,25 +241,25 @@ namespace BeltaZa.PeldaTor.Core.Warfare.Territory
             var cooldown = _remainingStateTicks / (float)TicksPerSecond;
 
             return new PersistentStrategicPointState(
-                OutpostId: _definition.OutpostId,
-                OwnershipFaction: (byte)_controllingFaction,
-                BunkerIntegrity: integrityPercent,
+                PointId: _definition.OutpostId,
+                ControllingFactionId: (byte)_controllingFaction,
+                CoreIntegrity: integrityPercent,
                 IsUnderSiege: _state == StrategicPointZoneStateKind.ActiveSiege,
-                SiegeCooldownRemainingSec: cooldown,
-                IsDockingAllowed: _state != StrategicPointZoneStateKind.OwnershipTransfer);
+                SiegeOrPeaceTimerSeconds: cooldown,
+                AreFlakTurretsOperational: _state != StrategicPointZoneStateKind.OwnershipTransfer);
         }
 
         private void ReinitializeCoreForPeace()
         {
             var config = new StrategicPointCoreConfig(
-                OutpostId: _definition.ZoneId,
-                Position: _definition.CorePosition,
+                ZoneId: _definition.ZoneId,
+                CoreWorldPosition: _definition.CorePosition,
                 MaxShield: _definition.MaxShield,
                 MaxHull: _definition.MaxHull,
-                TotalSiegeTicksRequired: _definition.SiegeDurationSeconds * TicksPerSecond,
-                EmitterBaseHealth: 150.0f,
-                PerimeterTurretBaseHealth: 100.0f,
-                BunkerMaxIntegrity: 2500.0f);
+                SkirmishDurationTicks: _definition.SiegeDurationSeconds * TicksPerSecond,
+                BaseShieldRegenPerSec: 150.0f,
+                EmitterShieldRegenBonusPerSec: 100.0f,
+                EmitterMaxHealth: 2500.0f);
 
             _simulator.Initialize(in config, _controllingFaction);
         }

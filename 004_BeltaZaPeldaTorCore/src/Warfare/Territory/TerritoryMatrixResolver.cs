@@ -60,7 +60,7 @@ public static class TerritoryMatrixResolver
         }
         else if (synInfluence >= 0.70f && synInfluence > dirInfluence + 0.20f)
         {
-            dominant = ZoneFaction.FrontierSyndicate;
+            dominant = ZoneFaction.SovereignSyndicate;
         }
         else if (Math.Abs(dirInfluence - synInfluence) < 0.20f)
         {

@@ -36,9 +36,9 @@ public sealed class TerritoryMatrixSimulator
         _nodes[2] = new TerritoryNodeState(11, ZoneFaction.BeltaZaDirectorate, OutpostControlState.Secured, 0.85f, 0.15f, 0, 3, true);
         _nodes[3] = new TerritoryNodeState(12, ZoneFaction.BeltaZaDirectorate, OutpostControlState.Contested, 0.65f, 0.35f, 0, 2, true);
         
-        _nodes[4] = new TerritoryNodeState(20, ZoneFaction.FrontierSyndicate, OutpostControlState.Secured, 0.0f, 1.0f, 0, 4, false);
-        _nodes[5] = new TerritoryNodeState(21, ZoneFaction.FrontierSyndicate, OutpostControlState.Secured, 0.05f, 0.95f, 0, 4, false);
-        _nodes[6] = new TerritoryNodeState(22, ZoneFaction.FrontierSyndicate, OutpostControlState.Contested, 0.30f, 0.70f, 0, 3, true);
+        _nodes[4] = new TerritoryNodeState(20, ZoneFaction.SovereignSyndicate, OutpostControlState.Secured, 0.0f, 1.0f, 0, 4, false);
+        _nodes[5] = new TerritoryNodeState(21, ZoneFaction.SovereignSyndicate, OutpostControlState.Secured, 0.05f, 0.95f, 0, 4, false);
+        _nodes[6] = new TerritoryNodeState(22, ZoneFaction.SovereignSyndicate, OutpostControlState.Contested, 0.30f, 0.70f, 0, 3, true);
         
         _nodes[7] = new TerritoryNodeState(42, ZoneFaction.Contested, OutpostControlState.Contested, 0.50f, 0.50f, 0, 2, true);
         
@@ -78,7 +78,7 @@ public sealed class TerritoryMatrixSimulator
         for (int i = 0; i < UniverseZoneCount; i++)
         {
             if (_nodes[i].ControllingFaction == ZoneFaction.BeltaZaDirectorate) dirCount++;
-            else if (_nodes[i].ControllingFaction == ZoneFaction.FrontierSyndicate) synCount++;
+            else if (_nodes[i].ControllingFaction == ZoneFaction.SovereignSyndicate) synCount++;
             else contestedCount++;
 
             if (_nodes[i].IsFrontlineBorder)

@@ -129,13 +129,13 @@ public static class SpaceportFloorplanCatalog
     /// </summary>
     private static readonly VendorStallAnchor[] AeroBaseStalls = new[]
     {
-        new VendorStallAnchor("Apex_Quartermaster_Armorer", VendorStallRole.StandardArmorer, new Vector3(16f, 0f, -12f), YawRadians: -MathF.PI / 2, GreetRadius: 3.5f),
-        new VendorStallAnchor("Apex_Quartermaster_Missiles", VendorStallRole.AdvancedMissileDealer, new Vector3(16f, 0f, -4f), YawRadians: -MathF.PI / 2, GreetRadius: 3.5f),
-        new VendorStallAnchor("Apex_Quartermaster_Chassis", VendorStallRole.FrameChassisEngineer, new Vector3(16f, 0f, 4f), YawRadians: -MathF.PI / 2, GreetRadius: 3.5f),
-        new VendorStallAnchor("Apex_Quartermaster_Cards", VendorStallRole.CardFusionLab, new Vector3(16f, 0f, 12f), YawRadians: -MathF.PI / 2, GreetRadius: 3.5f),
-        new VendorStallAnchor("Apex_Quartermaster_Refinery", VendorStallRole.OreRefinery, new Vector3(-24f, 0f, -6f), YawRadians: MathF.PI / 2, GreetRadius: 3.5f),
-        new VendorStallAnchor("Apex_Quartermaster_Supply", VendorStallRole.SupplyDepot, new Vector3(-24f, 0f, 6f), YawRadians: MathF.PI / 2, GreetRadius: 3.5f),
-        new VendorStallAnchor("Apex_Admiralty_Liaison", VendorStallRole.FactionWarLiaison, new Vector3(0f, 6f, -32f), YawRadians: 0f, GreetRadius: 3.5f)
+        new VendorStallAnchor("Apex_Quartermaster_Armorer", VendorStallRole.StandardArmorer, new Vector3(16f, 0f, -12f), FacingYawRad: -MathF.PI / 2, InteractionRadiusMeters: 3.5f),
+        new VendorStallAnchor("Apex_Quartermaster_Missiles", VendorStallRole.AdvancedMissileDealer, new Vector3(16f, 0f, -4f), FacingYawRad: -MathF.PI / 2, InteractionRadiusMeters: 3.5f),
+        new VendorStallAnchor("Apex_Quartermaster_Chassis", VendorStallRole.FrameChassisEngineer, new Vector3(16f, 0f, 4f), FacingYawRad: -MathF.PI / 2, InteractionRadiusMeters: 3.5f),
+        new VendorStallAnchor("Apex_Quartermaster_Cards", VendorStallRole.CardFusionLab, new Vector3(16f, 0f, 12f), FacingYawRad: -MathF.PI / 2, InteractionRadiusMeters: 3.5f),
+        new VendorStallAnchor("Apex_Quartermaster_Refinery", VendorStallRole.OreRefinery, new Vector3(-24f, 0f, -6f), FacingYawRad: MathF.PI / 2, InteractionRadiusMeters: 3.5f),
+        new VendorStallAnchor("Apex_Quartermaster_Supply", VendorStallRole.SupplyDepot, new Vector3(-24f, 0f, 6f), FacingYawRad: MathF.PI / 2, InteractionRadiusMeters: 3.5f),
+        new VendorStallAnchor("Apex_Admiralty_Liaison", VendorStallRole.FactionWarLiaison, new Vector3(0f, 6f, -32f), FacingYawRad: 0f, InteractionRadiusMeters: 3.5f)
     };
 
     /// <summary>
@@ -143,13 +143,13 @@ public static class SpaceportFloorplanCatalog
     /// </summary>
     private static readonly VendorStallAnchor[] RustworksStalls = new[]
     {
-        new VendorStallAnchor("Rustworks_Bazaar_Armorer", VendorStallRole.StandardArmorer, new Vector3(20f, 0f, -8f), YawRadians: -MathF.PI / 2, GreetRadius: 3.5f),
-        new VendorStallAnchor("Rustworks_Bazaar_Missiles", VendorStallRole.AdvancedMissileDealer, new Vector3(20f, 0f, 0f), YawRadians: -MathF.PI / 2, GreetRadius: 3.5f),
-        new VendorStallAnchor("Rustworks_Bazaar_Chassis", VendorStallRole.FrameChassisEngineer, new Vector3(20f, 0f, 8f), YawRadians: -MathF.PI / 2, GreetRadius: 3.5f),
-        new VendorStallAnchor("Rustworks_Bazaar_Smuggler", VendorStallRole.ConsignmentBroker, new Vector3(-20f, 0f, -8f), YawRadians: MathF.PI / 2, GreetRadius: 3.5f),
-        new VendorStallAnchor("Rustworks_Bazaar_Refinery", VendorStallRole.OreRefinery, new Vector3(-20f, 0f, 0f), YawRadians: MathF.PI / 2, GreetRadius: 3.5f),
-        new VendorStallAnchor("Rustworks_Bazaar_Cards", VendorStallRole.CardFusionLab, new Vector3(-20f, 0f, 8f), YawRadians: MathF.PI / 2, GreetRadius: 3.5f),
-        new VendorStallAnchor("Rustworks_Overlook_Liaison", VendorStallRole.FactionWarLiaison, new Vector3(0f, 7f, -32f), YawRadians: 0f, GreetRadius: 3.5f)
+        new VendorStallAnchor("Rustworks_Bazaar_Armorer", VendorStallRole.StandardArmorer, new Vector3(20f, 0f, -8f), FacingYawRad: -MathF.PI / 2, InteractionRadiusMeters: 3.5f),
+        new VendorStallAnchor("Rustworks_Bazaar_Missiles", VendorStallRole.AdvancedMissileDealer, new Vector3(20f, 0f, 0f), FacingYawRad: -MathF.PI / 2, InteractionRadiusMeters: 3.5f),
+        new VendorStallAnchor("Rustworks_Bazaar_Chassis", VendorStallRole.FrameChassisEngineer, new Vector3(20f, 0f, 8f), FacingYawRad: -MathF.PI / 2, InteractionRadiusMeters: 3.5f),
+        new VendorStallAnchor("Rustworks_Bazaar_Smuggler", VendorStallRole.ConsignmentBroker, new Vector3(-20f, 0f, -8f), FacingYawRad: MathF.PI / 2, InteractionRadiusMeters: 3.5f),
+        new VendorStallAnchor("Rustworks_Bazaar_Refinery", VendorStallRole.OreRefinery, new Vector3(-20f, 0f, 0f), FacingYawRad: MathF.PI / 2, InteractionRadiusMeters: 3.5f),
+        new VendorStallAnchor("Rustworks_Bazaar_Cards", VendorStallRole.CardFusionLab, new Vector3(-20f, 0f, 8f), FacingYawRad: MathF.PI / 2, InteractionRadiusMeters: 3.5f),
+        new VendorStallAnchor("Rustworks_Overlook_Liaison", VendorStallRole.FactionWarLiaison, new Vector3(0f, 7f, -32f), FacingYawRad: 0f, InteractionRadiusMeters: 3.5f)
     };
 
     /// <summary>
@@ -157,13 +157,13 @@ public static class SpaceportFloorplanCatalog
     /// </summary>
     private static readonly VendorStallAnchor[] FreeportStalls = new[]
     {
-        new VendorStallAnchor("Freeport_Exchange_Armorer", VendorStallRole.StandardArmorer, new Vector3(28f, 0f, -10f), YawRadians: -MathF.PI / 2, GreetRadius: 3.5f),
-        new VendorStallAnchor("Freeport_Exchange_Missiles", VendorStallRole.AdvancedMissileDealer, new Vector3(28f, 0f, 0f), YawRadians: -MathF.PI / 2, GreetRadius: 3.5f),
-        new VendorStallAnchor("Freeport_Exchange_Chassis", VendorStallRole.FrameChassisEngineer, new Vector3(28f, 0f, 10f), YawRadians: -MathF.PI / 2, GreetRadius: 3.5f),
-        new VendorStallAnchor("Freeport_Exchange_Broker", VendorStallRole.ConsignmentBroker, new Vector3(-28f, 0f, -10f), YawRadians: MathF.PI / 2, GreetRadius: 3.5f),
-        new VendorStallAnchor("Freeport_Exchange_BankVault", VendorStallRole.BankVaultKeeper, new Vector3(-28f, 0f, 0f), YawRadians: MathF.PI / 2, GreetRadius: 3.5f),
-        new VendorStallAnchor("Freeport_Exchange_Cards", VendorStallRole.CardFusionLab, new Vector3(-28f, 0f, 10f), YawRadians: MathF.PI / 2, GreetRadius: 3.5f),
-        new VendorStallAnchor("Freeport_Citadel_Liaison", VendorStallRole.FactionWarLiaison, new Vector3(0f, 8f, -20f), YawRadians: 0f, GreetRadius: 3.5f)
+        new VendorStallAnchor("Freeport_Exchange_Armorer", VendorStallRole.StandardArmorer, new Vector3(28f, 0f, -10f), FacingYawRad: -MathF.PI / 2, InteractionRadiusMeters: 3.5f),
+        new VendorStallAnchor("Freeport_Exchange_Missiles", VendorStallRole.AdvancedMissileDealer, new Vector3(28f, 0f, 0f), FacingYawRad: -MathF.PI / 2, InteractionRadiusMeters: 3.5f),
+        new VendorStallAnchor("Freeport_Exchange_Chassis", VendorStallRole.FrameChassisEngineer, new Vector3(28f, 0f, 10f), FacingYawRad: -MathF.PI / 2, InteractionRadiusMeters: 3.5f),
+        new VendorStallAnchor("Freeport_Exchange_Broker", VendorStallRole.ConsignmentBroker, new Vector3(-28f, 0f, -10f), FacingYawRad: MathF.PI / 2, InteractionRadiusMeters: 3.5f),
+        new VendorStallAnchor("Freeport_Exchange_BankVault", VendorStallRole.BankVaultKeeper, new Vector3(-28f, 0f, 0f), FacingYawRad: MathF.PI / 2, InteractionRadiusMeters: 3.5f),
+        new VendorStallAnchor("Freeport_Exchange_Cards", VendorStallRole.CardFusionLab, new Vector3(-28f, 0f, 10f), FacingYawRad: MathF.PI / 2, InteractionRadiusMeters: 3.5f),
+        new VendorStallAnchor("Freeport_Citadel_Liaison", VendorStallRole.FactionWarLiaison, new Vector3(0f, 8f, -20f), FacingYawRad: 0f, InteractionRadiusMeters: 3.5f)
     };
 
     /// <summary>
@@ -171,8 +171,8 @@ public static class SpaceportFloorplanCatalog
     /// </summary>
     public static SpaceportConcourseBounds GetBounds(SpaceportHubId hubId) => hubId switch
     {
-        SpaceportHubId.RustworksFoundry => RustworksBounds,
-        SpaceportHubId.FreeportCitadel => FreeportBounds,
+        _ when hubId == SpaceportHubId.RustworksFoundry => RustworksBounds,
+        _ when hubId == SpaceportHubId.FreeportCitadel => FreeportBounds,
         _ => AeroBaseBounds
     };
 
@@ -181,8 +181,8 @@ public static class SpaceportFloorplanCatalog
     /// </summary>
     public static ReadOnlySpan<StaticWalkwaySurface> GetWalkwaySurfaces(SpaceportHubId hubId) => hubId switch
     {
-        SpaceportHubId.RustworksFoundry => RustworksSurfaces,
-        SpaceportHubId.FreeportCitadel => FreeportSurfaces,
+        _ when hubId == SpaceportHubId.RustworksFoundry => RustworksSurfaces,
+        _ when hubId == SpaceportHubId.FreeportCitadel => FreeportSurfaces,
         _ => AeroBaseSurfaces
     };
 
@@ -191,8 +191,8 @@ public static class SpaceportFloorplanCatalog
     /// </summary>
     public static ReadOnlySpan<VendorStallAnchor> GetVendorStalls(SpaceportHubId hubId) => hubId switch
     {
-        SpaceportHubId.RustworksFoundry => RustworksStalls,
-        SpaceportHubId.FreeportCitadel => FreeportStalls,
+        _ when hubId == SpaceportHubId.RustworksFoundry => RustworksStalls,
+        _ when hubId == SpaceportHubId.FreeportCitadel => FreeportStalls,
         _ => AeroBaseStalls
     };
 }
