@@ -1,3 +1,4 @@
+using System.Numerics;
 using System.Runtime.CompilerServices;
 using BeltaZa.Framework.Math;
 using BeltaZa.PeldaTor.Core.Events;
@@ -32,6 +33,14 @@ public static class CombatDamageResolver
     /// <summary>Default critical strike probability.</summary>
     public const float BaseCriticalProbability = 0.05f;
 
+    /// <summary>Largest damage-kind resistance; at least 10% of that kind always gets through.</summary>
+    public const float MaxDamageKindResistance = 0.9f;
+
+    /// <summary>
+    /// Cosine of the 45 degree half-angle of the front and rear aspects; between them lies the flank.
+    /// </summary>
+    private const float AspectConeCosine = 0.70710677f;
+
     /// <summary>
     /// Resolves damage dealt to a target frame authority under deterministic combat rules.
     /// </summary>
@@ -42,6 +51,11 @@ public static class CombatDamageResolver
     /// <param name="prng">The deterministic random generator instance queried in strict call order.</param>
     /// <param name="isTargetInvulnerable">True if the target is currently invulnerable.</param>
     /// <param name="criticalProbability">Roll chance of a critical strike.</param>
+    /// <param name="variancePercentage">Uniform spread of the damage roll, e.g. 0.05 for ±5%; zero rolls nothing.</param>
+    /// <param name="damageType">Kind of damage, matched against the target's resistance to it (True is not resisted).</param>
+    /// <param name="targetForward">Target nose direction; with <paramref name="incomingDirection"/> it gives the hit aspect.</param>
+    /// <param name="incomingDirection">Travel direction of the ordnance; a zero vector on either side counts as a front hit.</param>
+    /// <param name="isShieldPenetrating">True sends all damage to the hull, bypassing the shield.</param>
     /// <returns>Deterministic damage resolution result struct.</returns>
     public static DamageResolutionResult ResolveDamage(
         in FrameVitalsState targetVitals,
@@ -54,7 +68,12 @@ public static class CombatDamageResolver
         ulong tick = 0UL,
         uint attackerEntityId = 0U,
         uint targetEntityId = 0U,
-        SimulationEventBus? eventBus = null)
+        ISimulationEventPublisher? eventBus = null,
+        float variancePercentage = 0.0f,
+        DamageKind damageType = DamageKind.Kinetic,
+        Vector3 targetForward = default,
+        Vector3 incomingDirection = default,
+        bool isShieldPenetrating = false)
     {
         // If target is dead or invulnerable, resist damage completely
         if (isTargetInvulnerable || !targetVitals.IsAlive || rawDamage <= 0.0f)
@@ -115,9 +134,36 @@ public static class CombatDamageResolver
             calculatedHullDamage = CombatMath.CalculateMitigatedDamage(scaledDamage, targetVitals.DefenseRating, effectivePierce);
         }
 
-        // Step 3: Split and distribute damage — Shield deducts first, excess impacts hull
+        // The variance roll comes after the hit and crit rolls and only when a spread is given,
+        // so a zero spread leaves the PRNG sequence as it was.
+        if (variancePercentage > 0.0f)
+        {
+            calculatedHullDamage *= 1.0f + prng.NextSingle(-variancePercentage, variancePercentage);
+        }
 
-        (float sAbsorbed, float hDamage) = DistributeDamage(targetVitals.ShieldPoints, calculatedHullDamage);
+        float aspectBonus = ResolveHitAspect(targetForward, incomingDirection) switch
+        {
+            HitAspect.Flank => targetVitals.FlankDamageBonus,
+            HitAspect.Rear => targetVitals.RearDamageBonus,
+            _ => 0.0f
+        };
+        calculatedHullDamage *= MathF.Max(0.0f, 1.0f + aspectBonus);
+
+        float kindResistance = damageType switch
+        {
+            DamageKind.Kinetic => targetVitals.KineticResistance,
+            DamageKind.Thermal => targetVitals.ThermalResistance,
+            DamageKind.Explosive => targetVitals.ExplosiveResistance,
+            _ => 0.0f
+        };
+        calculatedHullDamage *= 1.0f - System.Math.Clamp(kindResistance, 0.0f, MaxDamageKindResistance);
+
+        // Step 3: Split and distribute damage — Shield deducts first, excess impacts hull; shield
+        // penetrating ordnance goes straight to the hull
+
+        (float sAbsorbed, float hDamage) = isShieldPenetrating
+            ? (0.0f, calculatedHullDamage)
+            : DistributeDamage(targetVitals.ShieldPoints, calculatedHullDamage);
         shieldAbsorbed = sAbsorbed;
         hullDamage = hDamage;
         // The vitals change by exactly the shield and hull split, so both parts together equal
@@ -135,7 +181,7 @@ public static class CombatDamageResolver
                 Tick: tick,
                 AttackerEntityId: attackerEntityId,
                 TargetEntityId: targetEntityId,
-                RawDamage: calculatedHullDamage, // Pass the post-reduction damage as the raw combat amount
+                DamageAmount: calculatedHullDamage, // Pass the post-reduction damage as the raw combat amount
                 ShieldAbsorbed: shieldAbsorbed,
                 HullDamage: hullDamage,
                 IsCritical: isCritical,
@@ -147,7 +193,7 @@ public static class CombatDamageResolver
                 // target not alive, since dead targets return early above.
                 eventBus.Publish(new EntityDestroyedEvent(
                     Tick: tick,
-                    TargetEntityId: targetEntityId,
+                    EntityId: targetEntityId,
                     KillerEntityId: attackerEntityId));
             }
         }
@@ -161,6 +207,28 @@ public static class CombatDamageResolver
             IsGlancing: isGlancing,
             IsCritical: isCritical,
             IsDestroyed: isDestroyed);
+    }
+
+    /// <summary>
+    /// Classifies a hit by the angle between the target's nose and the ordnance's travel: head-on
+    /// within 45 degrees is Front, from behind within 45 degrees is Rear, anything else Flank.
+    /// </summary>
+    [MethodImpl(MethodImplOptions.AggressiveInlining)]
+    private static HitAspect ResolveHitAspect(Vector3 targetForward, Vector3 incomingDirection)
+    {
+        if (targetForward.LengthSquared() <= 0.001f || incomingDirection.LengthSquared() <= 0.001f)
+        {
+            return HitAspect.Front;
+        }
+
+        // Ordnance flying along the target's nose direction arrives from behind.
+        float alignment = Vector3.Dot(Vector3.Normalize(targetForward), Vector3.Normalize(incomingDirection));
+        if (alignment >= AspectConeCosine)
+        {
+            return HitAspect.Rear;
+        }
+
+        return alignment <= -AspectConeCosine ? HitAspect.Front : HitAspect.Flank;
     }
 
     /// <summary>

@@ -132,10 +132,12 @@ public sealed class DecoyDispenserController
             ref ActiveDecoyCloud writeRef = ref cloud;
             // Position is integrated with the old velocity, then damped. At dt 0.1 the velocity
             // keeps 80%, and any dt of 0.5 or more zeroes it.
-            ActiveDecoyCloud copy = cloud;
-            copy.Position = nextPos;
-            copy.Velocity = nextVel;
-            copy.RemainingDurationSeconds = newRemain;
+            ActiveDecoyCloud copy = cloud with
+            {
+                Position = nextPos,
+                Velocity = nextVel,
+                RemainingDurationSeconds = newRemain
+            };
             // Writing back through the ref updates the array slot in place.
             writeRef = copy;
         }

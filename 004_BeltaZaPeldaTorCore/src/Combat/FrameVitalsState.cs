@@ -15,7 +15,13 @@ public readonly record struct FrameVitalsState(
     float EvasionRating,                  // Рейтинг ухилення від білд-компонента
     float ShieldRechargeRatePerSecond,    // Швидкість регенерації
     uint ShieldRechargeDelayTicks,       // Тіки, що залишились до відновлення регену
-    uint ShieldRechargeDelayBaseTicks)     // Базова затримка в тіках після удару
+    uint ShieldRechargeDelayBaseTicks,     // Базова затримка в тіках після удару
+    float KineticResistance = 0f,         // Частка кінетичної шкоди, що поглинається (0.10 = 10%)
+    float ThermalResistance = 0f,         // Частка термічної шкоди, що поглинається
+    float ExplosiveResistance = 0f,       // Частка вибухової шкоди, що поглинається
+    float FlankDamageBonus = 0f,          // Додаткова частка шкоди при влученні у борт
+    float RearDamageBonus = 0f,           // Додаткова частка шкоди при влученні в корму
+    bool HasShieldGateActive = true)      // Щитовий шлюз взведений
 {
     /// <summary>Корабель ще живий (міцність корпусу більша за нуль)?</summary>
     public bool IsAlive => HullIntegrity > 0f;
@@ -36,7 +42,13 @@ public readonly record struct FrameVitalsState(
         float defense = 300f,
         float evasion = 350f,
         float rechargeRate = 150f,
-        uint delayTicks = 180u)
+        uint delayTicks = 180u,
+        float kineticResistance = 0f,
+        float thermalResistance = 0f,
+        float explosiveResistance = 0f,
+        float flankDamageBonus = 0f,
+        float rearDamageBonus = 0f,
+        bool hasShieldGateActive = true)
     {
         // The ship starts at full shield and hull, with no pending recharge delay.
         return new FrameVitalsState(
@@ -48,7 +60,13 @@ public readonly record struct FrameVitalsState(
             EvasionRating: evasion,
             ShieldRechargeRatePerSecond: rechargeRate,
             ShieldRechargeDelayTicks: 0,
-            ShieldRechargeDelayBaseTicks: delayTicks);
+            ShieldRechargeDelayBaseTicks: delayTicks,
+            KineticResistance: kineticResistance,
+            ThermalResistance: thermalResistance,
+            ExplosiveResistance: explosiveResistance,
+            FlankDamageBonus: flankDamageBonus,
+            RearDamageBonus: rearDamageBonus,
+            HasShieldGateActive: hasShieldGateActive);
     }
 
     /// <summary>

@@ -176,7 +176,7 @@ public static class SpatialCombatCollisionStepper
             : -Vector3.UnitZ;
 
         DamageResolutionResult result = CombatDamageResolver.ResolveDamage(
-            in target.Vitals,
+            target.Vitals,
             damage,
             pierce,
             accuracy,
@@ -184,8 +184,8 @@ public static class SpatialCombatCollisionStepper
             target.IsInvulnerable,
             variancePercentage: 0.05f,
             tick: tick,
-            attackerId: attackerId,
-            targetId: target.EntityId,
+            attackerEntityId: attackerId,
+            targetEntityId: target.EntityId,
             damageType: damageType,
             targetForward: targetForward,
             incomingDirection: incomingDir,

@@ -4,7 +4,7 @@ namespace BeltaZa.PeldaTor.Core.Events;
 /// Underlying memory structure implementing zero-GC event dispatching for simulation ticks.
 /// Fixed arrays store the events of each tick to avoid dynamic allocations in production.
 /// </summary>
-public sealed class SimulationEventBus
+public sealed class SimulationEventBus : ISimulationEventPublisher, ISimulationEventReader
 {
     /// <summary>
     /// Each event type gets its own buffer of this many slots per tick.

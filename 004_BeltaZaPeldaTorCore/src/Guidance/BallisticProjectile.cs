@@ -1,11 +1,13 @@
 using System.Numerics;
 using System.Runtime.CompilerServices;
+using BeltaZa.PeldaTor.Core.Combat;
 
 namespace BeltaZa.PeldaTor.Core.Guidance;
 
 /// <summary>
 /// State of one projectile in flight: who fired it, where it is, its velocity, how long it has
-/// left, its combat ratings, and whether it is still active.
+/// left, its combat ratings, and whether it is still active; the damage kind and shield
+/// penetration come from the weapon that fired it.
 /// </summary>
 public readonly record struct BallisticProjectile(
     uint ProjectileId,
@@ -16,4 +18,6 @@ public readonly record struct BallisticProjectile(
     float Damage,
     float PierceRating,
     float AccuracyRating,
-    bool IsActive);
+    bool IsActive,
+    DamageKind DamageType = DamageKind.Kinetic,
+    bool IsShieldPenetrating = false);

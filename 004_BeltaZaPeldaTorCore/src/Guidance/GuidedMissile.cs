@@ -1,4 +1,5 @@
 using System.Numerics;
+using BeltaZa.PeldaTor.Core.Combat;
 
 namespace BeltaZa.PeldaTor.Core.Guidance;
 
@@ -20,4 +21,6 @@ public readonly record struct GuidedMissile(
     float AccuracyRating,
     float RemainingLifetimeSeconds,
     bool IsActive,
-    bool IsSpoofed);
+    bool IsSpoofed,
+    DamageKind DamageType = DamageKind.Explosive,
+    bool IsShieldPenetrating = false);

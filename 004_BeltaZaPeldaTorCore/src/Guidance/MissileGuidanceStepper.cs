@@ -1,5 +1,7 @@
 using System;
 using System.Numerics;
+using BeltaZa.PeldaTor.Core.Combat;
+using BeltaZa.PeldaTor.Core.Radar;
 using BeltaZa.PeldaTor.Core.Weapons;
 
 namespace BeltaZa.PeldaTor.Core.Guidance;
@@ -43,7 +45,9 @@ public sealed class MissileGuidanceStepper
         float speed = 320f,
         float maxTurnRateRad = 3.5f,
         float proximityRadius = 8f,
-        float lifetimeSeconds = 6.0f)
+        float lifetimeSeconds = 6.0f,
+        DamageKind damageType = DamageKind.Explosive,
+        bool isShieldPenetrating = false)
     {
         // A direction shorter than about 0.03 cannot be normalized reliably, so the missile falls
         // back to flying along +Z instead of producing NaN.
@@ -74,9 +78,122 @@ public sealed class MissileGuidanceStepper
             AccuracyRating: accuracy,
             RemainingLifetimeSeconds: lifetimeSeconds,
             IsActive: true,
-            IsSpoofed: false);
+            IsSpoofed: false,
+            DamageType: damageType,
+            IsShieldPenetrating: isShieldPenetrating);
 
         return missileId;
+    }
+
+    /// <summary>
+    /// Advances every active missile by one fixed tick: lifetime countdown, steering toward its
+    /// target among <paramref name="targets"/>, then the move. A missile whose proximity fuse
+    /// reaches its target is reported in <paramref name="hitMissileIds"/> and
+    /// <paramref name="victimEntityIds"/> (same index); it stays active, since damage and
+    /// deactivation belong to the collision step.
+    /// </summary>
+    /// <param name="fixedDeltaTimeSeconds">Fixed tick duration in seconds.</param>
+    /// <param name="targets">Candidates the missiles may be guided toward, matched by entity id.</param>
+    /// <param name="hitCount">Number of entries written to both spans; never more than the shorter span.</param>
+    /// <param name="hitMissileIds">Receives the ids of missiles inside their fuse radius.</param>
+    /// <param name="victimEntityIds">Receives the entity id of each reported missile's target.</param>
+    public void StepTick(
+        float fixedDeltaTimeSeconds,
+        ReadOnlySpan<TargetCandidate> targets,
+        out int hitCount,
+        Span<uint> hitMissileIds,
+        Span<uint> victimEntityIds)
+    {
+        hitCount = 0;
+        int maxHits = Math.Min(hitMissileIds.Length, victimEntityIds.Length);
+
+        for (var i = 0; i < _missiles.Length; i++)
+        {
+            ref var missile = ref _missiles[i];
+            if (!missile.IsActive)
+            {
+                continue;
+            }
+
+            // Expiry is checked before moving, as for ballistic projectiles: a missile does not
+            // advance on the tick its lifetime runs out.
+            var remainingLifetime = missile.RemainingLifetimeSeconds - fixedDeltaTimeSeconds;
+            if (remainingLifetime <= 0.0f)
+            {
+                missile = missile with
+                {
+                    IsActive = false,
+                    RemainingLifetimeSeconds = 0.0f
+                };
+                continue;
+            }
+
+            // A spoofed missile, or one whose target is gone or was never set, flies on along its
+            // current velocity.
+            var velocity = missile.Velocity;
+            TargetCandidate target = default;
+            var hasTarget = !missile.IsSpoofed && TryFindTarget(targets, missile.TargetEntityId, out target);
+            if (hasTarget)
+            {
+                velocity = SteerTowardsTarget(
+                    missile.Position,
+                    velocity,
+                    target.Position,
+                    missile.Speed,
+                    missile.MaxTurnRateRadPerSec,
+                    fixedDeltaTimeSeconds);
+            }
+
+            var newPosition = missile.Position + velocity * fixedDeltaTimeSeconds;
+            missile = missile with
+            {
+                Position = newPosition,
+                Velocity = velocity,
+                RemainingLifetimeSeconds = remainingLifetime
+            };
+
+            if (hasTarget && hitCount < maxHits)
+            {
+                var fuseRadius = missile.ProximityFuseRadius;
+                if ((target.Position - newPosition).LengthSquared() <= fuseRadius * fuseRadius)
+                {
+                    hitMissileIds[hitCount] = missile.MissileId;
+                    victimEntityIds[hitCount] = target.EntityId;
+                    hitCount++;
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// Clears all missiles back to the default, inactive state.
+    /// </summary>
+    public void Clear()
+    {
+        Array.Clear(_missiles);
+        // The id counter is kept, so ids stay unique across clears; spawning restarts at slot 0.
+        _nextSpawnIndex = 0;
+    }
+
+    /// <summary>
+    /// Finds the active candidate with the given entity id; id 0 means no target.
+    /// </summary>
+    private static bool TryFindTarget(ReadOnlySpan<TargetCandidate> targets, uint targetEntityId, out TargetCandidate target)
+    {
+        if (targetEntityId != 0)
+        {
+            for (var i = 0; i < targets.Length; i++)
+            {
+                if (targets[i].IsActive && targets[i].EntityId == targetEntityId)
+                {
+                    target = targets[i];
+                    return true;
+                }
+            }
+        }
+
+        target = default;
+        return false;
     }
 
     /// <summary>

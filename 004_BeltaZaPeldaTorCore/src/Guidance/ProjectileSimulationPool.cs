@@ -12,6 +12,11 @@ public sealed class ProjectileSimulationPool
 {
     private const int DefaultPoolCapacity = 512;
     private readonly BallisticProjectile[] _pool;
+    /// <summary>
+    /// Length of each slot's first move in seconds; zero once the projectile has moved, or when
+    /// it takes a full step.
+    /// </summary>
+    private readonly float[] _firstStepSeconds;
     private int _nextSpawnIndex;
     private uint _nextProjectileId = 1;
 
@@ -22,6 +27,7 @@ public sealed class ProjectileSimulationPool
     {
         ArgumentOutOfRangeException.ThrowIfLessThanOrEqual(capacity, 0);
         _pool = new BallisticProjectile[capacity];
+        _firstStepSeconds = new float[capacity];
     }
 
     /// <summary>
@@ -35,21 +41,25 @@ public sealed class ProjectileSimulationPool
     public ReadOnlySpan<BallisticProjectile> Projectiles => _pool.AsSpan();
 
     /// <summary>
-    /// Spawns a new ballistic projectile from standard cannon parameters.
+    /// Spawns a new ballistic projectile from standard cannon parameters. The projectile carries
+    /// the shooter's <paramref name="inheritedVelocity"/> on top of the muzzle speed, and its first
+    /// move covers <paramref name="initialSubStepSeconds"/> instead of a whole step when positive.
     /// </summary>
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
     public uint Spawn(
         Vector3 origin,
         Vector3 direction,
         in StandardWeaponSpec spec,
-        uint shooterEntityId)
+        uint shooterEntityId,
+        Vector3 inheritedVelocity = default,
+        float initialSubStepSeconds = 0.0f)
     {
         // Near-zero directions fall back to +Z so Normalize never produces NaN velocities.
         var normalizedDir = direction.LengthSquared() > 0.001f
             ? Vector3.Normalize(direction)
             : Vector3.UnitZ;
 
-        var velocity = normalizedDir * spec.ProjectileSpeed;
+        var velocity = (normalizedDir * spec.ProjectileSpeed) + inheritedVelocity;
         // The id counter is independent of the slot and is not reset by Clear, so ids stay unique
         // across clears until the uint wraps.
         var projectileId = _nextProjectileId++;
@@ -66,7 +76,10 @@ public sealed class ProjectileSimulationPool
             Damage: spec.Damage,
             PierceRating: spec.PierceRating,
             AccuracyRating: spec.AccuracyRating,
-            IsActive: true);
+            IsActive: true,
+            DamageType: spec.DamageType,
+            IsShieldPenetrating: spec.IsShieldPenetrating);
+        _firstStepSeconds[index] = MathF.Max(0.0f, initialSubStepSeconds);
 
         return projectileId;
     }
@@ -86,7 +99,12 @@ public sealed class ProjectileSimulationPool
                 continue;
             }
 
-            var remainingLifetime = projectile.RemainingLifetimeSeconds - fixedDeltaTimeSeconds;
+            // A projectile fired partway through a tick makes its first move over the rest of that
+            // tick only.
+            var stepSeconds = _firstStepSeconds[i] > 0.0f ? _firstStepSeconds[i] : fixedDeltaTimeSeconds;
+            _firstStepSeconds[i] = 0.0f;
+
+            var remainingLifetime = projectile.RemainingLifetimeSeconds - stepSeconds;
             // Expiry is checked before moving, so a projectile does not advance on the tick its
             // lifetime runs out; e.g. 0.01 s left with dt 0.016 deactivates it in place.
             if (remainingLifetime <= 0.0f)
@@ -99,7 +117,7 @@ public sealed class ProjectileSimulationPool
                 continue;
             }
 
-            var newPosition = projectile.Position + projectile.Velocity * fixedDeltaTimeSeconds;
+            var newPosition = projectile.Position + projectile.Velocity * stepSeconds;
             projectile = projectile with
             {
                 Position = newPosition,
@@ -130,6 +148,7 @@ public sealed class ProjectileSimulationPool
         {
             // Resetting to default also clears IsActive, so every slot becomes free.
             _pool[i] = default;
+            _firstStepSeconds[i] = 0.0f;
         }
 
         // Resetting the cursor makes spawning after a clear start from slot 0 again.

@@ -18,6 +18,9 @@ namespace BeltaZa.PeldaTor.Core.Kinematics;
 /// <param name="IsPrimaryFireHeld">State flag indicating if the primary button is held down.</param>
 /// <param name="IsSecondaryFireHeld">State flag indicating if the secondary missile button is held down.</param>
 /// <param name="IsFreeLookActive">Toggles axis isolation so camera pans independent of ship orientation.</param>
+/// <param name="SubTickFireOffsetQuantized">Quantized sub-tick fraction (see SubTickFraction) at which fire was pressed.</param>
+/// <param name="SubTickManeuverOffsetQuantized">Quantized sub-tick fraction at which the maneuver input changed.</param>
+/// <param name="RenderedSubTickAlphaQuantized">Quantized interpolation alpha of the frame the pilot saw when sampling.</param>
 /// <see cref="docs/architecture.md"/>
 /// <see cref="docs/contracts/flight-model.md"/>
 public readonly record struct FlightInput(
@@ -32,7 +35,10 @@ public readonly record struct FlightInput(
     bool IsAirBrakeActive,
     bool IsPrimaryFireHeld,
     bool IsSecondaryFireHeld,
-    bool IsFreeLookActive)
+    bool IsFreeLookActive,
+    byte SubTickFireOffsetQuantized = 0,
+    byte SubTickManeuverOffsetQuantized = 0,
+    byte RenderedSubTickAlphaQuantized = 0)
 {
     /// <summary>
     /// Creates a blank neutral input state.
@@ -76,7 +82,10 @@ public readonly record struct FlightInput(
             IsAirBrakeActive: IsAirBrakeActive,
             IsPrimaryFireHeld: IsPrimaryFireHeld,
             IsSecondaryFireHeld: IsSecondaryFireHeld,
-            IsFreeLookActive: IsFreeLookActive);
+            IsFreeLookActive: IsFreeLookActive,
+            SubTickFireOffsetQuantized: SubTickFireOffsetQuantized,
+            SubTickManeuverOffsetQuantized: SubTickManeuverOffsetQuantized,
+            RenderedSubTickAlphaQuantized: RenderedSubTickAlphaQuantized);
     }
 
     /// <summary>

@@ -43,11 +43,11 @@ public static class NetcodePacketExtensions
         // Each true flag sets its own bit; all false leaves the mask zero. A new button flag needs
         // a line here or it never reaches the packet.
         FlightInputMask buttonsMask = 0;
-        if (input.IsAfterburnerActive) buttonsMask |= FlightInputMask.IsAfterburnerActive;
-        if (input.IsAirBrakeActive) buttonsMask |= FlightInputMask.IsAirBrakeActive;
-        if (input.IsPrimaryFireHeld) buttonsMask |= FlightInputMask.IsPrimaryFireHeld;
-        if (input.IsSecondaryFireHeld) buttonsMask |= FlightInputMask.IsSecondaryFireHeld;
-        if (input.IsFreeLookActive) buttonsMask |= FlightInputMask.IsFreeLookActive;
+        if (input.IsAfterburnerActive) buttonsMask |= FlightInputMask.Afterburner;
+        if (input.IsAirBrakeActive) buttonsMask |= FlightInputMask.AirBrake;
+        if (input.IsPrimaryFireHeld) buttonsMask |= FlightInputMask.PrimaryFire;
+        if (input.IsSecondaryFireHeld) buttonsMask |= FlightInputMask.SecondaryFire;
+        if (input.IsFreeLookActive) buttonsMask |= FlightInputMask.FreeLook;
 
         // The argument order must match the packet constructor, since the three float axes and the
         // three quantized offsets share types and a swap still compiles.

@@ -34,13 +34,13 @@ public readonly record struct AirCruiserSubsystemVitals(
     /// </summary>
     public static AirCruiserSubsystemVitals CreateDefault() => new(
         ShieldGeneratorVitals: FrameVitalsState.CreateDefault(
-            maxHeat: 8000.0f, criticalThreshold: 4000.0f, shellMitigationPercent: 250.0f, eMmitigationPercent: 50.0f, armorThickness: 150.0f, scanResolution: 180u),
+            maxShield: 8000.0f, maxHull: 4000.0f, defense: 250.0f, evasion: 50.0f, rechargeRate: 150.0f, delayTicks: 180u),
         PortBatteryVitals: FrameVitalsState.CreateDefault(
-            maxHeat: 3000.0f, criticalThreshold: 2000.0f, shellMitigationPercent: 200.0f, eMmitigationPercent: 80.0f, armorThickness: 150.0f, scanResolution: 180u),
+            maxShield: 3000.0f, maxHull: 2000.0f, defense: 200.0f, evasion: 80.0f, rechargeRate: 150.0f, delayTicks: 180u),
         StarboardBatteryVitals: FrameVitalsState.CreateDefault(
-            maxHeat: 3000.0f, criticalThreshold: 2000.0f, shellMitigationPercent: 200.0f, eMmitigationPercent: 80.0f, armorThickness: 150.0f, scanResolution: 180u),
+            maxShield: 3000.0f, maxHull: 2000.0f, defense: 200.0f, evasion: 80.0f, rechargeRate: 150.0f, delayTicks: 180u),
         BridgeCoreVitals: FrameVitalsState.CreateDefault(
-            maxHeat: 12000.0f, criticalThreshold: 15000.0f, shellMitigationPercent: 350.0f, eMmitigationPercent: 40.0f, armorThickness: 150.0f, scanResolution: 180u));
+            maxShield: 12000.0f, maxHull: 15000.0f, defense: 350.0f, evasion: 40.0f, rechargeRate: 150.0f, delayTicks: 180u));
 
     /// <summary>
     /// Advances subsystem vitals by one deterministic tick.

@@ -52,12 +52,12 @@ public static class MobVitalsFactory
         float ScaledEvasion = baseEvasion + modifier.EvasionBonus;
 
         return FrameVitalsState.CreateDefault(
-            maxHealth: ScaledMaxHealth,
+            maxHull: ScaledMaxHealth,
             maxShield: ScaledMaxShield,
             defense: ScaledDefense,
             evasion: ScaledEvasion,
-            shieldRegenPerSecond: 150.0f,
-            shieldRegenDelayTicks: 180u
+            rechargeRate: 150.0f,
+            delayTicks: 180u
         );
     }
 }

@@ -4,7 +4,8 @@ namespace BeltaZa.PeldaTor.Core.Radar;
 
 /// <summary>
 /// Represents a branchless target candidate targeting metadata for threat assessment.
-/// Immutable target detection candidate profile.
+/// Immutable target detection candidate profile. RadarCrossSectionFactor scales the range at which
+/// radar detects the candidate; 1 is a standard return.
 /// </summary>
 public readonly record struct TargetCandidate(
     uint EntityId,
@@ -14,4 +15,5 @@ public readonly record struct TargetCandidate(
     bool IsActive,
     bool IsGrounded,
     bool HasActiveFlares,
-    bool IsInInvulnerabilityFrames);
+    bool IsInInvulnerabilityFrames,
+    float RadarCrossSectionFactor = 1.0f);

@@ -143,20 +143,20 @@ public sealed class FlightRigCombatStepper
         // The primary fires before the pools step, so a volley spawned this tick also moves this
         // tick.
         _weaponState = _primaryStepper.StepAndSpawnVolley(
-            weaponSpec: _weaponSpec,
-            stateIn: _weaponState,
-            isPrimaryFireHeld: isPrimaryFireHeld,
-            shooterPosition: dispatchOrigin,
-            shooterOrientation: fireOrientation,
-            shooterLinearVelocity: state.LinearVelocity,
-            dt: dt,
-            currentTick: currentTick,
+            spec: _weaponSpec,
+            state: _weaponState,
+            isTriggerHeld: isPrimaryFireHeld,
+            craftNoseWorld: dispatchOrigin,
+            fireOrientation: fireOrientation,
+            craftVelocity: state.LinearVelocity,
+            fixedDeltaTimeSeconds: dt,
+            tick: currentTick,
             shooterEntityId: shooterEntityId,
             projectilePool: _projectilePool,
             targets: targets,
             forcedTargetId: forcedTargetId,
             eventBus: _eventBus,
-            subTick: default
+            subTickFireOffset: default
         );
 
         // During free-look the radar is forced back to its initial state, so any lock is lost and
@@ -165,18 +165,18 @@ public sealed class FlightRigCombatStepper
         {
             _radarState = _secondaryStepper.StepRadarAndSpawnSalvo(
                 radarSpec: _radarSpec,
-                secondarySpec: _secondarySpec,
-                fsmStateIn: _radarState,
-                shooterPosition: state.Position,
-                dispatchOrigin: dispatchOrigin,
-                shooterOrientation: fireOrientation,
+                weaponSpec: _secondarySpec,
+                radarState: _radarState,
+                craftPosition: state.Position,
+                craftNoseWorld: dispatchOrigin,
+                fireOrientation: fireOrientation,
                 shooterFactionId: shooterFactionId,
                 shooterEntityId: shooterEntityId,
                 targets: targets,
                 isSecondaryFireHeld: isSecondaryFireHeld,
-                dt: dt,
+                fixedDeltaTimeSeconds: dt,
                 forcedTargetId: forcedTargetId,
-                currentTick: currentTick,
+                tick: currentTick,
                 missileStepper: _missileStepper,
                 eventBus: _eventBus
             );

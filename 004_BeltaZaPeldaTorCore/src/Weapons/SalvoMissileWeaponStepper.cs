@@ -136,16 +136,16 @@ public sealed class SalvoMissileWeaponStepper : ISecondaryWeaponStepper
             Vector3 launchPositionWorld = craftNoseWorld + Vector3.Transform(socketOffsetLocal, fireOrientation);
 
             missileStepper.Spawn(
-                position: launchPositionWorld,
-                forwardDirection: craftForward,
-                shooterEntityId: shooterEntityId,
-                targetEntityId: lockedTargetId,
-                missileDamage: weaponSpec.MissileDamage,
-                pierceRating: weaponSpec.PierceRating,
-                accuracyRating: weaponSpec.AccuracyRating,
+                origin: launchPositionWorld,
+                initialDirection: craftForward,
+                shooterId: shooterEntityId,
+                targetId: lockedTargetId,
+                damage: weaponSpec.MissileDamage,
+                pierce: weaponSpec.PierceRating,
+                accuracy: weaponSpec.AccuracyRating,
                 speed: weaponSpec.MissileSpeed,
-                maxTurnRateRadPerSec: weaponSpec.MaxTurnRateRadPerSec,
-                proximityFuseRadius: weaponSpec.ProximityFuseRadius,
+                maxTurnRateRad: weaponSpec.MaxTurnRateRadPerSec,
+                proximityRadius: weaponSpec.ProximityFuseRadius,
                 lifetimeSeconds: weaponSpec.LifetimeSeconds,
                 damageType: weaponSpec.DamageType,
                 isShieldPenetrating: weaponSpec.IsShieldPenetrating);

@@ -1,5 +1,6 @@
 using System;
 using System.Numerics;
+using BeltaZa.Framework.Math;
 using BeltaZa.PeldaTor.Core.Events;
 
 namespace BeltaZa.PeldaTor.Core.Weapons
@@ -21,7 +22,8 @@ namespace BeltaZa.PeldaTor.Core.Weapons
             Vector3 firingDirection = default,
             ulong tick = 0UL,
             uint shooterEntityId = 0U,
-            SimulationEventBus? eventBus = null)
+            ISimulationEventPublisher? eventBus = null,
+            SubTickFraction subTickFireOffset = default)
         {
             didFire = false;
 
@@ -59,8 +61,9 @@ namespace BeltaZa.PeldaTor.Core.Weapons
             {
                 didFire = true;
                 // The full reattack time is restarted without carrying any leftover, so the fire
-                // rate is at most one shot per tick.
-                remainingCooldown = spec.ReattackTimeSeconds;
+                // rate is at most one shot per tick. It runs from the moment inside the tick at
+                // which the shot left, so a shot late in the tick frees the next one later.
+                remainingCooldown = spec.ReattackTimeSeconds + subTickFireOffset.ToElapsedSeconds(fixedDeltaTimeSeconds);
 
                 // Accumulate thermal delta per projectile payload spawn
                 currentHeat += spec.HeatPerShot;

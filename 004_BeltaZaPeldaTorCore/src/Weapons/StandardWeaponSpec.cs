@@ -3,6 +3,7 @@ namespace BeltaZa.PeldaTor.Core.Weapons;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.CompilerServices;
+using BeltaZa.PeldaTor.Core.Combat;
 
 /// <summary>
 /// Immutable configuration blueprint for a standard direct-fire Arms weapon.
@@ -21,8 +22,24 @@ public readonly record struct StandardWeaponSpec(
     float CoolingRatePerSecond,
     float OverheatThreshold,
     float PenaltyCoolingDurationSeconds,
+    DamageKind DamageType = DamageKind.Kinetic,
+    float AutoAimAngleRad = 0f,
+    float OptimalRangeMeters = 0f,
+    float MaxRangeMeters = 0f,
+    bool IsShieldPenetrating = false,
     float MinElevationAngleRad = -0.2617994f,  // -15 degrees
-    float MaxElevationAngleRad = 1.4835298f)  // 85 degrees
+    float MaxElevationAngleRad = 1.4835298f,  // 85 degrees
+    int BarrelsPerVolley = 1,
+    float BarrelLateralSpacingMeters = 0f,
+    float MinRangeMeters = 0f,
+    float ProjectileDragCoefficient = 0f,
+    float ProjectileGravityMps2 = 0f,
+    float BaseSpreadAngleRad = 0f,
+    float MaxSpreadBloomRad = 0f,
+    float BloomPerShotRad = 0f,
+    float BloomRecoveryRateRadPerSec = 0f,
+    float LinearRecoilImpulseMps = 0f,
+    float PitchRecoilImpulseRadPerSec = 0f)
 {
     /// <summary>
     /// Constructs the default VX-101 Vulcan Cannon data blueprint.

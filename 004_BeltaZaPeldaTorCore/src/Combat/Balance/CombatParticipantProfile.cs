@@ -65,27 +65,29 @@ public readonly record struct CombatParticipantProfile(
         float basePierce = 330f + wepBonus.BonusPierce;
 
         var weapon = new StandardWeaponSpec(
-            Id: 101u,
+            WeaponId: 101u,
             Name: "I-Frame Autocannon",
             Damage: baseDamage,
             PierceRating: basePierce,
+            AccuracyRating: 450f,
             ProjectileSpeed: 450f,
-            Range: 850f,
+            ProjectileLifetimeSeconds: 850f / 450f,
+            MaxRangeMeters: 850f,
             ReattackTimeSeconds: 2.0f,
             HeatPerShot: 0.10f,
             CoolingRatePerSecond: 4.0f,
             OverheatThreshold: 45.0f,
             PenaltyCoolingDurationSeconds: 100f,
-            MaxConeAngleRadians: 1.5f,
-            HorizontalOffset: -0.2617994f,
-            VerticalOffset: 1.4835298f);
+            AutoAimAngleRad: 1.5f,
+            MinElevationAngleRad: -0.2617994f,
+            MaxElevationAngleRad: 1.4835298f);
 
         // Interceptor and support share identical vitals and damage formula, so their duel
         // outcomes differ only through range, cone and weapon id.
         return new CombatParticipantProfile(
             Role: FrameRole.Interceptor,
             UpgradeTier: tier,
-            Vitals: FrameVitalsState.CreateDefault(maxShield, maxHull, defense, evasion, hullRecoveryPerHour: 140f, eraMask: 180u),
+            Vitals: FrameVitalsState.CreateDefault(maxShield, maxHull, defense, evasion, rechargeRate: 140f, delayTicks: 180u),
             Weapon: weapon,
             AccuracyRating: 450f,
             EvasionRating: evasion,
@@ -108,25 +110,27 @@ public readonly record struct CombatParticipantProfile(
         // Heat per shot is far below the 42 threshold, so cooling of 14 per second keeps this
         // weapon from overheating at its 2.5 second cadence.
         var weapon = new StandardWeaponSpec(
-            Id: 102u,
+            WeaponId: 102u,
             Name: "B-Frame Burst Cannon",
             Damage: baseDamage,
             PierceRating: basePierce,
+            AccuracyRating: 450f,
             ProjectileSpeed: 450f,
-            Range: 750f,
+            ProjectileLifetimeSeconds: 750f / 450f,
+            MaxRangeMeters: 750f,
             ReattackTimeSeconds: 2.5f,
             HeatPerShot: 0.35f,
             CoolingRatePerSecond: 14.0f,
             OverheatThreshold: 42.0f,
             PenaltyCoolingDurationSeconds: 100f,
-            MaxConeAngleRadians: 2.0f,
-            HorizontalOffset: -0.2617994f,
-            VerticalOffset: 1.4835298f);
+            AutoAimAngleRad: 2.0f,
+            MinElevationAngleRad: -0.2617994f,
+            MaxElevationAngleRad: 1.4835298f);
 
         return new CombatParticipantProfile(
             Role: FrameRole.Bomber,
             UpgradeTier: tier,
-            Vitals: FrameVitalsState.CreateDefault(maxShield, maxHull, defense, evasion, hullRecoveryPerHour: 140f, eraMask: 180u),
+            Vitals: FrameVitalsState.CreateDefault(maxShield, maxHull, defense, evasion, rechargeRate: 140f, delayTicks: 180u),
             Weapon: weapon,
             AccuracyRating: 450f,
             EvasionRating: evasion,
@@ -147,25 +151,27 @@ public readonly record struct CombatParticipantProfile(
         float basePierce = 330f + wepBonus.BonusPierce;
 
         var weapon = new StandardWeaponSpec(
-            Id: 103u,
+            WeaponId: 103u,
             Name: "M-Frame Pulse Beam",
             Damage: baseDamage,
             PierceRating: basePierce,
+            AccuracyRating: 450f,
             ProjectileSpeed: 450f,
-            Range: 900f,
+            ProjectileLifetimeSeconds: 900f / 450f,
+            MaxRangeMeters: 900f,
             ReattackTimeSeconds: 2.0f,
             HeatPerShot: 0.10f,
             CoolingRatePerSecond: 4.0f,
             OverheatThreshold: 45.0f,
             PenaltyCoolingDurationSeconds: 100f,
-            MaxConeAngleRadians: 1.2f,
-            HorizontalOffset: -0.2617994f,
-            VerticalOffset: 1.4835298f);
+            AutoAimAngleRad: 1.2f,
+            MinElevationAngleRad: -0.2617994f,
+            MaxElevationAngleRad: 1.4835298f);
 
         return new CombatParticipantProfile(
             Role: FrameRole.SupportVtol,
             UpgradeTier: tier,
-            Vitals: FrameVitalsState.CreateDefault(maxShield, maxHull, defense, evasion, hullRecoveryPerHour: 140f, eraMask: 180u),
+            Vitals: FrameVitalsState.CreateDefault(maxShield, maxHull, defense, evasion, rechargeRate: 140f, delayTicks: 180u),
             Weapon: weapon,
             AccuracyRating: 450f,
             EvasionRating: evasion,
@@ -186,25 +192,27 @@ public readonly record struct CombatParticipantProfile(
         float basePierce = 330f + wepBonus.BonusPierce;
 
         var weapon = new StandardWeaponSpec(
-            Id: 104u,
+            WeaponId: 104u,
             Name: "A-Frame Heavy Cannon",
             Damage: baseDamage,
             PierceRating: basePierce,
+            AccuracyRating: 450f,
             ProjectileSpeed: 450f,
-            Range: 700f,
+            ProjectileLifetimeSeconds: 700f / 450f,
+            MaxRangeMeters: 700f,
             ReattackTimeSeconds: 2.5f,
             HeatPerShot: 0.45f,
             CoolingRatePerSecond: 18.0f,
             OverheatThreshold: 42.0f,
             PenaltyCoolingDurationSeconds: 100f,
-            MaxConeAngleRadians: 2.5f,
-            HorizontalOffset: -0.2617994f,
-            VerticalOffset: 1.4835298f);
+            AutoAimAngleRad: 2.5f,
+            MinElevationAngleRad: -0.2617994f,
+            MaxElevationAngleRad: 1.4835298f);
 
         return new CombatParticipantProfile(
             Role: FrameRole.AssaultHybrid,
             UpgradeTier: tier,
-            Vitals: FrameVitalsState.CreateDefault(maxShield, maxHull, defense, evasion, hullRecoveryPerHour: 140f, eraMask: 180u),
+            Vitals: FrameVitalsState.CreateDefault(maxShield, maxHull, defense, evasion, rechargeRate: 140f, delayTicks: 180u),
             Weapon: weapon,
             AccuracyRating: 450f,
             EvasionRating: evasion,
