@@ -146,7 +146,7 @@ public sealed class CapitalBossState
             // Local bounds are moved into world space with the current pose on every call, so
             // Position and Orientation must be up to date before hit tests.
             var worldBounds = _parts[i].LocalBounds.TransformBy(Position, Orientation);
-            if (worldBounds.IntersectsRay(rayOrigin, rayDirection, ref t))
+            if (worldBounds.IntersectsRay(rayOrigin, rayDirection, out t))
             {
                 // Only the nearest intersection along the ray takes damage; with equal distances
                 // the lower index wins.
@@ -272,8 +272,8 @@ public sealed class CapitalBossState
 
         for (int i = 0; i < 8; i++)
         {
-            // Assumes FlakTurret1 through FlakTurret8 are consecutive enum values.
-            var subType = (BossSubSystemType)((int)BossSubSystemType.FlakTurret1 + i);
+            // Assumes BroadsideFlakTurret1 through BroadsideFlakTurret8 are consecutive enum values.
+            var subType = (BossSubSystemType)((int)BossSubSystemType.BroadsideFlakTurret1 + i);
             _parts[4 + i] = new BossSubSystemPart(
                 (byte)(4 + i),
                 subType,

@@ -67,8 +67,8 @@ public static class EntityThreatColorResolver
         return new ThreatEvaluation(
             IdentityColor: identityColor,
             LevelBracketColor: bracketColor,
-            DeltaLevel: delta,
-            IsLethalWarning: lethalWarning,
-            WarningIndicatorText: warningText);
+            LevelDifference: delta,
+            IsLethalThreat: lethalWarning,
+            ThreatPrefix: warningText);
     }
 }

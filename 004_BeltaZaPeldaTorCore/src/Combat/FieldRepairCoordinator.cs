@@ -146,9 +146,9 @@ public sealed class FieldRepairCoordinator
         _activeRepairs[slotIndex] = new ActiveFieldRepair(
             itemId,
             RepairKind.HealOverTime,
-            shieldPerSecond: 100.0f,
-            hullPerSecond: 80.0f,
-            totalDurationSeconds: 5.0f);
+            ShieldPerSecond: 100.0f,
+            HullPerSecond: 80.0f,
+            RemainingSeconds: 5.0f);
 
         msg = "NANITE REPAIR MATRIX ACTIVATED (5.0s)";
         return true;

@@ -171,7 +171,7 @@ public static class FactionChassisProfileCatalog
 
         // ── Frontier Syndicate Presets ──
         new FactionChassisPreset(
-            Doctrine: FactionDoctrine.FrontierSyndicate,
+            Doctrine: FactionDoctrine.SovereignSyndicate,
             Role: FrameRole.Interceptor,
             Designation: "SR-01 Viper I-Rig",
             HullProfile: new FlightHullProfile(
@@ -204,7 +204,7 @@ public static class FactionChassisProfileCatalog
             DoctrineNotes: "Overclocked thrusters and stripped chassis delivering unmatched burst agility and evasion."),
 
         new FactionChassisPreset(
-            Doctrine: FactionDoctrine.FrontierSyndicate,
+            Doctrine: FactionDoctrine.SovereignSyndicate,
             Role: FrameRole.AssaultHybrid,
             Designation: "AR-02 Warhound A-Rig",
             HullProfile: new FlightHullProfile(
@@ -237,7 +237,7 @@ public static class FactionChassisProfileCatalog
             DoctrineNotes: "Reinforced durasteel crawler with massive physical armor and devastating siege cannon."),
 
         new FactionChassisPreset(
-            Doctrine: FactionDoctrine.FrontierSyndicate,
+            Doctrine: FactionDoctrine.SovereignSyndicate,
             Role: FrameRole.Bomber,
             Designation: "BR-03 Devastator B-Rig",
             HullProfile: new FlightHullProfile(
@@ -270,7 +270,7 @@ public static class FactionChassisProfileCatalog
             DoctrineNotes: "Aggressive dive-bomber with reinforced frontal ablative plating and high dive acceleration."),
 
         new FactionChassisPreset(
-            Doctrine: FactionDoctrine.FrontierSyndicate,
+            Doctrine: FactionDoctrine.SovereignSyndicate,
             Role: FrameRole.SupportVtol,
             Designation: "MR-04 Shaman M-Rig",
             HullProfile: new FlightHullProfile(

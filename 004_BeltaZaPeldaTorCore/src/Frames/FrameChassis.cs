@@ -38,7 +38,7 @@ public sealed class FrameChassis : IFlightKinematicsStepper
         _activeTacticalState = _normalFlightState;
         // The context role must match the initial strategy, since later ticks read the role from
         // the strategy.
-        _tacticalContext = FrameTacticalContext.CreateDefault(locomotionStrategy.Role);
+        _tacticalContext = FrameTacticalContext.CreateDefault(locomotionStrategy.Role, Quaternion.Identity);
         _lastGroundContact = GroundContactSample.Airborne;
     }
 
@@ -91,7 +91,7 @@ public sealed class FrameChassis : IFlightKinematicsStepper
             Role = newStrategy.Role,
             ActiveStateKind = TacticalStateKind.NormalFlight,
             ActiveDomain = newStrategy.IsGroundModeActive && _lastGroundContact.IsGrounded
-                ? LocomotionDomain.BipedalWalking
+                ? LocomotionDomain.GroundTread
                 : LocomotionDomain.Aerial,
             TurretWorldOrientation = Quaternion.Identity,
             FlightPathOrientation = Quaternion.Identity,
@@ -152,7 +152,7 @@ public sealed class FrameChassis : IFlightKinematicsStepper
             {
                 ActiveStateKind = TacticalStateKind.NormalFlight,
                 ActiveDomain = _locomotionStrategy.IsGroundModeActive && _lastGroundContact.IsGrounded
-                    ? LocomotionDomain.BipedalWalking
+                    ? LocomotionDomain.GroundTread
                     : LocomotionDomain.Aerial
             };
             return true;
@@ -269,7 +269,7 @@ public sealed class FrameChassis : IFlightKinematicsStepper
 
         _activeTacticalState = _normalFlightState;
         _lastGroundContact = GroundContactSample.Airborne;
-        _tacticalContext = FrameTacticalContext.CreateDefault(_locomotionStrategy.Role);
+        _tacticalContext = FrameTacticalContext.CreateDefault(_locomotionStrategy.Role, Quaternion.Identity);
     }
 
     FlightKinematics IFlightKinematicsStepper.AdvanceKinematics(

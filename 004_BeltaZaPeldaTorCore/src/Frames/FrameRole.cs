@@ -25,7 +25,9 @@ public enum TacticalStateKind
     /// </summary>
     AirBombingBawoo,
     FrenzyOverdrive,
-    OverheatedStall
+    OverheatedStall,
+    PugachevCobra,
+    SupportTether
 }
 
 public enum FactionDoctrine

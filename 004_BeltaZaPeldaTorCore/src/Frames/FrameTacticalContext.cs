@@ -8,7 +8,11 @@ using BeltaZa.PeldaTor.Core.Kinematics;
 using BeltaZa.PeldaTor.Core.Simulation;
 
 
-/// <summary>Immutable snapshot of a frame's tactical role, active state, locomotion domain and orientations.</summary>
+/// <summary>
+/// Immutable snapshot of a frame's tactical role, active state, locomotion domain and orientations,
+/// with the bombing sight (impact point, reticle flag, bombs left) and support tether (flag, target
+/// id) that those states write.
+/// </summary>
 public readonly record struct FrameTacticalContext(
     FrameRole Role,
     TacticalStateKind ActiveStateKind,
@@ -16,7 +20,12 @@ public readonly record struct FrameTacticalContext(
     Quaternion TurretWorldOrientation,
     bool HasEvasiveImmunityFrames,
     float StateRemainingSeconds,
-    Quaternion FlightPathOrientation = default)
+    Quaternion FlightPathOrientation = default,
+    Vector3 BombingImpactPointWorld = default,
+    bool IsBombingReticleProjected = false,
+    int BombingSalvoRemaining = 0,
+    bool IsTetherActive = false,
+    uint TetherTargetEntityId = 0)
 {
     /// <summary>
     /// Both orientations are normalized from the same input, so a fresh frame starts with its

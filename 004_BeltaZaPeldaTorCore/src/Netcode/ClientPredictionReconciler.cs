@@ -139,12 +139,12 @@ public sealed class ClientPredictionReconciler
         if (serverTick <= _lastAcknowledgedServerTick && _lastAcknowledgedServerTick != 0)
         {
             return new ReconciliationResult(
-                WasCorrectionApplied: false,
-                PositionErrorMeters: 0f,
-                ResimulatedFrames: 0,
-                CorrectedState: _currentPredictedState,
-                ServerTick: serverTick,
-                OrientationErrorRad: 0f);
+                DesyncDetected: false,
+                PositionDivergenceMeters: 0f,
+                FramesReplayed: 0,
+                ReconciledKinematics: _currentPredictedState,
+                RollbackTick: serverTick,
+                OrientationDiscrepancy: 0f);
         }
 
         if (!_predictedFrames.TryRead(serverTick, out var predictedFrame))
@@ -154,12 +154,12 @@ public sealed class ClientPredictionReconciler
             _currentPredictedState = serverSnapshot.ToFlightKinematics();
             _lastAcknowledgedServerTick = serverTick;
             return new ReconciliationResult(
-                WasCorrectionApplied: true,
-                PositionErrorMeters: 0f,
-                ResimulatedFrames: 0,
-                CorrectedState: _currentPredictedState,
-                ServerTick: serverTick,
-                OrientationErrorRad: 0f);
+                DesyncDetected: true,
+                PositionDivergenceMeters: 0f,
+                FramesReplayed: 0,
+                ReconciledKinematics: _currentPredictedState,
+                RollbackTick: serverTick,
+                OrientationDiscrepancy: 0f);
         }
 
         float posError = Vector3.Distance(predictedFrame.Kinematics.Position, serverSnapshot.Position);
@@ -176,23 +176,23 @@ public sealed class ClientPredictionReconciler
             _lastAcknowledgedServerTick = serverTick;
 
             return new ReconciliationResult(
-                WasCorrectionApplied: true,
-                PositionErrorMeters: posError,
-                ResimulatedFrames: replayCount,
-                CorrectedState: _currentPredictedState,
-                ServerTick: serverTick,
-                OrientationErrorRad: orientError);
+                DesyncDetected: true,
+                PositionDivergenceMeters: posError,
+                FramesReplayed: replayCount,
+                ReconciledKinematics: _currentPredictedState,
+                RollbackTick: serverTick,
+                OrientationDiscrepancy: orientError);
         }
 
         _lastAcknowledgedServerTick = serverTick;
 
         return new ReconciliationResult(
-            WasCorrectionApplied: false,
-            PositionErrorMeters: posError,
-            ResimulatedFrames: 0,
-            CorrectedState: _currentPredictedState,
-            ServerTick: serverTick,
-            OrientationErrorRad: orientError);
+            DesyncDetected: false,
+            PositionDivergenceMeters: posError,
+            FramesReplayed: 0,
+            ReconciledKinematics: _currentPredictedState,
+            RollbackTick: serverTick,
+            OrientationDiscrepancy: orientError);
     }
 
     /// <summary>

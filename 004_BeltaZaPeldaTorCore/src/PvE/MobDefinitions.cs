@@ -11,7 +11,9 @@ public enum MobArchetype
     None,
     SwarmDrone,
     GroundFlakTurret,
-    AirCruiserBoss
+    AirCruiserBoss,
+    GroundSiegeTank,
+    NpcPilot
 }
 
 /// <summary>
@@ -27,7 +29,10 @@ public enum MobAiBehaviorKind
     DogfightFlank,
     StrafeRun,
     TurretTrackAndFire,
-    CapitalBarrage
+    CapitalBarrage,
+    Disengage,
+    AirspaceBackpedal,
+    StopAndPopFire
 }
 
 /// <summary>
@@ -41,5 +46,7 @@ public enum EliteModifierKind
     None,
     ShinyGold,
     SpectralViolet,
-    OverchargedCrimson
+    OverchargedCrimson,
+    Lethal,
+    Chaos
 }

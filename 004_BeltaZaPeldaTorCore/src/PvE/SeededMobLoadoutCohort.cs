@@ -75,11 +75,11 @@ public sealed class SeededMobLoadoutCohort
 
             // 3. Bake standalone entry copy-by-value
             _entries[i] = new CohortVariantEntry(
-                variantIndex: (byte)i,
-                loadout: loadout,
-                flightProfile: profile,
-                baseVitals: vitals,
-                eliteModifier: modifier);
+                VariantIndex: (byte)i,
+                Loadout: loadout,
+                FlightProfile: profile,
+                Vitals: vitals,
+                EliteModifier: modifier);
         }
     }
 

@@ -14,6 +14,7 @@ public sealed class DeterministicFlightStepper : IFlightKinematicsStepper
 {
 	private FlightHullProfile _hullProfile;
 	private AngularPidRig _angularPidRig;
+	private BoostCapacitorState _boostCapacitor;
 
 	public DeterministicFlightStepper(FlightHullProfile hullProfile)
 		: this(hullProfile, AngularPidRig.CreateDefault()) {}
@@ -23,13 +24,33 @@ public sealed class DeterministicFlightStepper : IFlightKinematicsStepper
 	{
 		_hullProfile = hullProfile;
 		_angularPidRig = angularPidRig;
+		_boostCapacitor = BoostCapacitorState.CreateFull(hullProfile.MaxSpecificEnergy);
 	}
 
 	public FlightHullProfile HullProfile => _hullProfile;
 
 	public void UpdateHullProfile(FlightHullProfile hullProfile) => _hullProfile = hullProfile;
 
-	public void ResetState() => _angularPidRig.Reset();
+	/// <summary>
+	/// Afterburner energy store with its regen delay and depletion lockout; its energy follows the
+	/// kinematics' SpecificEnergy at the start of every step.
+	/// </summary>
+	public BoostCapacitorState BoostCapacitorState => _boostCapacitor;
+
+	/// <summary>True while the store is locked out after running empty.</summary>
+	public bool IsBoostDepletionLocked => _boostCapacitor.IsDepletionLocked;
+
+	/// <summary>
+	/// Replaces the capacitor, e.g. after an external energy cost; the caller keeps the kinematics'
+	/// SpecificEnergy in step with it.
+	/// </summary>
+	public void SetBoostCapacitorState(BoostCapacitorState boostCapacitorState) => _boostCapacitor = boostCapacitorState;
+
+	public void ResetState()
+	{
+		_angularPidRig.Reset();
+		_boostCapacitor = BoostCapacitorState.CreateFull(_hullProfile.MaxSpecificEnergy);
+	}
 
 	public FlightKinematics AdvanceKinematics(in FlightKinematics currentState,
 											  in FlightInput input,
@@ -75,20 +96,18 @@ public sealed class DeterministicFlightStepper : IFlightKinematicsStepper
 																			  finalAngularVelocity,
 																			  fixedDeltaTimeSeconds);
 
-		var nextSpecificEnergy = currentState.SpecificEnergy;
-		// Afterburner needs energy above a tiny epsilon and is cancelled by the air brake; when it
-		// is off, energy regenerates up to MaxSpecificEnergy.
-		bool algoActif = sanitizedInput.IsAfterburnerActive && !sanitizedInput.IsAirBrakeActive && nextSpecificEnergy > 0.000001f;
-
-		if (algoActif)
-		{
-			// Drain is floored at zero, so one long step cannot leave negative energy.
-			nextSpecificEnergy = Math.Max(0f, nextSpecificEnergy - _hullProfile.AfterburnerDrainPerSec * fixedDeltaTimeSeconds);
-		}
-		else
-		{
-			nextSpecificEnergy = Math.Min(_hullProfile.MaxSpecificEnergy, nextSpecificEnergy + _hullProfile.SpecificEnergyRegenPerSec * fixedDeltaTimeSeconds);
-		}
+		// Afterburner is cancelled by the air brake; the capacitor drains while it burns, and
+		// otherwise regenerates up to MaxSpecificEnergy after its delay or depletion lockout. The
+		// store starts from the state's energy, so costs written into the kinematics count.
+		bool wantsBoost = sanitizedInput.IsAfterburnerActive && !sanitizedInput.IsAirBrakeActive;
+		_boostCapacitor = BoostCapacitorStepper.StepTick(_boostCapacitor with { SpecificEnergy = currentState.SpecificEnergy },
+														 wantsBoost,
+														 _hullProfile.MaxSpecificEnergy,
+														 _hullProfile.AfterburnerDrainPerSec,
+														 _hullProfile.SpecificEnergyRegenPerSec,
+														 fixedDeltaTimeSeconds,
+														 out bool algoActif);
+		var nextSpecificEnergy = _boostCapacitor.SpecificEnergy;
 
 		ComputeTargetSpeedAndMaxDelta(in currentState, in sanitizedInput, algoActif, fixedDeltaTimeSeconds, out float targetSpeed, out float maxSpeedDelta);
 

@@ -1,5 +1,6 @@
 using System;
 using System.Numerics;
+using BeltaZa.PeldaTor.Core.Frames.States;
 using BeltaZa.PeldaTor.Core.Kinematics;
 using BeltaZa.PeldaTor.Core.Simulation;
 
@@ -44,9 +45,9 @@ public sealed class InterceptorLocomotionStrategy : IFlightLocomotionStrategy
         _flightStepper = new DeterministicFlightStepper(hullProfile);
         _rollDetector = new DoubleTapRollDetector(
             DefaultBarrelRollCooldownSeconds,
-            roll75EnergyDelta: 0.35f,
-            roll90EnergyDelta: 0.25f,
-            roll90PowerFactor: 22.0f);
+            doubleTapWindowSeconds: 0.35f,
+            maxSingleTapHoldSeconds: 0.25f,
+            energyCost: 22.0f);
         // Starts in aerial flight with zero ground heading, so a fresh strategy and a reset one
         // behave the same.
         ResetState();

@@ -44,8 +44,8 @@ public sealed class GroundFlakTurretAiBehavior : IMobAiBehavior
             targetPosition,
             targetVelocity,
             leadSpeed,
-            ref predictedLead,
-            ref interceptTimeSeconds))
+            out predictedLead,
+            out interceptTimeSeconds))
         {
             var leadDiff = predictedLead - mobPosition;
             // When the aim point coincides with the turret, aim defaults to -Z because normalizing
