@@ -13,10 +13,11 @@ public sealed class InventoryBag
     /// <summary>
     /// Initializes a fixed-capacity inventory bag with dense, pre-allocated slot containers.
     /// </summary>
-    public InventoryBag(int capacity = DefaultCapacity)
+    public InventoryBag(int capacity = DefaultCapacity, float maxWeightCapacityKg = 0f)
     {
         // Capacities of zero or below are raised to 1, so the bag always has at least one slot.
         Capacity = Math.Max(1, capacity);
+        MaxWeightCapacityKg = Math.Max(0f, maxWeightCapacityKg);
         _slots = new InventorySlot[Capacity];
         // Fills every slot with an empty record that carries its own index, so no slot is ever
         // left as a default value.
@@ -24,6 +25,12 @@ public sealed class InventoryBag
     }
 
     public int Capacity { get; }
+
+    /// <summary>
+    /// Carry limit the bag was built with; zero means none. Adds do not check it: excess weight is
+    /// a speed penalty (EvaluateOverweightPenalty), not a refusal.
+    /// </summary>
+    public float MaxWeightCapacityKg { get; }
 
     /// <summary>Zero-allocation read-access handle mapping directly onto continuous managed slot blocks.</summary>
     public ReadOnlySpan<InventorySlot> Slots => _slots;
@@ -93,6 +100,45 @@ public sealed class InventoryBag
             }
         }
 
+        return true;
+    }
+
+    /// <summary>
+    /// Takes quantity units from one slot, emptying it when none are left. Fails, changing
+    /// nothing, for a bad index, an empty slot or more units than the slot holds.
+    /// </summary>
+    public bool TryDeductFromSlot(int slotIndex, int quantity)
+    {
+        if ((uint)slotIndex >= (uint)_slots.Length || quantity <= 0) return false;
+
+        ref InventorySlot slot = ref _slots[slotIndex];
+        if (slot.IsEmpty || slot.Quantity < quantity) return false;
+
+        var remaining = quantity;
+        InventoryStackResolver.TryDeductFromSlot(ref slot, slotIndex, ref remaining);
+        return true;
+    }
+
+    /// <summary>
+    /// Places all quantity units in one slot: an empty slot takes up to one stack (one unit of a
+    /// non-stackable), a slot holding the same stackable item is topped up to its MaxStack.
+    /// Anything that would not fit whole is refused and the slot is left as it was.
+    /// </summary>
+    public bool TryPlaceInSlot(int slotIndex, InventoryItemData item, int quantity)
+    {
+        if ((uint)slotIndex >= (uint)_slots.Length || quantity <= 0 || item.ItemId == 0u) return false;
+
+        ref InventorySlot slot = ref _slots[slotIndex];
+        var remaining = quantity;
+        if (slot.IsEmpty)
+        {
+            if (quantity > (item.IsStackable ? item.MaxStack : 1)) return false;
+            InventoryStackResolver.TryFillEmptySlot(ref slot, slotIndex, item, ref remaining);
+            return true;
+        }
+
+        if (!item.IsStackable || slot.Item.ItemId != item.ItemId || slot.Item.MaxStack - slot.Quantity < quantity) return false;
+        InventoryStackResolver.TryFillExistingStack(ref slot, item, ref remaining);
         return true;
     }
 

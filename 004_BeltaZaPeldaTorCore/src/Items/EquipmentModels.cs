@@ -11,7 +11,10 @@ public readonly record struct EquipmentItem(
     EquipmentStats Stats,
     int UpgradeLevel = 0,
     EnchantCardDefinition? PrefixCard = null,
-    EnchantCardDefinition? SuffixCard = null)
+    EnchantCardDefinition? SuffixCard = null,
+    int CurrentDurability = 100,
+    int MaxDurability = 100,
+    float StatRollMultiplier = 1.0f)
 {
     /// <summary>
     /// Reports only the base stats' weight; upgrades and enchant cards can add weight that only
@@ -20,6 +23,21 @@ public readonly record struct EquipmentItem(
     public float WeightKg => Stats.WeightKg;
 
     public bool CanEquip(int pilotLevel) => pilotLevel >= RequiredLevel;
+
+    /// <summary>
+    /// Broken once durability is spent; an item with no durability track never breaks.
+    /// </summary>
+    public bool IsBroken => MaxDurability > 0 && CurrentDurability <= 0;
+
+    /// <summary>
+    /// Durability is clamped to 0..MaxDurability, so 150 on a 100 item becomes 100.
+    /// </summary>
+    public EquipmentItem WithDurability(int durability) => this with { CurrentDurability = Math.Clamp(durability, 0, Math.Max(0, MaxDurability)) };
+
+    /// <summary>
+    /// Records the quality roll of a dropped item (see ItemStatRollGenerator).
+    /// </summary>
+    public EquipmentItem WithStatRollMultiplier(float multiplier) => this with { StatRollMultiplier = multiplier };
 
     /// <summary>
     /// Out-of-range levels are clamped rather than rejected, so 20 becomes 15 and -3 becomes 0.

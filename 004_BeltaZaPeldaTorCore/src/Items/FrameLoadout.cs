@@ -63,6 +63,16 @@ public readonly record struct FrameLoadout(
     }
 
     /// <summary>
+    /// Equips the item, discarding whatever it displaces.
+    /// </summary>
+    public FrameLoadout Equip(EquipmentItem item) => Equip(item, out _);
+
+    /// <summary>
+    /// Equips an optional item; a null item leaves the loadout unchanged.
+    /// </summary>
+    public FrameLoadout EquipIfHasValue(EquipmentItem? item) => item.HasValue ? Equip(item.Value, out _) : this;
+
+    /// <summary>
     /// Clones this loadout state configuration, clearing out the item in the target slot property structure, returning the removed component.
     /// </summary>
     public FrameLoadout Unequip(EquipmentSlotKind slotKind, out EquipmentItem? removedItem)

@@ -115,11 +115,11 @@ public static class ProceduralLoadoutGenerator
         int finalUpgradeLevel = upgradeLevel;
         // Faction bonuses add one more level on top of tier and elite bonuses; no upper limit is
         // applied here.
-        if (doctrine == FactionDoctrine.FrontierSyndicate && slotKind == EquipmentSlotKind.EngineThruster)
+        if (doctrine == FactionDoctrine.SovereignSyndicate && slotKind == EquipmentSlotKind.EngineThruster)
         {
             finalUpgradeLevel++;
         }
-        else if (doctrine == FactionDoctrine.EmpireFleet && slotKind == EquipmentSlotKind.ArmorPlating)
+        else if (doctrine == FactionDoctrine.BeltaZaDirectorate && slotKind == EquipmentSlotKind.ArmorPlating)
         {
             finalUpgradeLevel++;
         }

@@ -25,6 +25,18 @@ public sealed class PilotRpgCoordinator
     public InventoryBag Inventory { get; private set; } = new(36);
     public FrameRole ActiveRole { get; set; } = FrameRole.Interceptor;
 
+    /// <summary>Wallet balance spent and earned through trading, brokers and vaults.</summary>
+    public long Credits { get; set; }
+
+    /// <summary>Skill power (SP) that ability slots spend alongside boost energy.</summary>
+    public float CurrentSp { get; set; }
+
+    /// <summary>Action-bar ability slots, stepped with the buffs each tick.</summary>
+    public AbilityExecutionEngine AbilityEngine { get; } = new();
+
+    /// <summary>Raised when a channelled ability slot completes and fires its signature.</summary>
+    public Action<SkillId>? OnSignatureTriggered { get; set; }
+
     public void SetLoadout(FrameLoadout loadout) => Loadout = loadout;
 
     public void UpdateMountedItem(EquipmentItem item)
@@ -44,6 +56,7 @@ public sealed class PilotRpgCoordinator
     public void StepTick(uint currentTick)
     {
         _buffs.StepTick(currentTick);
+        AbilityEngine.StepTick(currentTick, _buffs, OnSignatureTriggered);
     }
 
     // --- PROGRESSION & ALLOCATION ---
@@ -123,6 +136,26 @@ public sealed class PilotRpgCoordinator
         return _skills.TryActivate(skillId, ActiveRole, ref currentEnergy, currentTick, _buffs, out definition);
     }
 
+    /// <summary>Triggers an action-bar slot for the active frame role, spending SP and energy.</summary>
+    public bool TryActivateAbilitySlot(
+        int slotIndex,
+        ref float currentEnergy,
+        uint currentTick,
+        out string failureReason)
+    {
+        float currentSp = CurrentSp;
+        bool triggered = AbilityEngine.TryTriggerSlot(
+            slotIndex,
+            ActiveRole,
+            ref currentSp,
+            ref currentEnergy,
+            currentTick,
+            _buffs,
+            out failureReason);
+        CurrentSp = currentSp;
+        return triggered;
+    }
+
     /// <summary>Computes resolved flight hull speed profiles after applying modules, attributes, and weight penalties.</summary>
     public FlightHullProfile ComputeEffectiveProfile(FlightHullProfile baseProfile)
     {
@@ -156,16 +189,12 @@ public sealed class PilotRpgCoordinator
         float evasionBuff = _buffs.ComputeMultiplier(BuffEffectKind.EvasionMultiplier);
         float chargeBuff = _buffs.ComputeMultiplier(BuffEffectKind.ShieldRechargeRateMultiplier);
 
-        return new FrameVitalsState(
-            shieldPoints: loadoutApplied.ShieldPoints,
-            maxShieldPoints: loadoutApplied.MaxShieldPoints,
-            hullIntegrity: loadoutApplied.HullIntegrity,
-            maxHullIntegrity: loadoutApplied.MaxHullIntegrity,
-            defenseRating: loadoutApplied.DefenseRating * defenseBuff,
-            evasionRating: loadoutApplied.EvasionRating * evasionBuff,
-            shieldRechargeRatePerSecond: loadoutApplied.ShieldRechargeRatePerSecond * chargeBuff,
-            shieldRechargeDelayTicks: loadoutApplied.ShieldRechargeDelayTicks,
-            shieldRechargeDelayBaseTicks: loadoutApplied.ShieldRechargeDelayBaseTicks);
+        return loadoutApplied with
+        {
+            DefenseRating = loadoutApplied.DefenseRating * defenseBuff,
+            EvasionRating = loadoutApplied.EvasionRating * evasionBuff,
+            ShieldRechargeRatePerSecond = loadoutApplied.ShieldRechargeRatePerSecond * chargeBuff
+        };
     }
 
     /// <summary>Resolves raw weapon damage multiplier scaling based on the Attack attribute & combat buffs.</summary>
@@ -194,60 +223,60 @@ public sealed class PilotRpgCoordinator
 
         // Equip a basic starter loadout
         var primaryWeapon = new EquipmentItem(
-            itemId: 1001,
-            displayName: "Standard Vulcan Mk I",
-            slotKind: EquipmentSlotKind.StandardPrimaryWeapon,
-            rarity: ItemRarity.Standard,
-            requiredLevel: 1,
-            stats: new EquipmentStats(0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 120f));
+            ItemId: 1001,
+            Name: "Standard Vulcan Mk I",
+            SlotKind: EquipmentSlotKind.StandardPrimaryWeapon,
+            Rarity: ItemRarity.Standard,
+            RequiredLevel: 1,
+            Stats: new EquipmentStats(0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 120f));
 
         var secondaryWeapon = new EquipmentItem(
-            itemId: 2001,
-            displayName: "Twin Missile Rack Mk I",
-            slotKind: EquipmentSlotKind.AdvancedSecondaryWeapon,
-            rarity: ItemRarity.Standard,
-            requiredLevel: 1,
-            stats: new EquipmentStats(0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 240f));
+            ItemId: 2001,
+            Name: "Twin Missile Rack Mk I",
+            SlotKind: EquipmentSlotKind.AdvancedSecondaryWeapon,
+            Rarity: ItemRarity.Standard,
+            RequiredLevel: 1,
+            Stats: new EquipmentStats(0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 240f));
 
         var thruster = new EquipmentItem(
-            itemId: 3001,
-            displayName: "Ion Thruster Mk I",
-            slotKind: EquipmentSlotKind.EngineThruster,
-            rarity: ItemRarity.Standard,
-            requiredLevel: 1,
-            stats: new EquipmentStats(0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 10f, 25f, 0f, 0f, 0f, 0f, 350f));
+            ItemId: 3001,
+            Name: "Ion Thruster Mk I",
+            SlotKind: EquipmentSlotKind.EngineThruster,
+            Rarity: ItemRarity.Standard,
+            RequiredLevel: 1,
+            Stats: new EquipmentStats(0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 10f, 25f, 0f, 0f, 0f, 0f, 350f));
 
         var armor = new EquipmentItem(
-            itemId: 4001,
-            displayName: "Titanium Armor Mk I",
-            slotKind: EquipmentSlotKind.ArmorPlating,
-            rarity: ItemRarity.Standard,
-            requiredLevel: 1,
-            stats: new EquipmentStats(0f, 0f, 20f, 0f, 100f, 150f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 400f));
+            ItemId: 4001,
+            Name: "Titanium Armor Mk I",
+            SlotKind: EquipmentSlotKind.ArmorPlating,
+            Rarity: ItemRarity.Standard,
+            RequiredLevel: 1,
+            Stats: new EquipmentStats(0f, 0f, 20f, 0f, 100f, 150f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 400f));
 
         var radar = new EquipmentItem(
-            itemId: 5001,
-            displayName: "Pulse Avionics Mk I",
-            slotKind: EquipmentSlotKind.RadarAvionics,
-            rarity: ItemRarity.Standard,
-            requiredLevel: 1,
-            stats: new EquipmentStats(0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 80f));
+            ItemId: 5001,
+            Name: "Pulse Avionics Mk I",
+            SlotKind: EquipmentSlotKind.RadarAvionics,
+            Rarity: ItemRarity.Standard,
+            RequiredLevel: 1,
+            Stats: new EquipmentStats(0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 80f));
 
         var cpu = new EquipmentItem(
-            itemId: 6001,
-            displayName: "Tactical CPU Mk I",
-            slotKind: EquipmentSlotKind.CpuComputer,
-            rarity: ItemRarity.Standard,
-            requiredLevel: 1,
-            stats: new EquipmentStats(0f, 0f, 0f, 0f, 0f, 0f, 20f, 2f, 0f, 0f, 0f, 0f, 0f, 0f, 50f));
+            ItemId: 6001,
+            Name: "Tactical CPU Mk I",
+            SlotKind: EquipmentSlotKind.CpuComputer,
+            Rarity: ItemRarity.Standard,
+            RequiredLevel: 1,
+            Stats: new EquipmentStats(0f, 0f, 0f, 0f, 0f, 0f, 20f, 2f, 0f, 0f, 0f, 0f, 0f, 0f, 50f));
 
         var countermeasure = new EquipmentItem(
-            itemId: 7001,
-            displayName: "Chaff Pod Mk I",
-            slotKind: EquipmentSlotKind.AccessoryCountermeasure,
-            rarity: ItemRarity.Standard,
-            requiredLevel: 1,
-            stats: new EquipmentStats(0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 60f));
+            ItemId: 7001,
+            Name: "Chaff Pod Mk I",
+            SlotKind: EquipmentSlotKind.AccessoryCountermeasure,
+            Rarity: ItemRarity.Standard,
+            RequiredLevel: 1,
+            Stats: new EquipmentStats(0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 60f));
 
         coordinator.Loadout = coordinator.Loadout
             .Equip(primaryWeapon, out _)
@@ -260,26 +289,26 @@ public sealed class PilotRpgCoordinator
 
         // Populate default inventory items
         coordinator.Inventory.TryAddItem(
-            InventoryItemData.CreateConsumable(itemId: 8001, displayName: "Nanite Repair Kit", weightPerUnitKg: 1.0f, maxStackSize: 99),
+            InventoryItemData.CreateConsumable(itemId: 8001, name: "Nanite Repair Kit", unitWeightKg: 1.0f, maxStack: 99),
             quantity: 10,
             out _);
         coordinator.Inventory.TryAddItem(
-            InventoryItemData.CreateConsumable(itemId: 8002, displayName: "Shield Battery Cell", weightPerUnitKg: 1.5f, maxStackSize: 99),
+            InventoryItemData.CreateConsumable(itemId: 8002, name: "Shield Battery Cell", unitWeightKg: 1.5f, maxStack: 99),
             quantity: 5,
             out _);
         coordinator.Inventory.TryAddItem(
-            InventoryItemData.CreateMineral(itemId: 9001, displayName: "Refined Titanium Ore", weightPerUnitKg: 0.5f, maxStackSize: 999),
+            InventoryItemData.CreateMineral(itemId: 9001, name: "Refined Titanium Ore", unitWeightKg: 0.5f, maxStack: 999),
             quantity: 20,
             out _);
 
         // Store an extra engine in inventory
         var spareEngine = new EquipmentItem(
-            itemId: 3002,
-            displayName: "Hyper Overdrive Thruster",
-            slotKind: EquipmentSlotKind.EngineThruster,
-            rarity: ItemRarity.Rare,
-            requiredLevel: 5,
-            stats: new EquipmentStats(0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 60f, 0f, 0f, 0f, 0f, 280f));
+            ItemId: 3002,
+            Name: "Hyper Overdrive Thruster",
+            SlotKind: EquipmentSlotKind.EngineThruster,
+            Rarity: ItemRarity.Rare,
+            RequiredLevel: 5,
+            Stats: new EquipmentStats(0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 60f, 0f, 0f, 0f, 0f, 280f));
         coordinator.Inventory.TryAddItem(InventoryItemData.FromEquipment(spareEngine), quantity: 1, out _);
 
         return coordinator;

@@ -69,62 +69,62 @@ public static class StarterPilotLoadoutCatalog
         // Each starter item takes a distinct id, and every slot kind differs so no Equip displaces
         // an earlier item.
         EquipmentItem standardPrimary = new EquipmentItem(
-            id: 1001u,
-            name: "Standard Vulcan Mk I",
-            slot: EquipmentSlotKind.StandardPrimaryWeapon,
-            rarity: ItemRarity.Standard,
-            requiredLevel: 1,
-            stats: new EquipmentStats(0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 120f));
+            ItemId: 1001u,
+            Name: "Standard Vulcan Mk I",
+            SlotKind: EquipmentSlotKind.StandardPrimaryWeapon,
+            Rarity: ItemRarity.Standard,
+            RequiredLevel: 1,
+            Stats: new EquipmentStats(0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 120f));
 
         // Only the final stat is set on the weapons; all bonuses come from the thruster, armor and
         // CPU.
         EquipmentItem advancedSecondary = new EquipmentItem(
-            id: 2001u,
-            name: "Twin Missile Rack Mk I",
-            slot: EquipmentSlotKind.AdvancedSecondaryWeapon,
-            rarity: ItemRarity.Standard,
-            requiredLevel: 1,
-            stats: new EquipmentStats(0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 240f));
+            ItemId: 2001u,
+            Name: "Twin Missile Rack Mk I",
+            SlotKind: EquipmentSlotKind.AdvancedSecondaryWeapon,
+            Rarity: ItemRarity.Standard,
+            RequiredLevel: 1,
+            Stats: new EquipmentStats(0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 240f));
 
         EquipmentItem thruster = new EquipmentItem(
-            id: 3001u,
-            name: "Ion Thruster Mk I",
-            slot: EquipmentSlotKind.EngineThruster,
-            rarity: ItemRarity.Standard,
-            requiredLevel: 1,
-            stats: new EquipmentStats(0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 10f, 25f, 0f, 0f, 0f, 0f, 350f));
+            ItemId: 3001u,
+            Name: "Ion Thruster Mk I",
+            SlotKind: EquipmentSlotKind.EngineThruster,
+            Rarity: ItemRarity.Standard,
+            RequiredLevel: 1,
+            Stats: new EquipmentStats(0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 10f, 25f, 0f, 0f, 0f, 0f, 350f));
 
         EquipmentItem armor = new EquipmentItem(
-            id: 4001u,
-            name: "Titanium Armor Mk I",
-            slot: EquipmentSlotKind.ArmorPlating,
-            rarity: ItemRarity.Standard,
-            requiredLevel: 1,
-            stats: new EquipmentStats(0f, 0f, 20f, 0f, 100f, 150f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 400f));
+            ItemId: 4001u,
+            Name: "Titanium Armor Mk I",
+            SlotKind: EquipmentSlotKind.ArmorPlating,
+            Rarity: ItemRarity.Standard,
+            RequiredLevel: 1,
+            Stats: new EquipmentStats(0f, 0f, 20f, 0f, 100f, 150f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 400f));
 
         EquipmentItem radar = new EquipmentItem(
-            id: 5001u,
-            name: "Pulse Avionics Mk I",
-            slot: EquipmentSlotKind.RadarAvionics,
-            rarity: ItemRarity.Standard,
-            requiredLevel: 1,
-            stats: new EquipmentStats(0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 80f));
+            ItemId: 5001u,
+            Name: "Pulse Avionics Mk I",
+            SlotKind: EquipmentSlotKind.RadarAvionics,
+            Rarity: ItemRarity.Standard,
+            RequiredLevel: 1,
+            Stats: new EquipmentStats(0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 80f));
 
         EquipmentItem cpu = new EquipmentItem(
-            id: 6001u,
-            name: "Tactical CPU Mk I",
-            slot: EquipmentSlotKind.CpuComputer,
-            rarity: ItemRarity.Standard,
-            requiredLevel: 1,
-            stats: new EquipmentStats(0f, 0f, 0f, 0f, 0f, 0f, 20f, 2f, 0f, 0f, 0f, 0f, 0f, 0f, 50f));
+            ItemId: 6001u,
+            Name: "Tactical CPU Mk I",
+            SlotKind: EquipmentSlotKind.CpuComputer,
+            Rarity: ItemRarity.Standard,
+            RequiredLevel: 1,
+            Stats: new EquipmentStats(0f, 0f, 0f, 0f, 0f, 0f, 20f, 2f, 0f, 0f, 0f, 0f, 0f, 0f, 50f));
 
         EquipmentItem chaff = new EquipmentItem(
-            id: 7001u,
-            name: "Chaff Pod Mk I",
-            slot: EquipmentSlotKind.AccessoryCountermeasure,
-            rarity: ItemRarity.Standard,
-            requiredLevel: 1,
-            stats: new EquipmentStats(0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 60f));
+            ItemId: 7001u,
+            Name: "Chaff Pod Mk I",
+            SlotKind: EquipmentSlotKind.AccessoryCountermeasure,
+            Rarity: ItemRarity.Standard,
+            RequiredLevel: 1,
+            Stats: new EquipmentStats(0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 60f));
 
         // Equip returns a new loadout, so each result is reassigned; the displaced item, discarded
         // here, is always unused from this empty start.
@@ -176,12 +176,12 @@ public static class StarterPilotLoadoutCatalog
 
         // 3. Bonus starter equipment module (Rare Overdrive Thruster) in inventory
         EquipmentItem reserveThruster = new EquipmentItem(
-            id: 3002u,
-            name: "Hyper Overdrive Thruster",
-            slot: EquipmentSlotKind.EngineThruster,
-            rarity: ItemRarity.Rare,
-            requiredLevel: 5,
-            stats: new EquipmentStats(0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 60f, 0f, 0f, 0f, 0f, 280f));
+            ItemId: 3002u,
+            Name: "Hyper Overdrive Thruster",
+            SlotKind: EquipmentSlotKind.EngineThruster,
+            Rarity: ItemRarity.Rare,
+            RequiredLevel: 5,
+            Stats: new EquipmentStats(0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 60f, 0f, 0f, 0f, 0f, 280f));
 
         // Reserve thruster needs level 5, so new level 1 pilots keep it in inventory, not
         // equipped. Its weight counts toward the overweight penalty.

@@ -110,12 +110,12 @@ public sealed class PilotSkillTreeState
             // The skill id doubles as the buff type id, so reactivating the same skill refreshes
             // its buff rather than adding a second one; stacks are capped at 1.
             var buff = new ActiveBuff(
-                typeId: (uint)skillId,
-                effectKind: definition.BuffEffect,
-                magnitude: definition.BuffMagnitude,
-                expirationTick: currentTick + definition.DurationTicks,
-                sourceEntityId: 0u,
-                maxStacks: 1);
+                BuffId: (uint)skillId,
+                EffectKind: definition.BuffEffect,
+                Magnitude: definition.BuffMagnitude,
+                ExpirationTick: currentTick + definition.DurationTicks,
+                SourceEntityId: 0u,
+                StackCount: 1);
 
             // The result of adding the buff is ignored; energy and cooldown are already committed
             // either way.

@@ -21,5 +21,15 @@ public enum SkillId
     BFrameHeavyFlakMine = 23,
     MFrameMedicalTether = 31,
     MFrameSquadronBuffAura = 32,
-    MFrameEmpJammingWave = 33
+    MFrameEmpJammingWave = 33,
+    IFrameSnapTurn180 = 4,
+    IFrameHyperBoost = 5,
+    AFrameSiegeLockout = 14,
+    AFrameRadarJammer = 15,
+    BFrameAirMines = 24,
+    MFrameRepairNaniteBeam = 34,
+    MFrameInvulnerabilityField = 35,
+    UniversalBoosterBurn = 41,
+    UniversalDecoyChaff = 42,
+    UniversalEmergencyShieldPulse = 43
 }

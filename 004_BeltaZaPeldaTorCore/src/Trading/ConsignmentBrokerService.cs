@@ -65,7 +65,7 @@ namespace BeltaZa.PeldaTor.Core.Trading
             var listing = new ConsignmentListing(
                 ListingId: id,
                 SellerPilotId: sellerPilotId,
-                SellerCallsign: sellerName,
+                SellerName: sellerName,
                 Item: item,
                 FrameRole: frameRole,
                 PriceCredits: priceCredits,

@@ -59,7 +59,7 @@ public sealed class MerchantStorefrontResolver
         for (uint i = 0; i < BuybackRingCapacity && i < _soldCount; i++)
         {
             uint index = _soldCount - 1 - i;
-            if (_buybackRing.TryRead(index, ref record) && record.ItemId == itemId && record.Quantity > 0)
+            if (_buybackRing.TryRead(index, out record) && record.ItemId == itemId && record.Quantity > 0)
             {
                 if (pilotCredits < record.BuybackPrice)
                 {

@@ -41,13 +41,6 @@ public static partial class P2PTradeSwapValidator
     private static bool ValidateCredits(P2PTradePartyState party, out string failureReason)
     {
         // Re-checked at commit time because the balance may have dropped since the offer was set.
-        if (party.Coordinator.Credits < party.OfferedCredits)
-        {
-            failureReason = $"Pilot {party.PilotName} has insufficient credits to fulfill trade.";
-            return false;
-        }
-
-        failureReason = string.Empty;
-        return true;
+        return ValidateCredits(party.Coordinator, party.PilotName, party.OfferedCredits, out failureReason);
     }
 }
