@@ -32,31 +32,31 @@ public static class CommodityCatalog
     private static readonly InventoryItemData[] Commodities =
     {
         // Consumables
-        InventoryItemData.CreateConsumable(8001, "Nanite Repair Kit", weight: 1.0f, maxStack: 99),
-        InventoryItemData.CreateConsumable(8002, "Shield Battery Cell", weight: 1.5f, maxStack: 99),
-        InventoryItemData.CreateConsumable(8003, "Emergency Hull Patch", weight: 2.0f, maxStack: 99),
-        InventoryItemData.CreateConsumable(8004, "Spirit Overdrive Injector", weight: 0.5f, maxStack: 99),
-        InventoryItemData.CreateConsumable(8005, "Auxiliary Fuel Cell", weight: 1.0f, maxStack: 99),
-        InventoryItemData.CreateConsumable(8006, "20mm Vulcan Ammo Pack", weight: 5.0f, maxStack: 50),
-        InventoryItemData.CreateConsumable(8007, "Micro-Missile Resupply Pod", weight: 10.0f, maxStack: 20),
+        InventoryItemData.CreateConsumable(8001, "Nanite Repair Kit", unitWeightKg: 1.0f, maxStack: 99),
+        InventoryItemData.CreateConsumable(8002, "Shield Battery Cell", unitWeightKg: 1.5f, maxStack: 99),
+        InventoryItemData.CreateConsumable(8003, "Emergency Hull Patch", unitWeightKg: 2.0f, maxStack: 99),
+        InventoryItemData.CreateConsumable(8004, "Spirit Overdrive Injector", unitWeightKg: 0.5f, maxStack: 99),
+        InventoryItemData.CreateConsumable(8005, "Auxiliary Fuel Cell", unitWeightKg: 1.0f, maxStack: 99),
+        InventoryItemData.CreateConsumable(8006, "20mm Vulcan Ammo Pack", unitWeightKg: 5.0f, maxStack: 50),
+        InventoryItemData.CreateConsumable(8007, "Micro-Missile Resupply Pod", unitWeightKg: 10.0f, maxStack: 20),
 
         // Minerals
-        InventoryItemData.CreateMineral(RefinedTitaniumOreId, "Refined Titanium Ore", weight: 0.5f, maxStack: 999),
-        InventoryItemData.CreateMineral(SilicateCrystalId, "Silicate Crystal", weight: 0.3f, maxStack: 999),
-        InventoryItemData.CreateMineral(CobaltiteHeavyOreId, "Cobaltite Heavy Ore", weight: 1.0f, maxStack: 999),
-        InventoryItemData.CreateMineral(HyperAlloyScrapId, "Hyper-Alloy Scrap", weight: 0.8f, maxStack: 999),
-        InventoryItemData.CreateMineral(DarkMatterResidueId, "Dark Matter Residue", weight: 0.1f, maxStack: 99),
+        InventoryItemData.CreateMineral(RefinedTitaniumOreId, "Refined Titanium Ore", unitWeightKg: 0.5f, maxStack: 999),
+        InventoryItemData.CreateMineral(SilicateCrystalId, "Silicate Crystal", unitWeightKg: 0.3f, maxStack: 999),
+        InventoryItemData.CreateMineral(CobaltiteHeavyOreId, "Cobaltite Heavy Ore", unitWeightKg: 1.0f, maxStack: 999),
+        InventoryItemData.CreateMineral(HyperAlloyScrapId, "Hyper-Alloy Scrap", unitWeightKg: 0.8f, maxStack: 999),
+        InventoryItemData.CreateMineral(DarkMatterResidueId, "Dark Matter Residue", unitWeightKg: 0.1f, maxStack: 99),
 
-        InventoryItemData.CreateMineral(RawCobaltiteOreId, "Raw Cobaltite Ore", weight: 1.0f, maxStack: 999),
-        InventoryItemData.CreateMineral(RawSilicateOreId, "Raw Silicate Ore", weight: 0.4f, maxStack: 999),
-        InventoryItemData.CreateMineral(RawTitaniumOreId, "Raw Titanium Ore", weight: 0.6f, maxStack: 999),
-        InventoryItemData.CreateMineral(ScrapMetalChunkId, "Scrap Metal Chunk", weight: 0.8f, maxStack: 999),
-        InventoryItemData.CreateMineral(IndustrialSlagByproductId, "Industrial Slag Byproduct", weight: 0.2f, maxStack: 999),
+        InventoryItemData.CreateMineral(RawCobaltiteOreId, "Raw Cobaltite Ore", unitWeightKg: 1.0f, maxStack: 999),
+        InventoryItemData.CreateMineral(RawSilicateOreId, "Raw Silicate Ore", unitWeightKg: 0.4f, maxStack: 999),
+        InventoryItemData.CreateMineral(RawTitaniumOreId, "Raw Titanium Ore", unitWeightKg: 0.6f, maxStack: 999),
+        InventoryItemData.CreateMineral(ScrapMetalChunkId, "Scrap Metal Chunk", unitWeightKg: 0.8f, maxStack: 999),
+        InventoryItemData.CreateMineral(IndustrialSlagByproductId, "Industrial Slag Byproduct", unitWeightKg: 0.2f, maxStack: 999),
 
         // Quest / Story Items (No stacking)
-        new InventoryItemData(9501, "Decrypted Syndicate Flight Recorder", InventoryItemType.QuestItem, weight: 2.0f, maxStackSize: 1),
-        new InventoryItemData(9502, "Directorate Security Keycard", InventoryItemType.QuestItem, weight: 0.1f, maxStackSize: 1),
-        new InventoryItemData(9503, "Recon Drone Black Box", InventoryItemType.QuestItem, weight: 3.0f, maxStackSize: 1),
+        new InventoryItemData(9501, "Decrypted Syndicate Flight Recorder", InventoryItemType.QuestItem, UnitWeightKg: 2.0f, MaxStack: 1),
+        new InventoryItemData(9502, "Directorate Security Keycard", InventoryItemType.QuestItem, UnitWeightKg: 0.1f, MaxStack: 1),
+        new InventoryItemData(9503, "Recon Drone Black Box", InventoryItemType.QuestItem, UnitWeightKg: 3.0f, MaxStack: 1),
     };
 
     /// <summary>

@@ -12,12 +12,11 @@ public static class EnchantCardCatalog
     /// Card order in this array is the order AllCards exposes. Lookup scans it front to back, so if
     /// two entries share a CardId, only the first is ever found. Prefix cards use IDs 101 to 105
     /// and suffix cards use 201 to 205. A new card should keep to its kind's range and an unused
-    /// ID. Each entry lists every modifier field explicitly, so a zero means the card leaves that
-    /// stat alone. Values differ in scale between fields: ShieldPoints and MaxAmmo are in the
-    /// hundreds, while MaxMissiles and FireReductionTime are fractions such as 0.15 and 0.12. Read
-    /// each field the same way its consumer does instead of comparing values across fields. Some
-    /// values are negative, such as the −10 Defense on card 103, so a card can lower a stat as well
-    /// as raise it. The array is readonly as a reference, but exposing it as a read-only span keeps
+    /// ID. Each entry lists the same six EquipmentStats fields, so a zero means the card leaves that
+    /// stat alone. Values differ in scale between fields: BonusMaxShield is in the hundreds, the
+    /// others in tens. Read each field the same way its consumer does instead of comparing values
+    /// across fields. Some values are negative, such as the −10 BonusDefense on card 103, so a card
+    /// can lower a stat as well as raise it. The array is readonly as a reference, but exposing it as a read-only span keeps
     /// callers from changing entries through AllCards.
     /// </summary>
     private static readonly EnchantCardDefinition[] Cards =
@@ -29,21 +28,12 @@ public static class EnchantCardCatalog
             Kind: EnchantCardKind.Prefix,
             Rarity: ItemRarity.Rare,
             Modifiers: new EquipmentStats(
-                PrimaryDamage: 25f,
-                MissileDamage: 15f,
-                Defense: 0f,
-                HullPoints: 0f,
-                ShieldPoints: 0f,
-                HpRecoveryPerSecond: 0f,
-                ShieldRecoveryPerSecond: 0f,
-                EvasionRate: 0f,
-                ForwardAcceleration: 8f,
-                MaxSpeed: 0f,
-                BoostMultiplier: 0f,
-                MaxMissiles: 0f,
-                MaxAmmo: 0f,
-                FireReductionTime: 0f,
-                WeaponCooldownMultiplier: 0f))
+                BonusDamage: 25f,
+                BonusDefense: 0f,
+                BonusMaxHull: 0f,
+                BonusMaxShield: 0f,
+                BonusEvasion: 0f,
+                BonusAfterburnerSpeed: 0f))
         ,
         new EnchantCardDefinition(
             CardId: 102,
@@ -51,21 +41,12 @@ public static class EnchantCardCatalog
             Kind: EnchantCardKind.Prefix,
             Rarity: ItemRarity.Rare,
             Modifiers: new EquipmentStats(
-                PrimaryDamage: 20f,
-                MissileDamage: 25f,
-                Defense: 0f,
-                HullPoints: 0f,
-                ShieldPoints: 0f,
-                HpRecoveryPerSecond: 0f,
-                ShieldRecoveryPerSecond: 0f,
-                EvasionRate: 0f,
-                ForwardAcceleration: 0f,
-                MaxSpeed: 0f,
-                BoostMultiplier: 0f,
-                MaxMissiles: 0f,
-                MaxAmmo: 0f,
-                FireReductionTime: 0f,
-                WeaponCooldownMultiplier: 0f))
+                BonusDamage: 20f,
+                BonusDefense: 0f,
+                BonusMaxHull: 0f,
+                BonusMaxShield: 0f,
+                BonusEvasion: 0f,
+                BonusAfterburnerSpeed: 0f))
         ,
         new EnchantCardDefinition(
             CardId: 103,
@@ -73,21 +54,12 @@ public static class EnchantCardCatalog
             Kind: EnchantCardKind.Prefix,
             Rarity: ItemRarity.Advanced,
             Modifiers: new EquipmentStats(
-                PrimaryDamage: 30f,
-                MissileDamage: 0f,
-                Defense: -10f,
-                HullPoints: 0f,
-                ShieldPoints: 0f,
-                HpRecoveryPerSecond: 0f,
-                ShieldRecoveryPerSecond: 0f,
-                EvasionRate: 0f,
-                ForwardAcceleration: 0f,
-                MaxSpeed: 0f,
-                BoostMultiplier: 0f,
-                MaxMissiles: 0f,
-                MaxAmmo: 0f,
-                FireReductionTime: 0f,
-                WeaponCooldownMultiplier: 0f))
+                BonusDamage: 30f,
+                BonusDefense: -10f,
+                BonusMaxHull: 0f,
+                BonusMaxShield: 0f,
+                BonusEvasion: 0f,
+                BonusAfterburnerSpeed: 0f))
         ,
         new EnchantCardDefinition(
             CardId: 104,
@@ -95,21 +67,12 @@ public static class EnchantCardCatalog
             Kind: EnchantCardKind.Prefix,
             Rarity: ItemRarity.Advanced,
             Modifiers: new EquipmentStats(
-                PrimaryDamage: 0f,
-                MissileDamage: 0f,
-                Defense: 15f,
-                HullPoints: 0f,
-                ShieldPoints: 150f,
-                HpRecoveryPerSecond: 0f,
-                ShieldRecoveryPerSecond: 0f,
-                EvasionRate: 0f,
-                ForwardAcceleration: 0f,
-                MaxSpeed: 0f,
-                BoostMultiplier: 0f,
-                MaxMissiles: 0f,
-                MaxAmmo: 0f,
-                FireReductionTime: 0f,
-                WeaponCooldownMultiplier: 0f))
+                BonusDamage: 0f,
+                BonusDefense: 15f,
+                BonusMaxHull: 0f,
+                BonusMaxShield: 150f,
+                BonusEvasion: 0f,
+                BonusAfterburnerSpeed: 0f))
         ,
         new EnchantCardDefinition(
             CardId: 105,
@@ -117,21 +80,12 @@ public static class EnchantCardCatalog
             Kind: EnchantCardKind.Prefix,
             Rarity: ItemRarity.Heroic,
             Modifiers: new EquipmentStats(
-                PrimaryDamage: 0f,
-                MissileDamage: 0f,
-                Defense: 0f,
-                HullPoints: 0f,
-                ShieldPoints: 0f,
-                HpRecoveryPerSecond: 0f,
-                ShieldRecoveryPerSecond: 0f,
-                EvasionRate: 0f,
-                ForwardAcceleration: 20f,
-                MaxSpeed: 45f,
-                BoostMultiplier: 0f,
-                MaxMissiles: 0f,
-                MaxAmmo: 0f,
-                FireReductionTime: 0f,
-                WeaponCooldownMultiplier: 0f))
+                BonusDamage: 0f,
+                BonusDefense: 0f,
+                BonusMaxHull: 0f,
+                BonusMaxShield: 0f,
+                BonusEvasion: 0f,
+                BonusAfterburnerSpeed: 45f))
         ,
 
         // --- SUFFIX CARDS (201 - 205) ---
@@ -141,21 +95,12 @@ public static class EnchantCardCatalog
             Kind: EnchantCardKind.Suffix,
             Rarity: ItemRarity.Heroic,
             Modifiers: new EquipmentStats(
-                PrimaryDamage: 15f,
-                MissileDamage: 12f,
-                Defense: 0f,
-                HullPoints: 0f,
-                ShieldPoints: 0f,
-                HpRecoveryPerSecond: 0f,
-                ShieldRecoveryPerSecond: 0f,
-                EvasionRate: 0f,
-                ForwardAcceleration: 0f,
-                MaxSpeed: 0f,
-                BoostMultiplier: 0f,
-                MaxMissiles: 0f,
-                MaxAmmo: 500f,
-                FireReductionTime: 0f,
-                WeaponCooldownMultiplier: 0f))
+                BonusDamage: 15f,
+                BonusDefense: 0f,
+                BonusMaxHull: 0f,
+                BonusMaxShield: 0f,
+                BonusEvasion: 0f,
+                BonusAfterburnerSpeed: 0f))
         ,
         new EnchantCardDefinition(
             CardId: 202,
@@ -163,21 +108,12 @@ public static class EnchantCardCatalog
             Kind: EnchantCardKind.Suffix,
             Rarity: ItemRarity.Advanced,
             Modifiers: new EquipmentStats(
-                PrimaryDamage: 0f,
-                MissileDamage: 10f,
-                Defense: 0f,
-                HullPoints: 0f,
-                ShieldPoints: 0f,
-                HpRecoveryPerSecond: 0f,
-                ShieldRecoveryPerSecond: 0f,
-                EvasionRate: 0f,
-                ForwardAcceleration: 0f,
-                MaxSpeed: 0f,
-                BoostMultiplier: 0f,
-                MaxMissiles: 0f,
-                MaxAmmo: 350f,
-                FireReductionTime: 0.12f,
-                WeaponCooldownMultiplier: 0f))
+                BonusDamage: 0f,
+                BonusDefense: 0f,
+                BonusMaxHull: 0f,
+                BonusMaxShield: 0f,
+                BonusEvasion: 0f,
+                BonusAfterburnerSpeed: 0f))
         ,
         new EnchantCardDefinition(
             CardId: 203,
@@ -185,21 +121,12 @@ public static class EnchantCardCatalog
             Kind: EnchantCardKind.Suffix,
             Rarity: ItemRarity.Standard,
             Modifiers: new EquipmentStats(
-                PrimaryDamage: 0f,
-                MissileDamage: 0f,
-                Defense: 0f,
-                HullPoints: 0f,
-                ShieldPoints: 0f,
-                HpRecoveryPerSecond: 0f,
-                ShieldRecoveryPerSecond: 0f,
-                EvasionRate: 0f,
-                ForwardAcceleration: 10f,
-                MaxSpeed: 0f,
-                BoostMultiplier: 0f,
-                MaxMissiles: 0.15f,
-                MaxAmmo: 0f,
-                FireReductionTime: 0f,
-                WeaponCooldownMultiplier: 0f))
+                BonusDamage: 0f,
+                BonusDefense: 0f,
+                BonusMaxHull: 0f,
+                BonusMaxShield: 0f,
+                BonusEvasion: 0f,
+                BonusAfterburnerSpeed: 0f))
         ,
         new EnchantCardDefinition(
             CardId: 204,
@@ -207,21 +134,12 @@ public static class EnchantCardCatalog
             Kind: EnchantCardKind.Suffix,
             Rarity: ItemRarity.Rare,
             Modifiers: new EquipmentStats(
-                PrimaryDamage: 0f,
-                MissileDamage: 0f,
-                Defense: 25f,
-                HullPoints: 0f,
-                ShieldPoints: 120f,
-                HpRecoveryPerSecond: 100f,
-                ShieldRecoveryPerSecond: 0f,
-                EvasionRate: 0f,
-                ForwardAcceleration: 0f,
-                MaxSpeed: 0f,
-                BoostMultiplier: 0f,
-                MaxMissiles: 0f,
-                MaxAmmo: 0f,
-                FireReductionTime: 0f,
-                WeaponCooldownMultiplier: 0f))
+                BonusDamage: 0f,
+                BonusDefense: 25f,
+                BonusMaxHull: 0f,
+                BonusMaxShield: 120f,
+                BonusEvasion: 0f,
+                BonusAfterburnerSpeed: 0f))
         ,
         new EnchantCardDefinition(
             CardId: 205,
@@ -229,21 +147,12 @@ public static class EnchantCardCatalog
             Kind: EnchantCardKind.Suffix,
             Rarity: ItemRarity.Rare,
             Modifiers: new EquipmentStats(
-                PrimaryDamage: 0f,
-                MissileDamage: 0f,
-                Defense: 0f,
-                HullPoints: 0f,
-                ShieldPoints: 0f,
-                HpRecoveryPerSecond: 0f,
-                ShieldRecoveryPerSecond: 0f,
-                EvasionRate: 0f,
-                ForwardAcceleration: 0f,
-                MaxSpeed: 35f,
-                BoostMultiplier: 0f,
-                MaxMissiles: 0.2f,
-                MaxAmmo: 0f,
-                FireReductionTime: 0f,
-                WeaponCooldownMultiplier: 0f))
+                BonusDamage: 0f,
+                BonusDefense: 0f,
+                BonusMaxHull: 0f,
+                BonusMaxShield: 0f,
+                BonusEvasion: 0f,
+                BonusAfterburnerSpeed: 35f))
     };
 
     /// <summary>

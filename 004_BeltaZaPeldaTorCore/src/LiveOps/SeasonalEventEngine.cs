@@ -70,27 +70,29 @@ namespace BeltaZa.PeldaTor.Core.LiveOps
 
             // 1. Winter Festival: Glacial Convergence
             var winterFest = new SeasonalEventDefinition(
-                eventId: 201u,
-                name: "Winter Festival: Glacial Convergence",
-                kind: SeasonalEventKind.WinterFest,
-                startUtcSeconds: 1700000000L, // Nov 2023
-                endUtcSeconds: 2000000000L,   // May 2033
-                dailyFarmCap: 500u,
-                themedShaderVariantId: 8001u,
-                remixEnabled: true
+                EventId: 201u,
+                Name: "Winter Festival: Glacial Convergence",
+                Kind: SeasonalEventKind.WinterFest,
+                StartUtcSeconds: 1700000000L, // Nov 2023
+                EndUtcSeconds: 2000000000L,   // May 2033
+                DailyFarmCap: 500u,
+                EventCurrencyItemId: 9601u,
+                ThemedShaderVariantId: 8001u,
+                RemixEnabled: true
             );
             engine.RegisterEvent(in winterFest);
 
             // 2. Halloween Spooktacular (Offset window)
             var halloween = new SeasonalEventDefinition(
-                eventId: 202u,
-                name: "Halloween Spooktacular: Phantom Nebula",
-                kind: SeasonalEventKind.Halloween,
-                startUtcSeconds: 2100000000L,
-                endUtcSeconds: 2102000000L,
-                dailyFarmCap: 500u,
-                themedShaderVariantId: 8002u,
-                remixEnabled: false
+                EventId: 202u,
+                Name: "Halloween Spooktacular: Phantom Nebula",
+                Kind: SeasonalEventKind.Halloween,
+                StartUtcSeconds: 2100000000L,
+                EndUtcSeconds: 2102000000L,
+                DailyFarmCap: 500u,
+                EventCurrencyItemId: 9602u,
+                ThemedShaderVariantId: 8002u,
+                RemixEnabled: false
             );
             engine.RegisterEvent(in halloween);
 
@@ -134,7 +136,7 @@ namespace BeltaZa.PeldaTor.Core.LiveOps
                 : (10u + (prng.NextUInt32() % 6u)); // 10-15 quantity for regular mobs
 
             // Scale with elite drop rate multiplier
-            if (eliteModifier.Kind != EliteNameplateKind.None)
+            if (eliteModifier.Kind != EliteModifierKind.None)
             {
                 // Elite scaling runs before the cap check, so the capped amount is based on the
                 // multiplied roll. The float-to-uint cast truncates: 13 tokens at a 1.5 multiplier
@@ -166,9 +168,9 @@ namespace BeltaZa.PeldaTor.Core.LiveOps
 
             var inventoryData = BeltaZa.PeldaTor.Core.Inventory.InventoryItemData.CreateMineral(
                 itemId: activeEvent.EventCurrencyItemId,
-                displayName: currencyName,
-                massKilograms: 0.05f,
-                stackSize: 999
+                name: currencyName,
+                unitWeightKg: 0.05f,
+                maxStack: 999
             );
 
             // The PRNG draws happen in a fixed order: the token roll first, then x, y and z.
@@ -183,15 +185,15 @@ namespace BeltaZa.PeldaTor.Core.LiveOps
             // The container spawns 1.2 units above the kill point. Its quantity is the amount the
             // guard granted, not the raw roll.
             seasonalDrop = new FloatingCargoContainer(
-                containerId: containerId,
-                position: dropPosition + new Vector3(0f, 1.2f, 0f),
-                linearVelocity: ejectLinearVelocity,
-                item: inventoryData,
-                quantityCount: (int)actualGranted,
-                airTtlSeconds: 45f,
-                privateClaim: false,
-                recipientEntityId: recipientEntityId,
-                eliteKind: eliteModifier.Kind
+                ContainerId: containerId,
+                Position: dropPosition + new Vector3(0f, 1.2f, 0f),
+                Velocity: ejectLinearVelocity,
+                Item: inventoryData,
+                Quantity: (int)actualGranted,
+                LifetimeSeconds: 45f,
+                IsCollected: false,
+                ClaimedByEntityId: recipientEntityId,
+                SourceEliteKind: eliteModifier.Kind
             );
 
             return true;

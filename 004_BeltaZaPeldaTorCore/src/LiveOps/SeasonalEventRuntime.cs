@@ -55,7 +55,9 @@ public readonly record struct SeasonalEventDefinition(
     long EndUtcSeconds,
     uint DailyFarmCap,
     uint EventCurrencyItemId,
-    bool IsEnabled = true)
+    bool IsEnabled = true,
+    uint ThemedShaderVariantId = 0u,
+    bool RemixEnabled = false)
 {
     /// <summary>True when the current UTC clock falls within the active duration window.</summary>
     public bool IsActive(long currentUtcSeconds) => IsEnabled && currentUtcSeconds >= StartUtcSeconds && currentUtcSeconds < EndUtcSeconds;

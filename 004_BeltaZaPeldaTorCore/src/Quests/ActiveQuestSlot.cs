@@ -18,10 +18,10 @@ internal struct ActiveQuestSlot
     public bool RewardClaimed;
 
     /// <summary>
-    /// A slot counts as allocated only with a nonzero quest id and a status other than Available.
+    /// A slot counts as allocated only with a nonzero quest id and a status other than NotStarted.
     /// Reset therefore frees it.
     /// </summary>
-    public readonly bool IsAllocated => Definition.QuestId != 0u && Status != QuestStatus.Available;
+    public readonly bool IsAllocated => Definition.QuestId != 0u && Status != QuestStatus.NotStarted;
 
     public readonly bool IsReadyToClaim => Status == QuestStatus.ObjectivesMet && !RewardClaimed;
 
@@ -33,7 +33,7 @@ internal struct ActiveQuestSlot
     {
         Definition = default;
         ObjectiveCount = 0;
-        Status = QuestStatus.Available;
+        Status = QuestStatus.NotStarted;
         ElapsedTimeSeconds = 0f;
         RewardClaimed = false;
     }

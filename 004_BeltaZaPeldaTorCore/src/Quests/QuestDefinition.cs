@@ -18,4 +18,5 @@ public readonly record struct QuestDefinition(
     uint RewardExp,
     uint RewardCredits,
     InventoryItemData? RewardItem = null,
-    float TimeLimitSeconds = 0.0f);
+    float TimeLimitSeconds = 0.0f,
+    uint RequiredReputation = 0u);

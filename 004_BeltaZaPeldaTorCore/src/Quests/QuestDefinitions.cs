@@ -12,7 +12,8 @@ public enum QuestKind
     LicenseTrial,
     EliminationBounty,
     WaypointRecon,
-    EscortConvoy
+    EscortConvoy,
+    CourierDelivery
 }
 
 /// <summary>
@@ -26,5 +27,10 @@ public enum QuestStatus
     NotStarted,
     Active,
     Completed,
-    Failed
+    Failed,
+    /// <summary>
+    /// Every objective is done and the reward waits to be claimed.
+    /// </summary>
+    ObjectivesMet,
+    TurnedIn
 }

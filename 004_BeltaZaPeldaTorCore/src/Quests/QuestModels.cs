@@ -26,10 +26,11 @@ public static class QuestCatalog
         // Quest 1: Trial of the Talon (Level 1)
         new QuestDefinition(
             QuestId: 101,
-            Name: "Trial of the Talon",
+            Title: "Trial of the Talon",
             Description: "Demonstrate basic gunnery competence by eliminating 3 combat simulation drones in the cradle.",
             Kind: QuestKind.LicenseTrial,
-            RequiredLevel: 1,
+            RequiredPilotRank: 1,
+            TargetZoneId: 0,
             RequiredReputation: 0,
             Objectives: ImmutableCollectionsMarshal.AsImmutableArray(new[]
             {
@@ -43,10 +44,11 @@ public static class QuestCatalog
         // Quest 2: Drakes in the Mist (Level 2)
         new QuestDefinition(
             QuestId: 102,
-            Name: "Drakes in the Mist",
+            Title: "Drakes in the Mist",
             Description: "Neutralize 5 hostile aerial swarm drones patrolling contested airspace.",
             Kind: QuestKind.EliminationBounty,
-            RequiredLevel: 2,
+            RequiredPilotRank: 2,
+            TargetZoneId: 0,
             RequiredReputation: 1,
             Objectives: ImmutableCollectionsMarshal.AsImmutableArray(new[]
             {
@@ -60,10 +62,11 @@ public static class QuestCatalog
         // Quest 3: Golden Menace (Level 3)
         new QuestDefinition(
             QuestId: 103,
-            Name: "Golden Menace",
+            Title: "Golden Menace",
             Description: "Locate and eliminate a heavily shielded Shiny Gold Elite drone.",
             Kind: QuestKind.EliminationBounty,
-            RequiredLevel: 3,
+            RequiredPilotRank: 3,
+            TargetZoneId: 0,
             RequiredReputation: 1,
             Objectives: ImmutableCollectionsMarshal.AsImmutableArray(new[]
             {
@@ -77,10 +80,11 @@ public static class QuestCatalog
         // Quest 4: Warp Corridor Recon (Level 1)
         new QuestDefinition(
             QuestId: 104,
-            Name: "Warp Corridor Recon",
+            Title: "Warp Corridor Recon",
             Description: "Fly through 3 strategic reconnaissance navigation waypoints in high orbit.",
             Kind: QuestKind.WaypointRecon,
-            RequiredLevel: 1,
+            RequiredPilotRank: 1,
+            TargetZoneId: 0,
             RequiredReputation: 0,
             Objectives: ImmutableCollectionsMarshal.AsImmutableArray(new[]
             {
@@ -258,6 +262,9 @@ public sealed class QuestCoordinator
 
         // Grant EXP
         rpgCoordinator.AddExperience(_currentQuest.RewardExp, out _);
+
+        // Grant credits
+        rpgCoordinator.Credits += _currentQuest.RewardCredits;
 
         // Grant Item reward
         if (_currentQuest.RewardItem.HasValue)

@@ -1,4 +1,6 @@
 using System.Numerics;
+using BeltaZa.PeldaTor.Core.Items;
+using BeltaZa.PeldaTor.Core.Npc;
 
 namespace BeltaZa.PeldaTor.Core.Quests;
 
@@ -12,7 +14,9 @@ public readonly record struct QuestObjective(
     int TargetCount,
     bool IsCompleted,
     Vector3? TargetWaypoint = null,
-    float CompletionRadius = 50.0f)
+    float CompletionRadius = 50.0f,
+    ItemId? DeliveryItemId = null,
+    TraderId? DeliveryTraderId = null)
 {
     /// <summary>
     /// Creates a counter-based target (e.g., slay N enemies).
@@ -83,5 +87,25 @@ public readonly record struct QuestObjective(
         }
 
         return this;
+    }
+
+    /// <summary>
+    /// Counts a delivery of count units toward a courier objective when the item matches and, if
+    /// the objective names a trader, the delivery went to that trader.
+    /// </summary>
+    public QuestObjective WithDeliveryCheck(ItemId itemId, int count, TraderId traderId)
+    {
+        // Objectives without a delivery item are never advanced by deliveries.
+        if (IsCompleted || !DeliveryItemId.HasValue || DeliveryItemId.Value != itemId || count <= 0)
+        {
+            return this;
+        }
+
+        if (DeliveryTraderId.HasValue && DeliveryTraderId.Value != traderId)
+        {
+            return this;
+        }
+
+        return WithIncrement(count);
     }
 }

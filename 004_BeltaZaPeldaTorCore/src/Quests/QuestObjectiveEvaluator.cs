@@ -40,4 +40,27 @@ public static class QuestObjectiveEvaluator
 
         return objective;
     }
+
+    /// <summary>
+    /// True when the first count objectives are all completed; a quest with no objectives never
+    /// completes.
+    /// </summary>
+    public static bool AreAllObjectivesCompleted(ReadOnlySpan<QuestObjective> objectives, int count)
+    {
+        int checkedCount = Math.Min(count, objectives.Length);
+        if (checkedCount <= 0)
+        {
+            return false;
+        }
+
+        for (int i = 0; i < checkedCount; i++)
+        {
+            if (!objectives[i].IsCompleted)
+            {
+                return false;
+            }
+        }
+
+        return true;
+    }
 }
