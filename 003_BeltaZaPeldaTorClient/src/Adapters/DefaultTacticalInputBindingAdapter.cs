@@ -23,9 +23,9 @@ public sealed class DefaultTacticalInputBindingAdapter : ITacticalInputBindingAd
         switch (physicalKey)
         {
             case Key.Escape: action = TacticalInputAction.CloseModal; return true;
-            case Key.Tab: action = TacticalInputAction.RoleSwapFlightMech; return true;
-            case Key.G: action = TacticalInputAction.GroundMechToggle; return true;
-            case Key.X: action = TacticalInputAction.IronCitadelSiegeToggle; return true;
+            case Key.Tab: action = TacticalInputAction.ToggleFrameRole; return true;
+            case Key.G: action = TacticalInputAction.ToggleGroundMode; return true;
+            case Key.X: action = TacticalInputAction.ToggleSiegeMode; return true;
             case Key.R: action = TacticalInputAction.ResetSandbox; return true;
             case Key.B: action = TacticalInputAction.ToggleFlightAssist; return true;
             case Key.O: action = TacticalInputAction.OpenWorkbench; return true;
@@ -73,11 +73,11 @@ public sealed class DefaultTacticalInputBindingAdapter : ITacticalInputBindingAd
         switch (button)
         {
             case JoyButton.Start: action = TacticalInputAction.CloseModal; return true;
-            case JoyButton.Y: action = TacticalInputAction.RoleSwapFlightMech; return true;
-            case JoyButton.X: action = TacticalInputAction.GroundMechToggle; return true;
+            case JoyButton.Y: action = TacticalInputAction.ToggleFrameRole; return true;
+            case JoyButton.X: action = TacticalInputAction.ToggleGroundMode; return true;
             // LeftShoulder is also read as the secondary lock by CompositeFlightInputSampler, so
             // one press can do both.
-            case JoyButton.LeftShoulder: action = TacticalInputAction.IronCitadelSiegeToggle; return true;
+            case JoyButton.LeftShoulder: action = TacticalInputAction.ToggleSiegeMode; return true;
             case JoyButton.Back: action = TacticalInputAction.ResetSandbox; return true;
             default: action = TacticalInputAction.None; return false;
         }

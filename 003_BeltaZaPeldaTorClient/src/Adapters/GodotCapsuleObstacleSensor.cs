@@ -25,7 +25,7 @@ public sealed class GodotCapsuleObstacleSensor : IObstacleCollisionSensor, IDisp
         _contextNode = contextNode ?? throw new ArgumentNullException(nameof(contextNode));
         // The fallback sensor is a plane through the origin facing up Y, used when no physics
         // space is available.
-        _fallbackSensor = new PlanarObstacleSensor(System.Numerics.Vector3.Zero, System.Numerics.Vector3.UnitY, ObstacleMaterialKind.PlanetSurface);
+        _fallbackSensor = new PlanarObstacleSensor(System.Numerics.Vector3.Zero, System.Numerics.Vector3.UnitY, ObstacleMaterialKind.Terrain);
         
         // Initialize reusable ray query configuration to minimize allocations
         _rayQuery = new PhysicsRayQueryParameters3D
@@ -89,7 +89,7 @@ public sealed class GodotCapsuleObstacleSensor : IObstacleCollisionSensor, IDisp
             penetrationPoint: new System.Numerics.Vector3(hitPosition.X, hitPosition.Y, hitPosition.Z),
             surfaceNormal: new System.Numerics.Vector3(hitNormal.X, hitNormal.Y, hitNormal.Z),
             maxAllowableDistance: allowableMaxDistance,
-            materialKind: ObstacleMaterialKind.PlanetSurface
+            materialKind: ObstacleMaterialKind.Terrain
         );
     }
 

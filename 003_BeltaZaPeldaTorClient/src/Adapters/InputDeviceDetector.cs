@@ -8,8 +8,8 @@ namespace BeltaZa.PeldaTor.Client.Adapters;
 /// <summary>
 /// Classifies Godot physical input events into framework logical devices:
 /// <see cref="InputDeviceType.KeyboardMouse"/>, <see cref="InputDeviceType.GenericGamepad"/>,
-/// <see cref="InputDeviceType.DualSenseOrDualShock"/>, <see cref="InputDeviceType.NintendoSwitchPro"/>,
-/// or <see cref="InputDeviceType.XboxController"/> by inspecting the reported joypad device name.
+/// <see cref="InputDeviceType.PlayStation"/>, <see cref="InputDeviceType.NintendoSwitch"/>,
+/// or <see cref="InputDeviceType.Xbox"/> by inspecting the reported joypad device name.
 /// </summary>
 public static class InputDeviceDetector
 {
@@ -59,7 +59,7 @@ public static class InputDeviceDetector
         // A pad that reports no name is treated as an Xbox controller, not a generic one.
         if (string.IsNullOrWhiteSpace(name))
         {
-            return InputDeviceType.XboxController;
+            return InputDeviceType.Xbox;
         }
 
         // Checks are ordered. A name matching several brands takes the first match, so PlayStation
@@ -71,21 +71,21 @@ public static class InputDeviceDetector
             || name.Contains("PlayStation", StringComparison.OrdinalIgnoreCase)
             || name.Contains("Sony", StringComparison.OrdinalIgnoreCase))
         {
-            return InputDeviceType.DualSenseOrDualShock;
+            return InputDeviceType.PlayStation;
         }
 
         if (name.Contains("Switch", StringComparison.OrdinalIgnoreCase)
             || name.Contains("Joy-Con", StringComparison.OrdinalIgnoreCase)
             || name.Contains("Nintendo", StringComparison.OrdinalIgnoreCase))
         {
-            return InputDeviceType.NintendoSwitchPro;
+            return InputDeviceType.NintendoSwitch;
         }
 
         if (name.Contains("Xbox", StringComparison.OrdinalIgnoreCase)
             || name.Contains("XInput", StringComparison.OrdinalIgnoreCase)
             || name.Contains("Microsoft", StringComparison.OrdinalIgnoreCase))
         {
-            return InputDeviceType.XboxController;
+            return InputDeviceType.Xbox;
         }
 
         // A named pad with no known brand term becomes generic.

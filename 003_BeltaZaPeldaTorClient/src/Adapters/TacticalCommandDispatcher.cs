@@ -29,13 +29,13 @@ public static class TacticalCommandDispatcher
             case TacticalInputAction.CloseModal:
                 modalCoordinator?.HandleEscapeKey(currentDevice);
                 break;
-            case TacticalInputAction.RoleSwapFlightMech:
+            case TacticalInputAction.ToggleFrameRole:
                 rigController?.HotSwapToggleFrameRole();
                 break;
-            case TacticalInputAction.GroundMechToggle:
+            case TacticalInputAction.ToggleGroundMode:
                 rigController?.TryToggleGroundMode();
                 break;
-            case TacticalInputAction.IronCitadelSiegeToggle:
+            case TacticalInputAction.ToggleSiegeMode:
                 rigController?.TryToggleGroundSiege();
                 break;
             case TacticalInputAction.ResetSandbox:
@@ -118,7 +118,7 @@ public static class TacticalCommandDispatcher
         OryxCradleFlightRigController? rigController,
         TacticalModalCoordinator? modalCoordinator,
         VirtualTouchFlightRigNode? touchRig = null,
-        InputDeviceType currentDevice = InputDeviceType.AndroidGestureMobile)
+        InputDeviceType currentDevice = InputDeviceType.MobileTouch)
     {
         if (touchState.TryGetRequestedAction(out TacticalInputAction tappedAction))
         {

@@ -41,7 +41,7 @@ public static class UniverseZoneInputNavigator
         OryxCradleFlightRigController? rigController,
         TacticalModalCoordinator? modalCoordinator,
         Action resetAction,
-        InputDeviceType device = InputDeviceType.PlayStation5DualSense)
+        InputDeviceType device = InputDeviceType.PlayStation)
     {
         ArgumentNullException.ThrowIfNull(resetAction);
 
@@ -71,6 +71,6 @@ public static class UniverseZoneInputNavigator
         OryxCradleFlightRigController? rigController,
         Action resetAction)
     {
-        HandleJoypad(button, rigController, (TacticalModalCoordinator?)null, resetAction, InputDeviceType.PlayStation5DualSense);
+        HandleJoypad(button, rigController, (TacticalModalCoordinator?)null, resetAction, InputDeviceType.PlayStation);
     }
 }

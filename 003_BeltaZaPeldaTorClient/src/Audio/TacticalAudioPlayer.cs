@@ -23,7 +23,7 @@ public partial class TacticalAudioPlayer : Node
     /// frame after entering LockShot.
     /// </summary>
     private float _lockBeepTimer = 0.0f;
-    private RadarLockState _currentLockState = RadarLockState.Search;
+    private RadarLockState _currentLockState = RadarLockState.Scanning;
 
     public override void _Ready()
     {
@@ -105,7 +105,7 @@ public partial class TacticalAudioPlayer : Node
         }
 
         _currentLockState = state;
-        if (state == RadarLockState.TargetLockedForMissile)
+        if (state == RadarLockState.Locked)
         {
             // The Playing check stops an already sounding solid tone from being cut off and
             // restarted.

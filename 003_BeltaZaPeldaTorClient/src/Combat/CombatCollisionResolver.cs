@@ -1,5 +1,4 @@
 using Godot;
-using BeltaZa.PeldaTor.Core.Traces;
 using BeltaZa.PeldaTor.Core.Combat;
 using BeltaZa.PeldaTor.Core.Guidance;
 using BeltaZa.PeldaTor.Client.Simulation;

@@ -64,10 +64,10 @@ public partial class MobPrototypePoolNode : Node3D
 
         for (var i = 0; i < countPerArchetype; i++)
         {
-            _swarmPool.Push(CreateInactiveInstance(MobArchetype.TargetDrone, EliteSpawnModifier.CreateStandard()));
-            _goldiePool.Push(CreateInactiveInstance(MobArchetype.TargetDrone, EliteSpawnModifier.CreateShinyGold()));
-            _turretPool.Push(CreateInactiveInstance(MobArchetype.StationaryTurret, EliteSpawnModifier.CreateStandard()));
-            _cruiserPool.Push(CreateInactiveInstance(MobArchetype.PirateCruiser, EliteSpawnModifier.CreateStandard()));
+            _swarmPool.Push(CreateInactiveInstance(MobArchetype.SwarmDrone, EliteSpawnModifier.CreateStandard()));
+            _goldiePool.Push(CreateInactiveInstance(MobArchetype.SwarmDrone, EliteSpawnModifier.CreateShinyGold()));
+            _turretPool.Push(CreateInactiveInstance(MobArchetype.GroundFlakTurret, EliteSpawnModifier.CreateStandard()));
+            _cruiserPool.Push(CreateInactiveInstance(MobArchetype.AirCruiserBoss, EliteSpawnModifier.CreateStandard()));
             _tankPool.Push(CreateInactiveInstance(MobArchetype.EliteReconTank, EliteSpawnModifier.CreateStandard()));
             _pilotPool.Push(CreateInactiveInstance(MobArchetype.CombatCapableBasicPilot, EliteSpawnModifier.CreateStandard()));
         }
@@ -79,7 +79,7 @@ public partial class MobPrototypePoolNode : Node3D
     /// Retrieves an inactive object from the pool (or creates one), re-initializes its state in-place,
     /// and tracks it in ActiveMobs.
     /// </summary>
-    public TargetDroneViewNode Acquire(uint entityId, Vector3 spawnPosition, MobArchetype archetype = MobArchetype.TargetDrone, EliteSpawnModifier? modifier = null, float orbitRadius = 60.0f, float orbitSpeed = 0.45f, FrameLoadout? customLoadout = null)
+    public TargetDroneViewNode Acquire(uint entityId, Vector3 spawnPosition, MobArchetype archetype = MobArchetype.SwarmDrone, EliteSpawnModifier? modifier = null, float orbitRadius = 60.0f, float orbitSpeed = 0.45f, FrameLoadout? customLoadout = null)
     {
         EnsureStagingContainer();
 
@@ -132,12 +132,12 @@ public partial class MobPrototypePoolNode : Node3D
 
     private Stack<TargetDroneViewNode> GetPoolStack(MobArchetype archetype, EliteModifierKind modifierKind)
     {
-        if (archetype == MobArchetype.PirateCruiser)
+        if (archetype == MobArchetype.AirCruiserBoss)
         {
             return _cruiserPool;
         }
 
-        if (archetype == MobArchetype.StationaryTurret)
+        if (archetype == MobArchetype.GroundFlakTurret)
         {
             return _turretPool;
         }

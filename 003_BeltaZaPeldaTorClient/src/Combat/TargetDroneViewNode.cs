@@ -1,7 +1,6 @@
 using Godot;
 using BeltaZa.Framework.Math;
 using BeltaZa.PeldaTor.Core.Combat;
-using BeltaZa.PeldaTor.Core.Entity;
 using BeltaZa.PeldaTor.Core.PvE;
 using BeltaZa.PeldaTor.Core.PvE.Loot;
 using BeltaZa.PeldaTor.Core.Radar;
@@ -31,7 +30,7 @@ public partial class TargetDroneViewNode : Node3D
     private float _respawnTimer;
 
     public uint EntityId { get; private set; }
-    public MobArchetype Archetype { get; private set; } = MobArchetype.Pirate;
+    public MobArchetype Archetype { get; private set; } = MobArchetype.SwarmDrone;
     public Vector3 HomePosition { get; private set; }
     public float OrbitRadius { get; private set; }
     public float OrbitSpeed { get; private set; }
@@ -44,7 +43,7 @@ public partial class TargetDroneViewNode : Node3D
     /// <summary>
     /// Behavior simulation state container.
     /// </summary>
-    public MobAiState AiState { get; private set; } = MobAiState.CreateDefault(MobAiBehaviorKind.OrbitDefense);
+    public MobAiState AiState { get; private set; } = MobAiState.CreateDefault(MobAiBehaviorKind.PatrolOrbit);
 
     /// <summary>
     /// Aggro table store mapping attackers to active threat values.
@@ -57,7 +56,7 @@ public partial class TargetDroneViewNode : Node3D
     /// <summary>
     /// Initializes the target drone with its baseline configurations.
     /// </summary>
-    public void Initialize(uint entityId, Vector3 homePos, MobArchetype archetype = MobArchetype.Pirate, EliteSpawnModifier? eliteModifier = null, float orbitRadius = 60f, float orbitSpeed = 0.45f)
+    public void Initialize(uint entityId, Vector3 homePos, MobArchetype archetype = MobArchetype.SwarmDrone, EliteSpawnModifier? eliteModifier = null, float orbitRadius = 60f, float orbitSpeed = 0.45f)
     {
         EntityId = entityId;
         Archetype = archetype;
@@ -71,7 +70,7 @@ public partial class TargetDroneViewNode : Node3D
         EliteSpawnModifier modifier = EliteModifier;
         Vitals = MobVitalsFactory.CreateVitals(archetype, ref modifier);
         Position = homePos;
-        AiState = MobAiState.CreateDefault(MobAiBehaviorKind.OrbitDefense);
+        AiState = MobAiState.CreateDefault(MobAiBehaviorKind.PatrolOrbit);
         ThreatTable.Clear();
         // Initialize resets the AI state and threat table, so calling it again restarts the drone
         // cleanly at homePos.
@@ -207,7 +206,7 @@ public partial class TargetDroneViewNode : Node3D
             fixedDeltaTimeSeconds);
 
         // 3. Apply movement and aim vector if aggressive/aiming
-        if (hasThreat && Archetype == MobArchetype.Pirate)
+        if (hasThreat && Archetype == MobArchetype.SwarmDrone)
         {
             // Only pirates with a live threat target fly the stepper's desired velocity. Every
             // other archetype, and a pirate with an empty threat table, takes the orbit branch
@@ -312,7 +311,7 @@ public partial class TargetDroneViewNode : Node3D
         Vitals = MobVitalsFactory.CreateVitals(Archetype, ref modifier);
         Visible = true;
         Position = HomePosition;
-        AiState = MobAiState.CreateDefault(MobAiBehaviorKind.OrbitDefense);
+        AiState = MobAiState.CreateDefault(MobAiBehaviorKind.PatrolOrbit);
         UpdateMaterials();
         UpdateCandidateSnapshot();
     }

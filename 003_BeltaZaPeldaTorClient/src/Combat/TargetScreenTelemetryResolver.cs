@@ -146,7 +146,7 @@ public static class TargetScreenTelemetryResolver
         // form.
         return drone.EliteModifier.Kind switch
         {
-            EliteModifierKind.Shiny => $"[SHINY] {drone.Archetype.ToString().ToUpperInvariant()} [LV.{drone.Level}]",
+            EliteModifierKind.ShinyGold => $"[SHINY] {drone.Archetype.ToString().ToUpperInvariant()} [LV.{drone.Level}]",
             EliteModifierKind.Void => $"[VOID] {drone.Archetype.ToString().ToUpperInvariant()} [LV.{drone.Level}]",
             _ => $"{drone.Archetype.ToString().ToUpperInvariant()} [LV.{drone.Level}]"
         };

@@ -79,8 +79,8 @@ public static class ConflictMapCanvasPainter
             // pressure.
             Color nodeColor = node.ControllingFaction switch
             {
-                Core.Zones.ZoneFaction.Directorate => CyanPrimaryColor,
-                Core.Zones.ZoneFaction.Syndicate => RedAlertColor,
+                Core.Zones.ZoneFaction.BeltaZaDirectorate => CyanPrimaryColor,
+                Core.Zones.ZoneFaction.SovereignSyndicate => RedAlertColor,
                 Core.Zones.ZoneFaction.Neutral => DntGreenColor,
                 _ => AmberAccentColor
             };

@@ -29,13 +29,13 @@ public static class InventoryCanvasPainter
     // Known mount slots
     public static readonly EquipmentSlotKind[] EquippedSlotKinds = new[]
     {
-        EquipmentSlotKind.Primary,
-        EquipmentSlotKind.Secondary,
-        EquipmentSlotKind.Engine,
-        EquipmentSlotKind.Armor,
-        EquipmentSlotKind.Radar,
-        EquipmentSlotKind.Computer,
-        EquipmentSlotKind.Accessory
+        EquipmentSlotKind.StandardPrimaryWeapon,
+        EquipmentSlotKind.AdvancedSecondaryWeapon,
+        EquipmentSlotKind.EngineThruster,
+        EquipmentSlotKind.ArmorPlating,
+        EquipmentSlotKind.RadarAvionics,
+        EquipmentSlotKind.CpuComputer,
+        EquipmentSlotKind.AccessoryCountermeasure
     };
 
     /// <summary>
@@ -143,10 +143,10 @@ public static class InventoryCanvasPainter
     /// </summary>
     public static Color GetRarityColor(ItemRarity rarity) => rarity switch
     {
-        ItemRarity.Common => new Color(0.8f, 0.85f, 0.9f, 1f),
-        ItemRarity.Uncommon => new Color(0.0f, 0.941f, 1.0f, 1.0f), // Cyan
+        ItemRarity.Standard => new Color(0.8f, 0.85f, 0.9f, 1f),
+        ItemRarity.Advanced => new Color(0.0f, 0.941f, 1.0f, 1.0f), // Cyan
         ItemRarity.Rare => new Color(0.2f, 0.5f, 1.0f, 1.0f),     // Blue
-        ItemRarity.Epic => new Color(1.0f, 0.6f, 0.1f, 1.0f),     // Orange
+        ItemRarity.Heroic => new Color(1.0f, 0.6f, 0.1f, 1.0f),     // Orange
         ItemRarity.Legendary => new Color(1.0f, 0.85f, 0.2f, 1.0f), // Gold
         _ => new Color(0.8f, 0.85f, 0.9f, 1f)
     };
@@ -156,13 +156,13 @@ public static class InventoryCanvasPainter
     /// </summary>
     public static string GetSlotShortLabel(EquipmentSlotKind slot) => slot switch
     {
-        EquipmentSlotKind.Primary => "1. PRIMARY WEAPON",
-        EquipmentSlotKind.Secondary => "2. SECONDARY WEAPON",
-        EquipmentSlotKind.Engine => "3. ENGINE THRUSTER",
-        EquipmentSlotKind.Armor => "4. ARMOR PLATING",
-        EquipmentSlotKind.Radar => "5. RADAR AVIONICS",
-        EquipmentSlotKind.Computer => "6. CPU COMPUTER",
-        EquipmentSlotKind.Accessory => "7. ACCESSORY",
+        EquipmentSlotKind.StandardPrimaryWeapon => "1. PRIMARY WEAPON",
+        EquipmentSlotKind.AdvancedSecondaryWeapon => "2. SECONDARY WEAPON",
+        EquipmentSlotKind.EngineThruster => "3. ENGINE THRUSTER",
+        EquipmentSlotKind.ArmorPlating => "4. ARMOR PLATING",
+        EquipmentSlotKind.RadarAvionics => "5. RADAR AVIONICS",
+        EquipmentSlotKind.CpuComputer => "6. CPU COMPUTER",
+        EquipmentSlotKind.AccessoryCountermeasure => "7. ACCESSORY",
         _ => "MOUNT"
     };
 }

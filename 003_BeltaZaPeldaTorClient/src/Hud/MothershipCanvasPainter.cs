@@ -40,7 +40,7 @@ public static class MothershipCanvasPainter
         float cardHeight = 62f;
         
         // Card position (slides down slightly if Point Sector bar is displayed simultaneously)
-        float yOffset = telemetry.StrategicPoint.IsActive || telemetry.StrategicPoint.State != StrategicPointStateKind.NeutralUncaptured ? 74f : 24f;
+        float yOffset = telemetry.StrategicPoint.IsActive || telemetry.StrategicPoint.State != StrategicPointStateKind.Dormant ? 74f : 24f;
         // The card stays centred horizontally: for an 1920 px viewport it starts at x = 730.
         var cardRect = new Rect2(new Vector2((viewportSize.X - cardWidth) * 0.5f, yOffset), new Vector2(cardWidth, cardHeight));
 
@@ -67,7 +67,7 @@ public static class MothershipCanvasPainter
     {
         // ClassName is known to be non-empty here because the caller returns early when it is
         // empty.
-        var title = (ms.Faction == ZoneFaction.Directorate ? "[DIR]" : "[SYN]") + " " + ms.ClassName;
+        var title = (ms.Faction == ZoneFaction.BeltaZaDirectorate ? "[DIR]" : "[SYN]") + " " + ms.ClassName;
         canvas.DrawString(font, cardRect.Position + new Vector2(10, 16), title, HorizontalAlignment.Left, -1, 11, CyanPrimaryColor);
 
         var subsysLabel = $"SUBSYSTEMS: {ms.ActiveSubsystemsCount}/{ms.TotalSubsystemsCount}";

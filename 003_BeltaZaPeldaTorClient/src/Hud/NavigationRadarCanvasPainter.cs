@@ -1,6 +1,4 @@
 using Godot;
-using BeltaZa.PeldaTor.Core.Geometry;
-using BeltaZa.PeldaTor.Core.Mission;
 using BeltaZa.PeldaTor.Core.Zones;
 
 namespace BeltaZa.PeldaTor.Client.Hud;

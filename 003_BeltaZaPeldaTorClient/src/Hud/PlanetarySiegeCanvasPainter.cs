@@ -24,7 +24,7 @@ public static class PlanetarySiegeCanvasPainter
 
         // The banner is hidden only when an ongoing siege has no projectiles. Any other outcome
         // always shows it, even with zero impacts.
-        if (siege.Outcome == PlanetaryWarOutcome.OngoingSiege && siege.ActiveSiegeProjectilesCount == 0)
+        if (siege.Outcome == PlanetaryWarOutcome.ContestedSiege && siege.ActiveSiegeProjectilesCount == 0)
         {
             return; // Nothing to show while no siege activity is going on
         }
@@ -43,8 +43,8 @@ public static class PlanetarySiegeCanvasPainter
         // Every outcome other than the two victories falls through to red and the strike text.
         Color borderCol = siege.Outcome switch
         {
-            PlanetaryWarOutcome.VictoryBeltaza => CyanPrimaryColor,
-            PlanetaryWarOutcome.VictoryFrontier => AmberAccentColor,
+            PlanetaryWarOutcome.DirectorateVictory => CyanPrimaryColor,
+            PlanetaryWarOutcome.SyndicateVictory => AmberAccentColor,
             _ => RedAlertColor
         };
 
@@ -55,8 +55,8 @@ public static class PlanetarySiegeCanvasPainter
         // different states.
         string headerText = siege.Outcome switch
         {
-            PlanetaryWarOutcome.VictoryBeltaza => "★ PLANETARY VICTORY: BELTAZA DIRECTORATE ★",
-            PlanetaryWarOutcome.VictoryFrontier => "★ PLANETARY VICTORY: FRONTIER SYNDICATE ★",
+            PlanetaryWarOutcome.DirectorateVictory => "★ PLANETARY VICTORY: BELTAZA DIRECTORATE ★",
+            PlanetaryWarOutcome.SyndicateVictory => "★ PLANETARY VICTORY: FRONTIER SYNDICATE ★",
             _ => "ORBITAL STRIKE IN PROGRESS // INCOMING SIEGE ORDNANCE"
         };
 

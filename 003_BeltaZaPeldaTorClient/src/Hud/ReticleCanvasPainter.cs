@@ -186,7 +186,7 @@ public static class ReticleCanvasPainter
                 11,
                 AfterburnerAmberColor);
         }
-        else if (telemetry.RadarLockState == Core.Radar.RadarLockState.Tracking)
+        else if (telemetry.RadarLockState == Core.Radar.RadarLockState.Locking)
         {
             // Draw progress indicator ring
             canvas.DrawArc(

@@ -183,7 +183,7 @@ public static class SquadronTrayCanvasPainter
         {
             FormationKind.Echelon => "+15% SPD -20% BST",
             FormationKind.LineAbreast => "+25% RDR +10% LCK",
-            FormationKind.TightWedge => "+15% DMG SLIPSTREAM",
+            FormationKind.VicWedge => "+15% DMG SLIPSTREAM",
             FormationKind.DefensiveCircle => "+15% DEF SHIELD",
             _ => string.Empty,
         };

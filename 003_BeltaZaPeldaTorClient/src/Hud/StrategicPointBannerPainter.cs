@@ -65,8 +65,8 @@ public static class StrategicPointBannerPainter
         // Any faction other than the two named ones, including none, is shown as contested.
         string ownerTag = sp.ControllingFaction switch
         {
-            Core.Zones.ZoneFaction.Directorate => "[DIR]",
-            Core.Zones.ZoneFaction.Syndicate => "[SYN]",
+            Core.Zones.ZoneFaction.BeltaZaDirectorate => "[DIR]",
+            Core.Zones.ZoneFaction.SovereignSyndicate => "[SYN]",
             _ => "[CONTESTED]"
         };
 

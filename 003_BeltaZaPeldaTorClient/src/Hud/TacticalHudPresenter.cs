@@ -52,7 +52,7 @@ public static class TacticalHudPresenter
         InputDeviceType activeDevice = InputDeviceType.KeyboardMouse,
         float weaponHeatRatio = 0.0f,
         bool isWeaponOverheated = false,
-        RadarLockState radarLockState = RadarLockState.NoLock,
+        RadarLockState radarLockState = RadarLockState.Idle,
         float radarLockProgress = 0.0f,
         Vector2 lockedTargetScreenPixels = default,
         bool hasLockedTargetOnScreen = false,

@@ -34,11 +34,11 @@ public static class TacticalNameplateStyle
     {
         return device switch
         {
-            InputDeviceType.PcKeyboardMouse => PcLineHeight,
-            InputDeviceType.XboxController => ConsoleLineHeight,
-            InputDeviceType.GenericController => ConsoleLineHeight,
-            InputDeviceType.PlayStationDualSense => ConsoleLineHeight,
-            InputDeviceType.NintendoSwitchJoyCons => ConsoleLineHeight,
+            InputDeviceType.KeyboardMouse => PcLineHeight,
+            InputDeviceType.Xbox => ConsoleLineHeight,
+            InputDeviceType.GenericGamepad => ConsoleLineHeight,
+            InputDeviceType.PlayStation => ConsoleLineHeight,
+            InputDeviceType.NintendoSwitch => ConsoleLineHeight,
             InputDeviceType.MobileTouch => MobileLineHeight,
             _ => PcLineHeight
         };
@@ -51,11 +51,11 @@ public static class TacticalNameplateStyle
     {
         return device switch
         {
-            InputDeviceType.PcKeyboardMouse => PcGateLineHeight,
-            InputDeviceType.XboxController => ConsoleGateLineHeight,
-            InputDeviceType.GenericController => ConsoleGateLineHeight,
-            InputDeviceType.PlayStationDualSense => ConsoleGateLineHeight,
-            InputDeviceType.NintendoSwitchJoyCons => ConsoleGateLineHeight,
+            InputDeviceType.KeyboardMouse => PcGateLineHeight,
+            InputDeviceType.Xbox => ConsoleGateLineHeight,
+            InputDeviceType.GenericGamepad => ConsoleGateLineHeight,
+            InputDeviceType.PlayStation => ConsoleGateLineHeight,
+            InputDeviceType.NintendoSwitch => ConsoleGateLineHeight,
             InputDeviceType.MobileTouch => MobileGateLineHeight,
             _ => PcGateLineHeight
         };

@@ -1,7 +1,6 @@
 using Godot;
 using System;
 using BeltaZa.PeldaTor.Core.Quests;
-using BeltaZa.PeldaTor.Core.Quests.Persistence;
 
 #nullable enable
 

@@ -26,7 +26,7 @@ namespace BeltaZa.PeldaTor.Client.Hud
             CraftPosition: System.Numerics.Vector3.Zero,
             RadarRangeMeters: 5000.0f,
             ActiveBounds: default,
-            BoundaryState: AirspaceBoundaryState.InsideSafe,
+            BoundaryState: AirspaceBoundaryState.Safe,
             DistanceToBoundaryMeters: 9999.0f,
             NavPoints: ReadOnlyMemory<TacticalRadarNavPoint>.Empty
         );

@@ -33,7 +33,7 @@ public static class TelemetryPanelCanvasPainter
         DrawCombatIntensityDebugBadge(canvas, panelBackdrop.Position, in telemetry, font);
 
         // Row 1: Frame designation + free-look status
-        string frameDesignation = telemetry.ActiveFrameRole == FrameRole.OffensiveDpsAssault
+        string frameDesignation = telemetry.ActiveFrameRole == FrameRole.AssaultHybrid
             ? "A-FRAME [VX-04 BASTION]"
             : "I-FRAME [VX-01 TALON]";
         string freeLookTag = telemetry.IsFreeLookActive ? " // FREE-LOOK [PASSIVE]" : string.Empty;
@@ -103,8 +103,8 @@ public static class TelemetryPanelCanvasPainter
             HorizontalAlignment.Left, -1, 12, Colors.White);
 
         // Row 9: Unified device-aware glyph prompts
-        string afterburnerPrompt = InputGlyphCatalog.GetGlyphLabel(TacticalInputAction.Boost, telemetry.ActiveDevice);
-        string switchPrompt = InputGlyphCatalog.GetGlyphLabel(TacticalInputAction.SwitchFrame, telemetry.ActiveDevice);
+        string afterburnerPrompt = InputGlyphCatalog.GetGlyphLabel(TacticalInputAction.ThrottleBoost, telemetry.ActiveDevice);
+        string switchPrompt = InputGlyphCatalog.GetGlyphLabel(TacticalInputAction.ToggleFrameRole, telemetry.ActiveDevice);
         // The fire binding is fixed text; only boost and frame swap follow the active device.
         string footer = $"FIRE: [LMB/RMB] | BOOST [{afterburnerPrompt}] | SWAP [{switchPrompt}]";
 

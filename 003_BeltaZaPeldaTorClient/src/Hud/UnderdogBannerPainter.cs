@@ -20,7 +20,7 @@ public static class UnderdogBannerPainter
 
         UnderdogHudTelemetry underdog = telemetry.Underdog;
         // Drawn only when the bonus is active and the tier is above stable.
-        if (!underdog.IsActive || underdog.Tier == UnderdogTensionTier.Stable)
+        if (!underdog.IsActive || underdog.Tier == UnderdogTensionTier.Parity)
         {
             return;
         }
@@ -42,15 +42,15 @@ public static class UnderdogBannerPainter
         // Tiers other than the two margin tiers fall back to green.
         Color borderColor = underdog.Tier switch
         {
-            UnderdogTensionTier.SlightMargin => AmberAccentColor,
-            UnderdogTensionTier.CriticalMargin => RedAlertColor,
+            UnderdogTensionTier.MinorDeficit => AmberAccentColor,
+            UnderdogTensionTier.CriticalCollapse => RedAlertColor,
             _ => GreenVictoryColor
         };
         canvas.DrawRect(bannerRect, borderColor, false, width: 1.2f);
 
         // Any beneficiary other than the Directorate, including none, is labelled as the
         // Syndicate.
-        string ownerLabel = underdog.BeneficiaryFaction == Core.Zones.ZoneFaction.Directorate
+        string ownerLabel = underdog.BeneficiaryFaction == Core.Zones.ZoneFaction.BeltaZaDirectorate
             ? "[DIR DEFENSE OVERCLOCK]"
             : "[SYN DEFENSE OVERCLOCK]";
         

@@ -298,9 +298,9 @@ public partial class VirtualTouchFlightRigNode : Control
 
     public void UpdateVisibility(InputDeviceType activeDevice, bool isUiOpen = false)
     {
-        bool shouldBeVisible = IsMobilePlatform() || activeDevice == InputDeviceType.VirtualTouch;
+        bool shouldBeVisible = IsMobilePlatform() || activeDevice == InputDeviceType.MobileTouch;
         // Menus and non-touch devices hide the rig even on mobile platforms.
-        if (isUiOpen || activeDevice is InputDeviceType.KeyboardMouse or InputDeviceType.GamepadXbox or InputDeviceType.GamepadPlaystation or InputDeviceType.GamepadSwitch)
+        if (isUiOpen || activeDevice is InputDeviceType.KeyboardMouse or InputDeviceType.Xbox or InputDeviceType.PlayStation or InputDeviceType.NintendoSwitch)
         {
             Visible = false;
             return;

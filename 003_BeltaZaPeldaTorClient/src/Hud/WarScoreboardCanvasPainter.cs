@@ -1,5 +1,4 @@
 using BeltaZa.PeldaTor.Core.Combat;
-using BeltaZa.PeldaTor.Core.Navigation;
 using Godot;
 
 namespace BeltaZa.PeldaTor.Client.Hud;

@@ -28,7 +28,7 @@ public sealed class DockingModeCoordinator : IDisposable
     public bool StepFlightDockingTick(float delta, in FlightKinematics currentKinematics, out FlightKinematics updatedKinematics, out uint targetHubZoneId, out bool transitToHubRequested)
     {
         // 1. Discover active gravity wells
-        if (_activeGate is not null && _coreCoordinator.CurrentPhase == DockingPhase.None)
+        if (_activeGate is not null && _coreCoordinator.CurrentPhase == DockingPhase.Undocked)
         {
             // Capture is attempted only when no phase is running, so a sequence already under way
             // is never restarted by a later tick.
@@ -39,7 +39,7 @@ public sealed class DockingModeCoordinator : IDisposable
         }
 
         // 2. Step loop kinematics
-        if (_coreCoordinator.CurrentPhase != DockingPhase.None)
+        if (_coreCoordinator.CurrentPhase != DockingPhase.Undocked)
         {
             _coreCoordinator.StepFixedTick(delta, currentKinematics, out updatedKinematics);
 

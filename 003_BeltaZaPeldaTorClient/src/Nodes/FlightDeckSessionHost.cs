@@ -7,6 +7,7 @@ using BeltaZa.PeldaTor.Client.Hud;
 using BeltaZa.PeldaTor.Client.Simulation;
 using BeltaZa.PeldaTor.Core.Control;
 using Godot;
+using Vector2 = System.Numerics.Vector2;
 
 namespace BeltaZa.PeldaTor.Client.Nodes;
 

@@ -1,6 +1,7 @@
 using System;
 using System.Numerics;
 using Godot;
+using Vector3 = System.Numerics.Vector3;
 
 namespace BeltaZa.PeldaTor.Client.Nodes;
 

@@ -171,7 +171,7 @@ public partial class ModernInventoryGridNode : Control
 
         var equipment = hoveredSlot.Item.EquipmentData;
         // Items without equipment data are treated as Common, both here and for their slot border.
-        ItemRarity rarity = equipment?.Rarity ?? ItemRarity.Common;
+        ItemRarity rarity = equipment?.Rarity ?? ItemRarity.Standard;
         Color rarityColor = ResolveRarityColor(rarity);
 
         HudReadabilityRenderer.DrawHighContrastText(this,
@@ -210,7 +210,7 @@ public partial class ModernInventoryGridNode : Control
             var slot = _inventory.GetSlot(index);
             if (!slot.IsEmpty)
             {
-                var rarity = slot.Item.EquipmentData?.Rarity ?? ItemRarity.Common;
+                var rarity = slot.Item.EquipmentData?.Rarity ?? ItemRarity.Standard;
                 return ResolveRarityColor(rarity);
             }
         }
@@ -222,10 +222,10 @@ public partial class ModernInventoryGridNode : Control
 
     private static Color ResolveRarityColor(ItemRarity rarity) => rarity switch
     {
-        ItemRarity.Common => new Color(0.56f, 0.64f, 0.68f, 1f),
-        ItemRarity.Uncommon => new Color(0.0f, 0.9f, 0.46f, 1f),
+        ItemRarity.Standard => new Color(0.56f, 0.64f, 0.68f, 1f),
+        ItemRarity.Advanced => new Color(0.0f, 0.9f, 0.46f, 1f),
         ItemRarity.Rare => new Color(0.0f, 0.69f, 1.0f, 1f),
-        ItemRarity.Epic => new Color(0.83f, 0.0f, 0.97f, 1f),
+        ItemRarity.Heroic => new Color(0.83f, 0.0f, 0.97f, 1f),
         ItemRarity.Legendary => new Color(1.0f, 0.84f, 0.0f, 1f),
         ItemRarity.Unique => new Color(1.0f, 0.09f, 0.27f, 1f),
         _ => new Color(0.56f, 0.64f, 0.68f, 1f)

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Immutable;
 using BeltaZa.PeldaTor.Client.Hud;
-using BeltaZa.PeldaTor.Core.Hud;
 using BeltaZa.PeldaTor.Core.Npc.Dialogue;
 using BeltaZa.PeldaTor.Core.Progression;
 using BeltaZa.PeldaTor.Core.Zones;

@@ -97,7 +97,7 @@ public partial class OryxCradleSceneNode : Node3D
 			Name = "SeasonalThemeDecorator"
 		};
 		AddChild(_seasonalDecorator);
-		_seasonalDecorator.SetTheme(BeltaZa.PeldaTor.Core.LiveOps.SeasonalEventKind.SummerCruiseEvent);
+		_seasonalDecorator.SetTheme(BeltaZa.PeldaTor.Core.LiveOps.SeasonalEventKind.SummerSolstice);
 
 		// Runs last because it needs the rig controller's input adapter to seed the menu settings.
 		SetupPauseMenu();
@@ -193,7 +193,7 @@ public override void _PhysicsProcess(double delta)
 			viewportSize,
 			mousePosInWindow,
 			_accumulatedMouseDelta,
-			InputDeviceType.Desktop,
+			InputDeviceType.KeyboardMouse,
 			isMenuOpen: isMenuOpen);
 
 		// Cleared right after sampling so each delta counts toward exactly one tick.
@@ -303,7 +303,7 @@ public override void _PhysicsProcess(double delta)
 			_rigController.Chassis.TacticalContext.ActiveStateKind,
 			_rigController.Chassis.LastGroundContact.IsGrounded,
 			_rigController.IsGroundModeActive,
-			InputDeviceType.Desktop);
+			InputDeviceType.KeyboardMouse);
 	}
 
 	private void ApplyKinematicsToNodes(in FlightKinematics state, Quaternion cameraWorldOrientation)

@@ -41,14 +41,14 @@ public static class PilotAnimationCatalog
     {
         return state.State switch
         {
-            OnFootMotionState.Walking => new PilotAnimationCue(Walk, Scale(in state, config.WalkSpeedMps)),
-            OnFootMotionState.Jogging => new PilotAnimationCue(Jog, Scale(in state, config.JogSpeedMps)),
-            OnFootMotionState.Sprinting => new PilotAnimationCue(Sprint, Scale(in state, config.SprintSpeedMps)),
-            OnFootMotionState.Crouching => new PilotAnimationCue(CrouchIdle, 1f),
-            OnFootMotionState.CrouchWalking => new PilotAnimationCue(CrouchWalk, Scale(in state, config.CrouchSpeedMps)),
-            OnFootMotionState.JumpTakeOff => new PilotAnimationCue(
+            OnFootMotionState.Walk => new PilotAnimationCue(Walk, Scale(in state, config.WalkSpeedMps)),
+            OnFootMotionState.Jog => new PilotAnimationCue(Jog, Scale(in state, config.JogSpeedMps)),
+            OnFootMotionState.Sprint => new PilotAnimationCue(Sprint, Scale(in state, config.SprintSpeedMps)),
+            OnFootMotionState.CrouchIdle => new PilotAnimationCue(CrouchIdle, 1f),
+            OnFootMotionState.CrouchWalk => new PilotAnimationCue(CrouchWalk, Scale(in state, config.CrouchSpeedMps)),
+            OnFootMotionState.Jumping => new PilotAnimationCue(
                 state.StateTicks < JumpStartTicks ? JumpStart : JumpLoop, 1f),
-            OnFootMotionState.InAir => new PilotAnimationCue(JumpLoop, 1f),
+            OnFootMotionState.Falling => new PilotAnimationCue(JumpLoop, 1f),
             OnFootMotionState.Landing => new PilotAnimationCue(JumpLand, 1f),
             _ => new PilotAnimationCue(Idle, 1f),
         };

@@ -65,7 +65,7 @@ public partial class TacticalBuffTrayNode : Control
 
             var cardRect = new Rect2(pos, new Vector2(82f, 36f));
             // Overheat and EmpBlind get the amber border to mark them as debuffs.
-            var borderColor = (buff.EffectKind == BuffEffectKind.Overheat || buff.EffectKind == BuffEffectKind.EmpBlind)
+            var borderColor = (buff.EffectKind == BuffEffectKind.OverheatDot || buff.EffectKind == BuffEffectKind.EmpRadarBlind)
                 ? AmberWarningColor
                 : CyanBorderColor;
 
@@ -94,17 +94,17 @@ public partial class TacticalBuffTrayNode : Control
         return kind switch
         {
             BuffEffectKind.Frenzy => "FRENZY",
-            BuffEffectKind.Pierce => "PIERCE",
+            BuffEffectKind.PierceFlat => "PIERCE",
             BuffEffectKind.DefDome => "DEF DOME",
-            BuffEffectKind.Evasion => "EVASION",
+            BuffEffectKind.EvasionMultiplier => "EVASION",
             BuffEffectKind.Caterpillar => "CATERPILLAR",
             BuffEffectKind.Overdrive => "OVERDRIVE",
             BuffEffectKind.Tether => "TETHER",
-            BuffEffectKind.Immunity => "IMMUNITY",
-            BuffEffectKind.Overheat => "OVERHEAT",
-            BuffEffectKind.EmpBlind => "EMP BLIND",
-            BuffEffectKind.Chaff => "CHAFF",
-            BuffEffectKind.EnergyRecovery => "ENERGY",
+            BuffEffectKind.ShieldImmunity => "IMMUNITY",
+            BuffEffectKind.OverheatDot => "OVERHEAT",
+            BuffEffectKind.EmpRadarBlind => "EMP BLIND",
+            BuffEffectKind.ChaffMissileDeflection => "CHAFF",
+            BuffEffectKind.EnergyRegenMultiplier => "ENERGY",
             _ => "BUFF"
         };
     }

@@ -264,7 +264,7 @@ public partial class TacticalChatPanelNode : Control
             ChatChannelKind.Squadron => "[color=#4AF626][Squadron][/color]",
             ChatChannelKind.Trade => "[color=#FFA500][Trade][/color]",
             ChatChannelKind.Whisper => "[color=#D048FF][Whisper][/color]",
-            ChatChannelKind.Broadcast => "[color=#FF4444][BROADCAST][/color]",
+            ChatChannelKind.SystemBroadcast => "[color=#FF4444][BROADCAST][/color]",
             _ => "[Comms]"
         };
 

@@ -175,15 +175,15 @@ public sealed partial class TacticalConflictMapModalNode : Control
             string outpostLabel = isContested ? "CONTESTED [ALERT]" : "SECURE";
             string factionLabel = outpost.ControllingFaction switch
             {
-                ZoneFaction.Directorate => "DIRECTORATE",
-                ZoneFaction.Syndicate => "SYNDICATE",
+                ZoneFaction.BeltaZaDirectorate => "DIRECTORATE",
+                ZoneFaction.SovereignSyndicate => "SYNDICATE",
                 _ => "NEUTRAL",
             };
 
             Color textColor = outpost.ControllingFaction switch
             {
-                ZoneFaction.Directorate => DntGreenColor,
-                ZoneFaction.Syndicate => RedAlertColor,
+                ZoneFaction.BeltaZaDirectorate => DntGreenColor,
+                ZoneFaction.SovereignSyndicate => RedAlertColor,
                 _ => AmberAccentColor,
             };
 

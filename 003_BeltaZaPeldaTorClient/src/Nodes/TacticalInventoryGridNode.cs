@@ -94,13 +94,13 @@ public partial class TacticalInventoryGridNode : Control
         // Hardware Slot Rows (Click to Unequip)
         var equipSlots = new EquipmentSlotKind[]
         {
-            EquipmentSlotKind.PrimaryWeapon,
-            EquipmentSlotKind.SecondaryWeapon,
-            EquipmentSlotKind.Engine,
-            EquipmentSlotKind.Armor,
-            EquipmentSlotKind.Radar,
-            EquipmentSlotKind.Computer,
-            EquipmentSlotKind.Accessory
+            EquipmentSlotKind.StandardPrimaryWeapon,
+            EquipmentSlotKind.AdvancedSecondaryWeapon,
+            EquipmentSlotKind.EngineThruster,
+            EquipmentSlotKind.ArmorPlating,
+            EquipmentSlotKind.RadarAvionics,
+            EquipmentSlotKind.CpuComputer,
+            EquipmentSlotKind.AccessoryCountermeasure
         };
 
         // Row geometry and slot order must stay in step with DrawEquippedSlots; for example, i = 2
@@ -177,13 +177,13 @@ public partial class TacticalInventoryGridNode : Control
     {
         var slotDefs = new EquipmentSlotKind[]
         {
-            EquipmentSlotKind.PrimaryWeapon,
-            EquipmentSlotKind.SecondaryWeapon,
-            EquipmentSlotKind.Engine,
-            EquipmentSlotKind.Armor,
-            EquipmentSlotKind.Radar,
-            EquipmentSlotKind.Computer,
-            EquipmentSlotKind.Accessory
+            EquipmentSlotKind.StandardPrimaryWeapon,
+            EquipmentSlotKind.AdvancedSecondaryWeapon,
+            EquipmentSlotKind.EngineThruster,
+            EquipmentSlotKind.ArmorPlating,
+            EquipmentSlotKind.RadarAvionics,
+            EquipmentSlotKind.CpuComputer,
+            EquipmentSlotKind.AccessoryCountermeasure
         };
 
         for (var i = 0; i < slotDefs.Length; i++)
@@ -299,13 +299,13 @@ public partial class TacticalInventoryGridNode : Control
         // The numbers match the order the mounts are drawn and hit-tested in.
         return slot switch
         {
-            EquipmentSlotKind.PrimaryWeapon => "1. PRIMARY WEAPON",
-            EquipmentSlotKind.SecondaryWeapon => "2. SECONDARY WEAPON",
-            EquipmentSlotKind.Engine => "3. ENGINE THRUSTER",
-            EquipmentSlotKind.Armor => "4. ARMOR PLATING",
-            EquipmentSlotKind.Radar => "5. RADAR AVIONICS",
-            EquipmentSlotKind.Computer => "6. CPU COMPUTER",
-            EquipmentSlotKind.Accessory => "7. ACCESSORY",
+            EquipmentSlotKind.StandardPrimaryWeapon => "1. PRIMARY WEAPON",
+            EquipmentSlotKind.AdvancedSecondaryWeapon => "2. SECONDARY WEAPON",
+            EquipmentSlotKind.EngineThruster => "3. ENGINE THRUSTER",
+            EquipmentSlotKind.ArmorPlating => "4. ARMOR PLATING",
+            EquipmentSlotKind.RadarAvionics => "5. RADAR AVIONICS",
+            EquipmentSlotKind.CpuComputer => "6. CPU COMPUTER",
+            EquipmentSlotKind.AccessoryCountermeasure => "7. ACCESSORY",
             _ => "MOUNT"
         };
     }

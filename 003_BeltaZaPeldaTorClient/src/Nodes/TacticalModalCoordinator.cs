@@ -42,14 +42,14 @@ public sealed class TacticalModalCoordinator
         if (QuestJournal != null) {
             // When the journal closes itself, it reports no input device, so mouse and keyboard
             // are assumed for the touch rig.
-            QuestJournal.JournalClosed += () => UpdateTouchRigVisibility(InputDeviceType.MouseKeyboard);
+            QuestJournal.JournalClosed += () => UpdateTouchRigVisibility(InputDeviceType.KeyboardMouse);
         }
         if (ConflictMap != null) {
             // The map asks to close, and the coordinator hides it here, so the touch rig update
             // sees the map as closed.
             ConflictMap.CloseRequested += () => {
                 ConflictMap.Visible = false;
-                UpdateTouchRigVisibility(InputDeviceType.MouseKeyboard);
+                UpdateTouchRigVisibility(InputDeviceType.KeyboardMouse);
             };
         }
     }
@@ -58,7 +58,7 @@ public sealed class TacticalModalCoordinator
     /// Hierarchical Escape handler: closes modals from most specific to least,
     /// otherwise toggles the pause menu. Escape is always consumed.
     /// </summary>
-    public bool HandleEscapeKey(InputDeviceType activeDevice = InputDeviceType.MouseKeyboard)
+    public bool HandleEscapeKey(InputDeviceType activeDevice = InputDeviceType.KeyboardMouse)
     {
         // 1. Conflict map, then quest journal (nested modals first)
         if (IsConflictMapOpen && ConflictMap is not null) {
@@ -95,7 +95,7 @@ public sealed class TacticalModalCoordinator
         return true;
     }
 
-    public void TogglePauseMenu(InputDeviceType activeDevice = InputDeviceType.MouseKeyboard)
+    public void TogglePauseMenu(InputDeviceType activeDevice = InputDeviceType.KeyboardMouse)
     {
         // Without a pause menu there is no toggle, no touch rig update and no PauseMenuToggled
         // event.
@@ -113,31 +113,31 @@ public sealed class TacticalModalCoordinator
         PauseMenuToggled?.Invoke(newVisible, activeDevice);
     }
 
-    public void ToggleWorkbench(InputDeviceType activeDevice = InputDeviceType.MouseKeyboard)
+    public void ToggleWorkbench(InputDeviceType activeDevice = InputDeviceType.KeyboardMouse)
     {
         RpgUi?.ToggleWorkbench();
         UpdateTouchRigVisibility(activeDevice);
     }
 
-    public void ToggleCharacterSheet(InputDeviceType activeDevice = InputDeviceType.MouseKeyboard)
+    public void ToggleCharacterSheet(InputDeviceType activeDevice = InputDeviceType.KeyboardMouse)
     {
         RpgUi?.ToggleCharacterSheet();
         UpdateTouchRigVisibility(activeDevice);
     }
 
-    public void ToggleInventoryGrid(InputDeviceType activeDevice = InputDeviceType.MouseKeyboard)
+    public void ToggleInventoryGrid(InputDeviceType activeDevice = InputDeviceType.KeyboardMouse)
     {
         RpgUi?.ToggleInventoryGrid();
         UpdateTouchRigVisibility(activeDevice);
     }
 
-    public void ToggleEventHub(InputDeviceType activeDevice = InputDeviceType.MouseKeyboard)
+    public void ToggleEventHub(InputDeviceType activeDevice = InputDeviceType.KeyboardMouse)
     {
         EventHub?.ToggleVisibility();
         UpdateTouchRigVisibility(activeDevice);
     }
 
-    public void ToggleQuestJournal(InputDeviceType activeDevice = InputDeviceType.MouseKeyboard)
+    public void ToggleQuestJournal(InputDeviceType activeDevice = InputDeviceType.KeyboardMouse)
     {
         if (QuestJournal is not null)
         {
@@ -152,7 +152,7 @@ public sealed class TacticalModalCoordinator
         UpdateTouchRigVisibility(activeDevice);
     }
 
-    public void ToggleConflictMap(InputDeviceType activeDevice = InputDeviceType.MouseKeyboard)
+    public void ToggleConflictMap(InputDeviceType activeDevice = InputDeviceType.KeyboardMouse)
     {
         if (ConflictMap is not null) {
             ConflictMap.Visible = !ConflictMap.Visible;
@@ -161,7 +161,7 @@ public sealed class TacticalModalCoordinator
         UpdateTouchRigVisibility(activeDevice);
     }
 
-    public void CloseAllModals(InputDeviceType activeDevice = InputDeviceType.MouseKeyboard)
+    public void CloseAllModals(InputDeviceType activeDevice = InputDeviceType.KeyboardMouse)
     {
         // The touch rig is updated once, after every window is hidden, so IsAnyModalOpen reads
         // false.

@@ -136,7 +136,7 @@ public partial class TacticalOsHudNode : Godot.Control
             var lockLabel = $"LOCK // {_telemetry.LockedTargetRangeMeters:F0}M";
             DrawString(font, lockCenter + new Vector2(-24f, 38f), lockLabel, HorizontalAlignment.Left, -1, 11, AfterburnerAmberColor);
         }
-        else if (_telemetry.RadarLockState == BeltaZa.PeldaTor.Core.Radar.RadarLockState.Tracking)
+        else if (_telemetry.RadarLockState == BeltaZa.PeldaTor.Core.Radar.RadarLockState.Locking)
         {
             // The progress arc starts at the top, because -π/2 points up in Godot's y-down screen
             // space. It sweeps progress × 2π, so a progress of 0.25 draws a quarter circle.
@@ -245,8 +245,8 @@ public partial class TacticalOsHudNode : Godot.Control
         DrawString(font, panelRect.Position + new Vector2(14f, 148f), statsLine, HorizontalAlignment.Left, -1, 12, Colors.White);
 
         // Glyphs follow the active input device, while the FIRE binding text is fixed.
-        var boostGlyph = InputGlyphCatalog.GetGlyphLabel(TacticalInputAction.Boost, _telemetry.ActiveDevice);
-        var hotSwapGlyph = InputGlyphCatalog.GetGlyphLabel(TacticalInputAction.HotSwapFrame, _telemetry.ActiveDevice);
+        var boostGlyph = InputGlyphCatalog.GetGlyphLabel(TacticalInputAction.ThrottleBoost, _telemetry.ActiveDevice);
+        var hotSwapGlyph = InputGlyphCatalog.GetGlyphLabel(TacticalInputAction.ToggleFrameRole, _telemetry.ActiveDevice);
         var controlsLine = $"FIRE: [LMB/RMB] | BOOST [{boostGlyph}] | SWAP [{hotSwapGlyph}]";
 
         DrawString(font, panelRect.Position + new Vector2(14f, 168f), controlsLine, HorizontalAlignment.Left, -1, 11, CyanMutedColor);

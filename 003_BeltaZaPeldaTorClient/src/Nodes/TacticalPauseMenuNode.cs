@@ -124,16 +124,16 @@ public partial class TacticalPauseMenuNode : Control
     /// Must be called after _Ready. It rewrites the action button texts with glyphs for the given
     /// device, replacing the placeholder key hints set during construction.
     /// </summary>
-    public void RefreshTacticalStatus(FrameRole currentRole, LocomotionDomain domain, TacticalStateKind stateKind, bool isGrounded, bool isGroundModeActive, InputDeviceType device = InputDeviceType.Keyboard)
+    public void RefreshTacticalStatus(FrameRole currentRole, LocomotionDomain domain, TacticalStateKind stateKind, bool isGrounded, bool isGroundModeActive, InputDeviceType device = InputDeviceType.KeyboardMouse)
     {
         string roleName = currentRole == FrameRole.A_Frame ? "A-FRAME [VX-04 BASTION]" : "I-FRAME [VX-01 TALON]";
         // Siege reads ENGAGED whenever the state is Siege, regardless of grounding. Otherwise it
         // is READY only when grounded and in ground mode, and LOCKED in every other case.
-        string siegeStatus = stateKind == TacticalStateKind.Siege ? "ENGAGED" : (isGrounded && isGroundModeActive) ? "READY" : "LOCKED";
+        string siegeStatus = stateKind == TacticalStateKind.GroundSiege ? "ENGAGED" : (isGrounded && isGroundModeActive) ? "READY" : "LOCKED";
         
-        string gHot = InputGlyphCatalog.GetGlyphLabel(TacticalInputAction.ToggleFrameHotSwap, device);
+        string gHot = InputGlyphCatalog.GetGlyphLabel(TacticalInputAction.ToggleFrameRole, device);
         string gGround = InputGlyphCatalog.GetGlyphLabel(TacticalInputAction.ToggleGroundMode, device);
-        string gSiege = InputGlyphCatalog.GetGlyphLabel(TacticalInputAction.ToggleGroundSiegeManual, device);
+        string gSiege = InputGlyphCatalog.GetGlyphLabel(TacticalInputAction.ToggleSiegeMode, device);
         string gPause = InputGlyphCatalog.GetGlyphLabel(TacticalInputAction.PauseMenu, device);
         string gReset = InputGlyphCatalog.GetGlyphLabel(TacticalInputAction.MissionRetry, device);
 
@@ -151,11 +151,11 @@ public partial class TacticalPauseMenuNode : Control
 
         // Siege controls apply only to the A-Frame, so the button is hidden for the other role.
         _siegeButton!.Visible = isAFrame;
-        _siegeButton.Text = stateKind == TacticalStateKind.Siege ? $"DISENGAGE GROUND SIEGE [{gSiege}]" : $"ENGAGE GROUND SIEGE [{gSiege}]";
+        _siegeButton.Text = stateKind == TacticalStateKind.GroundSiege ? $"DISENGAGE GROUND SIEGE [{gSiege}]" : $"ENGAGE GROUND SIEGE [{gSiege}]";
         // Disengaging siege stays available even when airborne or outside ground mode, so a craft
         // in siege can always leave it. Engaging requires being grounded with ground mode active,
         // the same condition that shows "READY" in the status line.
-        _siegeButton.Disabled = (!isGrounded || !isGroundModeActive) && (stateKind != TacticalStateKind.Siege);
+        _siegeButton.Disabled = (!isGrounded || !isGroundModeActive) && (stateKind != TacticalStateKind.GroundSiege);
     }
 
     private void BuildMenuInterface()

@@ -167,7 +167,7 @@ public sealed class TacticalRpgUiSuite
     {
         return role switch
         {
-            FrameRole.Support => [SkillId.CradleAegisMatrix, SkillId.TelemetryOverclock, SkillId.GravitonSupportBeacon],
+            FrameRole.SupportVtol => [SkillId.CradleAegisMatrix, SkillId.TelemetryOverclock, SkillId.GravitonSupportBeacon],
             FrameRole.Recon => [SkillId.ShieldAblator, SkillId.IonDischarger, SkillId.AetherDiveVent],
             FrameRole.Vanguard => [SkillId.HyperDashBurst, SkillId.PlasmaOverdrive, SkillId.ImpactShockwave],
             FrameRole.Nomad => [SkillId.NomadForward, SkillId.NomadGuard, SkillId.NomadNimble],

@@ -12,7 +12,7 @@ namespace BeltaZa.PeldaTor.Client.Nodes;
 /// </summary>
 public partial class TacticalSkillBarNode : Control
 {
-    private FrameRole _activeRole = FrameRole.Support;
+    private FrameRole _activeRole = FrameRole.SupportVtol;
     private PilotSkillTreeState? _skills;
     private float _currentEnergy;
     private uint _currentTick;
@@ -175,7 +175,7 @@ public partial class TacticalSkillBarNode : Control
     {
         return role switch
         {
-            FrameRole.Support => [SkillId.CradleAegisMatrix, SkillId.TelemetryOverclock, SkillId.GravitonSupportBeacon],
+            FrameRole.SupportVtol => [SkillId.CradleAegisMatrix, SkillId.TelemetryOverclock, SkillId.GravitonSupportBeacon],
             FrameRole.Recon => [SkillId.ShieldAblator, SkillId.IonDischarger, SkillId.AetherDiveVent],
             FrameRole.Vanguard => [SkillId.HyperDashBurst, SkillId.PlasmaOverdrive, SkillId.ImpactShockwave],
             FrameRole.Nomad => [SkillId.NomadForward, SkillId.NomadGuard, SkillId.NomadNimble],

@@ -210,7 +210,7 @@ public partial class TacticalTradeTerminalNode : Control
         // negotiating locks both parties, any other state confirms both parties.
         if (actionBtnRect.HasPoint(local))
         {
-            if (_p2pSession.State == P2PTradeSessionState.SettlementConfirmed)
+            if (_p2pSession.State == P2PTradeSessionState.Completed)
             {
                 // An empty or null message counts as success and shows in cyan; any text is shown
                 // in amber as the swap's reply.

@@ -133,7 +133,7 @@ namespace BeltaZa.PeldaTor.Client.Nodes
         {
             // Row i selects slots[i], so this order decides which row maps to which slot.
             EquipmentSlotKind[] slots = new[] {
-                EquipmentSlotKind.ForceHelmet, EquipmentSlotKind.Armor, EquipmentSlotKind.Shoulder,
+                EquipmentSlotKind.ForceHelmet, EquipmentSlotKind.ArmorPlating, EquipmentSlotKind.Shoulder,
                 EquipmentSlotKind.MeleeWeapon, EquipmentSlotKind.RangedWeapon, EquipmentSlotKind.Shield,
                 EquipmentSlotKind.BlueprintModule
             };

@@ -126,7 +126,7 @@ namespace BeltaZa.PeldaTor.Client.Nodes
             // This order sets the row order: PrimaryWeapon in row 0 at y 95, and each next row 44
             // lower, so PhantomCircuitry sits at y 359.
             EquipmentSlotKind[] slots = {
-                EquipmentSlotKind.PrimaryWeapon, EquipmentSlotKind.SecondaryWeapon,
+                EquipmentSlotKind.StandardPrimaryWeapon, EquipmentSlotKind.AdvancedSecondaryWeapon,
                 EquipmentSlotKind.UtilityModule1, EquipmentSlotKind.UtilityModule2,
                 EquipmentSlotKind.UtilityModule3, EquipmentSlotKind.UtilityModule4,
                 EquipmentSlotKind.PhantomCircuitry

@@ -5,7 +5,6 @@ using BeltaZa.PeldaTor.Core.Control;
 using BeltaZa.PeldaTor.Core.Frames;
 using BeltaZa.PeldaTor.Core.Kinematics;
 using BeltaZa.PeldaTor.Core.Radar;
-using BeltaZa.PeldaTor.Core.State;
 using BeltaZa.PeldaTor.Core.Weapons;
 using BeltaZa.PeldaTor.Core.Zones;
 

@@ -5,9 +5,7 @@ using BeltaZa.PeldaTor.Core.Control;
 using BeltaZa.PeldaTor.Core.Frames;
 using BeltaZa.PeldaTor.Core.Kinematics;
 using BeltaZa.PeldaTor.Core.Radar;
-using BeltaZa.PeldaTor.Core.Rpg;
 using BeltaZa.PeldaTor.Core.Simulation;
-using BeltaZa.PeldaTor.Core.Tactics;
 using BeltaZa.PeldaTor.Core.Zones;
 using GodotVec2 = Godot.Vector2;
 using Vector2 = System.Numerics.Vector2;
@@ -295,7 +293,7 @@ public partial class UniverseZoneSessionNode : Node3D
 
         AirspaceBoundaryEvaluation eval = AirspaceBoundaryResolver.Evaluate(ref _currentBounds, in currentKin);
 
-        if (eval.State == AirspaceBoundaryState.OutOfBounds)
+        if (eval.State == AirspaceBoundaryState.Violation)
         {
             // The correction step is a fixed 1/60 s rather than this frame's delta, and the
             // corrected state is pushed back into the tick runner so the next physics tick starts

@@ -118,10 +118,10 @@ public sealed class OryxCradleFlightRigController
             // of that base.
             switch (_frameChassis.TacticalContext.ActiveStateKind)
             {
-                case TacticalStateKind.SiegeMode:
+                case TacticalStateKind.GroundSiege:
                     baseOrientation = _frameChassis.TacticalContext.TurretWorldOrientation;
                     break;
-                case TacticalStateKind.FlightMode:
+                case TacticalStateKind.NormalFlight:
                     baseOrientation = _frameChassis.TacticalContext.FlightPathOrientation;
                     break;
                 default:
@@ -219,7 +219,7 @@ public sealed class OryxCradleFlightRigController
         float deltaTime = 1.0f / 60.0f;
 
         // Combat executes synchronized with this tick in its own encapsulated stepper
-        Quaternion activeOrientation = _frameChassis.TacticalContext.ActiveStateKind == TacticalStateKind.SiegeMode
+        Quaternion activeOrientation = _frameChassis.TacticalContext.ActiveStateKind == TacticalStateKind.GroundSiege
             ? _frameChassis.TacticalContext.TurretWorldOrientation
             : frameKinematics.Orientation;
 

@@ -39,13 +39,13 @@ public static class ProceduralFrameMeshFactory
             case FrameRole.Interceptor:
                 BuildInterceptorGeometry(root);
                 break;
-            case FrameRole.Assault:
+            case FrameRole.AssaultHybrid:
                 BuildAssaultGeometry(root);
                 break;
             case FrameRole.Bomber:
                 BuildBomberGeometry(root);
                 break;
-            case FrameRole.Support:
+            case FrameRole.SupportVtol:
             // Any role not listed falls through to the support hull.
             default:
                 BuildSupportGeometry(root);
@@ -69,7 +69,7 @@ public static class ProceduralFrameMeshFactory
         CreateSocketIfMissing(root, HullBodySocketName, Vector3.Zero);
 
         // Turret socket (top-dorsal)
-        var turretPos = role == FrameRole.Assault ? new Vector3(0f, 0.95f, -0.4f) : new Vector3(0f, 0.6f, 0f);
+        var turretPos = role == FrameRole.AssaultHybrid ? new Vector3(0f, 0.95f, -0.4f) : new Vector3(0f, 0.6f, 0f);
         CreateSocketIfMissing(root, ArticulatedTurretSocketName, turretPos);
 
         // Armor/Weapon hardpoints

@@ -45,7 +45,7 @@ public static class SquadronInsigniaTextureGenerator
                         // vertically: columns 20 to 26 and 38 to 44.
                         col = (x >= 20 && x <= 26) || (x >= 38 && x <= 44) ? sec : pri;
                         break;
-                    case InsigniaPatternKind.DiagonalSweep:
+                    case InsigniaPatternKind.DiagonalSplit:
                         // Splits the image along the anti-diagonal x plus y equal to 64.
                         col = (x + y) < TextureSize ? pri : sec;
                         break;
@@ -53,7 +53,7 @@ public static class SquadronInsigniaTextureGenerator
                         // 16 pixel checker cells, which gives 4 by 4 cells across the texture.
                         col = ((x / 16) + (y / 16)) % 2 == 0 ? pri : sec;
                         break;
-                    case InsigniaPatternKind.RadialPulse:
+                    case InsigniaPatternKind.RadialBurst:
                         int dx = x - 32, dy = y - 32;
                         // 576 is 24 squared, so this is a disc of radius 24 around the center at
                         // 32,32.
@@ -94,12 +94,12 @@ public static class SquadronInsigniaTextureGenerator
                     case InsigniaShapeKind.ArrowStrike:
                         on = py >= -6 && py <= 6 && dx >= 4 && dx <= 24 && System.Math.Abs(dx - (py * 2)) <= 3;
                         break;
-                    case InsigniaShapeKind.CrosshairReticle:
+                    case InsigniaShapeKind.Crosshair:
                         // The ring test lets squared distance differ from 144, which is 12
                         // squared, by up to 18, drawing a band about radius 12.
                         on = (dx == 0 && System.Math.Abs(py) <= 20) || (py == 0 && dx <= 20) || (System.Math.Abs((dx * dx) + (py * py) - 144) <= 18);
                         break;
-                    case InsigniaShapeKind.WingedArchetype:
+                    case InsigniaShapeKind.Wings:
                         on = dx <= 4 && System.Math.Abs(py) <= 18 || System.Math.Abs(py) <= 4 && dx <= 18 || (System.Math.Abs(dx - System.Math.Abs(py)) <= 2 && dx <= 12);
                         break;
                     case InsigniaShapeKind.TridentBadge:

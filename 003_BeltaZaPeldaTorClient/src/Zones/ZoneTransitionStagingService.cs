@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using BeltaZa.PeldaTor.Client.Adapters;
-using BeltaZa.PeldaTor.Core.Coord;
 using Godot;
 
 namespace BeltaZa.PeldaTor.Client.Zones;

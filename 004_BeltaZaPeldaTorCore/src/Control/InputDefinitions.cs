@@ -12,7 +12,8 @@ public enum InputDeviceType
     Xbox,
     PlayStation,
     NintendoSwitch,
-    GenericGamepad
+    GenericGamepad,
+    MobileTouch
 }
 
 /// <summary>

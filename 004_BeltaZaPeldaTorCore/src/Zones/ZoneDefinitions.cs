@@ -55,5 +55,6 @@ public enum ZoneFaction
     Neutral,
     BeltaZaDirectorate,
     SovereignSyndicate,
-    Contested
+    Contested,
+    Alliance
 }

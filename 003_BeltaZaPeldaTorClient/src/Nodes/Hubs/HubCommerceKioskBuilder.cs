@@ -27,7 +27,7 @@ public static class HubCommerceKioskBuilder
             seatIndex: 1u,
             name: "Vance",
             title: "Senior Quartermaster",
-            role: NpcRole.Merchant,
+            role: NpcRole.GearMerchant,
             scriptId: "vance_merchant",
             kioskHeader: "ORDNANCE & CHASSIS ARMORY // 1x1 & 2x1 WEAPONRY",
             position: new Vector3(16.0f, 0.0f, -12.0f),

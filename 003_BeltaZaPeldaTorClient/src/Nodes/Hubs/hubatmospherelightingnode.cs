@@ -174,20 +174,20 @@ public partial class HubAtmosphereLightingNode : Node3D
     {
         string particleNodeName = _profile.ParticleTheme switch
         {
-            HubParticleThemeKind.CryogenicMist => "CryoCoolantMistParticles",
-            HubParticleThemeKind.EmberSteam => "SmeltingEmberSteamParticles",
+            HubParticleThemeKind.CryoCoolantAndDust => "CryoCoolantMistParticles",
+            HubParticleThemeKind.SmeltingEmbersAndSteam => "SmeltingEmberSteamParticles",
             _ => "HoloDataMoteParticles",
         };
 
         // Mist sinks, embers rise quickly and motes drift upward slowly.
         Vector3 gravity = _profile.ParticleTheme switch
         {
-            HubParticleThemeKind.CryogenicMist => new Vector3(0f, -0.35f, 0f),
-            HubParticleThemeKind.EmberSteam => new Vector3(0f, 1.45f, 0f),
+            HubParticleThemeKind.CryoCoolantAndDust => new Vector3(0f, -0.35f, 0f),
+            HubParticleThemeKind.SmeltingEmbersAndSteam => new Vector3(0f, 1.45f, 0f),
             _ => new Vector3(0f, 0.28f, 0f),
         };
 
-        Color tintColor = _profile.ParticleTheme == HubParticleThemeKind.EmberSteam ? secondaryColor.Lightened(0.2f) : primaryColor;
+        Color tintColor = _profile.ParticleTheme == HubParticleThemeKind.SmeltingEmbersAndSteam ? secondaryColor.Lightened(0.2f) : primaryColor;
 
         ParticleProcessMaterial processMaterial = new()
         {
