@@ -22,11 +22,11 @@ public sealed class DefaultTacticalInputBindingAdapter : ITacticalInputBindingAd
         quickWarpZoneId = uint.MaxValue;
         switch (physicalKey)
         {
-            case Key.Escape: action = TacticalInputAction.CloseModal; return true;
+            case Key.Escape: action = TacticalInputAction.TacticalMenu; return true;
             case Key.Tab: action = TacticalInputAction.ToggleFrameRole; return true;
             case Key.G: action = TacticalInputAction.ToggleGroundMode; return true;
             case Key.X: action = TacticalInputAction.ToggleSiegeMode; return true;
-            case Key.R: action = TacticalInputAction.ResetSandbox; return true;
+            case Key.R: action = TacticalInputAction.ResetFlight; return true;
             case Key.B: action = TacticalInputAction.ToggleFlightAssist; return true;
             case Key.O: action = TacticalInputAction.OpenWorkbench; return true;
             case Key.C:
@@ -72,13 +72,13 @@ public sealed class DefaultTacticalInputBindingAdapter : ITacticalInputBindingAd
     {
         switch (button)
         {
-            case JoyButton.Start: action = TacticalInputAction.CloseModal; return true;
+            case JoyButton.Start: action = TacticalInputAction.TacticalMenu; return true;
             case JoyButton.Y: action = TacticalInputAction.ToggleFrameRole; return true;
             case JoyButton.X: action = TacticalInputAction.ToggleGroundMode; return true;
             // LeftShoulder is also read as the secondary lock by CompositeFlightInputSampler, so
             // one press can do both.
             case JoyButton.LeftShoulder: action = TacticalInputAction.ToggleSiegeMode; return true;
-            case JoyButton.Back: action = TacticalInputAction.ResetSandbox; return true;
+            case JoyButton.Back: action = TacticalInputAction.ResetFlight; return true;
             default: action = TacticalInputAction.None; return false;
         }
     }

@@ -26,7 +26,7 @@ public static class TacticalCommandDispatcher
     {
         switch (action)
         {
-            case TacticalInputAction.CloseModal:
+            case TacticalInputAction.TacticalMenu:
                 modalCoordinator?.HandleEscapeKey(currentDevice);
                 break;
             case TacticalInputAction.ToggleFrameRole:
@@ -38,7 +38,7 @@ public static class TacticalCommandDispatcher
             case TacticalInputAction.ToggleSiegeMode:
                 rigController?.TryToggleGroundSiege();
                 break;
-            case TacticalInputAction.ResetSandbox:
+            case TacticalInputAction.ResetFlight:
                 resetAction?.Invoke();
                 break;
             case TacticalInputAction.OpenWorkbench:

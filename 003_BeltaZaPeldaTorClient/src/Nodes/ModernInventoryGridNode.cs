@@ -227,7 +227,6 @@ public partial class ModernInventoryGridNode : Control
         ItemRarity.Rare => new Color(0.0f, 0.69f, 1.0f, 1f),
         ItemRarity.Heroic => new Color(0.83f, 0.0f, 0.97f, 1f),
         ItemRarity.Legendary => new Color(1.0f, 0.84f, 0.0f, 1f),
-        ItemRarity.Unique => new Color(1.0f, 0.09f, 0.27f, 1f),
         _ => new Color(0.56f, 0.64f, 0.68f, 1f)
     };
 

@@ -93,13 +93,13 @@ public partial class TacticalBuffTrayNode : Control
     {
         return kind switch
         {
-            BuffEffectKind.Frenzy => "FRENZY",
+            BuffEffectKind.DamageMultiplier => "FRENZY",
             BuffEffectKind.PierceFlat => "PIERCE",
-            BuffEffectKind.DefDome => "DEF DOME",
+            BuffEffectKind.DefenseMultiplier => "DEF DOME",
             BuffEffectKind.EvasionMultiplier => "EVASION",
-            BuffEffectKind.Caterpillar => "CATERPILLAR",
-            BuffEffectKind.Overdrive => "OVERDRIVE",
-            BuffEffectKind.Tether => "TETHER",
+            BuffEffectKind.ThrustSpeedMultiplier => "CATERPILLAR",
+            BuffEffectKind.AfterburnerSpeedMultiplier => "OVERDRIVE",
+            BuffEffectKind.ShieldRechargeRateMultiplier => "TETHER",
             BuffEffectKind.ShieldImmunity => "IMMUNITY",
             BuffEffectKind.OverheatDot => "OVERHEAT",
             BuffEffectKind.EmpRadarBlind => "EMP BLIND",

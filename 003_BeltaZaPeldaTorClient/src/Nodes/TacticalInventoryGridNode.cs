@@ -286,10 +286,10 @@ public partial class TacticalInventoryGridNode : Control
         // Any rarity not listed here, including new values, falls back to pale grey.
         return rarity switch
         {
-            ItemRarity.Squadron => new Color(0.0f, 0.941f, 1.0f, 1.0f),
-            ItemRarity.Prototype => new Color(0.2f, 0.5f, 1.0f, 1.0f),
-            ItemRarity.Contraband => new Color(1.0f, 0.6f, 0.1f, 1.0f),
-            ItemRarity.Uptimon => new Color(1.0f, 0.85f, 0.2f, 1.0f),
+            ItemRarity.Advanced => new Color(0.0f, 0.941f, 1.0f, 1.0f),
+            ItemRarity.Rare => new Color(0.2f, 0.5f, 1.0f, 1.0f),
+            ItemRarity.Heroic => new Color(1.0f, 0.6f, 0.1f, 1.0f),
+            ItemRarity.Legendary => new Color(1.0f, 0.85f, 0.2f, 1.0f),
             _ => new Color(0.8f, 0.85f, 0.9f, 1.0f)
         };
     }

@@ -26,9 +26,9 @@ public static class TacticalPauseMenuBinder
         // The controls are seeded from the rig's current input settings so they match what is
         // already in effect.
         menu.InitializeSettings(
-            inverted: rig.InputAdapter.IsPitchInverted,
+            isPitchInverted: rig.InputAdapter.IsPitchInverted,
             sensitivity: rig.InputAdapter.SteeringSensitivity,
-            deadzone: rig.InputAdapter.CursorConfig.InnerDeadzoneRadiusNormalized);
+            deadzoneNormalized: rig.InputAdapter.CursorConfig.InnerDeadzoneRadiusNormalized);
 
         menu.ResumeRequested += onResume;
         menu.ResetRequested += onReset;
@@ -91,11 +91,11 @@ public static class TacticalPauseMenuBinder
         ArgumentNullException.ThrowIfNull(rig);
 
         menu.RefreshTacticalStatus(
-            role: rig.Chassis.CurrentRole,
+            currentRole: rig.Chassis.CurrentRole,
             domain: rig.Chassis.TacticalContext.ActiveDomain,
-            state: rig.Chassis.TacticalContext.ActiveStateKind,
+            stateKind: rig.Chassis.TacticalContext.ActiveStateKind,
             isGrounded: rig.Chassis.LastGroundContact.IsGrounded,
-            isGroundMode: rig.IsGroundModeActive,
+            isGroundModeActive: rig.IsGroundModeActive,
             device: device);
     }
 }

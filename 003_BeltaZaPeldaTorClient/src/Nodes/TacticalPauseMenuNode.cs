@@ -126,7 +126,7 @@ public partial class TacticalPauseMenuNode : Control
     /// </summary>
     public void RefreshTacticalStatus(FrameRole currentRole, LocomotionDomain domain, TacticalStateKind stateKind, bool isGrounded, bool isGroundModeActive, InputDeviceType device = InputDeviceType.KeyboardMouse)
     {
-        string roleName = currentRole == FrameRole.A_Frame ? "A-FRAME [VX-04 BASTION]" : "I-FRAME [VX-01 TALON]";
+        string roleName = currentRole == FrameRole.AssaultHybrid ? "A-FRAME [VX-04 BASTION]" : "I-FRAME [VX-01 TALON]";
         // Siege reads ENGAGED whenever the state is Siege, regardless of grounding. Otherwise it
         // is READY only when grounded and in ground mode, and LOCKED in every other case.
         string siegeStatus = stateKind == TacticalStateKind.GroundSiege ? "ENGAGED" : (isGrounded && isGroundModeActive) ? "READY" : "LOCKED";
@@ -135,15 +135,15 @@ public partial class TacticalPauseMenuNode : Control
         string gGround = InputGlyphCatalog.GetGlyphLabel(TacticalInputAction.ToggleGroundMode, device);
         string gSiege = InputGlyphCatalog.GetGlyphLabel(TacticalInputAction.ToggleSiegeMode, device);
         string gPause = InputGlyphCatalog.GetGlyphLabel(TacticalInputAction.PauseMenu, device);
-        string gReset = InputGlyphCatalog.GetGlyphLabel(TacticalInputAction.MissionRetry, device);
+        string gReset = InputGlyphCatalog.GetGlyphLabel(TacticalInputAction.ResetFlight, device);
 
         _statusLabel!.Text = $"ACTIVE UNIT: {roleName} // [{device.ToString().ToUpperInvariant()}]\nDOMAIN: {domain} | SIEGE MODE: [{siegeStatus}]";
         _resumeButton!.Text = $"RETURN TO COCKPIT [{gPause}]";
         _resetButton!.Text = $"RESET POSITION TO RUNWAY [{gReset}]";
         // The arrow shows the role the swap leads to, which is the opposite of the current one.
-        _hotSwapButton!.Text = $"HOT-SWAP FRAME ROLE [{gHot}] -> {(currentRole == FrameRole.I_Frame ? "A-FRAME" : "I-FRAME")}";
+        _hotSwapButton!.Text = $"HOT-SWAP FRAME ROLE [{gHot}] -> {(currentRole == FrameRole.Interceptor ? "A-FRAME" : "I-FRAME")}";
 
-        bool isAFrame = currentRole == FrameRole.A_Frame;
+        bool isAFrame = currentRole == FrameRole.AssaultHybrid;
         _groundModeButton!.Visible = true;
         _groundModeButton.Text = isGroundModeActive 
             ? $"DISENGAGE GROUND MODE [{gGround}] -> FLIGHT" 

@@ -167,11 +167,11 @@ public sealed class TacticalRpgUiSuite
     {
         return role switch
         {
-            FrameRole.SupportVtol => [SkillId.CradleAegisMatrix, SkillId.TelemetryOverclock, SkillId.GravitonSupportBeacon],
-            FrameRole.Recon => [SkillId.ShieldAblator, SkillId.IonDischarger, SkillId.AetherDiveVent],
-            FrameRole.Vanguard => [SkillId.HyperDashBurst, SkillId.PlasmaOverdrive, SkillId.ImpactShockwave],
-            FrameRole.Nomad => [SkillId.NomadForward, SkillId.NomadGuard, SkillId.NomadNimble],
-            _ => [SkillId.CradleAegisMatrix, SkillId.TelemetryOverclock, SkillId.GravitonSupportBeacon],
+            FrameRole.SupportVtol => [SkillId.MFrameMedicalTether, SkillId.MFrameSquadronBuffAura, SkillId.MFrameEmpJammingWave],
+            FrameRole.Interceptor => [SkillId.IFrameFrenzy, SkillId.IFrameDecoyFlare, SkillId.IFrameOverdriveThrust],
+            FrameRole.AssaultHybrid => [SkillId.AFrameDefenseDome, SkillId.AFrameCaterpillarOverdrive, SkillId.AFrameArtilleryBarrage],
+            FrameRole.Bomber => [SkillId.BFrameCarpetBombing, SkillId.BFrameCarpetSweep, SkillId.BFrameHeavyFlakMine],
+            _ => [SkillId.MFrameMedicalTether, SkillId.MFrameSquadronBuffAura, SkillId.MFrameEmpJammingWave],
         };
     }
 }
@@ -289,13 +289,13 @@ public static class TacticalRpgUiBinder
             bool success = workbenchCoordinator.TryUpgradeMountedEquipment(slot, roll, useProt, out result);
 
             // A true result means an attempt was made, not that it succeeded; Outcome then
-            // separates success, destroyed and safe failure, and only Success gets the cyan
+            // separates success, degraded and safe failure, and only Success gets the cyan
             // banner.
             if (success)
             {
                 string message = result.Outcome == UpgradeOutcomeKind.Success
                     ? $"SUCCESS! REINFORCED TO +{result.ResultingUpgradeLevel}"
-                    : result.Outcome == UpgradeOutcomeKind.Destroyed
+                    : result.Outcome == UpgradeOutcomeKind.FailureDegraded
                         ? $"FAILED: DEGRADED TO +{result.ResultingUpgradeLevel}"
                         : $"FAILED: SAFE MAINTAINED (+{result.ResultingUpgradeLevel})";
 

@@ -175,11 +175,11 @@ public partial class TacticalSkillBarNode : Control
     {
         return role switch
         {
-            FrameRole.SupportVtol => [SkillId.CradleAegisMatrix, SkillId.TelemetryOverclock, SkillId.GravitonSupportBeacon],
-            FrameRole.Recon => [SkillId.ShieldAblator, SkillId.IonDischarger, SkillId.AetherDiveVent],
-            FrameRole.Vanguard => [SkillId.HyperDashBurst, SkillId.PlasmaOverdrive, SkillId.ImpactShockwave],
-            FrameRole.Nomad => [SkillId.NomadForward, SkillId.NomadGuard, SkillId.NomadNimble],
-            _ => [SkillId.CradleAegisMatrix, SkillId.TelemetryOverclock, SkillId.GravitonSupportBeacon],
+            FrameRole.SupportVtol => [SkillId.MFrameMedicalTether, SkillId.MFrameSquadronBuffAura, SkillId.MFrameEmpJammingWave],
+            FrameRole.Interceptor => [SkillId.IFrameFrenzy, SkillId.IFrameDecoyFlare, SkillId.IFrameOverdriveThrust],
+            FrameRole.AssaultHybrid => [SkillId.AFrameDefenseDome, SkillId.AFrameCaterpillarOverdrive, SkillId.AFrameArtilleryBarrage],
+            FrameRole.Bomber => [SkillId.BFrameCarpetBombing, SkillId.BFrameCarpetSweep, SkillId.BFrameHeavyFlakMine],
+            _ => [SkillId.MFrameMedicalTether, SkillId.MFrameSquadronBuffAura, SkillId.MFrameEmpJammingWave],
         };
     }
 }

@@ -17,7 +17,7 @@ namespace BeltaZa.PeldaTor.Client.Nodes
 
         // Tab State
         private int _activeTab = 0; // 0 = Reinforce, 1 = Enchant, 2 = Factory, 3 = Salvage
-        private EquipmentSlotKind _selectedSlot = EquipmentSlotKind.ForceHelmet;
+        private EquipmentSlotKind _selectedSlot = EquipmentSlotKind.StandardPrimaryWeapon;
         private int _selectedCardIndex = 0;
         private int _selectedRecipeIndex = 0;
         private string _statusBanner = string.Empty;
@@ -127,15 +127,68 @@ namespace BeltaZa.PeldaTor.Client.Nodes
                 // Blueprint selector
                 HandleRecipeSelectorClick(local);
             }
+
+            HandleActionButtonClick(local);
+        }
+
+        /// <summary>
+        /// Raises the active tab's request when its action button is clicked. The rectangles match
+        /// the buttons TacticalWorkbenchTabRenderer draws, and a request is raised only while the
+        /// tab draws its button.
+        /// </summary>
+        private void HandleActionButtonClick(Vector2 local)
+        {
+            if (_rpg == null) return;
+
+            if (_activeTab == 3)
+            {
+                // The disassemble button acts on the item the Salvage tab previews.
+                Rect2 salvageBtn = new Rect2(24, 320, 220, 36);
+                int salvageIdx = TacticalWorkbenchTabRenderer.FindFirstSalvageSlot(_rpg);
+                if (salvageIdx >= 0 && salvageBtn.HasPoint(local))
+                {
+                    SalvageRequested?.Invoke(salvageIdx);
+                }
+                return;
+            }
+
+            Rect2 actionBtn = new Rect2(300, 380, 200, 36);
+            if (!actionBtn.HasPoint(local)) return;
+
+            if (_activeTab == 0)
+            {
+                // The workbench has no protection-card control, so upgrades are requested
+                // without one.
+                if (_rpg.Loadout.GetSlot(_selectedSlot).HasValue)
+                {
+                    UpgradeRequested?.Invoke(_selectedSlot, false);
+                }
+            }
+            else if (_activeTab == 1)
+            {
+                ReadOnlySpan<EnchantCardDefinition> cards = EnchantCardCatalog.AllCards;
+                if (_rpg.Loadout.GetSlot(_selectedSlot).HasValue && _selectedCardIndex < cards.Length)
+                {
+                    EnchantRequested?.Invoke(_selectedSlot, cards[_selectedCardIndex].CardId);
+                }
+            }
+            else if (_activeTab == 2)
+            {
+                ReadOnlySpan<CraftingRecipe> recipes = FactoryCraftingCatalog.AllRecipes;
+                if (_selectedRecipeIndex < recipes.Length)
+                {
+                    CraftRequested?.Invoke(recipes[_selectedRecipeIndex].RecipeId);
+                }
+            }
         }
 
         private void HandleSlotSelectorClick(Vector2 local)
         {
             // Row i selects slots[i], so this order decides which row maps to which slot.
             EquipmentSlotKind[] slots = new[] {
-                EquipmentSlotKind.ForceHelmet, EquipmentSlotKind.ArmorPlating, EquipmentSlotKind.Shoulder,
-                EquipmentSlotKind.MeleeWeapon, EquipmentSlotKind.RangedWeapon, EquipmentSlotKind.Shield,
-                EquipmentSlotKind.BlueprintModule
+                EquipmentSlotKind.StandardPrimaryWeapon, EquipmentSlotKind.AdvancedSecondaryWeapon, EquipmentSlotKind.EngineThruster,
+                EquipmentSlotKind.ArmorPlating, EquipmentSlotKind.RadarAvionics, EquipmentSlotKind.CpuComputer,
+                EquipmentSlotKind.AccessoryCountermeasure
             };
 
             for (int i = 0; i < slots.Length; i++)

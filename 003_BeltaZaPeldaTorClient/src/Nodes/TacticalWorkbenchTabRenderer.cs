@@ -7,7 +7,7 @@ using Godot;
 namespace BeltaZa.PeldaTor.Client.Nodes
 {
     /// <summary>
-    /// Drawing renderer for Reinforce & Salvage tabs inside Tactical Workbench.
+    /// Drawing renderer for the Reinforce, Enchant, Factory & Salvage tabs inside Tactical Workbench.
     /// </summary>
     internal static class TacticalWorkbenchTabRenderer
     {
@@ -88,18 +88,7 @@ namespace BeltaZa.PeldaTor.Client.Nodes
             canvas.DrawString(font, panelPos + new Vector2(24f, 150f), "Deconstruct obsolete equipment in inventory into raw crafting minerals.", HorizontalAlignment.Left, -1, 11, TextWhiteColor);
 
             // Look for first disassemblable item in inventory
-            int targetIdx = -1;
-            // Scans every slot up to Capacity, not just filled ones, and stops at the first
-            // non-empty slot that carries equipment data.
-            for (int i = 0; i < rpg.Inventory.Capacity; i++)
-            {
-                var item = rpg.Inventory.GetSlot(i);
-                if (!item.IsEmpty && item.Item.EquipmentData.HasValue)
-                {
-                    targetIdx = i;
-                    break;
-                }
-            }
+            int targetIdx = FindFirstSalvageSlot(rpg);
 
             if (targetIdx >= 0)
             {
@@ -121,15 +110,171 @@ namespace BeltaZa.PeldaTor.Client.Nodes
             }
         }
 
+        /// <summary>
+        /// Draws one frame of the Enchant tab: the slot list on the left (shared with Reinforce)
+        /// and the first six enchant cards from x = 270 on the right, with the apply button below
+        /// them. Like the Reinforce tab it only draws; clicks are handled by the workbench node.
+        /// </summary>
+        public static void DrawEnchantTab(Control canvas, Vector2 panelPos, Font font, PilotRpgCoordinator rpg, EquipmentSlotKind selectedSlot, int selectedCardIndex)
+        {
+            ArgumentNullException.ThrowIfNull(canvas);
+            ArgumentNullException.ThrowIfNull(rpg);
+
+            DrawSlotSelector(canvas, panelPos, font, rpg, selectedSlot);
+
+            // Card rows use the same 44 px pitch and the same six-row limit as the card hit-test in
+            // TacticalWorkbenchNode.
+            ReadOnlySpan<EnchantCardDefinition> cards = EnchantCardCatalog.AllCards;
+            float detailsX = 270f;
+            for (int i = 0; i < Math.Min(6, cards.Length); i++)
+            {
+                EnchantCardDefinition card = cards[i];
+                Vector2 rowPos = panelPos + new Vector2(detailsX, 95f + (i * 44f));
+                Rect2 rowRect = new Rect2(rowPos, new Vector2(380f, 38f));
+                bool isSelected = i == selectedCardIndex;
+
+                canvas.DrawRect(rowRect, isSelected ? CyanBorderColor * 0.2f : NavyBgColor, true);
+                canvas.DrawRect(rowRect, isSelected ? CyanBorderColor : CyanMutedColor, false, 1.0f);
+
+                string title = $"[{card.CardId}] {card.Name.ToUpperInvariant()} ({card.Kind.ToString().ToUpperInvariant()}) // {card.Rarity.ToString().ToUpperInvariant()}";
+                canvas.DrawString(font, rowPos + new Vector2(8f, 15f), title, HorizontalAlignment.Left, -1, 10, isSelected ? CyanBorderColor : TextWhiteColor);
+                canvas.DrawString(font, rowPos + new Vector2(8f, 31f), FormatCardModifiers(card.Modifiers), HorizontalAlignment.Left, -1, 10, AmberColor);
+            }
+
+            // As on the Reinforce tab, an empty slot shows only the amber notice and no button.
+            var eqOpt = rpg.Loadout.GetSlot(selectedSlot);
+            if (!eqOpt.HasValue)
+            {
+                canvas.DrawString(font, panelPos + new Vector2(detailsX, 440f), "NO EQUIPMENT MOUNTED IN SELECTED SLOT", HorizontalAlignment.Left, -1, 12, AmberColor);
+            }
+            else
+            {
+                // A prefix card replaces the item's prefix and a suffix card its suffix; the display
+                // name shows both.
+                DrawActionButton(canvas, panelPos + new Vector2(300f, 380f), new Vector2(200f, 36f), "[APPLY ENCHANT CARD]", font, CyanBorderColor);
+                canvas.DrawString(font, panelPos + new Vector2(detailsX, 440f), $"TARGET: {eqOpt.Value.DisplayName}", HorizontalAlignment.Left, -1, 12, CyanBorderColor);
+            }
+        }
+
+        /// <summary>
+        /// Draws one frame of the Factory tab: every blueprint of the crafting catalog on the left
+        /// and, from x = 290, the selected blueprint's output and the materials the factory checks,
+        /// with the manufacture button below them. Clicks are handled by the workbench node.
+        /// </summary>
+        public static void DrawFactoryTab(Control canvas, Vector2 panelPos, Font font, PilotRpgCoordinator rpg, int selectedRecipeIndex)
+        {
+            ArgumentNullException.ThrowIfNull(canvas);
+            ArgumentNullException.ThrowIfNull(rpg);
+
+            // Rows use the 55 px pitch and 240 x 48 size of the recipe hit-test in
+            // TacticalWorkbenchNode.
+            ReadOnlySpan<CraftingRecipe> recipes = FactoryCraftingCatalog.AllRecipes;
+            int pilotLevel = rpg.Progression.Level;
+            for (int i = 0; i < recipes.Length; i++)
+            {
+                CraftingRecipe entry = recipes[i];
+                Vector2 rowPos = panelPos + new Vector2(24f, 95f + (i * 55f));
+                Rect2 rowRect = new Rect2(rowPos, new Vector2(240f, 48f));
+                bool isSelected = i == selectedRecipeIndex;
+
+                canvas.DrawRect(rowRect, isSelected ? CyanBorderColor * 0.2f : NavyBgColor, true);
+                canvas.DrawRect(rowRect, isSelected ? CyanBorderColor : CyanMutedColor, false, 1.0f);
+
+                string label = entry.Name;
+                if (label.Length > 30) label = label.Substring(0, 30) + "..";
+                canvas.DrawString(font, rowPos + new Vector2(8f, 19f), label, HorizontalAlignment.Left, -1, 10, isSelected ? CyanBorderColor : TextWhiteColor);
+                canvas.DrawString(font, rowPos + new Vector2(8f, 38f), $"LV {entry.RequiredPilotLevel} // {entry.OutputItem.Rarity.ToString().ToUpperInvariant()}", HorizontalAlignment.Left, -1, 10, pilotLevel >= entry.RequiredPilotLevel ? CyanMutedColor : AmberColor);
+            }
+
+            if (selectedRecipeIndex < 0 || selectedRecipeIndex >= recipes.Length)
+            {
+                canvas.DrawString(font, panelPos + new Vector2(290f, 120f), "NO BLUEPRINT SELECTED", HorizontalAlignment.Left, -1, 12, CyanMutedColor);
+                return;
+            }
+
+            CraftingRecipe recipe = recipes[selectedRecipeIndex];
+            float detailsX = 290f;
+            canvas.DrawString(font, panelPos + new Vector2(detailsX, 120f), $"BLUEPRINT: {recipe.Name}", HorizontalAlignment.Left, -1, 12, CyanBorderColor);
+            canvas.DrawString(font, panelPos + new Vector2(detailsX, 150f), $"OUTPUT: {recipe.OutputItem.SlotKind} // {recipe.OutputItem.Rarity}", HorizontalAlignment.Left, -1, 11, TextWhiteColor);
+            canvas.DrawString(font, panelPos + new Vector2(detailsX, 175f), $"REQUIRED PILOT LEVEL: {recipe.RequiredPilotLevel} (Current: {pilotLevel})", HorizontalAlignment.Left, -1, 11, pilotLevel >= recipe.RequiredPilotLevel ? TextWhiteColor : AmberColor);
+
+            canvas.DrawString(font, panelPos + new Vector2(detailsX, 210f), "REQUIRED MINERALS:", HorizontalAlignment.Left, -1, 11, CyanBorderColor);
+            // Only the materials FactoryCraftingResolver checks and consumes are listed, each
+            // skipped at zero; as on the Reinforce tab a shortfall turns its line amber.
+            float lineY = 235f;
+            DrawMaterialLine(canvas, panelPos + new Vector2(detailsX, 0f), font, rpg, "Refined Titanium Ore", FactoryCraftingResolver.TitaniumOreItemId, recipe.RequiredTitaniumOre, ref lineY);
+            DrawMaterialLine(canvas, panelPos + new Vector2(detailsX, 0f), font, rpg, "Hyper-Alloy Scrap", FactoryCraftingResolver.HyperAlloyItemId, recipe.RequiredHyperAlloy, ref lineY);
+            DrawMaterialLine(canvas, panelPos + new Vector2(detailsX, 0f), font, rpg, "Advanced Microchip", FactoryCraftingResolver.MicrochipItemId, recipe.RequiredMicrochips, ref lineY);
+            DrawMaterialLine(canvas, panelPos + new Vector2(detailsX, 0f), font, rpg, "Plasma Energy Core", FactoryCraftingResolver.EnergyCoreItemId, recipe.RequiredEnergyCores, ref lineY);
+            if (recipe.EventTokenItemId != 0u)
+            {
+                DrawMaterialLine(canvas, panelPos + new Vector2(detailsX, 0f), font, rpg, "Event Token", recipe.EventTokenItemId, recipe.RequiredEventTokens, ref lineY);
+            }
+
+            bool canCraft = FactoryCraftingResolver.CanCraft(in recipe, rpg.Inventory, pilotLevel);
+            DrawActionButton(canvas, panelPos + new Vector2(300f, 380f), new Vector2(200f, 36f), "[MANUFACTURE]", font, canCraft ? CyanBorderColor : AmberColor);
+        }
+
+        /// <summary>
+        /// Draws one material line at lineY below the column origin and moves lineY to the next
+        /// row; a zero requirement draws nothing and keeps the row free.
+        /// </summary>
+        private static void DrawMaterialLine(Control canvas, Vector2 columnPos, Font font, PilotRpgCoordinator rpg, string materialName, uint itemId, int required, ref float lineY)
+        {
+            if (required <= 0) return;
+
+            int available = rpg.Inventory.CountItem(itemId);
+            canvas.DrawString(font, columnPos + new Vector2(0f, lineY), $"- {materialName}: {required} (Available: {available})", HorizontalAlignment.Left, -1, 11, available >= required ? TextWhiteColor : AmberColor);
+            lineY += 25f;
+        }
+
+        /// <summary>
+        /// Lists the card's non-zero stat changes, signed, e.g. "DMG +30  DEF -10".
+        /// </summary>
+        private static string FormatCardModifiers(EquipmentStats mods)
+        {
+            var parts = new System.Collections.Generic.List<string>(6);
+            if (mods.BonusDamage != 0f) parts.Add($"DMG {mods.BonusDamage:+0;-0}");
+            if (mods.BonusDefense != 0f) parts.Add($"DEF {mods.BonusDefense:+0;-0}");
+            if (mods.BonusMaxHull != 0f) parts.Add($"HULL {mods.BonusMaxHull:+0;-0}");
+            if (mods.BonusMaxShield != 0f) parts.Add($"SHIELD {mods.BonusMaxShield:+0;-0}");
+            if (mods.BonusEvasion != 0f) parts.Add($"EVA {mods.BonusEvasion:+0;-0}");
+            if (mods.BonusAfterburnerSpeed != 0f) parts.Add($"AB SPD {mods.BonusAfterburnerSpeed:+0;-0}");
+            return parts.Count > 0 ? string.Join("  ", parts) : "NO STAT MODIFIERS";
+        }
+
+        /// <summary>
+        /// Index of the inventory slot the Salvage tab previews and the disassemble button acts
+        /// on, or -1 when the hold carries no equipment.
+        /// </summary>
+        public static int FindFirstSalvageSlot(PilotRpgCoordinator rpg)
+        {
+            ArgumentNullException.ThrowIfNull(rpg);
+
+            // Scans every slot up to Capacity, not just filled ones, and stops at the first
+            // non-empty slot that carries equipment data.
+            for (int i = 0; i < rpg.Inventory.Capacity; i++)
+            {
+                var item = rpg.Inventory.GetSlot(i);
+                if (!item.IsEmpty && item.Item.EquipmentData.HasValue)
+                {
+                    return i;
+                }
+            }
+
+            return -1;
+        }
+
         private static void DrawSlotSelector(Control canvas, Vector2 panelPos, Font font, PilotRpgCoordinator rpg, EquipmentSlotKind selectedSlot)
         {
-            // This order sets the row order: PrimaryWeapon in row 0 at y 95, and each next row 44
-            // lower, so PhantomCircuitry sits at y 359.
+            // This order sets the row order: StandardPrimaryWeapon in row 0 at y 95, and each next
+            // row 44 lower, so AccessoryCountermeasure sits at y 359. It must match the slot list
+            // that TacticalWorkbenchNode hit-tests.
             EquipmentSlotKind[] slots = {
                 EquipmentSlotKind.StandardPrimaryWeapon, EquipmentSlotKind.AdvancedSecondaryWeapon,
-                EquipmentSlotKind.UtilityModule1, EquipmentSlotKind.UtilityModule2,
-                EquipmentSlotKind.UtilityModule3, EquipmentSlotKind.UtilityModule4,
-                EquipmentSlotKind.PhantomCircuitry
+                EquipmentSlotKind.EngineThruster, EquipmentSlotKind.ArmorPlating,
+                EquipmentSlotKind.RadarAvionics, EquipmentSlotKind.CpuComputer,
+                EquipmentSlotKind.AccessoryCountermeasure
             };
 
             for (int i = 0; i < slots.Length; i++)

@@ -32,13 +32,13 @@ public partial class TacticalZoneWarpGrid : GridContainer
             var zoneId = zone.ZoneId;
             var label = zone.ShortTacticalLabel;
 
-            // Zone 0 in Orxan territory gets a brighter cyan than the other Orxan zones; unknown
-            // factions fall back to that same cyan.
+            // Zone 0 in Directorate territory gets a brighter cyan than the other Directorate
+            // zones; unknown factions fall back to that same cyan.
             var tabColor = zone.FactionTerritory switch
             {
-                ZoneFaction.Orxan => zoneId == 0u ? new Color(0.000f, 0.940f, 1.000f, 1f) : new Color(0.200f, 0.850f, 1.000f, 1f),
-                ZoneFaction.EmpireOfTheEast => new Color(1.000f, 0.350f, 0.200f, 1f),
-                ZoneFaction.DurvovsNecropolis => new Color(1.000f, 0.720f, 0.180f, 1f),
+                ZoneFaction.BeltaZaDirectorate => zoneId == 0u ? new Color(0.000f, 0.940f, 1.000f, 1f) : new Color(0.200f, 0.850f, 1.000f, 1f),
+                ZoneFaction.SovereignSyndicate => new Color(1.000f, 0.350f, 0.200f, 1f),
+                ZoneFaction.Contested => new Color(1.000f, 0.720f, 0.180f, 1f),
                 ZoneFaction.Neutral => new Color(0.000f, 0.900f, 0.460f, 1f),
                 _ => new Color(0.000f, 0.940f, 1.000f, 1f),
             };

@@ -36,5 +36,26 @@ public enum TacticalInputAction
     /// matches the other, so no switch can have a separate case for both.
     /// </summary>
     PauseMenu = TacticalMenu,
-    CycleTarget
+    CycleTarget,
+    None,
+    OpenWorkbench,
+    OpenCharacterSheet,
+    OpenInventoryGrid,
+    OpenEventHub,
+    OpenQuestJournal,
+    OpenConflictMap,
+    ToggleFlightAssist,
+    UseRepairConsumable,
+    UseShieldConsumable,
+    QuickWarpAlphaCluster,
+    QuickWarpIndustrialNebula,
+    QuickWarpRedShiftHazard,
+    QuickWarpOryx,
+    QuickWarpClaudiaBurg,
+    QuickWarpGarmada,
+    QuickWarpFontSystem,
+    QuickWarpValencia,
+    QuickWarpLofiMine,
+    QuickWarpEmitballOlympiad,
+    QuickWarpRecruitInstituteCostalRuins
 }

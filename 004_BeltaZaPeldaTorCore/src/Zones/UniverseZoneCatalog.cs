@@ -9,7 +9,9 @@ public static class UniverseZoneCatalog
     /// Builds the registry with the sandbox zone at index 0, followed by the Directorate, Syndicate
     /// and frontier zones in that order.
     /// </summary>
-    public static ZoneRegistry CreateUniverseRegistry()
+    public static ZoneRegistry CreateUniverseRegistry() => new ZoneRegistry(BuildUniverseZones());
+
+    private static ZoneDefinition[] BuildUniverseZones()
     {
         ZoneDefinition[] directorateZones = DirectorateZoneCatalog.GetAllZones();
         ZoneDefinition[] syndicateZones = SyndicateZoneCatalog.GetAllZones();
@@ -23,7 +25,7 @@ public static class UniverseZoneCatalog
         syndicateZones.CopyTo(allZones, 1 + directorateZones.Length);
         frontierZones.CopyTo(allZones, 1 + directorateZones.Length + syndicateZones.Length);
 
-        return new ZoneRegistry(allZones);
+        return allZones;
     }
 
     /// <summary>
@@ -41,4 +43,11 @@ public static class UniverseZoneCatalog
             new WarpGateDefinition(1, "Warp Corridor Apex", 0, 10, 1001, new Vector3(0f, 150f, 3500f), Quaternion.Identity, 40f, 1.047f, 45f, 1.5f, 5f, 120f, 0.35f)
         }
     );
+
+    /// <summary>
+    /// The zones of the universe registry in registry order, sandbox first, as offered by the
+    /// quick-warp menus. Declared after OryxCradleCombatSandbox because static fields initialise in
+    /// declaration order and the list includes the sandbox.
+    /// </summary>
+    public static readonly IReadOnlyList<ZoneDefinition> QuickWarpZones = Array.AsReadOnly(BuildUniverseZones());
 }

@@ -18,6 +18,19 @@ namespace BeltaZa.PeldaTor.Core.Zones
         int PrototypeOwnerIndex = -1)
     {
         /// <summary>
+        /// Button-sized label: the first two words of ZoneName in capitals, e.g. "Citadel Spires"
+        /// gives "CITADEL SPIRES" and "Sector 42 Frontier Reactor" gives "SECTOR 42".
+        /// </summary>
+        public string ShortTacticalLabel
+        {
+            get
+            {
+                string[] words = ZoneName.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                return string.Join(' ', words, 0, Math.Min(2, words.Length)).ToUpperInvariant();
+            }
+        }
+
+        /// <summary>
         /// Finds the gate with the given id among this zone's gates; with duplicate GateIds the
         /// earliest entry wins.
         /// </summary>
