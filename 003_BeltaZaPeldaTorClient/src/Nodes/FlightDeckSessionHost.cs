@@ -20,7 +20,7 @@ public sealed class FlightDeckSessionHost : IDisposable
 
     public PlayerFrameVisualRig VisualRig { get; }
 
-    public FlightCameraGameFeelRig CameraGameFeel => VisualRig.CameraGameFeel;
+    public FlightCameraGameFeelRig CameraGameFeel { get; } = new();
 
     public TacticalOsHudNode HudNode { get; }
 
@@ -52,7 +52,6 @@ public sealed class FlightDeckSessionHost : IDisposable
         CombatSandboxManager combatSandbox,
         VirtualTouchFlightRigNode? touchRig = null)
     {
-        // A null visual rig is accepted here, but reading CameraGameFeel would then fail.
         ArgumentNullException.ThrowIfNull(rigController);
         ArgumentNullException.ThrowIfNull(hudNode);
         ArgumentNullException.ThrowIfNull(pauseMenu);
@@ -118,15 +117,15 @@ public sealed class FlightDeckSessionHost : IDisposable
                 this.CurrentDevice);
         }
 
-        // The sampler is still called with a modal open, using the modal flag and neutral touch
-        // state, so callers always get a sample back.
+        // The sampler is still called with a modal open, using the modal flag, so callers always
+        // get a sample back. It reads no touch state; touch taps reach the game only through the
+        // dispatcher above.
         rawSample = HardwareFlightInputSampler.Sample(
             viewportSize,
             godotMousePos,
             AccumulatedMouseDelta,
             this.CurrentDevice,
-            isModalOpen,
-            currentTouchState);
+            isModalOpen);
 
         // The delta is cleared only after it has been sampled. Each mouse movement then counts in
         // exactly one frame, and a frame with no motion reports zero.

@@ -44,7 +44,7 @@ public partial class OryxCradleSceneNode : Node3D
 		var flightHull = FlightHullProfile.DefaultInterceptor;
 		// Spawn point 40 m up with identity orientation and full specific energy;
 		// ResetPlayerPosition reuses the same values.
-		var initialKinematics = FlightKinematics.CreateInitial(new Vector3(0f, 40f, 0f), Quaternion.Identity, flightHull.MaxSpecificEnergy);
+		var initialKinematics = FlightKinematics.CreateInitial(new Vector3(0f, 40f, 0f), System.Numerics.Quaternion.Identity, flightHull.MaxSpecificEnergy);
 		// The -19 here matches the runway surface height the chase camera falls back to when not
 		// grounded.
 		GodotRaycastGroundSensor groundSensor = new GodotRaycastGroundSensor(this, -19f, 2f, 30f);
@@ -52,7 +52,7 @@ public partial class OryxCradleSceneNode : Node3D
 		_rigController = new OryxCradleFlightRigController(
 			flightHull,
 			initialKinematics,
-			groundSensor: groundSensor);
+			groundContactSensor: groundSensor);
 
 		// Environment and course are built only when the scene file does not already provide them,
 		// so an authored scene keeps its own.
@@ -194,7 +194,7 @@ public override void _PhysicsProcess(double delta)
 			mousePosInWindow,
 			_accumulatedMouseDelta,
 			InputDeviceType.KeyboardMouse,
-			isMenuOpen: isMenuOpen);
+			isTacticalMenuOpen: isMenuOpen);
 
 		// Cleared right after sampling so each delta counts toward exactly one tick.
 		_accumulatedMouseDelta = Vector2.Zero;
@@ -222,7 +222,7 @@ public override void _PhysicsProcess(double delta)
 			long nowUnix = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 			// Starts at default so the hub gets a defined value even if no event is active.
 			BeltaZa.PeldaTor.Core.LiveOps.SeasonalEventDefinition activeEvent = default;
-			_combatSandbox.EventEngine.TryGetActiveEvent(nowUnix, ref activeEvent);
+			_combatSandbox.EventEngine.TryGetActiveEvent(nowUnix, out activeEvent);
 			_eventHub.UpdateEventState(in activeEvent, _combatSandbox.FarmState, nowUnix);
 		}
 
@@ -267,8 +267,7 @@ public override void _PhysicsProcess(double delta)
 		{
 			// The config is copied, edited and passed back through UpdateCursorConfig so the
 			// adapter sees the change.
-			DualCursorConfig cursorConfig = _rigController.InputAdapter.CursorConfig;
-			cursorConfig.InnerDeadzoneRadiusNormalized = deadzone;
+			DualCursorConfig cursorConfig = _rigController.InputAdapter.CursorConfig with { InnerDeadzoneRadiusNormalized = deadzone };
 			_rigController.InputAdapter.UpdateCursorConfig(in cursorConfig);
 		};
 
@@ -314,7 +313,7 @@ public override void _PhysicsProcess(double delta)
 	private void ResetPlayerPosition() {
 		if (_rigController == null) return;
 
-		FlightKinematics resetKinematics = FlightKinematics.CreateInitial(new Vector3(0f, 40f, 0f), Quaternion.Identity, FlightHullProfile.DefaultInterceptor.MaxSpecificEnergy);
+		FlightKinematics resetKinematics = FlightKinematics.CreateInitial(new Vector3(0f, 40f, 0f), System.Numerics.Quaternion.Identity, FlightHullProfile.DefaultInterceptor.MaxSpecificEnergy);
 		// Resets through the tick runner in place rather than recreating the controller.
 		_rigController.TickRunner.Reset(ref resetKinematics);
 	}

@@ -27,6 +27,7 @@ public sealed class OryxCradleFlightRigController
     private readonly SimulationEventBus _eventBus;
     private readonly FlightRigCombatStepper _combatStepper;
     private readonly BeltaZa.PeldaTor.Core.Progression.PilotRpgCoordinator _rpgCoordinator;
+    private readonly FieldRepairCoordinator _fieldRepairs = new();
 
     // Latest compiled telemetry presentation cache
     private TacticalHudTelemetry _latestHudTelemetry;
@@ -158,6 +159,21 @@ public sealed class OryxCradleFlightRigController
 
     public bool TryToggleGroundSiege() => _frameChassis.TryToggleGroundSiege();
 
+    /// <summary>
+    /// Uses a repair consumable (8001 nanite kit, 8002 shield cell, 8003 hull patch) from the RPG
+    /// inventory; the vitals are written back only on success.
+    /// </summary>
+    public bool TryUseRepairConsumable(uint itemId, out string statusMessage)
+    {
+        FrameVitalsState current = _combatStepper.PlayerVitals;
+        bool success = _fieldRepairs.TryUseConsumable(itemId, _rpgCoordinator.Inventory, ref current, out statusMessage);
+        if (success)
+        {
+            _combatStepper.UpdateVitals(current);
+        }
+        return success;
+    }
+
     public bool TryActivateSkill(BeltaZa.PeldaTor.Core.Skills.SkillId skillId, out BeltaZa.PeldaTor.Core.Skills.SkillDefinition def)
     {
         // Energy is copied out, spent by the coordinator through ref, and written back only on
@@ -200,6 +216,8 @@ public sealed class OryxCradleFlightRigController
         _frameChassis.UpdateHullProfile(effectiveProfile);
         // Effective vitals are built from the current vitals and stored back before combat runs.
         _combatStepper.UpdateVitals(_rpgCoordinator.ComputeEffectiveVitals(_combatStepper.PlayerVitals));
+        // Field repairs heal over time and their cooldowns run down by the same fixed 1/60 s step.
+        _combatStepper.UpdateVitals(_fieldRepairs.StepTick(_combatStepper.PlayerVitals, 1.0f / 60.0f));
 
         // The step is fixed at 60 Hz, so one tick lasts about 16.7 ms whatever the real frame time
         // is.
