@@ -39,7 +39,7 @@ public partial class TacticalAudioPlayer : Node
     public override void _Process(double delta)
     {
         // High frequency rapid lock search beep
-        if (_currentLockState == RadarLockState.LockShot)
+        if (_currentLockState == RadarLockState.Locking)
         {
             // Frame delta drives the cadence, so the interval holds whatever the frame rate is.
             _lockBeepTimer -= (float)delta;

@@ -30,23 +30,23 @@ public partial class DeathExplosionEffectNode : Node3D
         // Set parameters per effect kind
         switch (effectKind)
         {
-            case DeathEffectKind.PlayerFoundryCore:
+            case DeathEffectKind.GoldenNovaExplosion:
                 _durationSeconds = 1.3f;
                 _maxRadius = 14f;
                 break;
-            case DeathEffectKind.AIResupplyPod:
+            case DeathEffectKind.SpectralVioletImplosion:
                 _durationSeconds = 1.1f;
                 _maxRadius = 11f;
                 break;
-            case DeathEffectKind.PlayerAirship:
+            case DeathEffectKind.CapitalMultiStageDetonation:
                 _durationSeconds = 2.0f;
                 _maxRadius = 24f;
                 break;
-            case DeathEffectKind.AIAirship:
+            case DeathEffectKind.GroundTurretCraterCollapse:
                 _durationSeconds = 1.2f;
                 _maxRadius = 6.5f;
                 break;
-            case DeathEffectKind.PlayerScavenger:
+            case DeathEffectKind.PlayerFrameCriticalEjection:
                 _durationSeconds = 1.6f;
                 _maxRadius = 12.0f;
                 break;
@@ -64,23 +64,23 @@ public partial class DeathExplosionEffectNode : Node3D
         // AIScavenger colours with the default size.
         switch (effectKind)
         {
-            case DeathEffectKind.PlayerFoundryCore:
+            case DeathEffectKind.GoldenNovaExplosion:
                 fireballColor    = new Color(1.0f, 0.85f, 0.2f, 1.0f); // brighter, blindingly hot amber-gold
                 shockwaveColor   = new Color(1.0f, 0.95f, 0.5f, 0.85f); // bright gold
                 break;
-            case DeathEffectKind.AIResupplyPod:
+            case DeathEffectKind.SpectralVioletImplosion:
                 fireballColor    = new Color(0.7f, 0.2f, 0.95f, 1.0f); // electric purple
                 shockwaveColor   = new Color(0.4f, 0.05f, 0.8f, 0.85f); // deep purple shockwave
                 break;
-            case DeathEffectKind.PlayerAirship:
+            case DeathEffectKind.CapitalMultiStageDetonation:
                 fireballColor    = new Color(1.0f, 0.55f, 0.1f, 1.0f);
                 shockwaveColor   = new Color(1.0f, 0.3f, 0.05f, 0.9f);
                 break;
-            case DeathEffectKind.AIAirship:
+            case DeathEffectKind.GroundTurretCraterCollapse:
                 fireballColor    = new Color(0.85f, 0.35f, 0.08f, 1.0f);
                 shockwaveColor   = new Color(0.3f, 0.3f, 0.3f, 0.8f);
                 break;
-            case DeathEffectKind.PlayerScavenger:
+            case DeathEffectKind.PlayerFrameCriticalEjection:
                 fireballColor    = new Color(0.0f, 0.941f, 1.0f, 1.0f); // player scavenger core color (0x00F0FF)
                 shockwaveColor   = new Color(1.0f, 0.72f, 0.18f, 0.9f); // gold / amber shockwave for player
                 break;

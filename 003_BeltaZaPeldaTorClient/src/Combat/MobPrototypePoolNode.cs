@@ -68,8 +68,8 @@ public partial class MobPrototypePoolNode : Node3D
             _goldiePool.Push(CreateInactiveInstance(MobArchetype.SwarmDrone, EliteSpawnModifier.CreateShinyGold()));
             _turretPool.Push(CreateInactiveInstance(MobArchetype.GroundFlakTurret, EliteSpawnModifier.CreateStandard()));
             _cruiserPool.Push(CreateInactiveInstance(MobArchetype.AirCruiserBoss, EliteSpawnModifier.CreateStandard()));
-            _tankPool.Push(CreateInactiveInstance(MobArchetype.EliteReconTank, EliteSpawnModifier.CreateStandard()));
-            _pilotPool.Push(CreateInactiveInstance(MobArchetype.CombatCapableBasicPilot, EliteSpawnModifier.CreateStandard()));
+            _tankPool.Push(CreateInactiveInstance(MobArchetype.GroundSiegeTank, EliteSpawnModifier.CreateStandard()));
+            _pilotPool.Push(CreateInactiveInstance(MobArchetype.NpcPilot, EliteSpawnModifier.CreateStandard()));
         }
     }
 
@@ -142,12 +142,12 @@ public partial class MobPrototypePoolNode : Node3D
             return _turretPool;
         }
 
-        if (archetype == MobArchetype.EliteReconTank)
+        if (archetype == MobArchetype.GroundSiegeTank)
         {
             return _tankPool;
         }
 
-        if (archetype == MobArchetype.CombatCapableBasicPilot)
+        if (archetype == MobArchetype.NpcPilot)
         {
             return _pilotPool;
         }

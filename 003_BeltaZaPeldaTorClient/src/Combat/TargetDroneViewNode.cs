@@ -131,7 +131,7 @@ public partial class TargetDroneViewNode : Node3D
         // the tint afterwards.
         if (_hullMat == null) return;
 
-        if (EliteModifier.Kind == EliteModifierKind.Crowned)
+        if (EliteModifier.Kind == EliteModifierKind.ShinyGold)
         {
             _hullMat.AlbedoColor = new Color(1.0f, 0.85f, 0.25f, 1.0f);
             _hullMat.EmissionEnabled = true;
@@ -139,7 +139,7 @@ public partial class TargetDroneViewNode : Node3D
             _hullMat.EmissionEnergyMultiplier = 1.5f;
             if (_crownMesh != null) _crownMesh.Visible = true;
         }
-        else if (EliteModifier.Kind == EliteModifierKind.ShieldedHighSkill)
+        else if (EliteModifier.Kind == EliteModifierKind.SpectralViolet)
         {
             _hullMat.AlbedoColor = new Color(0.65f, 0.2f, 0.9f, 1.0f);
             _hullMat.EmissionEnabled = true;

@@ -147,7 +147,7 @@ public static class TargetScreenTelemetryResolver
         return drone.EliteModifier.Kind switch
         {
             EliteModifierKind.ShinyGold => $"[SHINY] {drone.Archetype.ToString().ToUpperInvariant()} [LV.{drone.Level}]",
-            EliteModifierKind.Void => $"[VOID] {drone.Archetype.ToString().ToUpperInvariant()} [LV.{drone.Level}]",
+            EliteModifierKind.SpectralViolet => $"[VOID] {drone.Archetype.ToString().ToUpperInvariant()} [LV.{drone.Level}]",
             _ => $"{drone.Archetype.ToString().ToUpperInvariant()} [LV.{drone.Level}]"
         };
     }

@@ -47,9 +47,9 @@ public static class MothershipCanvasPainter
         // Backdrop & Border
         canvas.DrawRect(cardRect, NavyPanelColor, filled: true);
         // Phases not listed here keep the normal cyan border.
-        var borderColor = ms.Phase == MothershipPhaseKind.Breaking ? RedAlertColor : 
-                          ms.Phase == MothershipPhaseKind.Dying ? RedAlertColor : 
-                          ms.Phase == MothershipPhaseKind.Cracking ? AmberAccentColor : CyanPrimaryColor;
+        var borderColor = ms.Phase == MothershipPhaseKind.CoreVulnerable ? RedAlertColor : 
+                          ms.Phase == MothershipPhaseKind.CriticalMeltdown ? RedAlertColor : 
+                          ms.Phase == MothershipPhaseKind.SubsystemSiege ? AmberAccentColor : CyanPrimaryColor;
         // The 1.5 px border is drawn after the fill so it stays visible on top of it.
         canvas.DrawRect(cardRect, borderColor, filled: false, width: 1.5f);
 
@@ -102,11 +102,11 @@ public static class MothershipCanvasPainter
         var coreFill = new Rect2(coreState.Position, new Vector2(barW * Math.Clamp(ms.BridgeCoreRatio, 0f, 1f), barH));
         canvas.DrawRect(coreState, CyanMutedColor, filled: true);
         // The core bar turns red only in the Dying phase; otherwise it stays green.
-        var coreColor = ms.Phase == MothershipPhaseKind.Dying ? RedAlertColor : GreenVictoryColor;
+        var coreColor = ms.Phase == MothershipPhaseKind.CriticalMeltdown ? RedAlertColor : GreenVictoryColor;
         canvas.DrawRect(coreFill, coreColor, filled: true);
 
         // Tactical alert string below bar row
-        var alertColor = ms.Phase == MothershipPhaseKind.Dying ? RedAlertColor : Colors.White;
+        var alertColor = ms.Phase == MothershipPhaseKind.CriticalMeltdown ? RedAlertColor : Colors.White;
         // Width is limited to 440 px so the status message stays inside the 460 px card.
         canvas.DrawString(font, cardRect.Position + new Vector2(10, 44), ms.StatusMessage, HorizontalAlignment.Left, 440, 10, alertColor);
 

@@ -189,7 +189,7 @@ public static class PilotVitalsGlassCanvasPainter
         string msTxt = string.Create(CultureInfo.InvariantCulture, $"MSL: {missileCurrent,3:N0} | RADAR: {radarStatus}");
         Color lockColor = tel.IsFreeLookActive
             ? WhiteTextColor
-            : (tel.RadarLockState == RadarLockState.Strong ? AmberGoldColor : WhiteTextColor);
+            : (tel.RadarLockState == RadarLockState.Locked ? AmberGoldColor : WhiteTextColor);
         canvas.DrawString(font, panelPos + new Vector2(576f, 66f), msTxt, fontSize: 11, modulate: lockColor);
 
         // If Free-Look is active, bar is empty. Otherwise, show tracking progress.

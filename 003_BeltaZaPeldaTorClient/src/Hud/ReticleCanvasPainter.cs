@@ -113,7 +113,7 @@ public static class ReticleCanvasPainter
             telemetry.PredictiveLeadScreenPixels.Y);
 
         // Amber marks the guidance window, matching the lock brackets' colour.
-        var color = telemetry.RadarLockState == Core.Radar.RadarLockState.GuidanceWindow
+        var color = telemetry.RadarLockState == Core.Radar.RadarLockState.Locked
             ? AfterburnerAmberColor
             : CyanPrimaryColor;
 
@@ -141,7 +141,7 @@ public static class ReticleCanvasPainter
             telemetry.LockedTargetScreenPixels.X,
             telemetry.LockedTargetScreenPixels.Y);
 
-        bool isGuidance = telemetry.RadarLockState == Core.Radar.RadarLockState.GuidanceWindow;
+        bool isGuidance = telemetry.RadarLockState == Core.Radar.RadarLockState.Locked;
         var lockColor = isGuidance ? AfterburnerAmberColor : CyanPrimaryColor;
 
         // Target frame boundaries (±24 px bounding box brackets)

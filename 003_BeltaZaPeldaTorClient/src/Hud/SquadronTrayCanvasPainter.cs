@@ -95,9 +95,6 @@ public static class SquadronTrayCanvasPainter
         var roleLetter = wingman.Role switch
         {
             FrameRole.Interceptor => "I",
-            FrameRole.Banshee => "B",
-            FrameRole.Mantis => "M",
-            FrameRole.Anubis => "A",
             _ => "?",
         };
 
@@ -182,9 +179,8 @@ public static class SquadronTrayCanvasPainter
         var s = kind switch
         {
             FormationKind.Echelon => "+15% SPD -20% BST",
-            FormationKind.LineAbreast => "+25% RDR +10% LCK",
             FormationKind.VicWedge => "+15% DMG SLIPSTREAM",
-            FormationKind.DefensiveCircle => "+15% DEF SHIELD",
+            FormationKind.Diamond => "+15% DEF SHIELD",
             _ => string.Empty,
         };
 

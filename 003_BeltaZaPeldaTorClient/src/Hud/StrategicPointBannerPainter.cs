@@ -44,8 +44,8 @@ public static class StrategicPointBannerPainter
         // once destroyed, cyan otherwise.
         Color stateColor = sp.State switch
         {
-            StrategicPointStateKind.BeingDestroyed => RedAlertColor,
-            StrategicPointStateKind.Destroyed => GreenVictoryColor,
+            StrategicPointStateKind.ShieldBreached => RedAlertColor,
+            StrategicPointStateKind.Captured => GreenVictoryColor,
             _ => CyanPrimaryColor
         };
         canvas.DrawRect(bannerRect, stateColor, false, width: 1.5f);
@@ -104,7 +104,7 @@ public static class StrategicPointBannerPainter
         canvas.DrawRect(hullBarBg, CyanMutedColor);
         
         // The hull fill turns red while the point is being destroyed, matching the banner border.
-        Color hullFillColor = sp.State == StrategicPointStateKind.BeingDestroyed ? RedAlertColor : AmberAccentColor;
+        Color hullFillColor = sp.State == StrategicPointStateKind.ShieldBreached ? RedAlertColor : AmberAccentColor;
         canvas.DrawRect(hullFill, hullFillColor);
 
         // The 440 px width is the banner width less 10 px on each side.

@@ -43,7 +43,7 @@ public static class TelemetryPanelCanvasPainter
             HorizontalAlignment.Left, -1, dynamicFontSize, CyanPrimaryColor);
 
         // Row 2: Airspeed
-        string speedText = (telemetry.SpeedMetersPerSec > 0.05f || telemetry.ActiveLocomotionDomain != LocomotionDomain.VerticalFlight)
+        string speedText = (telemetry.SpeedMetersPerSec > 0.05f || telemetry.ActiveLocomotionDomain != LocomotionDomain.Aerial)
             ? string.Create(CultureInfo.InvariantCulture, $"AIRSPEED: {telemetry.SpeedMetersPerSec,6:F1} m/s ({telemetry.SpeedKilometersPerHour,6:F0} km/h)")
             : "AIRSPEED:    0.0 m/s [HOVER]";
         
@@ -120,9 +120,9 @@ public static class TelemetryPanelCanvasPainter
         // Phases not listed, including calm ones, use the cyan used elsewhere on the panel.
         Color phaseColor = telemetry.CombatPhase switch
         {
-            CombatMusicPhase.Intense => new Color(1.00f, 0.18f, 0.28f, 0.95f),
-            CombatMusicPhase.Engaged => new Color(1.00f, 0.50f, 0.12f, 0.95f),
-            CombatMusicPhase.Warning => new Color(1.00f, 0.75f, 0.20f, 0.95f),
+            CombatMusicPhase.CrisisOverdrive => new Color(1.00f, 0.18f, 0.28f, 0.95f),
+            CombatMusicPhase.DogfightClimax => new Color(1.00f, 0.50f, 0.12f, 0.95f),
+            CombatMusicPhase.SkirmishRolling => new Color(1.00f, 0.75f, 0.20f, 0.95f),
             _ => CyanPrimaryColor
         };
 

@@ -30,7 +30,7 @@ internal static class PlayerFrameVisualRigUpdater
         if (rigController != null)
         {
             // Only one of the I-frame and A-frame hulls is visible at a time, chosen by role.
-            var isAFrame = rigController.Chassis.CurrentRole == FrameRole.AFrameGolem;
+            var isAFrame = rigController.Chassis.CurrentRole == FrameRole.AssaultHybrid;
             if (visualRig.IFrameVisualRoot != null)
             {
                 visualRig.IFrameVisualRoot.Visible = !isAFrame;
@@ -59,7 +59,7 @@ internal static class PlayerFrameVisualRigUpdater
                 cameraOrientation.Z,
                 cameraOrientation.W).Normalized();
 
-            bool isTrackMode = rigController != null && rigController.Chassis.TacticalContext.ActiveStateKind == TacticalStateKind.TrackMode;
+            bool isTrackMode = rigController != null && rigController.Chassis.TacticalContext.ActiveStateKind == TacticalStateKind.GroundSiege;
 
             Vector3 upWorld = camRotation * Vector3.Up;
             // In track mode the camera pivots on the turret, otherwise 1.8 m above the hull along

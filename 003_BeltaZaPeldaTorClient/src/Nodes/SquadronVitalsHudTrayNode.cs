@@ -109,9 +109,6 @@ public partial class SquadronVitalsHudTrayNode : Control
             string roleStr = w.Role switch
             {
                 FrameRole.Interceptor => "I",
-                FrameRole.Bruiser => "B",
-                FrameRole.Marauder => "M",
-                FrameRole.Arsenal => "A",
                 _ => "U"
             };
 

@@ -171,7 +171,7 @@ public partial class TacticalOsHudNode : Godot.Control
 
         var font = ThemeDB.FallbackFont;
 
-        var roleCode = _telemetry.ActiveFrameRole == FrameRole.AlphaCradle ? "A-FRAME [VX-04 BASTION]" : "I-FRAME [VX-01 TALON]";
+        var roleCode = _telemetry.ActiveFrameRole == FrameRole.AssaultHybrid ? "A-FRAME [VX-04 BASTION]" : "I-FRAME [VX-01 TALON]";
         var aimSuffix = _telemetry.IsFreeLookActive ? " // FREE-LOOK" : string.Empty;
         var titleLine = $"BELTAZA OS // {roleCode}{aimSuffix}";
         DrawString(font, panelRect.Position + new Vector2(14f, 22f), titleLine, HorizontalAlignment.Left, -1, 15, CyanPrimaryColor);
@@ -179,7 +179,7 @@ public partial class TacticalOsHudNode : Godot.Control
         string speedLine;
         // Near-zero speed in the orbital domain shows a fixed HOVER readout instead of a jittering
         // decimal value.
-        if (_telemetry.SpeedMetersPerSec <= 0.05f && _telemetry.ActiveLocomotionDomain == LocomotionDomain.Orbital)
+        if (_telemetry.SpeedMetersPerSec <= 0.05f && _telemetry.ActiveLocomotionDomain == LocomotionDomain.Aerial)
         {
              speedLine = "AIRSPEED:    0.0 m/s [HOVER]";
         }

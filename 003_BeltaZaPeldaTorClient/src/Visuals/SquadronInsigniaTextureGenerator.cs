@@ -40,7 +40,7 @@ public static class SquadronInsigniaTextureGenerator
                 Color col;
                 switch (pattern)
                 {
-                    case InsigniaPatternKind.HorizontalStripes:
+                    case InsigniaPatternKind.DualStripe:
                         // Despite the pattern name, the bands are selected on x, so they run
                         // vertically: columns 20 to 26 and 38 to 44.
                         col = (x >= 20 && x <= 26) || (x >= 38 && x <= 44) ? sec : pri;
@@ -49,7 +49,7 @@ public static class SquadronInsigniaTextureGenerator
                         // Splits the image along the anti-diagonal x plus y equal to 64.
                         col = (x + y) < TextureSize ? pri : sec;
                         break;
-                    case InsigniaPatternKind.TacticalGrid:
+                    case InsigniaPatternKind.Checkerboard:
                         // 16 pixel checker cells, which gives 4 by 4 cells across the texture.
                         col = ((x / 16) + (y / 16)) % 2 == 0 ? pri : sec;
                         break;
@@ -88,10 +88,10 @@ public static class SquadronInsigniaTextureGenerator
                     case InsigniaShapeKind.Chevron:
                         on = py >= -12 && py <= 12 && System.Math.Abs(dx - py) <= 3;
                         break;
-                    case InsigniaShapeKind.DiamondO:
+                    case InsigniaShapeKind.HexShield:
                         on = dx <= 18 && System.Math.Abs(py) <= 20 && (dx + System.Math.Abs(py) <= 28);
                         break;
-                    case InsigniaShapeKind.ArrowStrike:
+                    case InsigniaShapeKind.Star:
                         on = py >= -6 && py <= 6 && dx >= 4 && dx <= 24 && System.Math.Abs(dx - (py * 2)) <= 3;
                         break;
                     case InsigniaShapeKind.Crosshair:
@@ -102,7 +102,7 @@ public static class SquadronInsigniaTextureGenerator
                     case InsigniaShapeKind.Wings:
                         on = dx <= 4 && System.Math.Abs(py) <= 18 || System.Math.Abs(py) <= 4 && dx <= 18 || (System.Math.Abs(dx - System.Math.Abs(py)) <= 2 && dx <= 12);
                         break;
-                    case InsigniaShapeKind.TridentBadge:
+                    case InsigniaShapeKind.Falcon:
                         on = (dx * dx + (py + 4) * (py + 4)) <= 120 || (System.Math.Abs(py - 10) <= 3 && dx <= 8);
                         break;
                     // Any shape value that is not listed draws the final shape.
