@@ -100,10 +100,7 @@ public sealed class CompositeFlightInputSampler : IFlightInputSampler
             brake,
             primaryFire,
             secondaryLock,
-            ping,
-            pingTargetX: 0,
-            pingTargetY: 0,
-            pingTargetZ: 0
+            ping
         );
     }
 }

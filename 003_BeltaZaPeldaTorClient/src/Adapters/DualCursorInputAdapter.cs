@@ -139,18 +139,18 @@ public sealed class DualCursorInputAdapter
 
         // 3. Construct primary simulation input sample
         return new FlightInput(
-            tick: tick,
-            aimCursorNormalized: aimCursorNormalized,
-            steeringRingOffset: steeringRingOffset,
-            throttleCommand: throttleCommand,
-            pitchCommand: pitchCommand,
-            yawCommand: yawCommand,
-            rollCommand: rollCommand,
-            isAfterburnerHeld: rawSample.IsAfterburnerHeld,
-            isAirBrakeHeld: rawSample.IsAirBrakeHeld,
-            isPrimaryFireHeld: rawSample.IsPrimaryFireHeld,
-            isSecondaryFireHeld: rawSample.IsSecondaryFireHeld,
-            isFreeLookHeld: rawSample.IsFreeLookHeld);
+            Tick: tick,
+            AimCursorNormalized: aimCursorNormalized,
+            SteeringRingOffset: steeringRingOffset,
+            ThrottleAxis: throttleCommand,
+            PitchOverrideAxis: pitchCommand,
+            YawOverrideAxis: yawCommand,
+            RollOverrideAxis: rollCommand,
+            IsAfterburnerActive: rawSample.IsAfterburnerHeld,
+            IsAirBrakeActive: rawSample.IsAirBrakeHeld,
+            IsPrimaryFireHeld: rawSample.IsPrimaryFireHeld,
+            IsSecondaryFireHeld: rawSample.IsSecondaryFireHeld,
+            IsFreeLookActive: rawSample.IsFreeLookHeld);
     }
 
     /// <summary>

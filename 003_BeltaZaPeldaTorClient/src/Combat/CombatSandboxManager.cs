@@ -88,11 +88,9 @@ public sealed class CombatSandboxManager : IDisposable
             parent.AddChild(d);
             d.Initialize(
                 entityId: (uint)(100 + i + 1),
-                spawnPosition: offsets[i],
+                homePos: offsets[i],
                 archetype: types[i],
-                eliteModifier: modifiers[i],
-                maxHp: 55f + (i * 10f),
-                scale: 0.4f + (i * 0.05f));
+                eliteModifier: modifiers[i]);
             _drones.Add(d);
         }
 
@@ -112,11 +110,9 @@ public sealed class CombatSandboxManager : IDisposable
         {
             _drones[i].Initialize(
                 entityId: _drones[i].EntityId,
-                spawnPosition: offsets[i],
+                homePos: offsets[i],
                 archetype: _drones[i].Archetype,
-                eliteModifier: _drones[i].EliteModifier,
-                maxHp: 55f + (i * 10f),
-                scale: 0.4f + (i * 0.05f));
+                eliteModifier: _drones[i].EliteModifier);
         }
     }
 
@@ -213,7 +209,7 @@ public sealed class CombatSandboxManager : IDisposable
             rig.TickRunner.CurrentState.Position,
             playerEntityId: 1u,
             config: in _tractorConfig,
-            inventory: rig.RpgCoordinator.Inventory,
+            targetInventory: rig.RpgCoordinator.Inventory,
             dt: dt);
 
         // Walking backwards keeps the lower indexes valid while collected nodes are removed, and
@@ -309,15 +305,15 @@ public sealed class CombatSandboxManager : IDisposable
             EliteSpawnModifier modifier = drone.EliteModifier;
             bool seasonalDrop = SeasonalLootModifierDecorator.TryCreateSeasonalDrop(
                 containerId: drop.ContainerId + 5000u,
-                position: pos,
+                dropPosition: pos,
                 activeEvent: in activeEvent,
                 farmState: ref _farmState,
-                currentUnixSeconds: nowUnixSeconds,
-                claimedByEntityId: drop.ClaimedByEntityId,
+                currentUtcSeconds: nowUnixSeconds,
+                recipientEntityId: drop.ClaimedByEntityId,
                 archetype: drone.Archetype,
-                modifier: in modifier,
+                eliteModifier: in modifier,
                 prng: ref _prng,
-                containerOut: out FloatingCargoContainer result);
+                seasonalDrop: out FloatingCargoContainer result);
 
             if (seasonalDrop)
             {

@@ -48,10 +48,12 @@ public partial class CombatTuningWorkbenchNode : Node
 
         if (_rig != null)
         {
-            var weapon = _rig.CombatStepper.WeaponSpec;
-            weapon.Damage = PrimaryWeaponDamage;
-            weapon.ReattackTimeSeconds = PrimaryReattackTimeSeconds;
-            weapon.ProjectileSpeed = PrimaryProjectileSpeed;
+            var weapon = _rig.CombatStepper.WeaponSpec with
+            {
+                Damage = PrimaryWeaponDamage,
+                ReattackTimeSeconds = PrimaryReattackTimeSeconds,
+                ProjectileSpeed = PrimaryProjectileSpeed
+            };
             // WeaponSpec is read, edited and assigned back as a whole, so the edited copy takes
             // effect even when the spec is a value type.
             _rig.CombatStepper.WeaponSpec = weapon;

@@ -88,7 +88,7 @@ public partial class MobPrototypePoolNode : Node3D
         // An empty pool falls back to a fresh instance, so Acquire never fails for lack of stock.
         var drone = targetStack.Count > 0 ? targetStack.Pop() : CreateInactiveInstance(archetype, resolvedModifier);
 
-        drone.Initialize(entityId, spawnPosition, archetype, resolvedModifier, orbitRadius, orbitSpeed, customLoadout);
+        drone.Initialize(entityId, spawnPosition, archetype, resolvedModifier, orbitRadius, orbitSpeed);
         _activeMobs.Add(drone);
         return drone;
     }

@@ -54,6 +54,11 @@ public partial class TargetDroneViewNode : Node3D
     public TargetCandidate Candidate { get; private set; }
 
     /// <summary>
+    /// Level shown beside the archetype on target name plates.
+    /// </summary>
+    public int Level { get; set; } = 1;
+
+    /// <summary>
     /// Initializes the target drone with its baseline configurations.
     /// </summary>
     public void Initialize(uint entityId, Vector3 homePos, MobArchetype archetype = MobArchetype.SwarmDrone, EliteSpawnModifier? eliteModifier = null, float orbitRadius = 60f, float orbitSpeed = 0.45f)
@@ -70,6 +75,8 @@ public partial class TargetDroneViewNode : Node3D
         EliteSpawnModifier modifier = EliteModifier;
         Vitals = MobVitalsFactory.CreateVitals(archetype, ref modifier);
         Position = homePos;
+        // A drone parked by DeactivateForPool or still hidden after a kill is shown again.
+        Visible = true;
         AiState = MobAiState.CreateDefault(MobAiBehaviorKind.PatrolOrbit);
         ThreatTable.Clear();
         // Initialize resets the AI state and threat table, so calling it again restarts the drone
@@ -316,16 +323,33 @@ public partial class TargetDroneViewNode : Node3D
         UpdateCandidateSnapshot();
     }
 
+    /// <summary>
+    /// Parks the drone in a pool: hidden, out of radar, with no pending respawn, threat or hit
+    /// flash. Initialize brings it back.
+    /// </summary>
+    public void DeactivateForPool()
+    {
+        Visible = false;
+        _respawnTimer = 0f;
+        _hitFlashTimer = 0f;
+        ThreatTable.Clear();
+        AiState = MobAiState.CreateDefault(MobAiBehaviorKind.PatrolOrbit);
+        UpdateMaterials();
+        UpdateCandidateSnapshot();
+    }
+
     private void UpdateCandidateSnapshot()
     {
+        // Drones share the dummy's hostile faction id 2; the stationary flak turret reports as
+        // grounded, like the stationary dummy.
         Candidate = new TargetCandidate(
-            id: EntityId,
-            position: new System.Numerics.Vector3(GlobalPosition.X, GlobalPosition.Y, GlobalPosition.Z),
-            velocity: new System.Numerics.Vector3(AiState.DesiredVelocity.X, AiState.DesiredVelocity.Y, AiState.DesiredVelocity.Z),
-            kind: EntityTacticalKind.PvENpc,
-            isAlive: Vitals.IsAlive && Visible,
-            isStationary: Archetype == MobArchetype.Stationary,
-            isCloaked: false,
-            isMasked: false);
+            EntityId: EntityId,
+            Position: new System.Numerics.Vector3(GlobalPosition.X, GlobalPosition.Y, GlobalPosition.Z),
+            Velocity: new System.Numerics.Vector3(AiState.DesiredVelocity.X, AiState.DesiredVelocity.Y, AiState.DesiredVelocity.Z),
+            FactionId: (byte)2,
+            IsActive: Vitals.IsAlive && Visible,
+            IsGrounded: Archetype == MobArchetype.GroundFlakTurret,
+            HasActiveFlares: false,
+            IsInInvulnerabilityFrames: false);
     }
 }

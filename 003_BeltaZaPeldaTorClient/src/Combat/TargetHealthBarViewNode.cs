@@ -98,7 +98,7 @@ public partial class TargetHealthBarViewNode : Node3D
         };
         // Style is applied before Position is set; SyncVitals later overwrites this position
         // whenever a camera is given.
-        Hud.TacticalNameplateStyle.ApplyStyle(_nameplateLabel, fontSize: 14, defaultColor: new Color(0.9f, 0.95f, 1.0f, 1.0f), outlineSize: 3);
+        Hud.TacticalNameplateStyle.ApplyStyle(_nameplateLabel, targetLineHeight: 14, textColor: new Color(0.9f, 0.95f, 1.0f, 1.0f), outlineSize: 3);
         _nameplateLabel.Position = new Vector3(0.0f, 0.42f, 0.02f); // Initial position above the bars
         AddChild(_nameplateLabel);
     }

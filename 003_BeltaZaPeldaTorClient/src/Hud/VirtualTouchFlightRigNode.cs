@@ -38,19 +38,19 @@ public partial class VirtualTouchFlightRigNode : Control
     // --- Public Accessors ---
     public VirtualTouchState CurrentTouchState => new VirtualTouchState(
         IsActive: _steeringTouchId != -1 || _throttleTouchId != -1 || _primaryTouchId != -1 || _secondaryTouchId != -1 || _isFreeLookHeld,
-        SteeringVector: _steeringNormalized,
-        BoostHeld: _isBoostHeld,
-        BrakeHeld: _isBrakeHeld,
-        PrimaryHeld: _isPrimaryHeld,
-        SecondaryHeld: _isSecondaryHeld,
-        FreeLookHeld: _isFreeLookHeld,
-        RollLeftSchedule: _isRollLeft,
-        RollRightSchedule: _isRollRight,
-        CruiseEngaged: _isCruiseHeld,
-        MinimumThrottleHeld: _isBrakeHeld,
-        SiegeRequested: _isSiegeRequested,
-        RoleSwapRequested: _isRoleSwapRequested,
-        NavRequested: _isNavRequested
+        SteeringOffsetNormalized: _steeringNormalized,
+        IsAfterburnerHeld: _isBoostHeld,
+        IsAirBrakeHeld: _isBrakeHeld,
+        IsPrimaryFireHeld: _isPrimaryHeld,
+        IsSecondaryFireHeld: _isSecondaryHeld,
+        IsFreeLookHeld: _isFreeLookHeld,
+        IsRollLeftHeld: _isRollLeft,
+        IsRollRightHeld: _isRollRight,
+        IsThrottleForwardHeld: _isCruiseHeld,
+        IsThrottleReverseHeld: _isBrakeHeld,
+        IsSiegeToggleRequested: _isSiegeRequested,
+        IsRoleSwapRequested: _isRoleSwapRequested,
+        IsNavMenuRequested: _isNavRequested
     );
 
     public override void _Ready()
@@ -317,10 +317,10 @@ public partial class VirtualTouchFlightRigNode : Control
         var state = CurrentTouchState;
         VirtualTouchRigPainter.DrawRig(
             canvas: this,
-            size: GetViewportRect().Size,
+            viewportSize: GetViewportRect().Size,
             stickOrigin: _stickOrigin,
             stickNubPos: _stickNubPos,
-            isStickActive: _steeringTouchId != -1,
+            isSteeringActive: _steeringTouchId != -1,
             state: in state
         );
     }

@@ -54,7 +54,7 @@ public static class VirtualTouchRigPainter
     /// Evaluates discrete zone hits for the throttle slider.
     /// Allocation-free arithmetic evaluation.
     /// </summary>
-    public static (bool isAfterburner, bool isCruise, bool isReverse) EvaluateThrottle(float touchY, in Rect2 sliderRect)
+    public static (bool Boost, bool Cruise, bool Brake) EvaluateThrottle(float touchY, in Rect2 sliderRect)
     {
         // Maps the touch to 0..1 from the slider's top edge, clamped so touches above or below the
         // rect still land in a zone. With the 360 px slider, a touch 100 px below the top gives

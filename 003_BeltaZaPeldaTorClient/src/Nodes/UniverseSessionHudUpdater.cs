@@ -41,13 +41,13 @@ namespace BeltaZa.PeldaTor.Client.Nodes
                 1f - 2f * (state.Orientation.Y * state.Orientation.Y + state.Orientation.Z * state.Orientation.Z));
 
             var radarTelemetry = new TacticalRadarTelemetry(
-                PlayerYawRadians: currentYaw,
-                PlayerPosition: state.Position,
-                RadarRadiusMeters: 5000.0f,
-                SessionChannelBounds: currentBounds,
-                CurrentSafetyState: boundaryEval.State,
+                CompassHeadingRad: currentYaw,
+                CraftPosition: state.Position,
+                RadarRangeMeters: 5000.0f,
+                ActiveBounds: currentBounds,
+                BoundaryState: boundaryEval.State,
                 DistanceToBoundaryMeters: boundaryEval.DistanceToBoundaryMeters,
-                NavigationPoints: navPoints
+                NavPoints: navPoints
             );
 
             // Everything is gathered into one telemetry value and handed to the HUD once. Heat and
@@ -64,14 +64,14 @@ namespace BeltaZa.PeldaTor.Client.Nodes
                 radarTelemetry,
                 activeDevice,
                 weaponHeatRatio: rigController.WeaponState.GetHeatRatio(rigController.WeaponSpec),
-                weaponOverheated: rigController.WeaponState.IsOverheated,
-                radarState: rigController.RadarState.CurrentState,
+                isWeaponOverheated: rigController.WeaponState.IsOverheated,
+                radarLockState: rigController.RadarState.CurrentState,
                 radarLockProgress: rigController.RadarState.GetLockProgress(rigController.RadarSpec),
-                trackedTargetScreenPos: lockedScreenPos,
-                hasTrackedTarget: hasLockedOnScreen,
-                trackedTargetRangeMeters: lockedRangeMeters,
-                playerShieldRatio: rigController.PlayerVitals.ShieldRatio,
-                playerHullRatio: rigController.PlayerVitals.HullRatio
+                lockedTargetScreenPixels: lockedScreenPos,
+                hasLockedTargetOnScreen: hasLockedOnScreen,
+                lockedTargetRangeMeters: lockedRangeMeters,
+                shieldRatio: rigController.PlayerVitals.ShieldRatio,
+                hullRatio: rigController.PlayerVitals.HullRatio
             );
 
             hudNode.UpdateTelemetry(in telemetry);

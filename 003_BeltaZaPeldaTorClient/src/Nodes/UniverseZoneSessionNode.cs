@@ -46,10 +46,10 @@ public partial class UniverseZoneSessionNode : Node3D
     {
         FlightHullProfile hull = FlightHullProfile.DefaultInterceptor;
         FlightKinematics initialKin = FlightKinematics.CreateInitial(
-            new Vector3(0, 40, 0), Quaternion.Identity, hull.MaxSpecificEnergy);
+            new Vector3(0, 40, 0), System.Numerics.Quaternion.Identity, hull.MaxSpecificEnergy);
 
         var groundSensor = new GodotRaycastGroundSensor(this);
-        _rigController = new OryxCradleFlightRigController(hull, initialKin, groundSensor: groundSensor);
+        _rigController = new OryxCradleFlightRigController(hull, initialKin, groundContactSensor: groundSensor);
 
         _visualRig = OryxCradleCourseBuilder.BuildPlayerFrameAndCamera(this);
 
@@ -58,9 +58,9 @@ public partial class UniverseZoneSessionNode : Node3D
         AddChild(_hudNode);
 
         _combatSandbox.Initialize(
-            parentContainer: this,
+            parent: this,
             eventBus: _rigController.EventBus,
-            initialPoint: new Godot.Vector3(0, 40, 0)
+            initialSpawnPos: new Godot.Vector3(0, 40, 0)
         );
 
         _questTracker = new TacticalQuestTrackerNode
@@ -74,9 +74,9 @@ public partial class UniverseZoneSessionNode : Node3D
         _pauseMenu = TacticalPauseMenuBinder.CreateAndBind(
             this,
             _rigController,
-            onToggleTacticalMenu: ToggleTacticalMenu,
-            onResetKinematics: ResetPlayerKinematics,
-            onReloadLattice: () => LoadZone(0));
+            onResume: ToggleTacticalMenu,
+            onReset: ResetPlayerKinematics,
+            onWarpSandbox: () => LoadZone(0));
 
         _rpgUi = TacticalRpgUiBinder.CreateAndBind(this, _rigController);
 
@@ -241,7 +241,7 @@ public partial class UniverseZoneSessionNode : Node3D
 
         var hull = FlightHullProfile.DefaultInterceptor;
         FlightKinematics freshKin = FlightKinematics.CreateInitial(
-            spawnPos, Quaternion.Identity, hull.MaxSpecificEnergy);
+            spawnPos, System.Numerics.Quaternion.Identity, hull.MaxSpecificEnergy);
         _rigController.TickRunner.Reset(freshKin);
         _combatSandbox.RespawnDrones(new Godot.Vector3(spawnPos.X, spawnPos.Y, spawnPos.Z));
     }
@@ -265,7 +265,7 @@ public partial class UniverseZoneSessionNode : Node3D
             godotMousePos,
             _accumulatedMouseDelta,
             _currentDevice,
-            isMenuOpen: isModalActive);
+            isTacticalMenuOpen: isModalActive);
 
         // Mouse motion is consumed once per physics tick; clearing it here keeps the same delta
         // from being applied on two ticks.

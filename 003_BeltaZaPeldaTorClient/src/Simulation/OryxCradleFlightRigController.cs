@@ -166,9 +166,8 @@ public sealed class OryxCradleFlightRigController
         var success = _rpgCoordinator.TryActivateSkill(skillId, ref currentEnergy, _tickRunner.CurrentTick, out def);
         if (success)
         {
-            var state = _tickRunner.CurrentState;
-            state.SpecificEnergy = currentEnergy;
-            _tickRunner.OverrideCurrentState(ref state);
+            var state = _tickRunner.CurrentState with { SpecificEnergy = currentEnergy };
+            _tickRunner.OverrideCurrentState(in state);
         }
         return success;
     }
@@ -207,9 +206,9 @@ public sealed class OryxCradleFlightRigController
 
         // 1. Adapter: acquire input directly in body-space pure frame orientations (no cursor linkage offsets)
         FlightInput currentInput = _inputAdapter.SampleFlightInput(
-            tickNumber: _tickRunner.CurrentTick,
-            sample: rawSample,
-            tickDeltaSeconds: dtSeconds);
+            tick: _tickRunner.CurrentTick,
+            rawSample: rawSample,
+            fixedDeltaTimeSeconds: dtSeconds);
 
         // 2. Chassis + Runner: calculate locomotion kinematics with coordinated ground support sub-systems inside
         var frameKinematics = _tickRunner.StepSingleTick(in currentInput);
@@ -248,16 +247,16 @@ public sealed class OryxCradleFlightRigController
             _inputAdapter.CursorConfig,
             _frameChassis.TacticalContext,
             radar: default,
-            device: InputDeviceType.KeyboardMouse,
+            activeDevice: InputDeviceType.KeyboardMouse,
             weaponHeatRatio: _combatStepper.WeaponState.GetHeatRatio(_combatStepper.WeaponSpec),
-            weaponOverheated: _combatStepper.WeaponState.IsOverheated,
-            radarState: _combatStepper.RadarState.CurrentState,
+            isWeaponOverheated: _combatStepper.WeaponState.IsOverheated,
+            radarLockState: _combatStepper.RadarState.CurrentState,
             radarLockProgress: _combatStepper.RadarState.GetLockProgress(_combatStepper.RadarSpec),
-            lockedTargetScreenPos: lockedTargetScreenPos,
+            lockedTargetScreenPixels: lockedTargetScreenPos,
             hasLockedTargetOnScreen: hasLockedTargetOnScreen,
             lockedTargetRangeMeters: lockedTargetRangeMeters,
-            playerShieldRatio: _combatStepper.PlayerVitals.ShieldRatio,
-            playerHullRatio: _combatStepper.PlayerVitals.HullRatio,
+            shieldRatio: _combatStepper.PlayerVitals.ShieldRatio,
+            hullRatio: _combatStepper.PlayerVitals.HullRatio,
             burstDps: CombatAnalytics.BurstDps,
             aggregateDps: CombatAnalytics.AggregateDps,
             hitRatio: CombatAnalytics.HitRatio);

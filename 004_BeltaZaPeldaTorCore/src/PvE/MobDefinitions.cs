@@ -13,7 +13,9 @@ public enum MobArchetype
     GroundFlakTurret,
     AirCruiserBoss,
     GroundSiegeTank,
-    NpcPilot
+    NpcPilot,
+    Lancer,
+    StealthSentry
 }
 
 /// <summary>
@@ -48,5 +50,6 @@ public enum EliteModifierKind
     SpectralViolet,
     OverchargedCrimson,
     Lethal,
-    Chaos
+    Chaos,
+    BossRaid
 }
