@@ -90,6 +90,38 @@ public static partial class BattleCombatOrchestrator
     }
 
     /// <summary>
+    /// Picks the strongest alert: an active enemy missile within 500 m (inclusive) is inbound,
+    /// any other active one means a lock was acquired on the player, and with no missile in the
+    /// air an empty shield is reported. Spoofed missiles chase decoys and raise no alert.
+    /// </summary>
+    private static ThreatAlertKind ResolveDominantThreat(OryxCradleFlightRigController rig, ReadOnlySpan<GuidedMissile> enemyMissiles, Vector3 playerPos)
+    {
+        bool hasTrackingMissile = false;
+        for (int i = 0; i < enemyMissiles.Length; i++)
+        {
+            var missile = enemyMissiles[i];
+            if (!missile.IsActive || missile.IsSpoofed)
+            {
+                continue;
+            }
+
+            if (Vector3.Distance(missile.Position, playerPos) <= InboundMissileAlertDistanceMeters)
+            {
+                return ThreatAlertKind.MissileInbound;
+            }
+
+            hasTrackingMissile = true;
+        }
+
+        if (hasTrackingMissile)
+        {
+            return ThreatAlertKind.MissileLockAcquired;
+        }
+
+        return rig.PlayerVitals.ShieldPoints <= 0f ? ThreatAlertKind.ShieldDepleted : ThreatAlertKind.None;
+    }
+
+    /// <summary>
     /// Returns true as soon as any active elite drone is found. The dummy is never considered.
     /// </summary>
     private static bool DetectBossOrEliteActive(IReadOnlyList<TargetDroneViewNode> drones)

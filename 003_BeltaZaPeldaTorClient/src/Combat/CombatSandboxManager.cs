@@ -391,4 +391,65 @@ public partial class CombatTracerRendererNode : Node3D
         RenderProjectiles(projectiles);
         RenderMissiles(missiles);
     }
+
+    /// <summary>
+    /// A tracer runs back from the projectile along its velocity over the distance it covers in
+    /// this time; 0.02 s at 850 m/s is 17 units.
+    /// </summary>
+    private const float TracerLengthSeconds = 0.02f;
+
+    /// <summary>
+    /// Missile trails use a longer span than tracers; 0.04 s at 320 m/s is about 13 units.
+    /// </summary>
+    private const float MissileTrailLengthSeconds = 0.04f;
+
+    private void RenderProjectiles(ReadOnlySpan<BallisticProjectile> projectiles)
+    {
+        _tracerMesh.ClearSurfaces();
+        // Godot rejects an empty surface, so one is opened only once an active projectile is
+        // found.
+        bool hasSurface = false;
+        for (int i = 0; i < projectiles.Length; i++)
+        {
+            BallisticProjectile p = projectiles[i];
+            if (!p.IsActive) continue;
+
+            if (!hasSurface)
+            {
+                _tracerMesh.SurfaceBegin(Mesh.PrimitiveType.Lines);
+                hasSurface = true;
+            }
+
+            Vector3 head = new(p.Position.X, p.Position.Y, p.Position.Z);
+            Vector3 velocity = new(p.Velocity.X, p.Velocity.Y, p.Velocity.Z);
+            _tracerMesh.SurfaceAddVertex(head);
+            _tracerMesh.SurfaceAddVertex(head - velocity * TracerLengthSeconds);
+        }
+
+        if (hasSurface) _tracerMesh.SurfaceEnd();
+    }
+
+    private void RenderMissiles(ReadOnlySpan<GuidedMissile> missiles)
+    {
+        _missileMesh.ClearSurfaces();
+        bool hasSurface = false;
+        for (int i = 0; i < missiles.Length; i++)
+        {
+            GuidedMissile m = missiles[i];
+            if (!m.IsActive) continue;
+
+            if (!hasSurface)
+            {
+                _missileMesh.SurfaceBegin(Mesh.PrimitiveType.Lines);
+                hasSurface = true;
+            }
+
+            Vector3 head = new(m.Position.X, m.Position.Y, m.Position.Z);
+            Vector3 velocity = new(m.Velocity.X, m.Velocity.Y, m.Velocity.Z);
+            _missileMesh.SurfaceAddVertex(head);
+            _missileMesh.SurfaceAddVertex(head - velocity * MissileTrailLengthSeconds);
+        }
+
+        if (hasSurface) _missileMesh.SurfaceEnd();
+    }
 }

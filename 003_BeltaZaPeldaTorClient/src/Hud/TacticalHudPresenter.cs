@@ -1,5 +1,6 @@
 using System;
 using BeltaZa.Framework.Math;
+using BeltaZa.PeldaTor.Core.Combat;
 using BeltaZa.PeldaTor.Core.Control;
 using BeltaZa.PeldaTor.Core.Frames;
 using BeltaZa.PeldaTor.Core.Kinematics;
@@ -128,7 +129,8 @@ public static class TacticalHudPresenter
             hullRatio,
             burstDps,
             aggregateDps,
-            hitRatio);
+            hitRatio,
+            RadialCrosshair: CrosshairRadialTelemetry.Create(shieldRatio, hullRatio, weaponHeatRatio, isWeaponOverheated));
     }
 
     /// <summary>

@@ -1,7 +1,14 @@
 using System.Numerics;
+using BeltaZa.PeldaTor.Core.Audio;
+using BeltaZa.PeldaTor.Core.Combat;
 using BeltaZa.PeldaTor.Core.Control;
 using BeltaZa.PeldaTor.Core.Frames;
 using BeltaZa.PeldaTor.Core.Radar;
+using BeltaZa.PeldaTor.Core.Warfare;
+using BeltaZa.PeldaTor.Core.Warfare.Balancing;
+using BeltaZa.PeldaTor.Core.Warfare.CapitalShips;
+using BeltaZa.PeldaTor.Core.Warfare.Siege;
+using BeltaZa.PeldaTor.Core.Warfare.Territory;
 using BeltaZa.PeldaTor.Client.Hud;
 
 namespace BeltaZa.PeldaTor.Client.Hud;
@@ -38,6 +45,26 @@ namespace BeltaZa.PeldaTor.Client.Hud;
 /// <param name="BurstDps">The primary weapon DPS.</param>
 /// <param name="AggregateDps">The total DPS of all weapons.</param>
 /// <param name="HitRatio">The current hit ratio (0.0..1.0).</param>
+/// <param name="RadialCrosshair">Shield, hull, heat and secondary ammo arcs drawn around the inner deadzone.</param>
+/// <param name="Vitals">Pilot frame vitals (shield, hull, fuel, SP, ammo) for the vitals glass cluster.</param>
+/// <param name="AutoAimConeAngleRad">Primary weapon auto-aim cone angle; zero draws no cone.</param>
+/// <param name="HasPredictiveLeadOnScreen">True if the predictive lead pip of the locked target is projected on screen.</param>
+/// <param name="PredictiveLeadScreenPixels">The screen-space position of the predictive lead pip.</param>
+/// <param name="HasLockedTargetVitals">True if the locked target's shield and hull ratios are known.</param>
+/// <param name="LockedTargetShieldRatio">The locked target's shield ratio (0.0..1.0).</param>
+/// <param name="LockedTargetHullRatio">The locked target's hull ratio (0.0..1.0).</param>
+/// <param name="LockedTargetName">The locked target's display name, empty when unknown.</param>
+/// <param name="AllocatedMissilesToCurrentTarget">Missiles of the next salvo allocated to the locked target.</param>
+/// <param name="MultiLockState">Multi-target lock slots and their missile allocations.</param>
+/// <param name="IsBoostDepletionLocked">True while the boost capacitor is locked out after depletion.</param>
+/// <param name="SpeedLinesIntensity">Radial speed line intensity (0.0..1.0).</param>
+/// <param name="CombatIntensity">Combat intensity driving the music phase (0.0..1.0).</param>
+/// <param name="CombatPhase">Combat music phase shown on the intensity badge.</param>
+/// <param name="StrategicPoint">Strategic point banner state.</param>
+/// <param name="Mothership">Mothership card state.</param>
+/// <param name="PlanetarySiege">Planetary siege banner state.</param>
+/// <param name="ConflictMap">Global conflict map state.</param>
+/// <param name="Underdog">Underdog balancing banner state.</param>
 public readonly record struct TacticalHudTelemetry(
     Vector2 AimReticlePositionPixels,
     Vector2 VelocityVectorPipNormalized,
@@ -66,7 +93,27 @@ public readonly record struct TacticalHudTelemetry(
     float HullRatio = 1.0f,
     float BurstDps = 0.0f,
     float AggregateDps = 0.0f,
-    float HitRatio = 0.0f)
+    float HitRatio = 0.0f,
+    CrosshairRadialTelemetry RadialCrosshair = default,
+    PilotVitalsTelemetry Vitals = default,
+    float AutoAimConeAngleRad = 0.0f,
+    bool HasPredictiveLeadOnScreen = false,
+    Vector2 PredictiveLeadScreenPixels = default,
+    bool HasLockedTargetVitals = false,
+    float LockedTargetShieldRatio = 0.0f,
+    float LockedTargetHullRatio = 0.0f,
+    string LockedTargetName = "",
+    int AllocatedMissilesToCurrentTarget = 0,
+    MultiTargetLockState MultiLockState = default,
+    bool IsBoostDepletionLocked = false,
+    float SpeedLinesIntensity = 0.0f,
+    float CombatIntensity = 0.0f,
+    CombatMusicPhase CombatPhase = CombatMusicPhase.PatrolLiquid,
+    StrategicPointHudTelemetry StrategicPoint = default,
+    MothershipHudTelemetry Mothership = default,
+    PlanetarySiegeHudTelemetry PlanetarySiege = default,
+    GlobalConflictMapTelemetry ConflictMap = default,
+    UnderdogHudTelemetry Underdog = default)
 {
     /// <summary>
     /// Primary navy color #0A1424 (RGBA32: 0x0A1424E6).

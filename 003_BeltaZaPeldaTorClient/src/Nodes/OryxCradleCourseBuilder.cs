@@ -57,7 +57,7 @@ internal static class OryxCradleCourseBuilder
     // rotation. Its position has to be driven from outside.
     parent.AddChild(camera);
 
-    return new PlayerFrameVisualRig(hullRoot, iFrameVisual, aFrameVisual, turretRoot, camera);
+    return new PlayerFrameVisualRig(hullRoot, iFrameVisual, aFrameVisual, turretRoot, camera, new Camera.FlightCameraGameFeelRig());
   }
 
   private static Node3D BuildIFrameVisual(Node3D parent)

@@ -1,4 +1,5 @@
 using Godot;
+using BeltaZa.PeldaTor.Client.Camera;
 
 namespace BeltaZa.PeldaTor.Client.Nodes;
 
@@ -10,4 +11,5 @@ public readonly record struct PlayerFrameVisualRig(
     Node3D IFrameVisualRoot,
     Node3D AFrameVisualRoot,
     Node3D AFrameTurretRoot,
-    Camera3D ChaseCamera);
+    Camera3D ChaseCamera,
+    FlightCameraGameFeelRig CameraGameFeel);

@@ -2,6 +2,7 @@ using System.Globalization;
 using BeltaZa.PeldaTor.Client.Hud;
 using BeltaZa.PeldaTor.Core.Control;
 using BeltaZa.PeldaTor.Core.Frames;
+using BeltaZa.PeldaTor.Core.Zones;
 using Godot;
 
 namespace BeltaZa.PeldaTor.Client.Nodes;
@@ -250,5 +251,106 @@ public partial class TacticalOsHudNode : Godot.Control
         var controlsLine = $"FIRE: [LMB/RMB] | BOOST [{boostGlyph}] | SWAP [{hotSwapGlyph}]";
 
         DrawString(font, panelRect.Position + new Vector2(14f, 168f), controlsLine, HorizontalAlignment.Left, -1, 11, CyanMutedColor);
+    }
+
+    /// <summary>
+    /// Top-right radar: the craft sits at the center with its heading up, nav points within the
+    /// radar range are plotted at scale and those beyond it are pinned to the rim. Below the disc
+    /// the heading and the airspace boundary status are printed.
+    /// </summary>
+    private void DrawTacticalRadar(Vector2 viewportSize)
+    {
+        var radar = _telemetry.Radar;
+        const float radarRadius = 100f;
+        var radarCenter = new Vector2(viewportSize.X - 28f - radarRadius, 28f + radarRadius);
+
+        DrawCircle(radarCenter, radarRadius, NavyPanelColor);
+        DrawArc(radarCenter, radarRadius, 0f, Mathf.Tau, 64, CyanPrimaryColor, 1.5f, true);
+        DrawArc(radarCenter, radarRadius * 0.5f, 0f, Mathf.Tau, 48, CyanMutedColor, 1f, true);
+        DrawLine(radarCenter + new Vector2(-radarRadius, 0f), radarCenter + new Vector2(radarRadius, 0f), CyanMutedColor, 1f);
+        DrawLine(radarCenter + new Vector2(0f, -radarRadius), radarCenter + new Vector2(0f, radarRadius), CyanMutedColor, 1f);
+
+        // The craft marker points up, the direction of travel.
+        DrawLine(radarCenter + new Vector2(0f, -7f), radarCenter + new Vector2(-5f, 5f), CyanPrimaryColor, 1.5f);
+        DrawLine(radarCenter + new Vector2(0f, -7f), radarCenter + new Vector2(5f, 5f), CyanPrimaryColor, 1.5f);
+
+        var font = ThemeDB.FallbackFont;
+        // The default telemetry carries a zero range; the floor of 1 m keeps the scale finite.
+        float rangeMeters = Mathf.Max(1f, radar.RadarRangeMeters);
+        float pixelsPerMeter = radarRadius / rangeMeters;
+
+        // The heading is a yaw about +Y with forward along -Z, so the craft's right is
+        // (cos, 0, -sin) and its forward (-sin, 0, -cos) in world space.
+        float cosHeading = Mathf.Cos(radar.CompassHeadingRad);
+        float sinHeading = Mathf.Sin(radar.CompassHeadingRad);
+
+        var navPoints = radar.NavPoints.Span;
+        for (int i = 0; i < navPoints.Length; i++)
+        {
+            var navPoint = navPoints[i];
+            float dx = navPoint.WorldPosition.X - radar.CraftPosition.X;
+            float dz = navPoint.WorldPosition.Z - radar.CraftPosition.Z;
+            float right = dx * cosHeading - dz * sinHeading;
+            float forward = -dx * sinHeading - dz * cosHeading;
+            float distanceMeters = System.MathF.Sqrt(dx * dx + dz * dz);
+
+            var offset = new Vector2(right, -forward) * pixelsPerMeter;
+            bool isBeyondRange = distanceMeters > rangeMeters;
+            if (isBeyondRange)
+            {
+                // Pinned to the rim, so the direction still shows.
+                offset = offset.Normalized() * radarRadius;
+            }
+
+            var blipPos = radarCenter + offset;
+            var blipColor = navPoint.IsWarpGate ? AfterburnerAmberColor : CyanPrimaryColor;
+            if (navPoint.IsWarpGate)
+            {
+                // Gates are drawn as diamonds, other points as dots; a point past the range is an
+                // outline only.
+                DrawLine(blipPos + new Vector2(0f, -5f), blipPos + new Vector2(5f, 0f), blipColor, 1.5f);
+                DrawLine(blipPos + new Vector2(5f, 0f), blipPos + new Vector2(0f, 5f), blipColor, 1.5f);
+                DrawLine(blipPos + new Vector2(0f, 5f), blipPos + new Vector2(-5f, 0f), blipColor, 1.5f);
+                DrawLine(blipPos + new Vector2(-5f, 0f), blipPos + new Vector2(0f, -5f), blipColor, 1.5f);
+            }
+            else if (isBeyondRange)
+            {
+                DrawArc(blipPos, 3f, 0f, Mathf.Tau, 12, blipColor, 1.5f);
+            }
+            else
+            {
+                DrawCircle(blipPos, 3f, blipColor);
+            }
+
+            var navLabel = string.Create(CultureInfo.InvariantCulture, $"{navPoint.Label} {distanceMeters:F0}M");
+            DrawString(font, blipPos + new Vector2(7f, 4f), navLabel, HorizontalAlignment.Left, -1, 10, blipColor);
+        }
+
+        // Compass heading in degrees clockwise from the zone's -Z axis; the yaw lies in -π..π, so
+        // one wrap brings it into 0..360.
+        float headingDegrees = -radar.CompassHeadingRad * (180f / Mathf.Pi);
+        if (headingDegrees < 0f) headingDegrees += 360f;
+        var headingLine = string.Create(CultureInfo.InvariantCulture, $"HDG {headingDegrees:000} | RNG {rangeMeters:F0}M");
+        DrawString(font, radarCenter + new Vector2(-radarRadius, radarRadius + 18f), headingLine, HorizontalAlignment.Left, -1, 11, CyanPrimaryColor);
+
+        string boundaryLine;
+        Color boundaryColor;
+        switch (radar.BoundaryState)
+        {
+            case AirspaceBoundaryState.Violation:
+                boundaryLine = "AIRSPACE VIOLATION // RETURN TO ZONE";
+                boundaryColor = Colors.Crimson;
+                break;
+            case AirspaceBoundaryState.Warning:
+                boundaryLine = string.Create(CultureInfo.InvariantCulture, $"BOUNDARY WARNING // {radar.DistanceToBoundaryMeters:F0}M");
+                boundaryColor = AfterburnerAmberColor;
+                break;
+            default:
+                boundaryLine = string.Create(CultureInfo.InvariantCulture, $"AIRSPACE SAFE // {radar.DistanceToBoundaryMeters:F0}M");
+                boundaryColor = CyanMutedColor;
+                break;
+        }
+
+        DrawString(font, radarCenter + new Vector2(-radarRadius, radarRadius + 34f), boundaryLine, HorizontalAlignment.Left, -1, 11, boundaryColor);
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using BeltaZa.PeldaTor.Client.Hud;
 using BeltaZa.PeldaTor.Client.Simulation;
+using BeltaZa.PeldaTor.Core.Combat;
 using BeltaZa.PeldaTor.Core.Control;
 using BeltaZa.PeldaTor.Core.Frames;
 using BeltaZa.PeldaTor.Core.Kinematics;
@@ -73,6 +74,19 @@ namespace BeltaZa.PeldaTor.Client.Nodes
                 shieldRatio: rigController.PlayerVitals.ShieldRatio,
                 hullRatio: rigController.PlayerVitals.HullRatio
             );
+
+            // The vitals cluster and auto-aim cone read the rig's own vitals, boost energy and
+            // primary weapon spec.
+            telemetry = telemetry with
+            {
+                Vitals = PilotVitalsTelemetry.FromState(
+                    rigController.PlayerVitals,
+                    state.SpecificEnergy,
+                    rigController.Chassis.LocomotionStrategy.HullProfile.MaxSpecificEnergy,
+                    0f,
+                    0f),
+                AutoAimConeAngleRad = rigController.WeaponSpec.AutoAimAngleRad
+            };
 
             hudNode.UpdateTelemetry(in telemetry);
         }

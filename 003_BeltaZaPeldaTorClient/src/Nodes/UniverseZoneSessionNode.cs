@@ -395,6 +395,42 @@ public partial class UniverseZoneSessionNode : Node3D
         }
     }
 
+    /// <summary>
+    /// Runs every physics tick: the first gate of the current zone whose activation sphere holds
+    /// the craft is handed to OnWarpTransitRequested, whose cooldown check keeps the arrival from
+    /// bouncing straight back.
+    /// </summary>
+    private void CheckWarpGateProximity(in FlightKinematics currentKin)
+    {
+        // A zone id missing from the registry leaves no definition, and so no gates.
+        if (_currentZoneDef == null) return;
+
+        var gates = _currentZoneDef.WarpGates.Span;
+        for (int i = 0; i < gates.Length; i++)
+        {
+            if (gates[i].IsInActivationRadius(currentKin.Position))
+            {
+                OnWarpTransitRequested(_currentZoneId, gates[i].GateId, gates[i].TargetZoneId, gates[i].TargetGateId);
+                return;
+            }
+        }
+    }
+
+    /// <summary>
+    /// The radar's nav points are the zone's warp gates, labelled with the gate names.
+    /// </summary>
+    private void PopulateNavPoints(ZoneDefinition zoneDef)
+    {
+        var gates = zoneDef.WarpGates.Span;
+        var navPoints = new TacticalRadarNavPoint[gates.Length];
+        for (int i = 0; i < gates.Length; i++)
+        {
+            navPoints[i] = new TacticalRadarNavPoint(gates[i].GateId, gates[i].GateName, gates[i].Position, IsWarpGate: true);
+        }
+
+        _currentNavPoints = navPoints;
+    }
+
     private void OnWarpTransitRequested(uint sourceZoneId, uint sourceGateId, uint targetZoneId, uint targetGateId)
     {
         // Transit requests are ignored during the cooldown set by LoadZone, which keeps one gate

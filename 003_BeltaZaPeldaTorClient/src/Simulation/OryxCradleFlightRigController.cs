@@ -27,6 +27,7 @@ public sealed class OryxCradleFlightRigController
     private readonly SimulationEventBus _eventBus;
     private readonly FlightRigCombatStepper _combatStepper;
     private readonly BeltaZa.PeldaTor.Core.Progression.PilotRpgCoordinator _rpgCoordinator;
+    private readonly FieldRepairCoordinator _fieldRepairs = new();
 
     // Latest compiled telemetry presentation cache
     private TacticalHudTelemetry _latestHudTelemetry;
@@ -97,6 +98,7 @@ public sealed class OryxCradleFlightRigController
     public BeltaZa.PeldaTor.Core.Guidance.ProjectileSimulationPool ProjectilePool => _combatStepper.ProjectilePool;
     public BeltaZa.PeldaTor.Core.Guidance.MissileGuidanceStepper MissileStepper => _combatStepper.MissileStepper;
     public BeltaZa.PeldaTor.Core.Combat.FrameVitalsState PlayerVitals => _combatStepper.PlayerVitals;
+    public FieldRepairCoordinator FieldRepairs => _fieldRepairs;
 
     /// <summary>
     /// Latest calculated tactical telemetry buffers for HUD drawing.
@@ -173,6 +175,22 @@ public sealed class OryxCradleFlightRigController
     }
 
     /// <summary>
+    /// Uses a repair consumable (nanite kit, shield cell or hull patch) from the RPG inventory.
+    /// Vitals are passed by ref to a copy and written back only on success, so a failed use leaves
+    /// them unchanged.
+    /// </summary>
+    public bool TryUseRepairConsumable(uint itemId, out string statusMessage)
+    {
+        FrameVitalsState current = _combatStepper.PlayerVitals;
+        bool success = _fieldRepairs.TryUseConsumable(itemId, _rpgCoordinator.Inventory, ref current, out statusMessage);
+        if (success)
+        {
+            _combatStepper.UpdateVitals(current);
+        }
+        return success;
+    }
+
+    /// <summary>
     /// Consumes raw user hardware input, applies deadzone / cursor tracking transformations,
     /// restores remaining inertia, fires deterministic physics step, applies movement-reactive ground effects,
     /// and triggers cockpit perspective tracking math. Pure execution without locomotion input parameters.
@@ -199,6 +217,10 @@ public sealed class OryxCradleFlightRigController
         _frameChassis.UpdateHullProfile(effectiveProfile);
         // Effective vitals are built from the current vitals and stored back before combat runs.
         _combatStepper.UpdateVitals(_rpgCoordinator.ComputeEffectiveVitals(_combatStepper.PlayerVitals));
+
+        // Repairs over time from used consumables (nanite kits) and the consumable cooldowns
+        // advance by the same fixed 1/60 s step.
+        _combatStepper.UpdateVitals(_fieldRepairs.StepTick(_combatStepper.PlayerVitals, 1.0f / 60.0f));
 
         // The step is fixed at 60 Hz, so one tick lasts about 16.7 ms whatever the real frame time
         // is.
