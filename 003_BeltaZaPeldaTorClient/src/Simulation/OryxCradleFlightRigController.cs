@@ -98,7 +98,6 @@ public sealed class OryxCradleFlightRigController
     public BeltaZa.PeldaTor.Core.Guidance.ProjectileSimulationPool ProjectilePool => _combatStepper.ProjectilePool;
     public BeltaZa.PeldaTor.Core.Guidance.MissileGuidanceStepper MissileStepper => _combatStepper.MissileStepper;
     public BeltaZa.PeldaTor.Core.Combat.FrameVitalsState PlayerVitals => _combatStepper.PlayerVitals;
-    public FieldRepairCoordinator FieldRepairs => _fieldRepairs;
 
     /// <summary>
     /// Latest calculated tactical telemetry buffers for HUD drawing.
