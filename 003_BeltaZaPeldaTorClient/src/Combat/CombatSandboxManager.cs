@@ -88,11 +88,9 @@ public sealed class CombatSandboxManager : IDisposable
             parent.AddChild(d);
             d.Initialize(
                 entityId: (uint)(100 + i + 1),
-                spawnPosition: offsets[i],
+                homePos: offsets[i],
                 archetype: types[i],
-                eliteModifier: modifiers[i],
-                maxHp: 55f + (i * 10f),
-                scale: 0.4f + (i * 0.05f));
+                eliteModifier: modifiers[i]);
             _drones.Add(d);
         }
 
@@ -112,11 +110,9 @@ public sealed class CombatSandboxManager : IDisposable
         {
             _drones[i].Initialize(
                 entityId: _drones[i].EntityId,
-                spawnPosition: offsets[i],
+                homePos: offsets[i],
                 archetype: _drones[i].Archetype,
-                eliteModifier: _drones[i].EliteModifier,
-                maxHp: 55f + (i * 10f),
-                scale: 0.4f + (i * 0.05f));
+                eliteModifier: _drones[i].EliteModifier);
         }
     }
 
@@ -213,7 +209,7 @@ public sealed class CombatSandboxManager : IDisposable
             rig.TickRunner.CurrentState.Position,
             playerEntityId: 1u,
             config: in _tractorConfig,
-            inventory: rig.RpgCoordinator.Inventory,
+            targetInventory: rig.RpgCoordinator.Inventory,
             dt: dt);
 
         // Walking backwards keeps the lower indexes valid while collected nodes are removed, and
@@ -309,15 +305,15 @@ public sealed class CombatSandboxManager : IDisposable
             EliteSpawnModifier modifier = drone.EliteModifier;
             bool seasonalDrop = SeasonalLootModifierDecorator.TryCreateSeasonalDrop(
                 containerId: drop.ContainerId + 5000u,
-                position: pos,
+                dropPosition: pos,
                 activeEvent: in activeEvent,
                 farmState: ref _farmState,
-                currentUnixSeconds: nowUnixSeconds,
-                claimedByEntityId: drop.ClaimedByEntityId,
+                currentUtcSeconds: nowUnixSeconds,
+                recipientEntityId: drop.ClaimedByEntityId,
                 archetype: drone.Archetype,
-                modifier: in modifier,
+                eliteModifier: in modifier,
                 prng: ref _prng,
-                containerOut: out FloatingCargoContainer result);
+                seasonalDrop: out FloatingCargoContainer result);
 
             if (seasonalDrop)
             {
@@ -394,5 +390,66 @@ public partial class CombatTracerRendererNode : Node3D
     {
         RenderProjectiles(projectiles);
         RenderMissiles(missiles);
+    }
+
+    /// <summary>
+    /// A tracer runs back from the projectile along its velocity over the distance it covers in
+    /// this time; 0.02 s at 850 m/s is 17 units.
+    /// </summary>
+    private const float TracerLengthSeconds = 0.02f;
+
+    /// <summary>
+    /// Missile trails use a longer span than tracers; 0.04 s at 320 m/s is about 13 units.
+    /// </summary>
+    private const float MissileTrailLengthSeconds = 0.04f;
+
+    private void RenderProjectiles(ReadOnlySpan<BallisticProjectile> projectiles)
+    {
+        _tracerMesh.ClearSurfaces();
+        // Godot rejects an empty surface, so one is opened only once an active projectile is
+        // found.
+        bool hasSurface = false;
+        for (int i = 0; i < projectiles.Length; i++)
+        {
+            BallisticProjectile p = projectiles[i];
+            if (!p.IsActive) continue;
+
+            if (!hasSurface)
+            {
+                _tracerMesh.SurfaceBegin(Mesh.PrimitiveType.Lines);
+                hasSurface = true;
+            }
+
+            Vector3 head = new(p.Position.X, p.Position.Y, p.Position.Z);
+            Vector3 velocity = new(p.Velocity.X, p.Velocity.Y, p.Velocity.Z);
+            _tracerMesh.SurfaceAddVertex(head);
+            _tracerMesh.SurfaceAddVertex(head - velocity * TracerLengthSeconds);
+        }
+
+        if (hasSurface) _tracerMesh.SurfaceEnd();
+    }
+
+    private void RenderMissiles(ReadOnlySpan<GuidedMissile> missiles)
+    {
+        _missileMesh.ClearSurfaces();
+        bool hasSurface = false;
+        for (int i = 0; i < missiles.Length; i++)
+        {
+            GuidedMissile m = missiles[i];
+            if (!m.IsActive) continue;
+
+            if (!hasSurface)
+            {
+                _missileMesh.SurfaceBegin(Mesh.PrimitiveType.Lines);
+                hasSurface = true;
+            }
+
+            Vector3 head = new(m.Position.X, m.Position.Y, m.Position.Z);
+            Vector3 velocity = new(m.Velocity.X, m.Velocity.Y, m.Velocity.Z);
+            _missileMesh.SurfaceAddVertex(head);
+            _missileMesh.SurfaceAddVertex(head - velocity * MissileTrailLengthSeconds);
+        }
+
+        if (hasSurface) _missileMesh.SurfaceEnd();
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using BeltaZa.PeldaTor.Client.Hud;
 using BeltaZa.PeldaTor.Client.Simulation;
+using BeltaZa.PeldaTor.Core.Combat;
 using BeltaZa.PeldaTor.Core.Control;
 using BeltaZa.PeldaTor.Core.Frames;
 using BeltaZa.PeldaTor.Core.Kinematics;
@@ -41,13 +42,13 @@ namespace BeltaZa.PeldaTor.Client.Nodes
                 1f - 2f * (state.Orientation.Y * state.Orientation.Y + state.Orientation.Z * state.Orientation.Z));
 
             var radarTelemetry = new TacticalRadarTelemetry(
-                PlayerYawRadians: currentYaw,
-                PlayerPosition: state.Position,
-                RadarRadiusMeters: 5000.0f,
-                SessionChannelBounds: currentBounds,
-                CurrentSafetyState: boundaryEval.State,
+                CompassHeadingRad: currentYaw,
+                CraftPosition: state.Position,
+                RadarRangeMeters: 5000.0f,
+                ActiveBounds: currentBounds,
+                BoundaryState: boundaryEval.State,
                 DistanceToBoundaryMeters: boundaryEval.DistanceToBoundaryMeters,
-                NavigationPoints: navPoints
+                NavPoints: navPoints
             );
 
             // Everything is gathered into one telemetry value and handed to the HUD once. Heat and
@@ -64,15 +65,28 @@ namespace BeltaZa.PeldaTor.Client.Nodes
                 radarTelemetry,
                 activeDevice,
                 weaponHeatRatio: rigController.WeaponState.GetHeatRatio(rigController.WeaponSpec),
-                weaponOverheated: rigController.WeaponState.IsOverheated,
-                radarState: rigController.RadarState.CurrentState,
+                isWeaponOverheated: rigController.WeaponState.IsOverheated,
+                radarLockState: rigController.RadarState.CurrentState,
                 radarLockProgress: rigController.RadarState.GetLockProgress(rigController.RadarSpec),
-                trackedTargetScreenPos: lockedScreenPos,
-                hasTrackedTarget: hasLockedOnScreen,
-                trackedTargetRangeMeters: lockedRangeMeters,
-                playerShieldRatio: rigController.PlayerVitals.ShieldRatio,
-                playerHullRatio: rigController.PlayerVitals.HullRatio
+                lockedTargetScreenPixels: lockedScreenPos,
+                hasLockedTargetOnScreen: hasLockedOnScreen,
+                lockedTargetRangeMeters: lockedRangeMeters,
+                shieldRatio: rigController.PlayerVitals.ShieldRatio,
+                hullRatio: rigController.PlayerVitals.HullRatio
             );
+
+            // The vitals cluster and auto-aim cone read the rig's own vitals, boost energy and
+            // primary weapon spec.
+            telemetry = telemetry with
+            {
+                Vitals = PilotVitalsTelemetry.FromState(
+                    rigController.PlayerVitals,
+                    state.SpecificEnergy,
+                    rigController.Chassis.LocomotionStrategy.HullProfile.MaxSpecificEnergy,
+                    0f,
+                    0f),
+                AutoAimConeAngleRad = rigController.WeaponSpec.AutoAimAngleRad
+            };
 
             hudNode.UpdateTelemetry(in telemetry);
         }

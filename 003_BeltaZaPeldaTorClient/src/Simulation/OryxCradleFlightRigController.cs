@@ -182,9 +182,24 @@ public sealed class OryxCradleFlightRigController
         var success = _rpgCoordinator.TryActivateSkill(skillId, ref currentEnergy, _tickRunner.CurrentTick, out def);
         if (success)
         {
-            var state = _tickRunner.CurrentState;
-            state.SpecificEnergy = currentEnergy;
-            _tickRunner.OverrideCurrentState(ref state);
+            var state = _tickRunner.CurrentState with { SpecificEnergy = currentEnergy };
+            _tickRunner.OverrideCurrentState(in state);
+        }
+        return success;
+    }
+
+    /// <summary>
+    /// Uses a repair consumable (nanite kit, shield cell or hull patch) from the RPG inventory.
+    /// Vitals are passed by ref to a copy and written back only on success, so a failed use leaves
+    /// them unchanged.
+    /// </summary>
+    public bool TryUseRepairConsumable(uint itemId, out string statusMessage)
+    {
+        FrameVitalsState current = _combatStepper.PlayerVitals;
+        bool success = _fieldRepairs.TryUseConsumable(itemId, _rpgCoordinator.Inventory, ref current, out statusMessage);
+        if (success)
+        {
+            _combatStepper.UpdateVitals(current);
         }
         return success;
     }
@@ -219,15 +234,19 @@ public sealed class OryxCradleFlightRigController
         // Field repairs heal over time and their cooldowns run down by the same fixed 1/60 s step.
         _combatStepper.UpdateVitals(_fieldRepairs.StepTick(_combatStepper.PlayerVitals, 1.0f / 60.0f));
 
+        // Repairs over time from used consumables (nanite kits) and the consumable cooldowns
+        // advance by the same fixed 1/60 s step.
+        _combatStepper.UpdateVitals(_fieldRepairs.StepTick(_combatStepper.PlayerVitals, 1.0f / 60.0f));
+
         // The step is fixed at 60 Hz, so one tick lasts about 16.7 ms whatever the real frame time
         // is.
         float dtSeconds = 1.0f / 60.0f;
 
         // 1. Adapter: acquire input directly in body-space pure frame orientations (no cursor linkage offsets)
         FlightInput currentInput = _inputAdapter.SampleFlightInput(
-            tickNumber: _tickRunner.CurrentTick,
-            sample: rawSample,
-            tickDeltaSeconds: dtSeconds);
+            tick: _tickRunner.CurrentTick,
+            rawSample: rawSample,
+            fixedDeltaTimeSeconds: dtSeconds);
 
         // 2. Chassis + Runner: calculate locomotion kinematics with coordinated ground support sub-systems inside
         var frameKinematics = _tickRunner.StepSingleTick(in currentInput);
@@ -266,16 +285,16 @@ public sealed class OryxCradleFlightRigController
             _inputAdapter.CursorConfig,
             _frameChassis.TacticalContext,
             radar: default,
-            device: InputDeviceType.KeyboardMouse,
+            activeDevice: InputDeviceType.KeyboardMouse,
             weaponHeatRatio: _combatStepper.WeaponState.GetHeatRatio(_combatStepper.WeaponSpec),
-            weaponOverheated: _combatStepper.WeaponState.IsOverheated,
-            radarState: _combatStepper.RadarState.CurrentState,
+            isWeaponOverheated: _combatStepper.WeaponState.IsOverheated,
+            radarLockState: _combatStepper.RadarState.CurrentState,
             radarLockProgress: _combatStepper.RadarState.GetLockProgress(_combatStepper.RadarSpec),
-            lockedTargetScreenPos: lockedTargetScreenPos,
+            lockedTargetScreenPixels: lockedTargetScreenPos,
             hasLockedTargetOnScreen: hasLockedTargetOnScreen,
             lockedTargetRangeMeters: lockedTargetRangeMeters,
-            playerShieldRatio: _combatStepper.PlayerVitals.ShieldRatio,
-            playerHullRatio: _combatStepper.PlayerVitals.HullRatio,
+            shieldRatio: _combatStepper.PlayerVitals.ShieldRatio,
+            hullRatio: _combatStepper.PlayerVitals.HullRatio,
             burstDps: CombatAnalytics.BurstDps,
             aggregateDps: CombatAnalytics.AggregateDps,
             hitRatio: CombatAnalytics.HitRatio);
