@@ -189,22 +189,6 @@ public sealed class OryxCradleFlightRigController
     }
 
     /// <summary>
-    /// Uses a repair consumable (nanite kit, shield cell or hull patch) from the RPG inventory.
-    /// Vitals are passed by ref to a copy and written back only on success, so a failed use leaves
-    /// them unchanged.
-    /// </summary>
-    public bool TryUseRepairConsumable(uint itemId, out string statusMessage)
-    {
-        FrameVitalsState current = _combatStepper.PlayerVitals;
-        bool success = _fieldRepairs.TryUseConsumable(itemId, _rpgCoordinator.Inventory, ref current, out statusMessage);
-        if (success)
-        {
-            _combatStepper.UpdateVitals(current);
-        }
-        return success;
-    }
-
-    /// <summary>
     /// Consumes raw user hardware input, applies deadzone / cursor tracking transformations,
     /// restores remaining inertia, fires deterministic physics step, applies movement-reactive ground effects,
     /// and triggers cockpit perspective tracking math. Pure execution without locomotion input parameters.
@@ -232,10 +216,6 @@ public sealed class OryxCradleFlightRigController
         // Effective vitals are built from the current vitals and stored back before combat runs.
         _combatStepper.UpdateVitals(_rpgCoordinator.ComputeEffectiveVitals(_combatStepper.PlayerVitals));
         // Field repairs heal over time and their cooldowns run down by the same fixed 1/60 s step.
-        _combatStepper.UpdateVitals(_fieldRepairs.StepTick(_combatStepper.PlayerVitals, 1.0f / 60.0f));
-
-        // Repairs over time from used consumables (nanite kits) and the consumable cooldowns
-        // advance by the same fixed 1/60 s step.
         _combatStepper.UpdateVitals(_fieldRepairs.StepTick(_combatStepper.PlayerVitals, 1.0f / 60.0f));
 
         // The step is fixed at 60 Hz, so one tick lasts about 16.7 ms whatever the real frame time
