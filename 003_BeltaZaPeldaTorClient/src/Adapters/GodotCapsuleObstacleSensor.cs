@@ -85,11 +85,11 @@ public sealed class GodotCapsuleObstacleSensor : IObstacleCollisionSensor, IDisp
         float allowableMaxDistance = System.MathF.Max(0.0f, totalDistance - distanceToStart);
 
         return new ObstacleCollisionContact(
-            isColliding: true,
-            penetrationPoint: new System.Numerics.Vector3(hitPosition.X, hitPosition.Y, hitPosition.Z),
-            surfaceNormal: new System.Numerics.Vector3(hitNormal.X, hitNormal.Y, hitNormal.Z),
-            maxAllowableDistance: allowableMaxDistance,
-            materialKind: ObstacleMaterialKind.Terrain
+            HasImpact: true,
+            ContactPoint: new System.Numerics.Vector3(hitPosition.X, hitPosition.Y, hitPosition.Z),
+            SurfaceNormal: new System.Numerics.Vector3(hitNormal.X, hitNormal.Y, hitNormal.Z),
+            PenetrationDepth: allowableMaxDistance,
+            Material: ObstacleMaterialKind.Terrain
         );
     }
 

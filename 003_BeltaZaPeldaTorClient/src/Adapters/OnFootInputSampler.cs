@@ -26,12 +26,12 @@ public sealed class OnFootInputSampler
         }
 
         return new OnFootInput(
-            MoveAxis: SampleMove(),
+            Move: SampleMove(),
             CameraYawRad: cameraYawRad,
-            Sprint: Input.IsPhysicalKeyPressed(Key.Shift) || Input.IsJoyButtonPressed(0, JoyButton.LeftStick),
-            Roll: Input.IsPhysicalKeyPressed(Key.Alt),
-            Attack: Input.IsPhysicalKeyPressed(Key.C) || Input.IsPhysicalKeyPressed(Key.Ctrl) || Input.IsJoyButtonPressed(0, JoyButton.B),
-            Jump: jump
+            WantsSprint: Input.IsPhysicalKeyPressed(Key.Shift) || Input.IsJoyButtonPressed(0, JoyButton.LeftStick),
+            WantsWalk: Input.IsPhysicalKeyPressed(Key.Alt),
+            WantsCrouch: Input.IsPhysicalKeyPressed(Key.C) || Input.IsPhysicalKeyPressed(Key.Ctrl) || Input.IsJoyButtonPressed(0, JoyButton.B),
+            JumpPressed: jump
         );
     }
 

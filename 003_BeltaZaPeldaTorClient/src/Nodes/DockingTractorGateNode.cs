@@ -48,7 +48,7 @@ public partial class DockingTractorGateNode : Node3D
         Color factionColor = Faction switch
         {
             ZoneFaction.BeltaZaDirectorate => new Color(0.0f, 0.85f, 1.0f, 1.0f), // Cyan
-            ZoneFaction.FrontierSyndicate => new Color(1.0f, 0.25f, 0.15f, 1.0f), // Red/Amber
+            ZoneFaction.SovereignSyndicate => new Color(1.0f, 0.25f, 0.15f, 1.0f), // Red/Amber
             _ => new Color(0.0f, 0.9f, 0.46f, 1.0f) // Teal
         };
 

@@ -188,7 +188,7 @@ public partial class PilotCharacterNode : Node3D
         _jumpLatched |= input.JumpPressed;
         // The jump press is held across frames until a fixed step actually consumes it; a tap on a
         // frame where the accumulator runs no step would otherwise be lost.
-        input.JumpPressed = _jumpLatched;
+        input = input with { JumpPressed = _jumpLatched };
         if (_runner.AccumulateAndStep(delta, in input) > 0)
         {
             // Clearing only when at least one step ran keeps the latch set through frames that ran
@@ -308,9 +308,9 @@ public partial class PilotCharacterNode : Node3D
         };
         TacticalNameplateStyle.ApplyStyle(
             nameplate,
-            fontSize: 14,
+            targetLineHeight: 14,
             textColor: new Color(0f, 0.941f, 1f, 1f),
-            pixelSize: 3);
+            outlineSize: 3);
         _modelRoot.AddChild(nameplate);
     }
 

@@ -160,9 +160,8 @@ namespace BeltaZa.PeldaTor.Client.Nodes
         {
             // If the hub is missing from the catalog, the turntable targets zone 10.
             uint targetZone = SpaceportHubCatalog.TryGetHub(HubId, out var hub) && hub != null ? hub.FlightZoneId : 10u;
-            // Only FrontierSyndicate shows a pirate frame; every other faction shows the player
-            // fighter.
-            FrameRole starterFrameRole = Faction == ZoneFaction.FrontierSyndicate ? FrameRole.PirateFighter : FrameRole.PlayerFighter;
+            // Every faction shows the Interceptor fighter frame.
+            FrameRole starterFrameRole = FrameRole.Interceptor;
 
             _drydockTurntable = new HubDrydockTurntableNode
             {

@@ -41,7 +41,10 @@ public enum HubModularPieceCategory : byte
 	CargoContainer = 6,
 	IndustrialPipe = 7,
 	LightingFixture = 8,
-	TurretTargetDummy = 9
+	TurretTargetDummy = 9,
+	Foundation = 10,
+	Decorative = 11,
+	BreakoutRoom = 12
 }
 
 /// <summary>

@@ -56,5 +56,14 @@ public enum ZoneFaction
     BeltaZaDirectorate,
     SovereignSyndicate,
     Contested,
-    Alliance
+    Alliance,
+    Astra,
+    Zaibatsu,
+    Rustworks,
+    Horde,
+    Heritage,
+    ConcordiumReach,
+    TaoCommand,
+    DropZoneVSecurity,
+    MoorkroftIndustrial
 }

@@ -43,7 +43,7 @@ public static class HubCommerceKioskBuilder
             seatIndex: 2u,
             name: "Kaelen",
             title: "Master Aviator",
-            role: NpcRole.Mentor,
+            role: NpcRole.SkillMaster,
             scriptId: "kaelen_skills",
             kioskHeader: "FLIGHT DOCTRINE & TACTICAL SKILL SIMULATOR",
             position: new Vector3(-16.0f, 0.0f, -12.0f),
@@ -59,7 +59,7 @@ public static class HubCommerceKioskBuilder
             seatIndex: 3u,
             name: "Ramos",
             title: "Logistics Officer",
-            role: NpcRole.Assistant,
+            role: NpcRole.WarehouseKeeper,
             scriptId: "ramos_warehouse",
             kioskHeader: "BONDED CARGO VAULT & SQUADRON DEPOSITORY",
             position: new Vector3(16.0f, 0.0f, 12.0f),
@@ -75,7 +75,7 @@ public static class HubCommerceKioskBuilder
             seatIndex: 4u,
             name: "Lyra",
             title: "Naval Liaison",
-            role: NpcRole.Questgiver,
+            role: NpcRole.FactionLiaison,
             scriptId: "lyra_liaison",
             kioskHeader: "HIGH COMMAND WAR DISPATCH & STRATEGIC POINT BRIEFING",
             position: new Vector3(0.0f, 0.0f, -28.0f),
@@ -91,7 +91,7 @@ public static class HubCommerceKioskBuilder
             seatIndex: 5u,
             name: "Thorne",
             title: "Bounty Broker",
-            role: NpcRole.Vendor,
+            role: NpcRole.BountyBroker,
             scriptId: "thorne_bounties",
             kioskHeader: "HUNTER CONTRACTS & HIGH-VALUE TARGET LEDGER",
             position: new Vector3(-16.0f, 0.0f, 12.0f),
@@ -173,7 +173,7 @@ public static class HubCommerceKioskBuilder
         // Vendor wins over faction, so the bounty booth stays gold in every hub; every other role
         // takes the faction color.
         var color = ResolveKioskColor(role, faction);
-        TacticalNameplateStyle.ApplyStyle(signage, fontSize: 14, accentColor: color, outlineSize: 4);
+        TacticalNameplateStyle.ApplyStyle(signage, targetLineHeight: 14, textColor: color, outlineSize: 4);
         booth.AddChild(signage);
 
         // The booth is attached only after all pieces and the sign are in place, so it joins the
@@ -197,7 +197,7 @@ public static class HubCommerceKioskBuilder
     /// </summary>
     private static Color ResolveKioskColor(NpcRole role, ZoneFaction faction) => role switch
     {
-        NpcRole.Vendor => new Color(1.0f, 0.72f, 0.18f, 1.0f), // Gold bounty broker
+        NpcRole.BountyBroker => new Color(1.0f, 0.72f, 0.18f, 1.0f), // Gold bounty broker
         _ => faction switch
         {
             ZoneFaction.Rustworks => new Color(0.00f, 0.90f, 0.46f, 1.0f), // Green UCAG

@@ -193,7 +193,7 @@ public static class HubConcourseArchitectureBuilder
                 Text = $"[{district.District}] {district.DistrictTitle}",
                 Position = new Vector3(0.0f, district.HalfExtents.Y + 2.2f, 0.0f)
             };
-            TacticalNameplateStyle.ApplyStyle(signage, fontSize: 16, accentColor: accentColor, outlineSize: 4);
+            TacticalNameplateStyle.ApplyStyle(signage, targetLineHeight: 16, textColor: accentColor, outlineSize: 4);
             ensembleRoot.AddChild(signage);
 
             root.AddChild(ensembleRoot);

@@ -63,13 +63,9 @@ public partial class HubDrydockTurntableNode : Node3D
 
 		// Every faction other than Moorkroft falls to Aeroframe, and this choice also sets the
 		// palette index to 2 or 1 below and the label text.
-		var doctrine = faction == ZoneFaction.MoorkroftIndustrial ? FactionDoctrine.CombatRig : FactionDoctrine.Aeroframe;
+		var doctrine = faction == ZoneFaction.MoorkroftIndustrial ? FactionDoctrine.SovereignSyndicate : FactionDoctrine.BeltaZaDirectorate;
 		ushort modelId = role switch
 		{
-			FrameRole.Fighter => 101,
-			FrameRole.Scout => 102,
-			FrameRole.Hauler => 103,
-			FrameRole.Miner => 104,
 			_ => 101,
 		};
 
@@ -112,7 +108,7 @@ public partial class HubDrydockTurntableNode : Node3D
 
 		if (_loadoutReadoutLabel != null)
 		{
-			string factionLabel = doctrine == FactionDoctrine.CombatRig ? "COMBAT RIG" : "AEROFRAME";
+			string factionLabel = doctrine == FactionDoctrine.SovereignSyndicate ? "COMBAT RIG" : "AEROFRAME";
 			_loadoutReadoutLabel.Text = $"DRYDOCK TURNTABLE // {factionLabel}: {role.ToString().ToUpperInvariant()} [+{weaponUpgradeRank}]\n" +
 			                             $"CATAPULT LAUNCH READY -> AIRSPACE ZONE {TargetFlightZoneId} (PRESS [E] OR APPROACH PAD)";
 		}

@@ -64,7 +64,7 @@ public partial class HubFiringRangeBayNode : Node3D
         float heatPerShot,
         float targetArmorMitigation = 0.15f)
     {
-        LastCalibrationResult = HubFiringRangeEvaluator.EvaluateTestSalvo(
+        HubFiringRangeResult result = HubFiringRangeEvaluator.EvaluateTestSalvo(
             primaryBaseDamage,
             primaryReattackSeconds,
             secondaryMissileDamage,
@@ -72,7 +72,8 @@ public partial class HubFiringRangeBayNode : Node3D
             weaponSpreadDeg,
             heatPerShot,
             targetArmorMitigation,
-            testDurationSeconds: 20f);
+            targetRangeMeters: 20f);
+        LastCalibrationResult = result;
 
         // Restarting the countdown here makes every salvo, including the one from _Ready, pulse
         // the light through _Process.
@@ -83,11 +84,11 @@ public partial class HubFiringRangeBayNode : Node3D
         {
             _telemetryHoloscreenLabel.Text =
                 $"FIRING RANGE TELEMETRY // 5.0s CALIBRATION BURST [PRESS F TO TEST SALVO]\n" +
-                $"1x1 PRIMARY DPS: {LastCalibrationResult.PrimaryDps:F1} | 2x1 SALVO DMG: {LastCalibrationResult.SecondarySalvoDamage:F0} | COMBINED DPS: {LastCalibrationResult.CombinedBurstDps:F1}\n" +
-                $"SPREAD CONE: {LastCalibrationResult.EffectiveSpreadDeg:F1}° | HITS: {LastCalibrationResult.HitsLanded}/{LastCalibrationResult.TotalShotsSimulated} | OVERHEAT ACCUM: {LastCalibrationResult.OverheatAccumulationPercent:F0}%";
+                $"1x1 PRIMARY DPS: {result.PrimaryDps:F1} | 2x1 SALVO DMG: {result.SecondarySalvoDamage:F0} | COMBINED DPS: {result.CombinedBurstDps:F1}\n" +
+                $"SPREAD CONE: {result.EffectiveSpreadDeg:F1}° | HITS: {result.HitsLanded}/{result.TotalShotsSimulated} | OVERHEAT ACCUM: {result.OverheatAccumulationPercent:F0}%";
         }
 
-        return LastCalibrationResult;
+        return result;
     }
 
     private void BuildFiringLanesAndTargetDummies()

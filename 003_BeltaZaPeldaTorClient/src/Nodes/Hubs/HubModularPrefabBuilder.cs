@@ -118,9 +118,9 @@ public static class HubModularPrefabBuilder
 
         Mesh mesh = category switch
         {
-            HubModularPieceCategory.Foundation or HubModularPieceCategory.FloorPlatform => new BoxMesh { Size = fullSize, Material = trimMaterial },
-            HubModularPieceCategory.RampDiagonal => new PrismMesh { Size = fullSize, Material = trimMaterial },
-            HubModularPieceCategory.Pillar or HubModularPieceCategory.Decorative => new CylinderMesh
+            HubModularPieceCategory.Foundation or HubModularPieceCategory.FloorPlate => new BoxMesh { Size = fullSize, Material = trimMaterial },
+            HubModularPieceCategory.CatwalkStair => new PrismMesh { Size = fullSize, Material = trimMaterial },
+            HubModularPieceCategory.StructuralColumn or HubModularPieceCategory.Decorative => new CylinderMesh
             {
                 TopRadius = Mathf.Max(0.1f, Mathf.Min(fullSize.X, fullSize.Z) * 0.5f),
                 BottomRadius = Mathf.Max(0.1f, Mathf.Min(fullSize.X, fullSize.Z) * 0.5f),
@@ -152,10 +152,10 @@ public static class HubModularPrefabBuilder
         var baseColor = category switch
         {
             HubModularPieceCategory.Foundation => new Color(0.039f, 0.078f, 0.141f, 1.0f),
-            HubModularPieceCategory.Wall => new Color(0.05f, 0.07f, 0.11f, 1.0f),
-            HubModularPieceCategory.Pillar => new Color(0.08f, 0.10f, 0.15f, 1.0f),
-            HubModularPieceCategory.FloorPlatform => new Color(0.11f, 0.14f, 0.20f, 1.0f),
-            HubModularPieceCategory.Storefront or HubModularPieceCategory.BreakoutRoom => new Color(0.12f, 0.18f, 0.26f, 1.0f),
+            HubModularPieceCategory.BulkheadWall => new Color(0.05f, 0.07f, 0.11f, 1.0f),
+            HubModularPieceCategory.StructuralColumn => new Color(0.08f, 0.10f, 0.15f, 1.0f),
+            HubModularPieceCategory.FloorPlate => new Color(0.11f, 0.14f, 0.20f, 1.0f),
+            HubModularPieceCategory.TerminalKiosk or HubModularPieceCategory.BreakoutRoom => new Color(0.12f, 0.18f, 0.26f, 1.0f),
             _ => new Color(0.09f, 0.11f, 0.16f, 1.0f)
         };
 
@@ -164,9 +164,9 @@ public static class HubModularPrefabBuilder
             AlbedoColor = baseColor,
             Metallic = 0.8f,
             Roughness = 0.38f,
-            EmissionEnabled = category is HubModularPieceCategory.FloorPlatform or HubModularPieceCategory.Storefront or HubModularPieceCategory.BreakoutRoom or HubModularPieceCategory.Lighting,
+            EmissionEnabled = category is HubModularPieceCategory.FloorPlate or HubModularPieceCategory.TerminalKiosk or HubModularPieceCategory.BreakoutRoom or HubModularPieceCategory.LightingFixture,
             Emission = factionAccent,
-            EmissionEnergyMultiplier = category == HubModularPieceCategory.Storefront ? 1.8f : 0.65f
+            EmissionEnergyMultiplier = category == HubModularPieceCategory.TerminalKiosk ? 1.8f : 0.65f
         };
 
         MaterialCache[key] = material;

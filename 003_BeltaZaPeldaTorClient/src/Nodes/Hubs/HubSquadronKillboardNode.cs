@@ -200,7 +200,7 @@ public partial class HubSquadronKillboardNode : Node3D
     {
         ZoneFaction.TaoCommand => new Color(0f, 0.90f, 0.46f, 1f),
         ZoneFaction.ConcordiumReach => new Color(0f, 0.94f, 1f, 1f),
-        ZoneFaction.SyndicateRift => new Color(1f, 0.23f, 0.19f, 1f),
+        ZoneFaction.SovereignSyndicate => new Color(1f, 0.23f, 0.19f, 1f),
         _ => new Color(0f, 0.94f, 1f, 1f)
     };
 }

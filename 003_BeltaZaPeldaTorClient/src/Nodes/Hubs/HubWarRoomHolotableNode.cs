@@ -19,13 +19,13 @@ public partial class HubWarRoomHolotableNode : Node3D
     /// Read when side props are built in _Ready, so it must be set before the node enters the tree;
     /// later changes do not re-tint props already attached.
     /// </summary>
-    public ZoneFaction Faction { get; set; } = ZoneFaction.DevDirectorate;
+    public ZoneFaction Faction { get; set; } = ZoneFaction.BeltaZaDirectorate;
 
     /// <summary>
-    /// Non-null only after _Ready has run, since _Ready pushes the default universe summary through
-    /// UpdateConflictSummary.
+    /// Holds the empty default until _Ready has run, since _Ready pushes the default universe
+    /// summary through UpdateConflictSummary.
     /// </summary>
-    public HubHolotableConflictSummary CurrentSummary { get; private set; } = null!;
+    public HubHolotableConflictSummary CurrentSummary { get; private set; }
 
     private Node3D? _holoGlobePivot;
     private MeshInstance3D? _outerOrbitalRing;
@@ -169,7 +169,7 @@ public partial class HubWarRoomHolotableNode : Node3D
         };
         // The alert banner sits higher, at 6.1, with a larger font so it reads above the territory
         // readout.
-        TacticalNameplateStyle.ApplyStyle(_conflictTelemetryLabel, fontSize: 14, textColor: new Godot.Color(0.0f, 0.94f, 1.0f));
+        TacticalNameplateStyle.ApplyStyle(_conflictTelemetryLabel, targetLineHeight: 14, textColor: new Godot.Color(0.0f, 0.94f, 1.0f));
         AddChild(_conflictTelemetryLabel);
 
         _mothershipAlertBanner = new Label3D
@@ -177,7 +177,7 @@ public partial class HubWarRoomHolotableNode : Node3D
             Name = "MothershipSiegeAlertBanner",
             Position = new Godot.Vector3(0f, 6.1f, -3.2f)
         };
-        TacticalNameplateStyle.ApplyStyle(_mothershipAlertBanner, fontSize: 16, textColor: new Godot.Color(1.0f, 0.72f, 0.18f));
+        TacticalNameplateStyle.ApplyStyle(_mothershipAlertBanner, targetLineHeight: 16, textColor: new Godot.Color(1.0f, 0.72f, 0.18f));
         AddChild(_mothershipAlertBanner);
     }
 
