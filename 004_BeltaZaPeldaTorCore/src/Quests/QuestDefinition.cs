@@ -1,5 +1,6 @@
 using System.Collections.Immutable;
 using BeltaZa.PeldaTor.Core.Inventory;
+using BeltaZa.PeldaTor.Core.Npc;
 
 namespace BeltaZa.PeldaTor.Core.Quests;
 
@@ -19,4 +20,7 @@ public readonly record struct QuestDefinition(
     uint RewardCredits,
     InventoryItemData? RewardItem = null,
     float TimeLimitSeconds = 0.0f,
-    uint RequiredReputation = 0u);
+    uint RequiredReputation = 0u,
+    TraderId IssuerTraderId = default,
+    TraderId TurnInTraderId = default,
+    bool IsRepeatable = false);

@@ -1,6 +1,7 @@
 using System;
 using System.Numerics;
 using BeltaZa.PeldaTor.Core.Inventory;
+using BeltaZa.PeldaTor.Core.Npc;
 using BeltaZa.PeldaTor.Core.PvE;
 using BeltaZa.PeldaTor.Core.Progression;
 using System.Collections.Immutable;
@@ -38,7 +39,8 @@ public static class QuestCatalog
             }),
             RewardExp: 250,
             RewardCredits: 500,
-            RewardItem: TitaniumOre
+            RewardItem: TitaniumOre,
+            IssuerTraderId: NpcCatalog.LyraFactionLiaison.NpcId
         ),
 
         // Quest 2: Drakes in the Mist (Level 2)
@@ -56,7 +58,8 @@ public static class QuestCatalog
             }),
             RewardExp: 500,
             RewardCredits: 1200,
-            RewardItem: HyperAlloyScrap
+            RewardItem: HyperAlloyScrap,
+            IssuerTraderId: NpcCatalog.ThorneBountyBroker.NpcId
         ),
 
         // Quest 3: Golden Menace (Level 3)
@@ -74,7 +77,8 @@ public static class QuestCatalog
             }),
             RewardExp: 1000,
             RewardCredits: 2500,
-            RewardItem: PlasmaCore
+            RewardItem: PlasmaCore,
+            IssuerTraderId: NpcCatalog.ThorneBountyBroker.NpcId
         ),
 
         // Quest 4: Warp Corridor Recon (Level 1)
@@ -94,7 +98,8 @@ public static class QuestCatalog
             }),
             RewardExp: 400,
             RewardCredits: 800,
-            RewardItem: null
+            RewardItem: null,
+            IssuerTraderId: NpcCatalog.ThorneBountyBroker.NpcId
         )
     });
 
@@ -123,42 +128,146 @@ public static class QuestCatalog
 /// <summary>
 /// Rule-based tracker that evaluates active objective progress, hooks into PvE kills
 /// and location updates, and issues rewards via the player's progression coordinator.
+/// Quests run side by side in the slots of a QuestSlotRegistry; the single-quest members
+/// (CurrentQuest, Status, Objectives, TryClaimReward without an id) act on the tracked quest:
+/// the pinned one while it holds a slot, otherwise the first quest in slot order.
 /// </summary>
 public sealed class QuestCoordinator
 {
-    private QuestDefinition _currentQuest;
-    private QuestObjective[] _objectives = Array.Empty<QuestObjective>();
-    private QuestStatus _status = QuestStatus.NotStarted;
-    private float _elapsedTimeSeconds;
-    private bool _rewardClaimed;
+    private readonly QuestSlotRegistry _registry = new();
+    /// <summary>
+    /// Ids of quests whose reward has been claimed; their slots are freed on the claim.
+    /// </summary>
+    private readonly HashSet<uint> _completedQuestIds = new();
+    private uint _pinnedQuestId;
 
     /// <summary>
     /// Gets the quest definition currently being tracked, or default if no quest is active.
     /// </summary>
-    public QuestDefinition CurrentQuest => _currentQuest;
+    public QuestDefinition CurrentQuest
+    {
+        get
+        {
+            int index = FindTrackedSlotIndex();
+            return index < 0 ? default : _registry.GetSlotRef(index).Definition;
+        }
+    }
 
     /// <summary>
-    /// Gets the current execution status of the tracked quest.
+    /// Gets the current execution status of the tracked quest; NotStarted when none is held.
     /// </summary>
-    public QuestStatus Status => _status;
+    public QuestStatus Status
+    {
+        get
+        {
+            int index = FindTrackedSlotIndex();
+            return index < 0 ? QuestStatus.NotStarted : _registry.GetSlotRef(index).Status;
+        }
+    }
 
     /// <summary>
     /// Gets a value indicating whether a quest is currently active.
     /// </summary>
-    public bool HasActiveQuest => _status == QuestStatus.Active;
+    public bool HasActiveQuest => Status == QuestStatus.Active;
 
     /// <summary>
-    /// Gets a value indicating whether the active quest has completed all goals and reward is unclaimed.
+    /// Gets a value indicating whether the tracked quest has completed all goals and reward is unclaimed.
     /// </summary>
-    public bool IsReadyToClaim => _status == QuestStatus.Completed && !_rewardClaimed;
+    public bool IsReadyToClaim
+    {
+        get
+        {
+            int index = FindTrackedSlotIndex();
+            return index >= 0 && _registry.GetSlotRef(index).IsReadyToClaim;
+        }
+    }
 
     /// <summary>
-    /// Gets a read-only span of active quest objectives.
+    /// Gets a read-only span of the tracked quest's objectives.
     /// </summary>
-    public ReadOnlySpan<QuestObjective> Objectives => _objectives;
+    public ReadOnlySpan<QuestObjective> Objectives
+    {
+        get
+        {
+            int index = FindTrackedSlotIndex();
+            if (index < 0)
+            {
+                return ReadOnlySpan<QuestObjective>.Empty;
+            }
+
+            ref var slot = ref _registry.GetSlotRef(index);
+            return slot.Objectives.AsSpan(0, slot.ObjectiveCount);
+        }
+    }
 
     /// <summary>
-    /// Accepts and activates a quest by identifier, creating fresh objective states.
+    /// Number of quests holding a slot (active, objectives met, or failed and not yet abandoned).
+    /// </summary>
+    public int ActiveQuestsCount => _registry.ActiveCount;
+
+    /// <summary>
+    /// Quests holding a slot, in display order: key 0 is the tracked quest, the others follow in
+    /// slot order. Each value carries the quest's live objective progress in Objectives.
+    /// </summary>
+    public IReadOnlyDictionary<int, QuestDefinition> ActiveQuests
+    {
+        get
+        {
+            var view = new Dictionary<int, QuestDefinition>(QuestSlotRegistry.MaxActiveQuests);
+            int tracked = FindTrackedSlotIndex();
+            if (tracked < 0)
+            {
+                return view;
+            }
+
+            view[0] = CreateProgressSnapshot(in _registry.GetSlotRef(tracked));
+            var slots = _registry.GetRawSlots();
+            for (int i = 0; i < slots.Length; i++)
+            {
+                if (i != tracked && slots[i].IsAllocated)
+                {
+                    view[view.Count] = CreateProgressSnapshot(in slots[i]);
+                }
+            }
+
+            return view;
+        }
+    }
+
+    /// <summary>
+    /// True while the quest holds a slot, whatever its progress.
+    /// </summary>
+    public bool IsQuestActive(uint questId) => _registry.FindSlotIndex(questId) >= 0;
+
+    /// <summary>
+    /// True once the quest's reward has been claimed.
+    /// </summary>
+    public bool IsQuestCompleted(uint questId) => _completedQuestIds.Contains(questId);
+
+    /// <summary>
+    /// Reads the quest held in a slot (0 to 7). The definition carries the live objective
+    /// progress. An empty or out-of-range slot returns false.
+    /// </summary>
+    public bool TryGetActiveQuest(int slotIndex, out QuestDefinition quest, out QuestStatus status, out bool isReadyToClaim)
+    {
+        if ((uint)slotIndex >= QuestSlotRegistry.MaxActiveQuests || !_registry.GetSlotRef(slotIndex).IsAllocated)
+        {
+            quest = default;
+            status = QuestStatus.NotStarted;
+            isReadyToClaim = false;
+            return false;
+        }
+
+        ref var slot = ref _registry.GetSlotRef(slotIndex);
+        quest = CreateProgressSnapshot(in slot);
+        status = slot.Status;
+        isReadyToClaim = slot.IsReadyToClaim;
+        return true;
+    }
+
+    /// <summary>
+    /// Accepts and activates a quest by identifier in a free slot, creating fresh objective states.
+    /// A quest already held, or a full registry, refuses the accept.
     /// </summary>
     public bool TryAcceptQuest(uint questId)
     {
@@ -167,131 +276,144 @@ public sealed class QuestCoordinator
             return false;
         }
 
-        // Accepting replaces any quest in progress, discarding its progress and unclaimed reward.
-        _currentQuest = quest;
-        // Objectives are copied into a private array so progress updates never touch the shared
-        // catalog entries.
-        _objectives = quest.Objectives.AsSpan().ToArray();
-        _status = QuestStatus.Active;
-        _elapsedTimeSeconds = 0f;
-        _rewardClaimed = false;
+        if (_registry.FindSlotIndex(questId) >= 0)
+        {
+            return false;
+        }
+
+        int freeSlot = _registry.FindFreeSlotIndex();
+        if (freeSlot < 0)
+        {
+            return false;
+        }
+
+        // Objectives are copied into the slot's own array so progress updates never touch the
+        // shared catalog entries.
+        _registry.Allocate(freeSlot, in quest);
+        return true;
+    }
+
+    /// <summary>
+    /// Makes a held quest the tracked one; a quest that holds no slot cannot be pinned.
+    /// </summary>
+    public bool PinQuest(uint questId)
+    {
+        if (_registry.FindSlotIndex(questId) < 0)
+        {
+            return false;
+        }
+
+        _pinnedQuestId = questId;
+        return true;
+    }
+
+    /// <summary>
+    /// Drops a held quest and its progress, freeing its slot. An unclaimed reward is lost.
+    /// </summary>
+    public bool TryAbandonQuest(uint questId)
+    {
+        int index = _registry.FindSlotIndex(questId);
+        if (index < 0)
+        {
+            return false;
+        }
+
+        _registry.GetSlotRef(index).Reset();
         return true;
     }
 
     /// <summary>
     /// Ticks quest timers and evaluates time limit failure conditions.
     /// </summary>
-    public void StepTick(float dt)
-    {
-        if (_status != QuestStatus.Active) return;
-
-        _elapsedTimeSeconds += dt;
-        // A limit of zero or less means the quest has no time limit.
-        if (_currentQuest.TimeLimitSeconds > 0f && _elapsedTimeSeconds >= _currentQuest.TimeLimitSeconds)
-        {
-            _status = QuestStatus.Failed;
-        }
-    }
+    public void StepTick(float dt) => QuestProgressAdvancer.StepTick(_registry.GetRawSlots(), dt);
 
     /// <summary>
     /// Reacts to an authoritative PvE mob death to update counter-kill objectives.
     /// </summary>
-    public void RecordMobKill(MobArchetype archetype, EliteModifierKind eliteKind)
-    {
-        // Kills outside the Active state are ignored, so completed or failed quests cannot gain
-        // progress.
-        if (_status != QuestStatus.Active) return;
-
-        for (int i = 0; i < _objectives.Length; i++)
-        {
-            if (_objectives[i].IsCompleted) continue;
-
-            // Every incomplete objective of a matching quest is incremented by the same kill, not
-            // just the first one.
-            if (_currentQuest.Kind == QuestKind.EliminationBounty)
-            {
-                // Bounty kills are matched by hard-coded quest id; a new bounty quest gains no
-                // progress unless added here.
-                if (_currentQuest.QuestId == 103 && eliteKind == EliteModifierKind.ShinyGold)
-                {
-                    _objectives[i] = _objectives[i].WithIncrement(1);
-                }
-                else if (_currentQuest.QuestId == 102 && archetype == MobArchetype.SwarmDrone)
-                {
-                    _objectives[i] = _objectives[i].WithIncrement(1);
-                }
-            }
-            else if (_currentQuest.Kind == QuestKind.LicenseTrial && archetype != MobArchetype.None)
-            {
-                _objectives[i] = _objectives[i].WithIncrement(1);
-            }
-        }
-
-        EvaluateCompletion();
-    }
+    public void RecordMobKill(MobArchetype archetype, EliteModifierKind eliteKind) =>
+        QuestProgressAdvancer.RecordMobKill(_registry.GetRawSlots(), archetype, eliteKind);
 
     /// <summary>
     /// Records pilot position updates to evaluate waypoint intercept objectives.
     /// </summary>
-    public void RecordPositionUpdate(Vector3 pilotPosition)
-    {
-        // Only waypoint quests react to position, and each unfinished checkpoint is tested
-        // independently, so they may be reached in any order.
-        if (_status != QuestStatus.Active || _currentQuest.Kind != QuestKind.WaypointRecon) return;
-
-        for (int i = 0; i < _objectives.Length; i++)
-        {
-            if (!_objectives[i].IsCompleted)
-            {
-                _objectives[i] = _objectives[i].WithWaypointCheck(pilotPosition);
-            }
-        }
-
-        EvaluateCompletion();
-    }
+    public void RecordPositionUpdate(Vector3 pilotPosition) =>
+        QuestProgressAdvancer.RecordPositionUpdate(_registry.GetRawSlots(), pilotPosition);
 
     /// <summary>
-    /// Attempts to confer milestone rewards (EXP, cargo) to the player's profile.
+    /// Attempts to confer the tracked quest's milestone rewards (EXP, cargo) to the player's profile.
     /// </summary>
     public bool TryClaimReward(PilotRpgCoordinator rpgCoordinator)
     {
         ArgumentNullException.ThrowIfNull(rpgCoordinator);
 
-        // The claimed flag keeps a second call from granting the reward twice.
-        if (!IsReadyToClaim) return false;
+        int index = FindTrackedSlotIndex();
+        return index >= 0 && ClaimSlot(index, rpgCoordinator);
+    }
+
+    /// <summary>
+    /// Attempts to confer the given quest's milestone rewards (EXP, cargo) to the player's profile.
+    /// </summary>
+    public bool TryClaimReward(uint questId, PilotRpgCoordinator rpgCoordinator)
+    {
+        ArgumentNullException.ThrowIfNull(rpgCoordinator);
+
+        int index = _registry.FindSlotIndex(questId);
+        return index >= 0 && ClaimSlot(index, rpgCoordinator);
+    }
+
+    private bool ClaimSlot(int slotIndex, PilotRpgCoordinator rpgCoordinator)
+    {
+        ref var slot = ref _registry.GetSlotRef(slotIndex);
+        // Only a quest whose objectives are all met and whose reward is unclaimed pays out.
+        if (!slot.IsReadyToClaim) return false;
+
+        var quest = slot.Definition;
 
         // Grant EXP
-        rpgCoordinator.AddExperience(_currentQuest.RewardExp, out _);
+        rpgCoordinator.AddExperience(quest.RewardExp, out _);
 
         // Grant credits
-        rpgCoordinator.Credits += _currentQuest.RewardCredits;
+        rpgCoordinator.Credits += quest.RewardCredits;
 
         // Grant Item reward
-        if (_currentQuest.RewardItem.HasValue)
+        if (quest.RewardItem.HasValue)
         {
             // The add result is discarded; the reward is marked claimed even if the item does not
             // fit.
-            rpgCoordinator.Inventory.TryAddItem(_currentQuest.RewardItem.Value, 1, out _);
+            rpgCoordinator.Inventory.TryAddItem(quest.RewardItem.Value, 1, out _);
         }
 
-        _rewardClaimed = true;
+        // The claimed quest is recorded and its slot freed, so a second call cannot grant the
+        // reward twice.
+        _completedQuestIds.Add(quest.QuestId);
+        slot.Reset();
         return true;
     }
 
-    private void EvaluateCompletion()
+    /// <summary>
+    /// The pinned quest while it holds a slot, otherwise the first held quest in slot order; -1
+    /// when no quest is held.
+    /// </summary>
+    private int FindTrackedSlotIndex()
     {
-        // A quest with no objectives never completes through this check.
-        if (_objectives.Length == 0) return;
-
-        for (int i = 0; i < _objectives.Length; i++)
+        int pinned = _registry.FindSlotIndex(_pinnedQuestId);
+        if (pinned >= 0)
         {
-            if (!_objectives[i].IsCompleted)
+            return pinned;
+        }
+
+        var slots = _registry.GetRawSlots();
+        for (int i = 0; i < slots.Length; i++)
+        {
+            if (slots[i].IsAllocated)
             {
-                return;
+                return i;
             }
         }
 
-        // Completion is reached only once every objective reports done.
-        _status = QuestStatus.Completed;
+        return -1;
     }
+
+    private static QuestDefinition CreateProgressSnapshot(in ActiveQuestSlot slot) =>
+        slot.Definition with { Objectives = ImmutableArray.Create(slot.Objectives, 0, slot.ObjectiveCount) };
 }
