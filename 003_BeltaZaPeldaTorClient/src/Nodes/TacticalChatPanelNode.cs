@@ -236,14 +236,14 @@ public partial class TacticalChatPanelNode : Control
         // other fields are fixed placeholders for whoever handles MessageSubmitted.
         var record = new ChatMessageRecord(
             MessageId: 0,
-            SenderPilotId: 0,
+            SenderClientId: 0,
             SenderCallsign: LocalCallsign,
-            SenderFactionCode: 1,
-            SenderReputationTier: 10,
-            TargetRecipientId: 0,
+            SenderFactionId: 1,
+            ZoneId: 0,
+            SquadronId: 0,
             TargetCallsign: string.Empty,
             Channel: ActiveChannel,
-            TimestampUnixMs: DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(),
+            TimestampUtc: DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(),
             MessageBody: text.Trim()
         );
 

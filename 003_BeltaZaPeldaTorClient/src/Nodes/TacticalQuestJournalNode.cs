@@ -318,6 +318,50 @@ public partial class TacticalQuestJournalNode : Control
         }
     }
 
+    /// <summary>
+    /// Lists the quest's objectives with their progress: the live progress of the held slot while
+    /// the quest is active, otherwise the catalog objectives at zero. isReady is true only for an
+    /// active quest whose objectives are all met and whose reward is unclaimed.
+    /// </summary>
+    private void UpdateObjectivesDisplay(in QuestDefinition quest, bool isActive, out bool isReady)
+    {
+        isReady = false;
+        if (_objectivesContainer is null)
+        {
+            return;
+        }
+
+        foreach (var child in _objectivesContainer.GetChildren())
+        {
+            child.QueueFree();
+        }
+
+        var objectives = quest.Objectives;
+        if (isActive && _coordinator is not null)
+        {
+            for (var slot = 0; slot < 8; slot++)
+            {
+                if (_coordinator.TryGetActiveQuest(slot, out var live, out _, out var ready) && live.QuestId == quest.QuestId)
+                {
+                    objectives = live.Objectives;
+                    isReady = ready;
+                    break;
+                }
+            }
+        }
+
+        foreach (var objective in objectives)
+        {
+            var bullet = objective.IsCompleted ? "◆" : "◇";
+            var line = new Label
+            {
+                Text = $"{bullet} {objective.Description}  ({objective.CurrentCount}/{objective.TargetCount})"
+            };
+            line.AddThemeColorOverride("font_color", objective.IsCompleted ? TacticalQuestJournalLayout.GreenDone : TacticalQuestJournalLayout.MutedText);
+            _objectivesContainer.AddChild(line);
+        }
+    }
+
     private void BuildUi()
     {
         var root = TacticalQuestJournalLayout.CreateMainPanel();

@@ -90,6 +90,88 @@ public sealed partial class TacticalSkillTreeModalNode : Control
         HudReadabilityRenderer.DrawHighContrastText(this, font, origin + new Vector2(732, 26), "[X]", WhiteTextColor, 12);
     }
 
+    /// <summary>
+    /// Clicks on the [X] close the modal; a click on a node card selects it and, when a point can
+    /// be spent on it, buys one rank.
+    /// </summary>
+    private void HandleClick(Vector2 position)
+    {
+        Vector2 origin = (GetViewportRect().Size - new Vector2(ModalWidth, ModalHeight)) * 0.5f;
+
+        // The [X] label is drawn at origin+(732, 26); its hit box covers the glyphs around that
+        // baseline.
+        var closeRect = new Rect2(origin.X + 726, origin.Y + 10, 30, 22);
+        if (closeRect.HasPoint(position))
+        {
+            CloseRequested?.Invoke();
+            Visible = false;
+            AcceptEvent();
+            return;
+        }
+
+        ReadOnlySpan<SkillTreeNodeDescriptor> tree = SkillTreeLayoutCatalog.GetTreeForRole(_activeRole);
+        for (int i = 0; i < tree.Length; i++)
+        {
+            if (!GetNodeRect(origin, tree[i]).HasPoint(position))
+            {
+                continue;
+            }
+
+            _selectedSkill = tree[i].SkillId;
+            _skillProgression?.TryUpgradeSkill(tree[i].SkillId, in _pilotProgression, _activeRole, out _);
+            AcceptEvent();
+            QueueRedraw();
+            return;
+        }
+    }
+
+    /// <summary>
+    /// Draws the active role's tree: one column per branch with its title, a link from each node
+    /// to its prerequisite (lit once the prerequisite rank is reached), then the node cards on top.
+    /// </summary>
+    private void DrawBranches(Font font, Vector2 origin)
+    {
+        ReadOnlySpan<SkillTreeNodeDescriptor> tree = SkillTreeLayoutCatalog.GetTreeForRole(_activeRole);
+
+        foreach (SkillBranchKind branch in Enum.GetValues<SkillBranchKind>())
+        {
+            float columnX = origin.X + 20 + ((int)branch) * 245;
+            HudReadabilityRenderer.DrawHighContrastText(this, font, new Vector2(columnX, origin.Y + 58), branch.ToString().ToUpperInvariant(), AmberAccent, 10);
+        }
+
+        for (int i = 0; i < tree.Length; i++)
+        {
+            if (tree[i].PrerequisiteSkill == SkillId.None)
+            {
+                continue;
+            }
+
+            for (int j = 0; j < tree.Length; j++)
+            {
+                if (tree[j].SkillId != tree[i].PrerequisiteSkill)
+                {
+                    continue;
+                }
+
+                Rect2 parent = GetNodeRect(origin, tree[j]);
+                Rect2 child = GetNodeRect(origin, tree[i]);
+                int prerequisiteRank = _skillProgression?.GetSkillRank(tree[j].SkillId) ?? 0;
+                Color lineColor = prerequisiteRank >= tree[i].PrerequisiteRank ? LineIlluminated : LineDormant;
+                DrawLine(
+                    new Vector2(parent.Position.X + parent.Size.X * 0.5f, parent.Position.Y + parent.Size.Y),
+                    new Vector2(child.Position.X + child.Size.X * 0.5f, child.Position.Y),
+                    lineColor,
+                    2.0f);
+                break;
+            }
+        }
+
+        for (int i = 0; i < tree.Length; i++)
+        {
+            DrawNodeCard(font, origin, tree[i]);
+        }
+    }
+
     private void DrawNodeCard(Font font, Vector2 origin, in SkillTreeNodeDescriptor node)
     {
         Rect2 rect = GetNodeRect(origin, node);

@@ -158,6 +158,75 @@ public partial class TacticalTradeTerminalNode : Control
         }
     }
 
+    private void HandleBuyTabClicks(Vector2 local)
+    {
+        var items = TradeCatalog.AllItems;
+        int rows = Math.Min(items.Length, TacticalTradeTerminalTabRenderer.MaxListRows);
+
+        // Purchase one unit of the selected commodity.
+        if (TacticalTradeTerminalTabRenderer.ActionButtonRect.HasPoint(local))
+        {
+            if ((uint)_selectedBuyIndex < (uint)rows)
+            {
+                BuyRequested?.Invoke(items[_selectedBuyIndex].ItemId, 1);
+            }
+
+            AcceptEvent();
+            return;
+        }
+
+        for (var i = 0; i < rows; i++)
+        {
+            if (TacticalTradeTerminalTabRenderer.GetListRowRect(i).HasPoint(local))
+            {
+                _selectedBuyIndex = i;
+                AcceptEvent();
+                QueueRedraw();
+                return;
+            }
+        }
+    }
+
+    private void HandleSellTabClicks(Vector2 local)
+    {
+        // The sell list reads the coordinator's cargo, so there is nothing to click without one.
+        if (_rpg == null)
+        {
+            return;
+        }
+
+        var slots = _rpg.Inventory.Slots;
+
+        // Sell one unit from the selected slot.
+        if (TacticalTradeTerminalTabRenderer.ActionButtonRect.HasPoint(local))
+        {
+            if ((uint)_selectedSellSlotIndex < (uint)slots.Length && !slots[_selectedSellSlotIndex].IsEmpty)
+            {
+                SellRequested?.Invoke(slots[_selectedSellSlotIndex].Item.ItemId, 1);
+            }
+
+            AcceptEvent();
+            return;
+        }
+
+        for (var row = 0; row < TacticalTradeTerminalTabRenderer.MaxListRows; row++)
+        {
+            int slotIndex = TacticalTradeTerminalTabRenderer.GetSellSlotIndexAtRow(slots, row);
+            if (slotIndex < 0)
+            {
+                break;
+            }
+
+            if (TacticalTradeTerminalTabRenderer.GetListRowRect(row).HasPoint(local))
+            {
+                _selectedSellSlotIndex = slotIndex;
+                AcceptEvent();
+                QueueRedraw();
+                return;
+            }
+        }
+    }
+
     private void HandleServicesTabClicks(Vector2 local)
     {
         // Autocanons
@@ -206,18 +275,18 @@ public partial class TacticalTradeTerminalNode : Control
         }
 
         var actionBtnRect = new Rect2(240, 400, 220, 36);
-        // The action button's effect depends on session state: confirmed terms execute the swap,
-        // negotiating locks both parties, any other state confirms both parties.
+        // The action button's effect depends on session state: locked terms execute the swap,
+        // confirmed terms lock both parties, any other state confirms both parties.
         if (actionBtnRect.HasPoint(local))
         {
-            if (_p2pSession.State == P2PTradeSessionState.Completed)
+            if (_p2pSession.State == P2PTradeSessionState.Locked)
             {
                 // An empty or null message counts as success and shows in cyan; any text is shown
                 // in amber as the swap's reply.
                 _p2pSession.TryExecuteSwap(out var swapMsg);
                 SetStatusBanner(string.IsNullOrEmpty(swapMsg) ? "TRADE EXECUTED ATOMICALLY." : swapMsg, string.IsNullOrEmpty(swapMsg) ? CyanBorderColor : AmberColor);
             }
-            else if (_p2pSession.State == P2PTradeSessionState.Negotiating)
+            else if (_p2pSession.State == P2PTradeSessionState.Confirmed)
             {
                 // Both parties are locked from this one terminal, PartyA first; only PartyA's
                 // message reaches the banner, so a refusal for PartyB is not shown.

@@ -2,6 +2,8 @@ using System;
 using Godot;
 using BeltaZa.PeldaTor.Core.Trading;
 using BeltaZa.PeldaTor.Core.Combat;
+using BeltaZa.PeldaTor.Core.Inventory;
+using BeltaZa.PeldaTor.Core.Progression;
 using BeltaZa.PeldaTor.Client.Hud;
 
 namespace BeltaZa.PeldaTor.Client.Nodes;
@@ -46,6 +48,143 @@ internal static class TacticalTradeTerminalTabRenderer
         }
     }
 
+    /// <summary>
+    /// The buy and sell lists share one row layout: at most 20 rows of 17 px from y = 102 in panel
+    /// space, 430 px wide, so the last row ends at y = 442. The click handlers read the same
+    /// values.
+    /// </summary>
+    internal const int MaxListRows = 20;
+    internal const float ListTopY = 102f;
+    internal const float ListRowHeight = 17f;
+
+    /// <summary>Purchase / sell button in the details column, panel space.</summary>
+    internal static readonly Rect2 ActionButtonRect = new Rect2(470f, 400f, 220f, 36f);
+
+    internal static Rect2 GetListRowRect(int row) => new Rect2(24f, ListTopY + row * ListRowHeight, 430f, ListRowHeight - 1f);
+
+    /// <summary>
+    /// Slot index of the row-th non-empty inventory slot, in slot order; -1 past the last one.
+    /// The sell list shows exactly these slots.
+    /// </summary>
+    internal static int GetSellSlotIndexAtRow(ReadOnlySpan<InventorySlot> slots, int row)
+    {
+        for (int i = 0; i < slots.Length; i++)
+        {
+            if (slots[i].IsEmpty)
+            {
+                continue;
+            }
+
+            if (row == 0)
+            {
+                return i;
+            }
+
+            row--;
+        }
+
+        return -1;
+    }
+
+    public static void DrawBuyTab(Control canvas, Vector2 panelPos, Font font, int selectedIndex)
+    {
+        ArgumentNullException.ThrowIfNull(canvas);
+        ReadOnlySpan<TradeCommodityDefinition> items = TradeCatalog.AllItems;
+        int rows = Math.Min(items.Length, MaxListRows);
+
+        canvas.DrawString(font, panelPos + new Vector2(32f, 96f), "COMMODITY", HorizontalAlignment.Left, -1f, 10, CyanMutedColor);
+        canvas.DrawString(font, panelPos + new Vector2(274f, 96f), "CATEGORY", HorizontalAlignment.Left, -1f, 10, CyanMutedColor);
+        canvas.DrawString(font, panelPos + new Vector2(364f, 96f), "UNIT PRICE", HorizontalAlignment.Left, -1f, 10, CyanMutedColor);
+
+        for (int i = 0; i < rows; i++)
+        {
+            Rect2 rowRect = GetListRowRect(i);
+            rowRect.Position += panelPos;
+            bool selected = i == selectedIndex;
+            if (selected)
+            {
+                canvas.DrawRect(rowRect, CyanBorderColor * 0.25f);
+            }
+
+            canvas.DrawString(font, rowRect.Position + new Vector2(8f, 12f), items[i].Name, HorizontalAlignment.Left, -1f, 11, selected ? CyanBorderColor : TextWhiteColor);
+            canvas.DrawString(font, rowRect.Position + new Vector2(250f, 12f), items[i].Category.ToString().ToUpperInvariant(), HorizontalAlignment.Left, -1f, 10, CyanMutedColor);
+            canvas.DrawString(font, rowRect.Position + new Vector2(340f, 12f), $"{items[i].BasePriceCredits:N0} CR", HorizontalAlignment.Left, -1f, 11, AmberColor);
+        }
+
+        // The details column and the purchase button appear only for a selected row.
+        if ((uint)selectedIndex >= (uint)rows)
+        {
+            return;
+        }
+
+        var item = items[selectedIndex];
+        canvas.DrawString(font, panelPos + new Vector2(470f, 110f), item.Name.ToUpperInvariant(), HorizontalAlignment.Left, 230f, 12, CyanBorderColor);
+        canvas.DrawString(font, panelPos + new Vector2(470f, 140f), $"CATEGORY: {item.Category.ToString().ToUpperInvariant()}", HorizontalAlignment.Left, -1f, 11, TextWhiteColor);
+        canvas.DrawString(font, panelPos + new Vector2(470f, 165f), $"UNIT PRICE: {item.BasePriceCredits:N0} CR", HorizontalAlignment.Left, -1f, 11, AmberColor);
+        canvas.DrawString(font, panelPos + new Vector2(470f, 190f), $"STATION STOCK: {item.MaxStock}", HorizontalAlignment.Left, -1f, 11, TextWhiteColor);
+        DrawButton(canvas, panelPos + ActionButtonRect.Position, ActionButtonRect.Size, "[PURCHASE x1]", font, CyanBorderColor);
+    }
+
+    public static void DrawSellTab(Control canvas, Vector2 panelPos, Font font, PilotRpgCoordinator rpg, int selectedSlotIndex)
+    {
+        ArgumentNullException.ThrowIfNull(canvas);
+        ArgumentNullException.ThrowIfNull(rpg);
+        ReadOnlySpan<InventorySlot> slots = rpg.Inventory.Slots;
+
+        canvas.DrawString(font, panelPos + new Vector2(32f, 96f), "CARGO", HorizontalAlignment.Left, -1f, 10, CyanMutedColor);
+        canvas.DrawString(font, panelPos + new Vector2(274f, 96f), "QTY", HorizontalAlignment.Left, -1f, 10, CyanMutedColor);
+        canvas.DrawString(font, panelPos + new Vector2(364f, 96f), "BID / UNIT", HorizontalAlignment.Left, -1f, 10, CyanMutedColor);
+
+        int row = 0;
+        for (int i = 0; i < slots.Length && row < MaxListRows; i++)
+        {
+            if (slots[i].IsEmpty)
+            {
+                continue;
+            }
+
+            Rect2 rowRect = GetListRowRect(row);
+            rowRect.Position += panelPos;
+            bool selected = i == selectedSlotIndex;
+            if (selected)
+            {
+                canvas.DrawRect(rowRect, CyanBorderColor * 0.25f);
+            }
+
+            canvas.DrawString(font, rowRect.Position + new Vector2(8f, 12f), slots[i].Item.Name, HorizontalAlignment.Left, -1f, 11, selected ? CyanBorderColor : TextWhiteColor);
+            canvas.DrawString(font, rowRect.Position + new Vector2(250f, 12f), $"x{slots[i].Quantity}", HorizontalAlignment.Left, -1f, 10, TextWhiteColor);
+            canvas.DrawString(font, rowRect.Position + new Vector2(340f, 12f), FormatSellBid(slots[i].Item.ItemId), HorizontalAlignment.Left, -1f, 11, AmberColor);
+            row++;
+        }
+
+        if (row == 0)
+        {
+            canvas.DrawString(font, panelPos + new Vector2(200f, 240f), "CARGO HOLD EMPTY // NOTHING TO SELL", HorizontalAlignment.Left, -1f, 13, AmberColor);
+            return;
+        }
+
+        // The details column and the sell button appear only for a selected, occupied slot.
+        if ((uint)selectedSlotIndex >= (uint)slots.Length || slots[selectedSlotIndex].IsEmpty)
+        {
+            return;
+        }
+
+        var slot = slots[selectedSlotIndex];
+        canvas.DrawString(font, panelPos + new Vector2(470f, 110f), slot.Item.Name.ToUpperInvariant(), HorizontalAlignment.Left, 230f, 12, CyanBorderColor);
+        canvas.DrawString(font, panelPos + new Vector2(470f, 140f), $"IN HOLD: {slot.Quantity}", HorizontalAlignment.Left, -1f, 11, TextWhiteColor);
+        canvas.DrawString(font, panelPos + new Vector2(470f, 165f), $"STATION BID: {FormatSellBid(slot.Item.ItemId)}", HorizontalAlignment.Left, -1f, 11, AmberColor);
+        DrawButton(canvas, panelPos + ActionButtonRect.Position, ActionButtonRect.Size, "[SELL x1]", font, AmberColor);
+    }
+
+    /// <summary>
+    /// The station bids the storefront sell price on the trade catalog's base price; cargo the
+    /// catalog does not list has no bid.
+    /// </summary>
+    private static string FormatSellBid(uint itemId) =>
+        TradeCatalog.TryGetTradeItem(itemId, out var item)
+            ? $"{MerchantStorefrontResolver.CalculateSellPrice(item.BasePriceCredits):N0} CR"
+            : "NO BID";
+
     public static void DrawServicesTab(Control canvas, Vector2 panelPos, Font font, in FrameVitalsState vitals, int cannonAmmo, int cannonMax, int missileAmmo, int missileMax)
     {
         ArgumentNullException.ThrowIfNull(canvas);
@@ -63,7 +202,7 @@ internal static class TacticalTradeTerminalTabRenderer
 
         // The hull cost comes from the resolver rather than being computed here, so the "5 CR /
         // HP" caption is only text and is not checked against it.
-        long repairCost = TradeTerminalResolver.CalculateHullRepairCost(in vitals);
+        long repairCost = TradeServiceMaintenanceResolver.CalculateHullRepairCost(in vitals);
         canvas.DrawString(font, panelPos + new Vector2(50f, 290f), $"HULL INTEGRITY: {vitals.HullIntegrity:F0} / {vitals.MaxHullIntegrity:F0} HP", HorizontalAlignment.Left, -1f, 12, CyanBorderColor);
         canvas.DrawString(font, panelPos + new Vector2(50f, 320f), $"STRUCTURAL REPAIR COST: {repairCost:N0} CR (5 CR / HP)", HorizontalAlignment.Left, -1f, 11, TextWhiteColor);
         DrawButton(canvas, panelPos + new Vector2(50f, 360f), new Vector2(260f, 36f), "[REPAIR HULL STRUCTURE]", font, AmberColor);
@@ -88,11 +227,12 @@ internal static class TacticalTradeTerminalTabRenderer
         canvas.DrawString(font, panelPos + new Vector2(400f, 110f), $"PILOT B: {session.PartyB.PilotName} ({(session.PartyB.IsLocked ? "LOCKED" : session.PartyB.IsConfirmed ? "CONFIRMED" : "OFFERING")})", HorizontalAlignment.Left, -1f, 12, CyanBorderColor);
         canvas.DrawString(font, panelPos + new Vector2(400f, 135f), $"OFFERED CREDITS: {session.PartyB.OfferedCredits:N0} CR", HorizontalAlignment.Left, -1f, 11, AmberColor);
 
-        // Any state other than the two awaiting-commit states falls through to the confirm label.
+        // Any state other than confirmed (awaiting the lock) and locked (awaiting the swap) falls
+        // through to the confirm label.
         string actionLabel = session.State switch
         {
-            P2PTradeSessionState.AwaitingPlayerACommit => "[LOCK TRADE OFFER]",
-            P2PTradeSessionState.AwaitingPlayerBCommit => "[EXECUTE ATOMIC SWAP]",
+            P2PTradeSessionState.Confirmed => "[LOCK TRADE OFFER]",
+            P2PTradeSessionState.Locked => "[EXECUTE ATOMIC SWAP]",
             _ => "[CONFIRM TERMS]"
         };
         DrawButton(canvas, panelPos + new Vector2(240f, 400f), new Vector2(220f, 36f), actionLabel, font, CyanBorderColor);
