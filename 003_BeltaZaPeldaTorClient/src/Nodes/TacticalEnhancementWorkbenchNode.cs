@@ -238,8 +238,8 @@ public partial class TacticalEnhancementWorkbenchNode : Control
         // cap. The stabilizer and the enchant card do not enter this displayed figure.
         float totalSuccess = Math.Min(1.00f, baseProb + pityBonus);
 
-        ItemUpgradeResolver.GetUpgradeCost(eq.UpgradeLevel, out _, out int oreQty, out _, out int scrapQty);
-        string probLine = $"CHANCE: Base {baseProb * 100f:F1}% + Pity {pityBonus * 100f:F1}% = Total {totalSuccess * 100f:F1}% | Cost: {oreQty} Ti, {scrapQty} Alloy Scrap";
+        ItemUpgradeResolver.GetUpgradeCost(eq.UpgradeLevel, out _, out int oreQty, out _, out int mineralQty);
+        string probLine = $"CHANCE: Base {baseProb * 100f:F1}% + Pity {pityBonus * 100f:F1}% = Total {totalSuccess * 100f:F1}% | Cost: {oreQty} Ti, {mineralQty} Si";
         DrawString(font, new Vector2(bounds.Position.X + 24f, readoutY + 20f), probLine,
             HorizontalAlignment.Left, -1f, 13, AmberAccent);
 
