@@ -58,7 +58,7 @@ namespace BeltaZa.PeldaTor.Client.Hud
             // the header.
             if (_coordinator.ActiveQuests?.TryGetValue(0, out var trackedQuest) == true)
             {
-                DrawString(headerFont, new Vector2(padX, cursorY), trackedQuest.QuestId.ToUpper(), HorizontalAlignment.Left, -1, 9, new Color(0.5f, 0.6f, 0.7f));
+                DrawString(headerFont, new Vector2(padX, cursorY), trackedQuest.Title.ToUpperInvariant(), HorizontalAlignment.Left, -1, 9, new Color(0.5f, 0.6f, 0.7f));
                 cursorY += 14;
 
                 // This starts true, so a quest with no objectives gets the completed status line.
@@ -66,7 +66,7 @@ namespace BeltaZa.PeldaTor.Client.Hud
                 bool anyComplete = true;
                 foreach (var obj in trackedQuest.Objectives)
                 {
-                    bool complete = obj.IsComplete;
+                    bool complete = obj.IsCompleted;
                     anyComplete = anyComplete && complete;
 
                     string bullet = complete ? "◆" : "◇";
@@ -75,7 +75,7 @@ namespace BeltaZa.PeldaTor.Client.Hud
                     // Only incomplete objectives carry the prefix.
                     string prefix = complete ? "" : "[DEADLINE] ";
                     
-                    DrawString(headerFont, new Vector2(padX + 4, cursorY), $"{bullet} {prefix}{obj.ObjectiveId}", HorizontalAlignment.Left, -1, 11, col);
+                    DrawString(headerFont, new Vector2(padX + 4, cursorY), $"{bullet} {prefix}{obj.Description} {obj.CurrentCount}/{obj.TargetCount}", HorizontalAlignment.Left, -1, 11, col);
                     cursorY += 14;
                 }
 
