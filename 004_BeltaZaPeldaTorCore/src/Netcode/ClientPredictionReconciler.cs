@@ -227,9 +227,9 @@ public sealed class ClientPredictionReconciler
             FlightInput input;
             ClientInputCommandPacket packet;
 
-            // Frame N's stored input is the one that was applied at tick N, so it is preferred
-            // over the input history.
-            if (_predictedFrames.TryRead(tick, out var frame))
+            // Frame N + 1 holds the input applied at tick N (a frame is stored under the tick after
+            // its input, as in StepLocal), so it is preferred over the input history.
+            if (_predictedFrames.TryRead(tick + 1, out var frame))
             {
                 input = frame.Input.ToFlightInput();
                 packet = frame.Input;

@@ -28,7 +28,9 @@ public sealed class PilotPersistenceService : IDisposable
     private static readonly JsonSerializerOptions JsonOptions = new()
     {
         WriteIndented = true,
-        PropertyNameCaseInsensitive = true
+        PropertyNameCaseInsensitive = true,
+        // Vector3 and Quaternion keep X, Y, Z (and W) in fields, which are skipped without this.
+        IncludeFields = true
     };
 
     private static readonly JsonSerializerOptions CompactJsonOptions = new()

@@ -118,18 +118,19 @@ public sealed class SequencePattern : IPattern
         if (!elementArc.Intersects(queryArc))
           continue;
 
-        // Query subpattern over the intersection of element slot and query arc, mapped to [0, 1) cycle
-        var subStart = Math.Max(0.0, (queryArc.Start - elementStart) / step);
-        var subEnd = Math.Min(1.0, (queryArc.End - elementStart) / step);
+        // Query subpattern over the intersection of element slot and query arc, mapped to [c, c + 1)
+        // so that an alternation inside the sequence still sees which cycle it is in
+        var subStart = c + Math.Max(0.0, (queryArc.Start - elementStart) / step);
+        var subEnd = c + Math.Min(1.0, (queryArc.End - elementStart) / step);
         var subArc = new PatternArc(subStart, subEnd);
 
         var subCount = _elements[i].Query(subArc, _localBuffer);
         for (var j = 0; j < subCount && emittedCount < destination.Length; j++)
         {
           var ev = _localBuffer[j];
-          // Map back from [0, 1) subplate cycle to [elementStart, elementEnd) parent timeline
-          var mappedStart = elementStart + (ev.Arc.Start * step);
-          var mappedEnd = elementStart + (ev.Arc.End * step);
+          // Map back from [c, c + 1) subplate cycle to [elementStart, elementEnd) parent timeline
+          var mappedStart = elementStart + ((ev.Arc.Start - c) * step);
+          var mappedEnd = elementStart + ((ev.Arc.End - c) * step);
           destination[emittedCount++] = ev with { Arc = new PatternArc(mappedStart, mappedEnd) };
         }
       }
