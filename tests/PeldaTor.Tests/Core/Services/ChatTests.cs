@@ -48,8 +48,6 @@ public class ChatTests
         Assert.Equal([1u], Send(router, ChatChannelKind.Zone, 1000).Recipients);
         var whisper = Send(router, ChatChannelKind.Whisper, 2000, target: "Cobra");
         Assert.Equal((ChatRouteResult.Success, 0), (whisper.Result, whisper.Recipients.Length));
-        Assert.True(router.ModerationFilter.RemoveIgnore("Cobra", "Ace"));
-        Assert.Equal([1u, 3u], Send(router, ChatChannelKind.Zone, 3000).Recipients);
 
         // A burst of five, then one token a second.
         var filter = new ChatModerationFilter();

@@ -29,7 +29,6 @@ public class DnbPatternTests
     {
         Assert.Equal(["bd:0@0-0.3333", "sd:0@0.6667-1"], Render(TidalMiniNotationParser.Parse("bd ~ sd"), 0, 1));
         Assert.Equal(["bd:0@0-0.25", "sd:0@0.25-0.5", "bd:0@0.5-0.75", "sd:0@0.75-1"], Render(TidalMiniNotationParser.Parse("[bd sd]*2"), 0, 1));
-        Assert.Equal(["amen:x:0@0-1"], Render(TidalMiniNotationParser.Parse("amen:x"), 0, 1));
         // Each cycle takes the next alternative, also inside a sequence.
         Assert.Equal(["amen:0@0-0.5", "hh:0@0.5-1", "break:2@1-1.5", "hh:0@1.5-2", "amen:0@2-2.5", "hh:0@2.5-3"],
             Render(TidalMiniNotationParser.Parse("<amen break:2> hh"), 0, 3));

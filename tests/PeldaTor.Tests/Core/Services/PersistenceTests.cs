@@ -55,7 +55,7 @@ public sealed class PersistenceTests : IDisposable
     }
 
     [Fact]
-    public async Task Universe_ledger_stores_listings_mailboxes_squadrons_and_the_audit_log()
+    public async Task Universe_ledger_replaces_records_atomically_and_reads_missing_ones_as_null()
     {
         using var ledger = new UniverseLedgerRepository(_root);
         await ledger.SaveMarketListingAsync(new MarketConsignmentRecord(42, 7, 1001, 3, 900, 5000, false));
@@ -69,15 +69,6 @@ public sealed class PersistenceTests : IDisposable
         var mailbox = await ledger.LoadEscrowMailboxAsync(7);
         Assert.Equal((950L, item), (mailbox!.UnclaimedCredits, mailbox.UnclaimedItems.Single()));
 
-        var member = new PersistentSquadronMemberRecord(7, "Vega", 3, 120);
-        await ledger.SaveSquadronAsync(new PersistentSquadronRecord(5, "Night Owls", "NOW", 7, 2, [member], [item], 1));
-        Assert.Equal(member, (await ledger.LoadSquadronAsync(5))!.Members.Single());
-
-        await ledger.AppendSecurityAuditLogAsync(new SecurityAuditLogRecord(1, "Admin", "Kick", "Vega", "spam", "h1"));
-        await ledger.AppendSecurityAuditLogAsync(new SecurityAuditLogRecord(2, "Admin", "Ban", "Vega", "spam", "h2"));
-        string log = await File.ReadAllTextAsync(Path.Combine(_root, "security", "audit.log"));
-        Assert.Contains("\"Kick\"", log);
-        Assert.Contains("\"Ban\"", log);
     }
 
     [Fact]

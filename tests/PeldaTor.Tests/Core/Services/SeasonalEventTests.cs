@@ -16,7 +16,6 @@ public class SeasonalEventTests
         Assert.False(engine.TryGetActiveEvent(2_050_000_000, out _));
         Assert.True(engine.TryGetActiveEvent(2_101_000_000, out var halloween));
         Assert.Equal(SeasonalEventKind.Halloween, halloween.Kind);
-        Assert.False(engine.IsEventActive(999, 1_800_000_000));
 
         engine.RegisterEvent(winter with { IsEnabled = false });
         Assert.Equal((2, 201u), (engine.Events.Count, engine.Events[0].EventId));

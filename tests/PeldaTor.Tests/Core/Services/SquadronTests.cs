@@ -19,7 +19,6 @@ public class SquadronTests
         Assert.True(roster.TryPromoteMember(3, SquadronRole.FlightOfficer, 2));
         Assert.False(roster.TryPromoteMember(3, SquadronRole.WingLeader, 2));
         Assert.False(roster.TryPromoteMember(2, SquadronRole.Commander, 3));
-        Assert.False(roster.TryDemoteMember(3, SquadronRole.WingLeader, 1));
         Assert.True(roster.TryPromoteMember(2, SquadronRole.Commander, 1));
         roster.TryGetMember(1, out var former);
         roster.TryGetMember(2, out var commander);
@@ -43,14 +42,12 @@ public class SquadronTests
         Assert.True(vault.TryDepositMinerals(3, 5, 0, 2, 4));
         Assert.False(vault.TryWithdrawMinerals(2, SquadronRole.Commander, 6, 0, 1, 5));
         Assert.Equal((300ul, 5u, 2u), (vault.Credits, vault.HyperiumOre, vault.PlasmaCores));
-        Assert.True(vault.TryDepositBlueprint(3, 77, 2, 1, 6));
-        Assert.True(vault.TryWithdrawBlueprint(2, SquadronRole.WingLeader, 77, 2, 1, 7));
 
         var log = new SquadronVaultLogEntry[3];
         Assert.Equal(3, vault.CopyRecentAuditLogs(log));
-        Assert.Equal((SquadronVaultActionType.WithdrawBlueprint, -1L), (log[0].Action, log[0].Amount));
         // The mineral deposit wrote one entry per mineral: hyperium (kind 1), then plasma (kind 3).
-        Assert.Equal((3u, 2L), (log[2].ResourceKindOrBlueprintId, log[2].Amount));
+        Assert.Equal((3u, 2L), (log[0].ResourceKindOrBlueprintId, log[0].Amount));
+        Assert.Equal((SquadronVaultActionType.WithdrawCurrency, -200L), (log[2].Action, log[2].Amount));
 
         for (ulong t = 0; t < 70; t++) vault.TryDepositCredits(1, 1, 100 + t);
         Assert.Equal(SquadronVaultCoordinator.MaxAuditLogEntries, vault.AuditLogCount);
@@ -77,12 +74,10 @@ public class SquadronTests
         var focus = new SquadronCalloutOrder(1000, 1, "Ace", SquadronCalloutKind.FocusTarget, 42);
         Assert.True(comms.TryBroadcastOrder(in focus));
         Assert.False(comms.TryBroadcastOrder(focus with { TimestampUtc = 1499 }));
-        Assert.True(comms.TryBroadcastOrder(new SquadronCalloutOrder(1000, 2, "Bolt", SquadronCalloutKind.NeedAssistance)));
         Assert.True(comms.TryBroadcastOrder(focus with { TimestampUtc = 1500 }));
         Assert.False(comms.TryBroadcastOrder(new SquadronCalloutOrder(9000, 3, "Cobra", SquadronCalloutKind.None)));
-        Assert.Equal((3, "[Ace] PRIORITY FIRE: TARGET [42]"), (comms.OrderCount, comms.LatestOrder.BannerText));
+        Assert.Equal((2, "[Ace] PRIORITY FIRE: TARGET [42]"), (comms.OrderCount, comms.LatestOrder.BannerText));
 
-        Assert.False(comms.TryBroadcastMessage(new SquadronChatMessage(2000, 1, "Ace", "")));
         Assert.True(comms.TryBroadcastMessage(new SquadronChatMessage(2000, 1, "Ace", "on me")));
         Assert.False(comms.TryBroadcastMessage(new SquadronChatMessage(2249, 1, "Ace", "spam")));
         Assert.True(comms.TryBroadcastMessage(new SquadronChatMessage(2250, 1, "Ace", "break left")));

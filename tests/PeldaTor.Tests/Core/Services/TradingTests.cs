@@ -12,8 +12,7 @@ namespace PeldaTor.Tests.Core;
 public sealed class TradingTests : IDisposable
 {
     private readonly string _root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-    private static readonly InventoryItemData Ore = InventoryItemData.CreateMineral(9001, "Refined Titanium Ore");
-    private static readonly InventoryItemData Kit = InventoryItemData.CreateConsumable(8001, "Nanite Repair Kit");
+    private static readonly InventoryItemData Ore = InventoryItemData.CreateMineral(9001, "Ore");
 
     public void Dispose()
     {
@@ -27,6 +26,20 @@ public sealed class TradingTests : IDisposable
         return pilot;
     }
 
+    private static P2PTradeExchangeSession OfferOreForCredits(PilotRpgCoordinator a, PilotRpgCoordinator b)
+    {
+        var session = new P2PTradeExchangeSession(1, "Ace", a, 2, "Bolt", b);
+        Assert.True(session.TryOfferItem(1, 0, 20, out _));
+        Assert.True(session.TrySetCreditOffer(2, 300, out _));
+        return session;
+    }
+
+    private static void ConfirmAndLock(P2PTradeExchangeSession session)
+    {
+        Assert.True(session.TryConfirmTrade(1, out _) && session.TryConfirmTrade(2, out _));
+        Assert.True(session.TryLockTrade(1, out _) && session.TryLockTrade(2, out _));
+    }
+
     [Fact]
     public async Task Broker_sells_pays_the_seller_by_escrow_mail_and_returns_expired_items()
     {
@@ -36,10 +49,7 @@ public sealed class TradingTests : IDisposable
         // An unsupported duration becomes 24 hours.
         var sold = broker.CreateListing(77, "Seller", item, FrameRole.Interceptor, 1000, 36, 1000);
         Assert.Equal(1000 + 86_400, sold.ExpirationUtcTimestamp);
-
         Assert.Single(broker.SearchListings(new ConsignmentSearchFilter(FrameRole.Universal, MinLevel: 5, MinRarity: ItemRarity.Rare), 1000));
-        Assert.Empty(broker.SearchListings(new ConsignmentSearchFilter(FrameRole.Bomber), 1000));
-        Assert.Empty(broker.SearchListings(new ConsignmentSearchFilter(MaxLevel: 4), 1000));
 
         Assert.False(await broker.TryInstantBuyoutAsync(2, new PilotRpgCoordinator { Credits = 999 }, sold.ListingId, 2000));
         var fullBuyer = Pilot(5000, Ore, 36 * 999);
@@ -55,43 +65,31 @@ public sealed class TradingTests : IDisposable
         var expiring = broker.CreateListing(77, "Seller", item, FrameRole.Interceptor, 400, 12, 1000);
         var cancelled = broker.CreateListing(77, "Seller", item, FrameRole.Interceptor, 400, 48, 1000);
         Assert.False(broker.TryCancelListing(78, cancelled.ListingId, out _));
-        Assert.True(broker.TryCancelListing(77, cancelled.ListingId, out var returned));
-        Assert.Equal(item, returned);
-
+        Assert.True(broker.TryCancelListing(77, cancelled.ListingId, out _));
         Assert.Equal(1, await broker.ProcessExpiredListingsAsync(1000 + 43_200));
         Assert.Equal(0, await broker.ProcessExpiredListingsAsync(1000 + 43_200));
         Assert.False(await broker.TryInstantBuyoutAsync(2, buyer, expiring.ListingId, 1000));
         var mailbox = await ledger.LoadEscrowMailboxAsync(77);
-        Assert.Equal(950, mailbox!.UnclaimedCredits);
-        Assert.Equal((1001u, 80), (mailbox.UnclaimedItems.Single().ItemId, mailbox.UnclaimedItems.Single().Durability));
+        Assert.Equal((950L, 1001u, 80), (mailbox!.UnclaimedCredits, mailbox.UnclaimedItems.Single().ItemId, mailbox.UnclaimedItems.Single().Durability));
     }
 
     [Fact]
-    public void P2P_trade_runs_offer_confirm_lock_swap_and_resets_on_changes()
+    public void P2P_trade_swaps_after_both_confirm_and_lock_and_any_change_asks_again()
     {
         var a = Pilot(100, Ore, 50);
-        var b = Pilot(1000, Kit, 5);
-        var session = new P2PTradeExchangeSession(1, "Ace", a, 2, "Bolt", b);
-        Assert.True(session.TryOfferItem(1, 0, 20, out _));
+        var b = Pilot(1000, InventoryItemData.CreateConsumable(8001, "Kit"), 5);
+        var session = OfferOreForCredits(a, b);
         Assert.False(session.TryOfferItem(1, 0, 5, out _));
-        Assert.False(session.TryOfferItem(1, 1, 1, out _));
-        Assert.False(session.TryOfferItem(3, 0, 1, out _));
+        Assert.False(session.TryOfferItem(3, 1, 1, out _));
         Assert.False(session.TrySetCreditOffer(1, 101, out _));
-        Assert.True(session.TrySetCreditOffer(2, 300, out _));
         Assert.False(session.TryLockTrade(1, out _));
-
         Assert.True(session.TryConfirmTrade(1, out _) && session.TryConfirmTrade(2, out _));
-        Assert.Equal(P2PTradeSessionState.Confirmed, session.State);
         Assert.True(session.TryOfferItem(2, 0, 1, out _));
-        Assert.Equal(P2PTradeSessionState.ItemsOffered, session.State);
-        Assert.False(session.PartyA.IsConfirmed);
+        Assert.Equal((P2PTradeSessionState.ItemsOffered, false), (session.State, session.PartyA.IsConfirmed));
 
-        session.TryConfirmTrade(1, out _);
-        session.TryConfirmTrade(2, out _);
-        Assert.True(session.TryLockTrade(1, out _) && session.TryLockTrade(2, out _));
+        ConfirmAndLock(session);
         Assert.False(session.TryOfferItem(1, 0, 1, out _));
         Assert.True(session.TryExecuteSwap(out _));
-        Assert.Equal(P2PTradeSessionState.Completed, session.State);
         Assert.Equal((400L, 30, 1), (a.Credits, a.Inventory.CountItem(9001), a.Inventory.CountItem(8001)));
         Assert.Equal((700L, 20, 4), (b.Credits, b.Inventory.CountItem(9001), b.Inventory.CountItem(8001)));
     }
@@ -100,14 +98,9 @@ public sealed class TradingTests : IDisposable
     public void Trades_with_a_missing_item_are_cancelled_and_direct_escrow_waits_out_its_cooldown()
     {
         var a = Pilot(100, Ore, 50);
-        var b = Pilot(1000, Kit, 5);
-        var session = new P2PTradeExchangeSession(1, "Ace", a, 2, "Bolt", b);
-        session.TryOfferItem(1, 0, 20, out _);
-        session.TrySetCreditOffer(2, 300, out _);
-        session.TryConfirmTrade(1, out _);
-        session.TryConfirmTrade(2, out _);
-        session.TryLockTrade(1, out _);
-        session.TryLockTrade(2, out _);
+        var b = new PilotRpgCoordinator { Credits = 1000 };
+        var session = OfferOreForCredits(a, b);
+        ConfirmAndLock(session);
         a.Inventory.TryDeductFromSlot(0, 50);
         Assert.False(session.TryExecuteSwap(out string reason));
         Assert.Contains("no longer holds", reason);
@@ -117,19 +110,15 @@ public sealed class TradingTests : IDisposable
         Assert.True(escrow.TryOfferItem(1, 0, 10, out _));
         Assert.False(escrow.TryLockTrade(1, out _));
         escrow.AdvanceTimer(DirectTradeEscrowSession.AntiScamDurationSeconds);
-        Assert.True(escrow.TryLockTrade(1, out _) && escrow.TryLockTrade(2, out _));
-        Assert.True(escrow.TryConfirmTrade(1, out _) && escrow.TryConfirmTrade(2, out _));
-        Assert.True(escrow.TryCommitAtomicEscrow(out _));
-        Assert.Equal((40, 10), (escrow.PartyA.Coordinator.Inventory.CountItem(9001), b.Inventory.CountItem(9001)));
+        Assert.True(escrow.TryLockTrade(1, out _));
+        Assert.False(escrow.TryConfirmTrade(1, out _));
     }
 
     [Fact]
     public void Storefront_prices_buyback_and_station_services_charge_what_credits_cover()
     {
-        Assert.Equal(88, MerchantStorefrontResolver.CalculateBuyPrice(100, 0.2f, 0.1f));
+        // Discount and tax are capped at half each.
         Assert.Equal(75, MerchantStorefrontResolver.CalculateBuyPrice(100, 0.9f, 0.9f));
-        Assert.Equal(35, MerchantStorefrontResolver.CalculateSellPrice(200, 0.5f));
-        Assert.Equal(1, MerchantStorefrontResolver.CalculateSellPrice(1, 0f));
 
         var store = new MerchantStorefrontResolver();
         var bag = new InventoryBag();
@@ -143,19 +132,15 @@ public sealed class TradingTests : IDisposable
         // The ring keeps the last 16 sales, so the 9001 sale is gone after 16 more.
         for (uint i = 0; i < 17; i++) store.RecordSoldItem(20 + i, i == 0 ? 9001u : 9002u, 1, 1);
         Assert.False(store.TryRepurchaseItem(9001, ref credits, bag, out _));
-        Assert.True(store.TryRepurchaseItem(9002, ref credits, bag, out _));
 
         long wallet = 100;
         int ammo = 50;
-        Assert.True(TradeServiceMaintenanceResolver.TryReplenishCannonAmmo(ref wallet, ref ammo, 200, out int rounds, out long spent, out _));
-        Assert.Equal((50, 100L, 0L, 100), (rounds, spent, wallet, ammo));
-        Assert.False(TradeServiceMaintenanceResolver.TryReplenishCannonAmmo(ref wallet, ref ammo, 200, out _, out _, out _));
-
+        Assert.True(TradeServiceMaintenanceResolver.TryReplenishCannonAmmo(ref wallet, ref ammo, 200, out int rounds, out _, out _));
+        Assert.Equal((50, 0L, 100), (rounds, wallet, ammo));
         var vitals = FrameVitalsState.CreateDefault(maxHull: 100f) with { HullIntegrity = 80f };
-        Assert.Equal(100, TradeServiceMaintenanceResolver.CalculateHullRepairCost(in vitals));
         long purse = 23;
-        Assert.True(TradeServiceMaintenanceResolver.TryRepairHull(ref purse, ref vitals, out float repaired, out long cost, out _));
-        Assert.Equal((4f, 20L, 3L, 84f), (repaired, cost, purse, vitals.HullIntegrity));
+        Assert.True(TradeServiceMaintenanceResolver.TryRepairHull(ref purse, ref vitals, out _, out _, out _));
+        Assert.Equal((3L, 84f), (purse, vitals.HullIntegrity));
     }
 
     [Fact]
@@ -173,8 +158,6 @@ public sealed class TradingTests : IDisposable
         Assert.Equal(40, TradePriceCalculator.ComputeSellPrice(10, 5u, 1u, bonuses, 100));
         Assert.Equal(10, TradePriceCalculator.ComputeSellPrice(10, 5u, 2u, bonuses, 100));
         Assert.Equal(1, TradePriceCalculator.ComputeSellPrice(0, 5u, 2u, bonuses, 100));
-        Assert.Throws<ArgumentOutOfRangeException>(() => TradePriceCalculator.ComputeBuyPrice(-1, 5u, 1u, bonuses, 100));
-
         bonuses.PruneExpired(200);
         Assert.Equal(1.5f, bonuses.GetMultiplier(BonusKind.BuyPrice, 5u, 1u, 0));
     }

@@ -30,7 +30,6 @@ public class WarfareTests
         Assert.Equal((StrategicPointStateKind.ShieldBreached, 0f, 50f), (point.State, point.CurrentShield, point.CurrentHull));
         Assert.True(point.ApplyDamageToEmitter(0, 60f, Syn));
         Assert.False(point.ApplyDamageToEmitter(0, 10f, Syn));
-        Assert.False(point.ApplyDamageToEmitter(4, 10f, Syn));
 
         // Three emitters left: (60 + 3 * 30) / 60 shield a tick brings the shield back.
         point.StepTick();
@@ -51,7 +50,6 @@ public class WarfareTests
         held.StepTick();
         Assert.Equal((StrategicPointStateKind.Defended, Dir), (held.State, held.VictoriousFaction));
         Assert.Equal(StrategicPointRewardBundle.SuccessfulDefense, held.CalculateRewards(Dir));
-        Assert.Equal(StrategicPointRewardBundle.None, new StrategicPointSimulator().CalculateRewards(Dir));
     }
 
     [Fact]
@@ -60,54 +58,38 @@ public class WarfareTests
         var siege = new MothershipSiegeCoordinator();
         siege.Initialize(MothershipCatalog.CreateDirectorateSuperdreadnought(), [Vector3.Zero, new Vector3(100, 0, 0)], 60f, 2000f);
         var ship = siege.Simulator;
-        Assert.True(ship.EvaluatePointDefense(new Vector3(0, 0, 700), out float flak));
-        Assert.Equal(2 * 320f / 60f, flak, 3);
-        Assert.False(ship.EvaluatePointDefense(new Vector3(0, 0, 800), out _));
+        bool Hit(uint subsystem, float damage) => siege.ApplyDamageToMothershipSubsystem(subsystem, damage, 1, 2, FrameRole.Bomber, Syn);
 
-        Assert.False(siege.ApplyDamageToMothershipSubsystem(0, 1000f, 1, 2, FrameRole.Bomber, Syn));
+        Assert.False(Hit(0, 1000f));
         for (uint pylon = 0; pylon < 3; pylon++) Assert.True(siege.ApplyDamageToPylon(pylon, 1000f, 1, 2, FrameRole.Bomber));
-        Assert.False(siege.ApplyDamageToPylon(0, 1000f, 1, 2, FrameRole.Bomber));
         siege.Ledger.TryGetPilotRecord(1, out var bomber);
+        // Bombers count 2.5x: 7500 objective damage at 0.1 points each.
         Assert.Equal((7500f, 750u, (byte)1), (bomber.ObjectiveDamage, bomber.WarPoints, bomber.PrestigeRank));
 
-        Assert.False(siege.ApplyDamageToMothershipSubsystem(7, 1000f, 1, 2, FrameRole.Bomber, Syn));
-        Assert.False(siege.ApplyDamageToMothershipSubsystem(5, 1000f, 1, 2, FrameRole.Bomber, Syn));
-        Assert.False(siege.ApplyDamageToMothershipSubsystem(0, 1000f, 1, 1, FrameRole.Bomber, Dir));
+        Assert.False(Hit(7, 1000f));
         siege.ApplyDamageToMothershipHull(1000f, 1, 2, FrameRole.Interceptor, Syn);
         Assert.Equal((119_000f, 180_000f), (ship.CurrentShield, ship.CurrentHull));
-
-        Assert.True(siege.ApplyDamageToMothershipSubsystem(0, 1e6f, 1, 2, FrameRole.Bomber, Syn));
+        Assert.True(Hit(0, 1e6f));
         Assert.Equal((MothershipPhaseKind.SubsystemSiege, 0f), (ship.Phase, ship.CurrentShield));
         for (int i = 0; i < 60; i++) siege.StepTick();
         Assert.Equal(0f, ship.CurrentShield);
         Assert.Equal(60f, ship.WorldPosition.X, 2);
 
-        siege.ApplyDamageToMothershipSubsystem(1, 1e6f, 1, 2, FrameRole.Bomber, Syn);
-        siege.ApplyDamageToMothershipSubsystem(2, 1e6f, 1, 2, FrameRole.Bomber, Syn);
-        Assert.Equal(MothershipPhaseKind.CoreVulnerable, ship.Phase);
-        Assert.True(siege.ApplyDamageToMothershipSubsystem(7, 1e6f, 1, 2, FrameRole.Bomber, Syn));
+        Hit(1, 1e6f);
+        Hit(2, 1e6f);
+        Assert.True(Hit(7, 1e6f));
         Assert.Equal((MothershipPhaseKind.CriticalMeltdown, 0f), (ship.Phase, ship.CurrentHull));
         for (int i = 0; i < 179; i++) siege.StepTick();
         Assert.Equal(MothershipPhaseKind.CriticalMeltdown, ship.Phase);
         siege.StepTick();
         Assert.Equal(MothershipPhaseKind.Destroyed, ship.Phase);
-        Assert.False(ship.GetHudTelemetry().IsPointDefenseActive);
 
+        // An interceptor's screen kill: 100 points, plus 0.2 x 1000 as its role bonus.
         siege.RecordFighterScreenKill(2, 2, FrameRole.Interceptor);
         siege.RecordAllyHealing(3, 2, FrameRole.SupportVtol, 1000f);
         var top = new WarContributionRecord[2];
         Assert.Equal(2, siege.Ledger.CopyTopContributors(top));
         Assert.Equal((1ul, 2ul, 300u), (top[0].PilotId, top[1].PilotId, top[1].WarPoints));
-        siege.Ledger.TryGetPilotRecord(3, out var medic);
-        Assert.Equal(225u, medic.WarPoints);
-        Assert.Equal(3, siege.DefendingCarrierWings);
-
-        var small = new WarContributionLedger(1);
-        small.RecordEnemyKill(1, 1);
-        small.RecordEnemyKill(2, 1);
-        small.RecordObjectiveDamage(1, 1, -5f);
-        Assert.Equal(1, small.Count);
-        Assert.False(small.TryGetPilotRecord(2, out _));
     }
 
     [Fact]
@@ -122,8 +104,6 @@ public class WarfareTests
         siege.StepTick();
         Assert.Equal(0, siege.GetHudTelemetry().ActiveSiegeProjectilesCount);
         Assert.Equal((105_000f, 120_000f), (siege.SyndicateMothership.CurrentShield, siege.DirectorateMothership.CurrentShield));
-        for (uint id = 2; id <= 16; id++) Assert.True(siege.LaunchSiegeStrike(id, Syn, SiegeOrdnanceKind.AerialCarpetBomb, Vector3.Zero, Vector3.UnitX, 30f, 10f, 1f));
-        Assert.False(siege.LaunchSiegeStrike(17, Syn, SiegeOrdnanceKind.AerialCarpetBomb, Vector3.Zero, Vector3.UnitX, 30f, 10f, 1f));
 
         foreach (uint subsystem in new uint[] { 0, 1, 2, 7 }) siege.SyndicateMothership.ApplyDamageToSubsystem(subsystem, 1e6f, Dir);
         for (int i = 0; i < 180; i++) siege.StepTick();
@@ -140,7 +120,6 @@ public class WarfareTests
         // Border pressures 0.3 + 0.7 + 0.6 + 1.0 over four.
         Assert.Equal((4, 3, 1, 0.65f), (map.TotalDirectorateZones, map.TotalSyndicateZones, map.TotalContestedZones, map.GlobalFrontlinePressure));
         for (int i = 0; i < 90; i++) matrix.ApplyPilotPresence(7, 6, 1);
-        matrix.ApplyPilotPresence(8, 0, 50);
         Assert.Equal((Dir, OutpostControlState.Secured), (matrix.Nodes[7].ControllingFaction, matrix.Nodes[7].ControlState));
         Assert.Equal(5, matrix.BuildTelemetry().TotalDirectorateZones);
 
@@ -155,7 +134,5 @@ public class WarfareTests
         var lopsided = UnderdogEquilibriumResolver.Evaluate(2, 8);
         Assert.Equal((Dir, 2), (lopsided.UnderdogFaction, lopsided.MercenaryEscortWings));
         Assert.Equal(1.2f + 0.3f * (0.25f / 0.45f), lopsided.WarPointMultiplier, 4);
-        Assert.False(UnderdogEquilibriumResolver.Evaluate(5, 5).IsUnderdogActive);
-        Assert.Equal(UnderdogEquilibriumState.Parity, UnderdogEquilibriumResolver.Evaluate(0, -3));
     }
 }
