@@ -68,7 +68,6 @@ public sealed class PersistenceTests : IDisposable
         await ledger.SaveEscrowMailboxAsync(new EscrowMailboxRecord(7, 950, [item]));
         var mailbox = await ledger.LoadEscrowMailboxAsync(7);
         Assert.Equal((950L, item), (mailbox!.UnclaimedCredits, mailbox.UnclaimedItems.Single()));
-
     }
 
     [Fact]
