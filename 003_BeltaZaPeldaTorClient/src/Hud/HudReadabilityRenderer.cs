@@ -40,7 +40,7 @@ public static class HudReadabilityRenderer
                 HorizontalAlignment.Left,
                 width: -1.0f,
                 fontSize,
-                justification: TextServer.JustificationFlag.Kashida | TextServer.JustificationFlag.WordBound,
+                justificationFlags: TextServer.JustificationFlag.Kashida | TextServer.JustificationFlag.WordBound,
                 direction: TextServer.Direction.Auto,
                 orientation: TextServer.Orientation.Horizontal);
 

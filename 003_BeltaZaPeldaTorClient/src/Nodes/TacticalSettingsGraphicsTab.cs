@@ -154,9 +154,9 @@ public sealed partial class TacticalSettingsGraphicsTab : VBoxContainer
         // An index outside 1 to 3 turns MSAA off.
         Viewport.Msaa msaa = index switch
         {
-            1 => Viewport.Msaa.X2,
-            2 => Viewport.Msaa.X4,
-            3 => Viewport.Msaa.X8,
+            1 => Viewport.Msaa.Msaa2X,
+            2 => Viewport.Msaa.Msaa4X,
+            3 => Viewport.Msaa.Msaa8X,
             _ => Viewport.Msaa.Disabled
         };
 
