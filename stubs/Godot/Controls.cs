@@ -731,6 +731,8 @@ public class OptionButton : Button
 
     public OptionButton() { }
 
+    internal int ItemCount => _items.Count;
+
     public void AddItem(string label, int id = -1)
     {
         _items.Add((label, id < 0 ? _items.Count : id));

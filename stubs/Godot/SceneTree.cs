@@ -214,7 +214,13 @@ public class SceneTree : MainLoop
                     return $"ok toggle {on}";
                 });
             case "select":
-                return WithNode<OptionButton>(w, o => { o.EmitItemSelected(long.Parse(Arg(w, 2), CultureInfo.InvariantCulture)); return $"ok select \"{o.Text}\""; });
+                return WithNode<OptionButton>(w, o =>
+                {
+                    int index = int.Parse(Arg(w, 2), CultureInfo.InvariantCulture);
+                    if (index < 0 || index >= o.ItemCount) return $"error: no item {index} ({o.ItemCount} items)";
+                    o.EmitItemSelected(index);
+                    return $"ok select \"{o.Text}\"";
+                });
             case "slide":
                 return WithNode<Range>(w, r => { r.EmitValueChanged(double.Parse(Arg(w, 2), CultureInfo.InvariantCulture)); return $"ok slide {r.Value.ToString(CultureInfo.InvariantCulture)}"; });
             case "type":
