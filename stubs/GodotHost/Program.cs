@@ -18,7 +18,16 @@ if (rootType == null)
 }
 
 var tree = new SceneTree();
-var root = (Node)Activator.CreateInstance(rootType)!;
+Node root;
+try
+{
+    root = (Node)Activator.CreateInstance(rootType)!;
+}
+catch (System.Reflection.TargetInvocationException e)
+{
+    Console.Error.WriteLine($"error: {rootType.Name} could not be created: {e.InnerException?.Message}");
+    return 1;
+}
 root.Name = rootType.Name;
 tree.AddScene(root);
 Console.WriteLine($"ok started {rootType.FullName}");
