@@ -3,7 +3,10 @@
 // server settings the client changes.
 namespace Godot;
 
-public class Mesh : Resource { }
+public class Mesh : Resource
+{
+    public enum PrimitiveType { Points, Lines, LineStrip, Triangles, TriangleStrip }
+}
 
 public class PrimitiveMesh : Mesh
 {
@@ -66,7 +69,24 @@ public class QuadMesh : PlaneMesh
 
 public class ImmediateMesh : Mesh
 {
+    private readonly List<Vector3> _building = new();
+
     public ImmediateMesh() { }
+
+    // The vertices of the surfaces ended since the last ClearSurfaces, as the renderer would draw them.
+    public List<Vector3> Vertices { get; } = new();
+
+    public void ClearSurfaces() => Vertices.Clear();
+
+    public void SurfaceBegin(PrimitiveType primitive, Material? material = null) => _building.Clear();
+
+    public void SurfaceAddVertex(Vector3 vertex) => _building.Add(vertex);
+
+    public void SurfaceEnd()
+    {
+        Vertices.AddRange(_building);
+        _building.Clear();
+    }
 }
 
 public class Material : Resource { }

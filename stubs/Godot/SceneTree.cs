@@ -441,6 +441,7 @@ public class SceneTree : MainLoop
             sb.Append(" rect=").Append(r.Position.Format()).Append('+').Append(r.Size.Format());
         }
         if (node is Node3D s) sb.Append(" pos=").Append(s.Position.Format());
+        if (node is MeshInstance3D { Mesh: ImmediateMesh { Vertices.Count: > 0 } im }) sb.Append(" vertices=").Append(im.Vertices.Count);
         if (node is AudioStreamPlayer { Playing: true } || node is AudioStreamPlayer3D { Playing: true }) sb.Append(" [playing]");
         if (node is CanvasItem ci && (ci.DrawnStrings.Count > 0 || ci.DrawnShapes > 0))
         {
