@@ -20,7 +20,7 @@ public sealed class FlightDeckSessionHost : IDisposable
 
     public PlayerFrameVisualRig VisualRig { get; }
 
-    public FlightCameraGameFeelRig CameraGameFeel { get; } = new();
+    public FlightCameraGameFeelRig CameraGameFeel => VisualRig.CameraGameFeel;
 
     public TacticalOsHudNode HudNode { get; }
 
