@@ -327,9 +327,8 @@ public partial class TacticalOsHudNode : Godot.Control
         }
 
         // Compass heading in degrees clockwise from the zone's -Z axis; the yaw lies in -π..π, so
-        // one wrap brings it into 0..360.
-        float headingDegrees = -radar.CompassHeadingRad * (180f / Mathf.Pi);
-        if (headingDegrees < 0f) headingDegrees += 360f;
+        // one wrap brings it into 0..360 (and a heading of -0 prints as 000, not -000).
+        float headingDegrees = (-radar.CompassHeadingRad * (180f / Mathf.Pi) + 360f) % 360f;
         var headingLine = string.Create(CultureInfo.InvariantCulture, $"HDG {headingDegrees:000} | RNG {rangeMeters:F0}M");
         DrawString(font, radarCenter + new Vector2(-radarRadius, radarRadius + 18f), headingLine, HorizontalAlignment.Left, -1, 11, CyanPrimaryColor);
 

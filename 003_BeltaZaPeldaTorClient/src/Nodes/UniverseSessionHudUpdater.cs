@@ -72,7 +72,10 @@ namespace BeltaZa.PeldaTor.Client.Nodes
                 hasLockedTargetOnScreen: hasLockedOnScreen,
                 lockedTargetRangeMeters: lockedRangeMeters,
                 shieldRatio: rigController.PlayerVitals.ShieldRatio,
-                hullRatio: rigController.PlayerVitals.HullRatio
+                hullRatio: rigController.PlayerVitals.HullRatio,
+                burstDps: rigController.CombatAnalytics.BurstDps,
+                aggregateDps: rigController.CombatAnalytics.AggregateDps,
+                hitRatio: rigController.CombatAnalytics.HitRatio
             );
 
             // The vitals cluster and auto-aim cone read the rig's own vitals, boost energy and

@@ -29,6 +29,11 @@ public sealed class OryxCradleFlightRigController
     private readonly BeltaZa.PeldaTor.Core.Progression.PilotRpgCoordinator _rpgCoordinator;
     private readonly FieldRepairCoordinator _fieldRepairs = new();
 
+    // RPG effects are applied to these base values every tick; applied to the already effective
+    // profile and vitals they would compound on every tick.
+    private FlightHullProfile _baseHullProfile;
+    private readonly FrameVitalsState _baseVitals;
+
     // Latest compiled telemetry presentation cache
     private TacticalHudTelemetry _latestHudTelemetry;
 
@@ -50,6 +55,8 @@ public sealed class OryxCradleFlightRigController
         _eventBus = new SimulationEventBus(capacity: 128);
         _rpgCoordinator = BeltaZa.PeldaTor.Core.Progression.PilotRpgCoordinator.CreateDefaultStarter(FrameRole.Interceptor);
         CombatAnalytics = new BeltaZa.PeldaTor.Core.Combat.CombatAnalyticsTracker();
+        // Every shot published on the bus counts toward the accuracy the HUD shows.
+        _eventBus.OnWeaponFired += _ => CombatAnalytics.RecordShotFired();
 
         _interceptorStrategy = new InterceptorLocomotionStrategy(hullProfile);
         _assaultHybridStrategy = new AssaultHybridLocomotionStrategy();
@@ -71,6 +78,12 @@ public sealed class OryxCradleFlightRigController
         // The runner owns the authoritative kinematics state; the skill code reads it and writes
         // it back through OverrideCurrentState.
         _tickRunner = new FixedTickRunner(_frameChassis, initialKinematics, 10);
+
+        _baseHullProfile = hullProfile;
+        _baseVitals = _combatStepper.PlayerVitals;
+        // The craft starts with full shield and hull at its effective maxima.
+        FrameVitalsState startVitals = _rpgCoordinator.ComputeEffectiveVitals(_baseVitals);
+        _combatStepper.UpdateVitals(startVitals with { ShieldPoints = startVitals.MaxShieldPoints, HullIntegrity = startVitals.MaxHullIntegrity });
 
         // Telemetry is seeded with a 1920x1080 viewport so the HUD has valid data before the first
         // tick; later ticks use the real viewport size.
@@ -146,6 +159,10 @@ public sealed class OryxCradleFlightRigController
             ? (IFlightLocomotionStrategy)_assaultHybridStrategy
             : (IFlightLocomotionStrategy)_interceptorStrategy;
 
+        // The outgoing strategy gets its base profile back, and the incoming one's profile becomes
+        // the base for the effective profile.
+        _frameChassis.UpdateHullProfile(_baseHullProfile);
+        _baseHullProfile = strategy.HullProfile;
         _frameChassis.HotSwapStrategy(strategy);
         // The RPG role is copied from the chassis after the swap, so progression follows the role
         // the chassis actually took.
@@ -209,12 +226,21 @@ public sealed class OryxCradleFlightRigController
         // this tick are already dropped.
         _rpgCoordinator.StepTick(_tickRunner.CurrentTick);
 
-        // The effective profile is built from the hull profile the chassis currently holds and is
-        // fed back into the chassis every tick.
-        var effectiveProfile = _rpgCoordinator.ComputeEffectiveProfile(_frameChassis.LocomotionStrategy.HullProfile);
+        // The effective profile is built from the base hull profile and is fed into the chassis
+        // every tick.
+        var effectiveProfile = _rpgCoordinator.ComputeEffectiveProfile(_baseHullProfile);
         _frameChassis.UpdateHullProfile(effectiveProfile);
-        // Effective vitals are built from the current vitals and stored back before combat runs.
-        _combatStepper.UpdateVitals(_rpgCoordinator.ComputeEffectiveVitals(_combatStepper.PlayerVitals));
+        // Effective maxima are built from the base vitals, and the current shield and hull are
+        // clamped to them before combat runs.
+        FrameVitalsState currentVitals = _combatStepper.PlayerVitals;
+        FrameVitalsState effectiveVitals = _rpgCoordinator.ComputeEffectiveVitals(_baseVitals);
+        _combatStepper.UpdateVitals(effectiveVitals with
+        {
+            ShieldPoints = System.MathF.Min(currentVitals.ShieldPoints, effectiveVitals.MaxShieldPoints),
+            HullIntegrity = System.MathF.Min(currentVitals.HullIntegrity, effectiveVitals.MaxHullIntegrity),
+            ShieldRechargeDelayTicks = currentVitals.ShieldRechargeDelayTicks,
+            HasShieldGateActive = currentVitals.HasShieldGateActive
+        });
         // Field repairs heal over time and their cooldowns run down by the same fixed 1/60 s step.
         _combatStepper.UpdateVitals(_fieldRepairs.StepTick(_combatStepper.PlayerVitals, 1.0f / 60.0f));
 

@@ -1,0 +1,307 @@
+using BeltaZa.PeldaTor.Client.Audio;
+using BeltaZa.PeldaTor.Client.Combat;
+using BeltaZa.PeldaTor.Client.Nodes;
+using Godot;
+
+namespace PeldaTor.Tests.Client;
+
+// Issue 6: flight, combat, loot, quest, HUD, audio and device detection from the universe start.
+[Collection(SceneTreeCollection.Name)]
+public class FlightTests
+{
+    private const string HudPath = "TacticalOsHudUniverse";
+    private const string TrackerPath = "QuestTrackerUniverse";
+
+    // A2
+    [Fact]
+    public void Held_keys_mouse_and_joypad_axes_fly_the_craft_and_the_hud_shows_speed_and_heading()
+    {
+        using var scene = Start();
+        Node3D hull = scene.Find<Node3D>("PlayerFrameHullRoot");
+        Assert.Contains("[HOVER]", Hud(scene));
+
+        scene.Run("hold W");
+        scene.Run("frames 120");
+        Assert.Matches(@"AIRSPEED:\s+1\d\d\.\d m/s", Hud(scene));
+        Assert.True(hull.Position.Z < -100f);
+        Assert.Contains("HDG 000", Hud(scene));
+
+        scene.Run("mouse 1400 540");
+        scene.Run("frames 30");
+        string heading = HeadingOf(scene);
+        Assert.NotEqual("000", heading);
+
+        scene.Run("mouse 960 540");
+        scene.Run("joy A");
+        scene.Run("axis RightX 1");
+        scene.Run("axis LeftX -1");
+        scene.Run("frames 30");
+        Assert.NotEqual(heading, HeadingOf(scene));
+    }
+
+    // A3
+    [Fact]
+    public void Held_fire_hits_a_drone_until_it_dies_with_combat_text_tracers_and_accuracy()
+    {
+        using var scene = Start();
+        TargetDroneViewNode drone = Drone(scene, "TargetDrone_03");
+        float fullShield = drone.Vitals.ShieldPoints, fullHull = drone.Vitals.HullIntegrity;
+        HoverPastTheDummy(scene);
+        var tracer = (ImmediateMesh)scene.Find<Node3D>("CombatTracerRendererRuntime").GetChildren().OfType<MeshInstance3D>().First().Mesh!;
+
+        bool sawTracer = false, sawText = false, sawShieldDrop = false, sawHullDrop = false;
+        HoldFire(scene, () =>
+        {
+            sawTracer |= tracer.Vertices.Count > 0;
+            sawText |= scene.Root.GetChildren().OfType<FloatingCombatTextNode>().Any();
+            sawShieldDrop |= drone.Vitals.ShieldPoints < fullShield;
+            sawHullDrop |= drone.Vitals.HullIntegrity < fullHull;
+            return !drone.Visible;
+        });
+
+        Assert.True(sawShieldDrop && sawHullDrop && sawText && sawTracer);
+        Assert.False(drone.Vitals.IsAlive);
+        Assert.Matches(@"BURST DPS:\s+\d+ \| 10s AVG:\s+[1-9]\d* \| ACC:\s+[1-9]\d*%", Hud(scene));
+    }
+
+    // A4
+    [Fact]
+    public void The_radar_locks_a_drone_ahead_and_the_hud_draws_the_lock_bracket()
+    {
+        using var scene = Start();
+        Assert.Contains("RADAR: Locking", Hud(scene));
+        Assert.DoesNotContain("LOCK //", Hud(scene));
+
+        scene.Run("frames 60");
+        Assert.Contains("RADAR: Locked", Hud(scene));
+        Assert.Matches(@"LOCK // \d+M", Hud(scene));
+    }
+
+    // A5
+    [Fact]
+    public void A_killed_drone_drops_cargo_that_the_tractor_beam_puts_into_the_inventory()
+    {
+        using var scene = Start();
+        HoverPastTheDummy(scene);
+        HoldFire(scene, () => !Drone(scene, "TargetDrone_03").Visible);
+        FloatingCargoContainerViewNode loot = Assert.Single(scene.Root.GetChildren().OfType<FloatingCargoContainerViewNode>(),
+            n => n.Name.ToString() == "LootBox_103000");
+        string cargo = loot.Container.Item.Name[..8];
+
+        // Fly at the box with the cursor on it, then brake so the beam reaches it.
+        var camera = scene.Find<Camera3D>("OryxChaseCamera3D");
+        scene.Run("hold W");
+        for (int i = 0; i < 120 && GodotObject.IsInstanceValid(loot) && loot.IsInsideTree(); i++)
+        {
+            Vector2 onScreen = camera.UnprojectPosition(loot.GlobalPosition);
+            scene.Run($"mouse {onScreen.X:F0} {onScreen.Y:F0}");
+            if (loot.GlobalPosition.DistanceTo(scene.Find<Node3D>("PlayerFrameHullRoot").GlobalPosition) < 95f)
+            {
+                scene.Run("release W");
+                scene.Run("hold Shift");
+            }
+            scene.Run("frames 10");
+        }
+
+        Assert.True(loot.Container.IsCollected);
+        scene.Run("key I");
+        scene.Run("frames 1");
+        Assert.Contains(cargo, scene.Drawn("TacticalInventoryGridRuntime"));
+    }
+
+    // A6
+    [Fact]
+    public void Kills_advance_quest_101_and_J_claims_its_reward_only_once_complete()
+    {
+        using var scene = Start();
+        HoverPastTheDummy(scene);
+        HoldFire(scene, () => Tracker(scene).Contains("1/3"));
+        scene.Run("key J");
+        scene.Run("frames 1");
+        Assert.Contains("Eliminate combat simulation drones 1/3", Tracker(scene));
+        Assert.Contains("RANK: LEVEL 1", CharacterSheet(scene));
+
+        HoldFire(scene, () => Tracker(scene).Contains("3/3"));
+        Assert.Contains("DIRECTIVE COMPLETE", Tracker(scene));
+        scene.Run("key J");
+        scene.Run("frames 1");
+        Assert.Contains("No active directive loaded", Tracker(scene));
+        string claimed = CharacterSheet(scene);
+        Assert.Contains("RANK: LEVEL 2", claimed);
+        Assert.Contains("EXP: 100 / ", claimed);
+
+        scene.Run("key J");
+        scene.Run("frames 1");
+        Assert.Equal(claimed, CharacterSheet(scene));
+    }
+
+    // A9
+    [Fact]
+    public void Flying_out_of_the_zone_warns_and_pushes_the_craft_back()
+    {
+        using var scene = Start();
+        Node3D hull = scene.Find<Node3D>("PlayerFrameHullRoot");
+        Assert.Contains("BOUNDARY WARNING // 90M", Hud(scene));
+
+        // Pull up, level the cursor and climb through the 2000 m ceiling.
+        scene.Run("hold W");
+        scene.Run("mouse 960 200");
+        scene.Run("frames 40");
+        scene.Run("mouse 960 540");
+        scene.Run("frames 900");
+        scene.Run("hold Space");
+        scene.Run("frames 300");
+        Assert.Contains("AIRSPACE VIOLATION // RETURN TO ZONE", Hud(scene));
+        float highest = hull.Position.Y;
+
+        scene.Run("frames 300");
+        Assert.True(hull.Position.Y < Math.Min(highest, 2000f));
+        Assert.Contains("AIRSPACE SAFE", Hud(scene));
+    }
+
+    // A10
+    [Fact]
+    public void The_hud_shows_telemetry_reticle_radar_nav_points_and_device_glyphs()
+    {
+        using var scene = Start();
+        string hud = Hud(scene);
+
+        Assert.Contains("BELTAZA OS // I-FRAME [VX-01 TALON]", hud);
+        Assert.Contains("SHD:   100% | HUL:   100% | DOMAIN: Aerial", hud);
+        Assert.Contains("STATE: NormalFlight", hud);
+        Assert.Contains("Warp Corridor Apex 3500M", hud);
+        Assert.Contains("HDG 000 | RNG 5000M", hud);
+        Assert.Contains("FIRE: [LMB/RMB] | BOOST [SPACE] | SWAP [TAB]", hud);
+        Assert.True(Shapes(scene) > 30);
+    }
+
+    // A17
+    [Fact]
+    public void Audio_plays_synthesised_frames_for_shots_hits_and_lock_tones()
+    {
+        using var scene = Start();
+        long Played(string name) => scene.Find<AudioStreamPlayer>(name).FramesPlayed;
+        Assert.IsType<TacticalAudioPlayer>(scene.Tree.FindNode("TacticalAudioPlayerRuntime"));
+        Assert.True(Played("LockBeepPlayer") > 0);
+        scene.Run("frames 60");
+        Assert.True(Played("SolidLockPlayer") > 0);
+
+        scene.Run("mousebutton left down");
+        scene.Run("mousebutton right down");
+        scene.Run("frames 600");
+
+        Assert.True(Played("CannonPlayer") > 0);
+        Assert.True(Played("HitPlayer") > 0);
+    }
+
+    // A18
+    [Fact]
+    public void A_joypad_event_switches_the_device_and_glyphs_and_a_key_switches_back()
+    {
+        using var scene = Start();
+
+        scene.Run("axis LeftX 0.1");
+        scene.Run("frames 1");
+        Assert.Contains("BOOST [SPACE] | SWAP [TAB]", Hud(scene));
+
+        scene.Run("joy DpadUp");
+        scene.Run("frames 1");
+        Assert.Contains("BOOST [A] | SWAP [Y]", Hud(scene));
+
+        scene.Run("key W");
+        scene.Run("frames 1");
+        Assert.Contains("BOOST [SPACE] | SWAP [TAB]", Hud(scene));
+
+        scene.Run("axis RightY 0.9");
+        scene.Run("frames 1");
+        Assert.Contains("BOOST [A] | SWAP [Y]", Hud(scene));
+
+        scene.Run("mouse 900 500");
+        scene.Run("frames 1");
+        Assert.Contains("BOOST [SPACE] | SWAP [TAB]", Hud(scene));
+    }
+
+    // The RPG bonuses are applied to base values each tick: they must not grow on idle ticks,
+    // and a frame swap there and back must leave the interceptor as it was.
+    [Fact]
+    public void Rpg_bonuses_do_not_compound_over_idle_ticks_or_frame_swaps()
+    {
+        using var scene = Start();
+        scene.Run("frames 600");
+        Assert.Contains("BOOST:   100%", Hud(scene));
+        Assert.Contains("SHD:   100% | HUL:   100%", Hud(scene));
+
+        scene.Run("hold W");
+        scene.Run("frames 300");
+        string cruise = Airspeed(scene);
+        scene.Run("frames 600");
+        Assert.Equal(cruise, Airspeed(scene));
+
+        scene.Run("key Tab");
+        scene.Run("frames 300");
+        Assert.Contains("A-FRAME", Hud(scene));
+        scene.Run("key Tab");
+        scene.Run("frames 300");
+        Assert.Contains("I-FRAME", Hud(scene));
+        Assert.Equal(cruise, Airspeed(scene));
+    }
+
+    private static RunningScene<UniverseZoneSessionNode> Start()
+    {
+        var scene = new RunningScene<UniverseZoneSessionNode>(frames: 0);
+        // The stand-in's cursor starts in the corner; a player's rests at the centre.
+        scene.Run("mouse 960 540");
+        scene.Run("frames 10");
+        return scene;
+    }
+
+    // W to fly past the practice dummy, Shift to stop among the drones.
+    private static void HoverPastTheDummy(RunningScene<UniverseZoneSessionNode> scene)
+    {
+        scene.Run("hold W");
+        scene.Run("frames 240");
+        scene.Run("release W");
+        scene.Run("hold Shift");
+        scene.Run("frames 90");
+        scene.Run("release Shift");
+    }
+
+    private static void HoldFire(RunningScene<UniverseZoneSessionNode> scene, Func<bool> done)
+    {
+        scene.Run("mousebutton left down");
+        scene.Run("mousebutton right down");
+        for (int frame = 0; frame < 9000 && !done(); frame += 10)
+        {
+            scene.Run("frames 10");
+        }
+        scene.Run("mousebutton left up");
+        scene.Run("mousebutton right up");
+        Assert.True(done());
+    }
+
+    private static string CharacterSheet(RunningScene<UniverseZoneSessionNode> scene)
+    {
+        scene.Run("key C");
+        scene.Run("frames 1");
+        string text = scene.Drawn("TacticalCharacterSheetRuntime");
+        scene.Run("key C");
+        scene.Run("frames 1");
+        return text;
+    }
+
+    private static TargetDroneViewNode Drone(RunningScene<UniverseZoneSessionNode> scene, string name) =>
+        scene.Find<TargetDroneViewNode>(name);
+
+    private static string Hud(RunningScene<UniverseZoneSessionNode> scene) => scene.Drawn(HudPath);
+
+    private static string Tracker(RunningScene<UniverseZoneSessionNode> scene) => scene.Drawn(TrackerPath);
+
+    private static int Shapes(RunningScene<UniverseZoneSessionNode> scene) =>
+        int.Parse(System.Text.RegularExpressions.Regex.Match(scene.Run($"tree {HudPath}"), @"\+(\d+) shapes").Groups[1].Value);
+
+    private static string Airspeed(RunningScene<UniverseZoneSessionNode> scene) =>
+        System.Text.RegularExpressions.Regex.Match(Hud(scene), @"AIRSPEED:[^|]*").Value;
+
+    private static string HeadingOf(RunningScene<UniverseZoneSessionNode> scene) =>
+        System.Text.RegularExpressions.Regex.Match(Hud(scene), @"HDG (\d{3})").Groups[1].Value;
+}
