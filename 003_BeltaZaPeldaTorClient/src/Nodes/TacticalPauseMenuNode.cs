@@ -79,7 +79,7 @@ public partial class TacticalPauseMenuNode : Control
     public override void _Ready()
     {
         // FullRect makes the dimmer and the centered panel cover the whole viewport.
-        SetAnchorsPreset(LayoutPreset.FullRect);
+        SetAnchorsAndOffsetsPreset(LayoutPreset.FullRect);
         BuildMenuInterface();
         // The menu starts hidden and is shown by its owner when pausing.
         Visible = false;

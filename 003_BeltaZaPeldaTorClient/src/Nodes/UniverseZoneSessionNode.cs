@@ -71,14 +71,16 @@ public partial class UniverseZoneSessionNode : Node3D
         _questTracker.BindCoordinator(_combatSandbox.QuestCoordinator);
         AddChild(_questTracker);
 
+        _rpgUi = TacticalRpgUiBinder.CreateAndBind(this, _rigController);
+
+        // The pause menu is added after the RPG overlays so it draws over the full-screen skill
+        // bar and its buttons take the clicks.
         _pauseMenu = TacticalPauseMenuBinder.CreateAndBind(
             this,
             _rigController,
             onResume: ToggleTacticalMenu,
             onReset: ResetPlayerKinematics,
             onWarpSandbox: () => LoadZone(0));
-
-        _rpgUi = TacticalRpgUiBinder.CreateAndBind(this, _rigController);
 
         // The rig controller exists by this point, so this first load resets the player and spawns
         // drones.
