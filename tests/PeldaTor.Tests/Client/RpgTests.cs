@@ -108,7 +108,7 @@ public class RpgTests
     }
 
     [Fact]
-    public void Escape_closes_an_open_rpg_modal_before_it_opens_the_pause_menu()
+    public void Escape_closes_an_open_rpg_modal_before_it_opens_the_pause_menu_and_Start_toggles_it()
     {
         using var s = Start();
         var menu = s.Find<TacticalPauseMenuNode>("TacticalPauseMenuRuntime");
@@ -120,9 +120,11 @@ public class RpgTests
         Assert.False(menu.Visible);
         Ok(s, "key Escape");
         Assert.True(menu.Visible);
-        // With the menu open, the RPG keys do nothing.
+        // With the menu open, the RPG keys do nothing; the joypad's Start closes it as well.
         Ok(s, "key I");
         Assert.False(s.Find<Control>(Grid).Visible);
+        Ok(s, "joy Start");
+        Assert.False(menu.Visible);
     }
 
     [Fact]
