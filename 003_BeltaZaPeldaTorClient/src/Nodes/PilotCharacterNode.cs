@@ -68,11 +68,20 @@ public partial class PilotCharacterNode : Node3D
 
     private PilotNpcInteractionCoordinator? _npcInteractionController;
 
+    /// <summary>The interaction HUD: prompt, dialogue, journal, tracker and station screens; null until ready.</summary>
+    public PilotNpcInteractionCoordinator? NpcInteraction => _npcInteractionController;
+
     private TacticalQuestJournalNode? _questJournal;
     private TacticalQuestTrackerNode? _questTracker;
 
     /// <summary>Quest coordinator shared with the NPC interaction HUD.</summary>
     public BeltaZa.PeldaTor.Core.Quests.QuestCoordinator QuestCoordinator => _questCoordinator;
+
+    /// <summary>
+    /// RPG coordinator that pays quest rewards and backs the station screens; set before the pilot
+    /// enters the tree.
+    /// </summary>
+    public BeltaZa.PeldaTor.Core.Progression.PilotRpgCoordinator? RpgCoordinator { get; set; }
 
     /// <inheritdoc />
     public override void _Ready()
@@ -131,12 +140,13 @@ public partial class PilotCharacterNode : Node3D
 
         if (@event is InputEventKey key && key.Pressed && !key.Echo && (Key)key.PhysicalKeycode == Key.Escape)
         {
-            // With a modal open, Escape closes the dialogue and journal and recaptures the mouse
-            // instead of toggling the cursor.
+            // With a modal open, Escape closes the dialogue, journal and station screens and
+            // recaptures the mouse instead of toggling the cursor.
             if (IsMenuOpen)
             {
                 _npcInteractionController?.DialogueBox.CloseDialogue();
                 _questJournal?.CloseJournal();
+                _npcInteractionController?.Stations?.CloseAll();
                 SetModalOpen(false);
                 GetViewport().SetInputAsHandled();
                 return;
@@ -211,6 +221,7 @@ public partial class PilotCharacterNode : Node3D
             forward,
             IsMenuOpen,
             GetTree().CurrentScene ?? GetParent());
+        _questTracker?.Refresh();
     }
 
     private void UpdateCameraLook(float delta)
@@ -336,8 +347,9 @@ public partial class PilotCharacterNode : Node3D
 
     private void BuildInteractHud()
     {
-        _npcInteractionController = PilotNpcInteractionCoordinator.CreateAndBind(this, _questCoordinator, SetModalOpen);
+        _npcInteractionController = PilotNpcInteractionCoordinator.CreateAndBind(this, _questCoordinator, SetModalOpen, RpgCoordinator);
         _questJournal = _npcInteractionController.QuestJournal;
+        _questTracker = _npcInteractionController.QuestTracker;
     }
 
     private void SetModalOpen(bool open)

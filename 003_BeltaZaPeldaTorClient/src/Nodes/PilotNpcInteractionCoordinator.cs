@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
 using BeltaZa.PeldaTor.Client.Hud;
+using BeltaZa.PeldaTor.Client.Nodes.Hubs;
 using BeltaZa.PeldaTor.Core.Npc;
 using BeltaZa.PeldaTor.Core.Npc.Dialogue;
 using BeltaZa.PeldaTor.Core.OnFoot;
+using BeltaZa.PeldaTor.Core.Progression;
 using BeltaZa.PeldaTor.Core.Quests;
 using Godot;
 
@@ -16,6 +18,9 @@ namespace BeltaZa.PeldaTor.Client.Nodes;
 public sealed class PilotNpcInteractionCoordinator
 {
     public PilotReticleDotNode ReticleDot { get; set; }
+
+    /// <summary>The station screens of the dialogue actions; null when no RPG coordinator was given.</summary>
+    public HubStationScreens? Stations { get; init; }
 
     private NpcBrokerNode _highlightedNpcNode;
 
@@ -62,7 +67,8 @@ public sealed class PilotNpcInteractionCoordinator
     public static PilotNpcInteractionCoordinator CreateAndBind(
         Node parent,
         QuestCoordinator questCoordinator,
-        Action<bool> setModalOpen)
+        Action<bool> setModalOpen,
+        PilotRpgCoordinator? rpgCoordinator = null)
     {
         ArgumentNullException.ThrowIfNull(parent, nameof(parent));
         ArgumentNullException.ThrowIfNull(questCoordinator, nameof(questCoordinator));
@@ -103,19 +109,22 @@ public sealed class PilotNpcInteractionCoordinator
         {
             Name = "DialogueBox"
         };
-        
-        // The caller's modal flag is cleared whenever a dialogue or the journal closes, so on-foot
-        // input can resume.
-        dialogueBox.DialogueClosed += () => setModalOpen(false);
         uiLayer.AddChild(dialogueBox);
 
         var journal = new TacticalQuestJournalNode
         {
             Name = "QuestJournal"
         };
-        journal.BindCoordinator(questCoordinator, null);
+        journal.BindCoordinator(questCoordinator, rpgCoordinator);
         journal.JournalClosed += () => setModalOpen(false);
         uiLayer.AddChild(journal);
+
+        var stations = rpgCoordinator is null ? null : HubStationScreens.CreateAndBind(uiLayer, rpgCoordinator, setModalOpen);
+
+        // The caller's modal flag is cleared whenever a dialogue or the journal closes, so on-foot
+        // input can resume; a dialogue that closes on an action keeps it set while the journal or
+        // a station screen that the action opened is shown.
+        dialogueBox.DialogueClosed += () => setModalOpen(journal.IsJournalOpen || stations?.IsAnyOpen == true);
 
         var tracker = new TacticalQuestTrackerNode
         {
@@ -128,19 +137,25 @@ public sealed class PilotNpcInteractionCoordinator
         dialogueBox.DialogueActionDispatched +=
             (action, npcId) =>
             {
-                // The dialogue always closes on any dispatched action; only OpenQuests then opens
-                // the journal and sets the modal flag again.
+                // The dialogue always closes on any dispatched action; OpenQuests then opens the
+                // journal, and the shop, warehouse, skills, refinery and workbench actions open their
+                // station screen, setting the modal flag again.
                 dialogueBox.CloseDialogue();
                 if (action == DialogueActionKind.OpenQuests)
                 {
                     journal.OpenJournal(npcId);
                     setModalOpen(true);
                 }
+                else if (stations?.TryOpen(action) == true)
+                {
+                    setModalOpen(true);
+                }
             };
 
         var coordinator = new PilotNpcInteractionCoordinator(prompt, dialogueBox, journal, tracker)
         {
-            ReticleDot = dot
+            ReticleDot = dot,
+            Stations = stations
         };
 
         return coordinator;

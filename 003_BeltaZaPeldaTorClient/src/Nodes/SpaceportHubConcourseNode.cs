@@ -6,6 +6,7 @@ using BeltaZa.PeldaTor.Core.Frames;
 using BeltaZa.PeldaTor.Core.Zones;
 using BeltaZa.PeldaTor.Core.Hubs;
 using BeltaZa.PeldaTor.Core.Kinematics;
+using BeltaZa.PeldaTor.Core.Progression;
 
 namespace BeltaZa.PeldaTor.Client.Nodes
 {
@@ -31,6 +32,8 @@ namespace BeltaZa.PeldaTor.Client.Nodes
         public HubSquadronKillboardNode SquadronKillboard => _squadronKillboard;
         public HubAtmosphereLightingNode AtmosphereLighting => _atmosphereLighting;
         public HubAmbientSoundscapeNode AmbientSoundscape => _ambientSoundscape;
+        /// <summary>The pilot's RPG state, shared by the quest journal and the station screens.</summary>
+        public PilotRpgCoordinator RpgCoordinator => _rpgCoordinator;
 
         private PilotCharacterNode _pilotNode = null!;
         private HubDrydockTurntableNode _drydockTurntable = null!;
@@ -40,6 +43,7 @@ namespace BeltaZa.PeldaTor.Client.Nodes
         private HubSquadronKillboardNode _squadronKillboard = null!;
         private HubAtmosphereLightingNode _atmosphereLighting = null!;
         private HubAmbientSoundscapeNode _ambientSoundscape = null!;
+        private PilotRpgCoordinator _rpgCoordinator = null!;
 
         private bool _launchTriggered;
 
@@ -133,7 +137,8 @@ namespace BeltaZa.PeldaTor.Client.Nodes
             {
                 Name = "PilotCharacterConcourse",
                 Position = PilotSpawnPoint,
-                FallbackGroundElevationMeters = 0.0f
+                FallbackGroundElevationMeters = 0.0f,
+                RpgCoordinator = _rpgCoordinator
             };
             AddChild(_pilotNode);
         }
@@ -177,6 +182,10 @@ namespace BeltaZa.PeldaTor.Client.Nodes
 
         private void BuildFunctionalDistrictStations()
         {
+            // One RPG coordinator backs every station screen the pilot opens, and the journal's
+            // reward claims.
+            _rpgCoordinator = PilotRpgCoordinator.CreateDefaultStarter(FrameRole.Interceptor);
+
             _warRoomHolotable = new HubWarRoomHolotableNode
             {
                 Name = "WarRoomHolotableStation",
