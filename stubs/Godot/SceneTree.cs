@@ -426,7 +426,7 @@ public class SceneTree : MainLoop
         sb.Append(' ', depth * 2).Append(node.NameText).Append(" (").Append(node.GetType().Name).Append(')');
         switch (node)
         {
-            case Label l: sb.Append(" text=\"").Append(l.Text).Append('"'); break;
+            case Label l: sb.Append(" text=\"").Append(l.Text.Replace('\n', '|')).Append('"'); break;
             case Button b: sb.Append(" text=\"").Append(b.Text).Append('"'); break;
             case LineEdit e: sb.Append(" text=\"").Append(e.Text).Append('"'); break;
             case RichTextLabel r: sb.Append(" text=\"").Append(Tail(r.ParsedText.Replace('\n', '|'), 200)).Append('"'); break;
