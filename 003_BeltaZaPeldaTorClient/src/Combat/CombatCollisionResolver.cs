@@ -47,19 +47,10 @@ namespace BeltaZa.PeldaTor.Client.Combat
                     continue;
                 }
 
-                for (int d = 0; d < drones.Count; d++)
+                if (FindDroneWithin(drones, projPos, DroneHitRadiusSq) is TargetDroneViewNode drone)
                 {
-                    TargetDroneViewNode drone = drones[d];
-                    // Hidden or dead drones are skipped, so shots pass through a drone awaiting
-                    // respawn.
-                    if (!drone.Visible || !drone.Vitals.IsAlive || drone.GlobalPosition.DistanceSquaredTo(projPos) > DroneHitRadiusSq)
-                    {
-                        continue;
-                    }
-
                     rig.ProjectilePool.Deactivate(i);
                     DamageDrone(rig, drone, parent, p.Damage, p.PierceRating, p.AccuracyRating, p.ShooterEntityId, playerPos, ref prng, onDroneDefeated);
-                    break;
                 }
             }
         }
@@ -93,19 +84,28 @@ namespace BeltaZa.PeldaTor.Client.Combat
                     continue;
                 }
 
-                for (int d = 0; d < drones.Count; d++)
+                if (FindDroneWithin(drones, missilePos, fuseSq) is TargetDroneViewNode drone)
                 {
-                    TargetDroneViewNode drone = drones[d];
-                    if (!drone.Visible || !drone.Vitals.IsAlive || drone.GlobalPosition.DistanceSquaredTo(missilePos) > fuseSq)
-                    {
-                        continue;
-                    }
-
                     rig.MissileStepper.Deactivate(m.MissileId);
                     DamageDrone(rig, drone, parent, m.Damage, m.PierceRating, m.AccuracyRating, m.ShooterEntityId, playerPos, ref prng, onDroneDefeated);
-                    break;
                 }
             }
+        }
+
+        /// <summary>
+        /// The first drone in list order within the squared radius of a point. Hidden or dead
+        /// drones are skipped, so shots pass through a drone awaiting respawn.
+        /// </summary>
+        private static TargetDroneViewNode? FindDroneWithin(List<TargetDroneViewNode> drones, Vector3 point, float radiusSq)
+        {
+            foreach (TargetDroneViewNode drone in drones)
+            {
+                if (drone.Visible && drone.Vitals.IsAlive && drone.GlobalPosition.DistanceSquaredTo(point) <= radiusSq)
+                {
+                    return drone;
+                }
+            }
+            return null;
         }
 
         /// <summary>
