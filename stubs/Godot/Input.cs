@@ -139,7 +139,8 @@ public static class Input
         MouseButtons.Clear();
         JoyButtons.Clear();
         JoyAxes.Clear();
-        MousePosition = Vector2.Zero;
+        // The cursor starts at the window's centre, where the dual-cursor steering rests.
+        MousePosition = Viewport.WindowSize * 0.5f;
         MouseMode = MouseModeEnum.Visible;
     }
 

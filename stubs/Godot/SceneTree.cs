@@ -432,6 +432,7 @@ public class SceneTree : MainLoop
             case RichTextLabel r: sb.Append(" text=\"").Append(Tail(r.ParsedText.Replace('\n', '|'), 200)).Append('"'); break;
             case Label3D l3: sb.Append(" text=\"").Append(l3.Text.Replace('\n', '|')).Append('"'); break;
             case Range r: sb.Append(" value=").Append(r.Value.ToString(CultureInfo.InvariantCulture)); break;
+            case AudioStreamPlayer a: sb.Append(" played=").Append(a.FramesPlayed).Append(" frames"); break;
         }
         if (node is BaseButton { ToggleMode: true } tb) sb.Append(tb.ButtonPressed ? " [on]" : " [off]");
         if (node is BaseButton { Disabled: true }) sb.Append(" [disabled]");

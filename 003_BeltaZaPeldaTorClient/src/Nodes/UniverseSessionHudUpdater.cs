@@ -36,10 +36,11 @@ namespace BeltaZa.PeldaTor.Client.Nodes
                 return;
             }
 
-            // Yaw is taken from the orientation quaternion using atan2(2(yw+xz), 1−2(y²+z²)),
-            // giving radians in [−π, π]. An identity quaternion gives 0.
+            // Yaw is taken from the orientation quaternion using atan2(2(yw+xz), 1−2(x²+y²)), the
+            // yaw about Y of a Y-up frame whose forward is −Z, giving radians in [−π, π]. An
+            // identity quaternion gives 0.
             float currentYaw = MathF.Atan2(2f * (state.Orientation.Y * state.Orientation.W + state.Orientation.X * state.Orientation.Z),
-                1f - 2f * (state.Orientation.Y * state.Orientation.Y + state.Orientation.Z * state.Orientation.Z));
+                1f - 2f * (state.Orientation.X * state.Orientation.X + state.Orientation.Y * state.Orientation.Y));
 
             var radarTelemetry = new TacticalRadarTelemetry(
                 CompassHeadingRad: currentYaw,

@@ -1,5 +1,6 @@
 using System;
 using System.Numerics;
+using BeltaZa.PeldaTor.Core.Crafting;
 using BeltaZa.PeldaTor.Core.Inventory;
 using BeltaZa.PeldaTor.Core.Npc;
 using BeltaZa.PeldaTor.Core.PvE;
@@ -14,9 +15,9 @@ namespace BeltaZa.PeldaTor.Core.Quests;
 /// </summary>
 public static class QuestCatalog
 {
-    private static readonly InventoryItemData TitaniumOre = InventoryItemData.CreateMineral(401, "Titanium Ore", 0.2f);
-    private static readonly InventoryItemData HyperAlloyScrap = InventoryItemData.CreateMineral(402, "Hyper-Alloy Scrap", 0.3f);
-    private static readonly InventoryItemData PlasmaCore = InventoryItemData.CreateMineral(404, "Plasma Energy Core", 0.8f);
+    private static readonly InventoryItemData TitaniumOre = InventoryItemData.CreateMineral(FactoryCraftingResolver.TitaniumOreItemId, "Titanium Ore", 0.2f);
+    private static readonly InventoryItemData HyperAlloyScrap = InventoryItemData.CreateMineral(FactoryCraftingResolver.HyperAlloyItemId, "Hyper-Alloy Scrap", 0.3f);
+    private static readonly InventoryItemData PlasmaCore = InventoryItemData.CreateMineral(FactoryCraftingResolver.EnergyCoreItemId, "Plasma Energy Core", 0.8f);
 
     /// <summary>
     /// Quest order here is the search order used by TryGetQuest; quest ids must stay unique or

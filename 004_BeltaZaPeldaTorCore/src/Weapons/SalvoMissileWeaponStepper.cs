@@ -62,7 +62,9 @@ public sealed class SalvoMissileWeaponStepper : ISecondaryWeaponStepper
                 craftForward,
                 fireOrientation,
                 shooterEntityId,
-                missileStepper);
+                missileStepper,
+                tick,
+                eventBus);
         }
 
         return newRadarState;
@@ -112,7 +114,9 @@ public sealed class SalvoMissileWeaponStepper : ISecondaryWeaponStepper
         Vector3 craftForward,
         Quaternion fireOrientation,
         uint shooterEntityId,
-        MissileGuidanceStepper missileStepper)
+        MissileGuidanceStepper missileStepper,
+        ulong tick,
+        ISimulationEventPublisher? eventBus)
     {
         // A SalvoCount of zero or less still launches one missile.
         int salvoVolleyCount = Math.Max(1, weaponSpec.SalvoCount);
@@ -149,6 +153,9 @@ public sealed class SalvoMissileWeaponStepper : ISecondaryWeaponStepper
                 lifetimeSeconds: weaponSpec.LifetimeSeconds,
                 damageType: weaponSpec.DamageType,
                 isShieldPenetrating: weaponSpec.IsShieldPenetrating);
+
+            // Each missile is a secondary shot, so shot counters and the launch sound see the salvo.
+            eventBus?.Publish(new WeaponFiredEvent(tick, shooterEntityId, weaponSpec.WeaponId, true, launchPositionWorld, craftForward));
         }
     }
 }

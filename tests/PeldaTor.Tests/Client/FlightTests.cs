@@ -39,6 +39,29 @@ public class FlightTests
         Assert.NotEqual(heading, HeadingOf(scene));
     }
 
+    // A2, A10: rolled past 90 degrees the craft still flies along -Z, so the heading stays 000.
+    [Fact]
+    public void A_roll_past_ninety_degrees_leaves_the_heading_at_000()
+    {
+        using var scene = Start();
+        scene.Run("hold E");
+        scene.Run("frames 40");
+        Assert.True(MathF.Abs(scene.Find<Node3D>("PlayerFrameHullRoot").Rotation.Z) > MathF.PI / 2f);
+        Assert.Contains("HDG 000", Hud(scene));
+    }
+
+    // A3, A17: each missile of a salvo is a secondary shot for the launch sound and the accuracy.
+    [Fact]
+    public void Missile_salvos_play_the_launch_sound_and_count_as_shots()
+    {
+        using var scene = Start();
+        scene.Run("frames 60");
+        scene.Run("mousebutton right down");
+        scene.Run("frames 600");
+        Assert.True(scene.Find<AudioStreamPlayer>("MissilePlayer").FramesPlayed > 0);
+        Assert.Matches(@"ACC:\s+([1-9]\d?|100)%", Hud(scene));
+    }
+
     // A3
     [Fact]
     public void Held_fire_hits_a_drone_until_it_dies_with_combat_text_tracers_and_accuracy()
@@ -88,25 +111,30 @@ public class FlightTests
             n => n.Name.ToString() == "LootBox_103000");
         string cargo = loot.Container.Item.Name[..8];
 
-        // Fly at the box with the cursor on it, then brake so the beam reaches it.
-        var camera = scene.Find<Camera3D>("OryxChaseCamera3D");
-        scene.Run("hold W");
-        for (int i = 0; i < 120 && GodotObject.IsInstanceValid(loot) && loot.IsInsideTree(); i++)
-        {
-            Vector2 onScreen = camera.UnprojectPosition(loot.GlobalPosition);
-            scene.Run($"mouse {onScreen.X:F0} {onScreen.Y:F0}");
-            if (loot.GlobalPosition.DistanceTo(scene.Find<Node3D>("PlayerFrameHullRoot").GlobalPosition) < 95f)
-            {
-                scene.Run("release W");
-                scene.Run("hold Shift");
-            }
-            scene.Run("frames 10");
-        }
-
-        Assert.True(loot.Container.IsCollected);
+        PullIn(scene, loot);
         scene.Run("key I");
         scene.Run("frames 1");
         Assert.Contains(cargo, scene.Drawn("TacticalInventoryGridRuntime"));
+    }
+
+    // A5, A13: loot materials go under the ids the workbench counts.
+    [Fact]
+    public void A_shiny_drones_looted_microchips_count_toward_the_workbench_recipe()
+    {
+        using var scene = Start();
+        TargetDroneViewNode shiny = Drone(scene, "TargetDrone_02");
+        var camera = scene.Find<Camera3D>("OryxChaseCamera3D");
+        HoldFire(scene, () =>
+        {
+            Vector2 onScreen = camera.UnprojectPosition(shiny.GlobalPosition);
+            scene.Run($"mouse {onScreen.X:F0} {onScreen.Y:F0}");
+            return !shiny.Visible;
+        });
+        PullIn(scene, scene.Find<FloatingCargoContainerViewNode>("LootBox_102000"));
+
+        scene.Run("key B");
+        RpgTests.BenchTab(scene, 2);
+        Assert.Matches(@"- Advanced Microchip: 2 \(Available: [1-9]", scene.Drawn("TacticalWorkbenchRuntime"));
     }
 
     // A6
@@ -246,14 +274,7 @@ public class FlightTests
         Assert.Equal(cruise, Airspeed(scene));
     }
 
-    private static RunningScene<UniverseZoneSessionNode> Start()
-    {
-        var scene = new RunningScene<UniverseZoneSessionNode>(frames: 0);
-        // The stand-in's cursor starts in the corner; a player's rests at the centre.
-        scene.Run("mouse 960 540");
-        scene.Run("frames 10");
-        return scene;
-    }
+    private static RunningScene<UniverseZoneSessionNode> Start() => new(frames: 10);
 
     // W to fly past the practice dummy, Shift to stop among the drones.
     private static void HoverPastTheDummy(RunningScene<UniverseZoneSessionNode> scene)
@@ -264,6 +285,26 @@ public class FlightTests
         scene.Run("hold Shift");
         scene.Run("frames 90");
         scene.Run("release Shift");
+    }
+
+    // Flies at the box with the cursor on it, then brakes so the tractor beam reaches it.
+    private static void PullIn(RunningScene<UniverseZoneSessionNode> scene, FloatingCargoContainerViewNode loot)
+    {
+        var camera = scene.Find<Camera3D>("OryxChaseCamera3D");
+        scene.Run("hold W");
+        for (int i = 0; i < 120 && GodotObject.IsInstanceValid(loot) && loot.IsInsideTree(); i++)
+        {
+            Vector2 onScreen = camera.UnprojectPosition(loot.GlobalPosition);
+            scene.Run($"mouse {onScreen.X:F0} {onScreen.Y:F0}");
+            if (loot.GlobalPosition.DistanceTo(scene.Find<Node3D>("PlayerFrameHullRoot").GlobalPosition) < 95f)
+            {
+                scene.Run("release W");
+                scene.Run("hold Shift");
+            }
+            scene.Run("frames 10");
+        }
+
+        Assert.True(loot.Container.IsCollected);
     }
 
     private static void HoldFire(RunningScene<UniverseZoneSessionNode> scene, Func<bool> done)

@@ -51,7 +51,7 @@ public class RpgTests
 
     private const string Bench = "TacticalWorkbenchRuntime", Sheet = "TacticalCharacterSheetRuntime", Grid = "TacticalInventoryGridRuntime";
     private static readonly Vector2 BenchSize = new(680, 520), SheetSize = new(480, 520), GridSize = new(660, 480);
-    private static void BenchTab(RunningScene<UniverseZoneSessionNode> s, int tab) => ClickPanel(s, Bench, BenchSize, 90 + tab * 155, 60);
+    internal static void BenchTab(RunningScene<UniverseZoneSessionNode> s, int tab) => ClickPanel(s, Bench, BenchSize, 90 + tab * 155, 60);
     private static void BenchAction(RunningScene<UniverseZoneSessionNode> s) => ClickPanel(s, Bench, BenchSize, 400, 398);
     private static Vector3 Position(RunningScene<UniverseZoneSessionNode> s) => s.Find<Node3D>("PlayerFrameHullRoot").Position;
 

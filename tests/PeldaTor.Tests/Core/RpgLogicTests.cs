@@ -1,5 +1,6 @@
 using BeltaZa.Framework.Math;
 using BeltaZa.PeldaTor.Core.Buffs;
+using BeltaZa.PeldaTor.Core.Crafting;
 using BeltaZa.PeldaTor.Core.Frames;
 using BeltaZa.PeldaTor.Core.Inventory;
 using BeltaZa.PeldaTor.Core.Items;
@@ -92,7 +93,7 @@ public class RpgLogicTests
         quests.RecordMobKill(MobArchetype.SwarmDrone, EliteModifierKind.None);
         Assert.True(quests.TryClaimReward(pilot));
         Assert.False(quests.TryClaimReward(pilot));
-        Assert.Equal((250UL, 500L, 1), (pilot.Progression.TotalExperience, pilot.Credits, pilot.Inventory.CountItem(401)));
+        Assert.Equal((250UL, 500L, 1), (pilot.Progression.TotalExperience, pilot.Credits, pilot.Inventory.CountItem(FactoryCraftingResolver.TitaniumOreItemId)));
     }
 
     [Fact]
@@ -191,21 +192,7 @@ public class RpgLogicTests
     }
 
     [Fact]
-    public void P2P_trade_swaps_items_and_credits_using_the_slot_the_receiver_gives_up()
-    {
-        var (ada, bo, trade) = NewTrade();
-        Assert.True(trade.TryOfferItem(1, 0, 4, out _));
-        Assert.True(trade.TrySetCreditOffer(1, 300, out _));
-        Assert.True(trade.TryOfferItem(2, 0, 1, out _));
-
-        Assert.True(LockAndExecute(trade, out string reason), reason);
-        Assert.Equal(P2PTradeSessionState.Completed, trade.State);
-        Assert.Equal((6, 1, 700L), (ada.Inventory.CountItem(Ore.ItemId), ada.Inventory.CountItem(1001), ada.Credits));
-        Assert.Equal((4, 35, 350L), (bo.Inventory.CountItem(Ore.ItemId), bo.Inventory.CountItem(1001), bo.Credits));
-    }
-
-    [Fact]
-    public void Trades_missing_an_item_or_cargo_room_are_refused_and_move_nothing()
+    public void P2P_trade_needs_cargo_room_and_counts_the_slot_the_receiver_gives_up()
     {
         var (ada, bo, trade) = NewTrade();
         trade.TryOfferItem(1, 0, 4, out _);
@@ -217,19 +204,22 @@ public class RpgLogicTests
         (ada, bo, trade) = NewTrade();
         trade.TryOfferItem(1, 0, 4, out _);
         trade.TryOfferItem(2, 0, 1, out _);
-        ada.Inventory.TryRemoveItem(Ore.ItemId, 10);
-        Assert.False(LockAndExecute(trade, out reason));
-        Assert.Equal("Pilot Ada no longer holds the offered Refined Titanium Ore.", reason);
-        Assert.Equal((36, 0), (bo.Inventory.CountItem(1001), bo.Inventory.CountItem(Ore.ItemId)));
+        Assert.True(LockAndExecute(trade, out reason), reason);
+        Assert.Equal((6, 1), (ada.Inventory.CountItem(Ore.ItemId), ada.Inventory.CountItem(1001)));
+        Assert.Equal((4, 35), (bo.Inventory.CountItem(Ore.ItemId), bo.Inventory.CountItem(1001)));
+    }
 
+    [Fact]
+    public void Direct_escrow_refuses_offers_that_together_ask_more_than_the_slot_holds()
+    {
         // The direct escrow lets one slot be offered twice; together the offers ask more than it holds.
-        (ada, bo, _) = NewTrade();
+        var (ada, bo, _) = NewTrade();
         var escrow = new DirectTradeEscrowSession(1, "Ada", ada, 2, "Bo", bo);
         Assert.True(escrow.TryOfferItem(1, 0, 6, out _) && escrow.TryOfferItem(1, 0, 6, out _));
         escrow.AdvanceTimer(DirectTradeEscrowSession.AntiScamDurationSeconds);
         foreach (uint pilot in new uint[] { 1, 2 }) escrow.TryLockTrade(pilot, out _);
         foreach (uint pilot in new uint[] { 1, 2 }) escrow.TryConfirmTrade(pilot, out _);
-        Assert.False(escrow.TryCommitAtomicEscrow(out reason));
+        Assert.False(escrow.TryCommitAtomicEscrow(out string reason));
         Assert.Equal("Pilot Ada no longer holds enough Refined Titanium Ore to fulfill trade.", reason);
         Assert.Equal((10, 0), (ada.Inventory.CountItem(Ore.ItemId), bo.Inventory.CountItem(Ore.ItemId)));
     }

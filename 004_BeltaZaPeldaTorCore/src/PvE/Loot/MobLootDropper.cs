@@ -1,5 +1,6 @@
 using System;
 using BeltaZa.Framework.Math;
+using BeltaZa.PeldaTor.Core.Crafting;
 using BeltaZa.PeldaTor.Core.Inventory;
 
 namespace BeltaZa.PeldaTor.Core.PvE.Loot;
@@ -14,10 +15,10 @@ public static class MobLootDropper
     /// Each template is built once and shared by every container this class returns, so all drops
     /// of one kind reference the same item data.
     /// </summary>
-    private static readonly InventoryItemData TitaniumOre = InventoryItemData.CreateMineral(401, "Titanium Ore", 0.2f, 999);
-    private static readonly InventoryItemData HyperAlloyScrap = InventoryItemData.CreateMineral(402, "Hyper-Alloy Scrap", 0.3f, 999);
-    private static readonly InventoryItemData AdvancedMicrochip = InventoryItemData.CreateMineral(403, "Advanced Microchip", 0.1f, 999);
-    private static readonly InventoryItemData PlasmaCore = InventoryItemData.CreateMineral(404, "Plasma Energy Core", 0.8f, 999);
+    private static readonly InventoryItemData TitaniumOre = InventoryItemData.CreateMineral(FactoryCraftingResolver.TitaniumOreItemId, "Titanium Ore", 0.2f, 999);
+    private static readonly InventoryItemData HyperAlloyScrap = InventoryItemData.CreateMineral(FactoryCraftingResolver.HyperAlloyItemId, "Hyper-Alloy Scrap", 0.3f, 999);
+    private static readonly InventoryItemData AdvancedMicrochip = InventoryItemData.CreateMineral(FactoryCraftingResolver.MicrochipItemId, "Advanced Microchip", 0.1f, 999);
+    private static readonly InventoryItemData PlasmaCore = InventoryItemData.CreateMineral(FactoryCraftingResolver.EnergyCoreItemId, "Plasma Energy Core", 0.8f, 999);
 
     /// <summary>Calculates an active deterministic floating container for a defeated mob.</summary>
     public static FloatingCargoContainer CreateDrop(

@@ -66,7 +66,8 @@ public class SquadronTests
             new(3, new Vector3(30, 0, 35), turned),
             new(4, new Vector3(-60, 0, 170), Quaternion.Identity),
         ];
-        Assert.Equal(1, SquadronFormationStepper.Step(in leader, wingmen).CoherentCount);
+        FormationResonanceModifiers wedge = SquadronFormationStepper.Step(in leader, wingmen);
+        Assert.Equal((1, 0.08f), (wedge.CoherentCount, wedge.MissileLockPressureBonus));
         Assert.Equal((true, false, false), (wingmen[0].IsCoherentInFormation, wingmen[1].IsCoherentInFormation, wingmen[2].IsCoherentInFormation));
         Assert.Equal(100f, wingmen[2].DistanceToSlot, 3);
 

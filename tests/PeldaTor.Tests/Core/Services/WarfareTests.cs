@@ -90,6 +90,13 @@ public class WarfareTests
         var top = new WarContributionRecord[2];
         Assert.Equal(2, siege.Ledger.CopyTopContributors(top));
         Assert.Equal((1ul, 2ul, 300u), (top[0].PilotId, top[1].PilotId, top[1].WarPoints));
+
+        // Without radiators, the shield falling exposes the core in the same hit.
+        MothershipConfig dread = MothershipCatalog.CreateDirectorateSuperdreadnought();
+        var bare = new MothershipSimulator();
+        bare.Initialize(dread with { SubsystemConfigs = dread.SubsystemConfigs.ToArray().Where(p => p.Kind != MothershipSubsystemKind.CoolingRadiator).ToArray() }, Vector3.Zero, Quaternion.Identity);
+        bare.ApplyDamageToHull(dread.MaxShieldPoints + 1000f, Syn);
+        Assert.Equal(MothershipPhaseKind.CoreVulnerable, bare.Phase);
     }
 
     [Fact]
