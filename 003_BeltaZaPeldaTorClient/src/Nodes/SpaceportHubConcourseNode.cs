@@ -59,6 +59,19 @@ namespace BeltaZa.PeldaTor.Client.Nodes
             BuildFunctionalDistrictStations();
             BuildAtmosphereAndSoundscape();
             SpawnPilotCharacter();
+            LaunchAirspaceRequested += (_, launch) => LaunchIntoFlightZone(launch);
+        }
+
+        // The flight session replaces the hub as the current scene, in the same tree, and loads
+        // the launch zone with the launch kinematics once it has entered the tree and is ready.
+        private void LaunchIntoFlightZone(LaunchAirspaceEventArgs launch)
+        {
+            SceneTree tree = GetTree();
+            var session = new UniverseZoneSessionNode { Name = nameof(UniverseZoneSessionNode) };
+            tree.Root.AddChild(session);
+            tree.CurrentScene = session;
+            session.LoadZone(launch.FlightZoneId, launch.LaunchKinematics);
+            QueueFree();
         }
 
         public override void _PhysicsProcess(double delta)

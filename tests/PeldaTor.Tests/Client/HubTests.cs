@@ -212,6 +212,24 @@ public class HubTests
         Assert.Equal(new System.Numerics.Vector3(0f, 0f, -160f), launch.LaunchKinematics.LinearVelocity);
     }
 
+    // B7: walking onto the pad replaces the hub with the flight session in the hub's zone.
+    [Fact]
+    public void Walking_onto_the_landing_pad_replaces_the_hub_with_the_flight_session_at_the_launch_point()
+    {
+        using var scene = new RunningScene<SpaceportHubConcourseNode>(frames: 2);
+        scene.Run("hold A");
+        for (int frame = 0; frame < 300 && scene.Tree.CurrentScene == scene.Root; frame++) scene.Tree.RunFrames(1);
+        scene.Run("release A");
+        scene.Tree.RunFrames(1);
+
+        Assert.IsType<UniverseZoneSessionNode>(scene.Tree.CurrentScene);
+        Assert.False(GodotObject.IsInstanceValid(scene.Root));
+        Vector3 hull = scene.Find<Node3D>("PlayerFrameHullRoot").Position;
+        Assert.Equal((0f, 80f), (hull.X, hull.Y));
+        Assert.InRange(hull.Z, -160f / 60f - 0.1f, 0f);
+        Assert.Contains("Warp Corridor Meridian 42", scene.Drawn("TacticalOsHudUniverse"));
+    }
+
     private static float Walk(RunningScene<SpaceportHubConcourseNode> scene, bool sprint)
     {
         float startZ = scene.Root.PilotNode.Position.Z;
