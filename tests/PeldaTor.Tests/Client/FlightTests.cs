@@ -123,11 +123,9 @@ public class FlightTests
     {
         using var scene = Start();
         TargetDroneViewNode shiny = Drone(scene, "TargetDrone_02");
-        var camera = scene.Find<Camera3D>("OryxChaseCamera3D");
         HoldFire(scene, () =>
         {
-            Vector2 onScreen = camera.UnprojectPosition(shiny.GlobalPosition);
-            scene.Run($"mouse {onScreen.X:F0} {onScreen.Y:F0}");
+            PointAt(scene, shiny);
             return !shiny.Visible;
         });
         PullIn(scene, scene.Find<FloatingCargoContainerViewNode>("LootBox_102000"));
@@ -290,12 +288,10 @@ public class FlightTests
     // Flies at the box with the cursor on it, then brakes so the tractor beam reaches it.
     private static void PullIn(RunningScene<UniverseZoneSessionNode> scene, FloatingCargoContainerViewNode loot)
     {
-        var camera = scene.Find<Camera3D>("OryxChaseCamera3D");
         scene.Run("hold W");
         for (int i = 0; i < 120 && GodotObject.IsInstanceValid(loot) && loot.IsInsideTree(); i++)
         {
-            Vector2 onScreen = camera.UnprojectPosition(loot.GlobalPosition);
-            scene.Run($"mouse {onScreen.X:F0} {onScreen.Y:F0}");
+            PointAt(scene, loot);
             if (loot.GlobalPosition.DistanceTo(scene.Find<Node3D>("PlayerFrameHullRoot").GlobalPosition) < 95f)
             {
                 scene.Run("release W");
@@ -305,6 +301,13 @@ public class FlightTests
         }
 
         Assert.True(loot.Container.IsCollected);
+    }
+
+    // Puts the cursor on the target's place on screen.
+    private static void PointAt(RunningScene<UniverseZoneSessionNode> scene, Node3D target)
+    {
+        Vector2 onScreen = scene.Find<Camera3D>("OryxChaseCamera3D").UnprojectPosition(target.GlobalPosition);
+        scene.Run($"mouse {onScreen.X:F0} {onScreen.Y:F0}");
     }
 
     private static void HoldFire(RunningScene<UniverseZoneSessionNode> scene, Func<bool> done)
