@@ -44,7 +44,7 @@ public sealed class SnapshotInterpolator
 
     /// <summary>
     /// Returns false only when no usable snapshot exists; otherwise interpolates, extrapolates, or
-    /// falls back to the oldest snapshot.
+    /// falls back to the newest or oldest snapshot.
     /// </summary>
     public bool TrySample(uint renderTick, float subTickAlpha, out InterpolatedEntityState state)
     {
@@ -61,9 +61,10 @@ public sealed class SnapshotInterpolator
 
         if (!hasA)
         {
-            // When nothing lies at or shortly before the render tick, the oldest buffered snapshot
-            // is shown as is, unprojected.
-            if (_buffer.TryRead(_oldestTick, out var fallback))
+            // When nothing lies at or shortly before the render tick, the newest buffered snapshot
+            // (if the render tick is past it) or else the oldest is shown as is, unprojected.
+            uint fallbackTick = renderTick > _newestTick ? _newestTick : _oldestTick;
+            if (_buffer.TryRead(fallbackTick, out var fallback))
             {
                 state = CreateFromSnapshot(fallback, isExtrapolated: false);
                 return true;

@@ -66,7 +66,7 @@ public class NetcodeTests
         Assert.True(interpolator.TrySample(126, 0f, out InterpolatedEntityState capped));
         Assert.Equal(15f, capped.Position.X, 3);
 
-        // Nothing within 16 ticks before the render tick: the oldest snapshot is shown as is.
+        // Nothing within 16 ticks before the render tick: the newest snapshot is shown as is.
         Assert.True(interpolator.TrySample(200, 0f, out InterpolatedEntityState late));
         Assert.False(late.IsExtrapolated);
         Assert.Equal(Vector3.Zero, late.Position);
