@@ -15,7 +15,7 @@ public sealed class OnFootInputSampler
     {
         // The held state is recorded even while a menu is open, so closing the menu with Space
         // held does not count as a new jump.
-        bool jumpHeld = !isMenuOpen && (Input.IsPhysicalKeyPressed(Key.Space) || Input.IsJoyButtonPressed(0, JoyButton.A));
+        bool jumpHeld = Input.IsPhysicalKeyPressed(Key.Space) || Input.IsJoyButtonPressed(0, JoyButton.A);
         // Jump is edge-triggered and is true on only one sample per press.
         bool jump = jumpHeld && !_jumpHeldLastSample;
         _jumpHeldLastSample = jumpHeld;
