@@ -88,9 +88,9 @@ public partial class VirtualTouchFlightRigNode : Control
     // --- Input Handling Functions ---
     public override void _Input(InputEvent @event)
     {
-        // When the rig is hidden, touches are ignored, but any fingers already down keep their
-        // held state.
-        if (!Visible) return;
+        // When the rig is hidden, new touches and drags are ignored, but a finger that lifts still
+        // releases whatever it held.
+        if (!Visible && @event is not InputEventScreenTouch { Pressed: false }) return;
 
         if (@event is InputEventScreenTouch touch)
         {
