@@ -49,6 +49,7 @@ public struct Vector3
     public static Vector3 Zero => new(0f, 0f, 0f);
     public static Vector3 One => new(1f, 1f, 1f);
     public static Vector3 Up => new(0f, 1f, 0f);
+    public static Vector3 Right => new(1f, 0f, 0f);
     public static Vector3 Back => new(0f, 0f, 1f);
 
     public float LengthSquared() => X * X + Y * Y + Z * Z;
@@ -157,6 +158,10 @@ public struct Basis
         Row1 = new Vector3(xy + wz, 1f - (xx + zz), yz - wx);
         Row2 = new Vector3(xz - wy, yz + wx, 1f - (xx + yy));
     }
+
+    public Basis(Vector3 axis, float angle) => this = FromAxisAngle(axis, angle);
+
+    public static Basis operator *(Basis left, Basis right) => left.Mul(right);
 
     public Vector3 Z
     {

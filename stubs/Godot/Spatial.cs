@@ -54,6 +54,17 @@ public class Node3D : Node
         }
     }
 
+    public Basis Basis
+    {
+        get => _basis;
+        set
+        {
+            _basis = value;
+            _scale = value.GetScale();
+            _rotationStale = true;
+        }
+    }
+
     public Quaternion Quaternion
     {
         get => _basis.GetRotationQuaternion();

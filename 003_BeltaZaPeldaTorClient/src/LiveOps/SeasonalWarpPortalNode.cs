@@ -52,7 +52,7 @@ public partial class SeasonalWarpPortalNode : Node3D
             Emission = portalColor * 1.5f,
             Roughness = 0.2f
         };
-        _ringMesh = new MeshInstance3D { Mesh = torus, MaterialOverride = ringMat };
+        _ringMesh = new MeshInstance3D { Mesh = torus, MaterialOverride = ringMat, RotationDegrees = new Vector3(90, 0, 0) };
         AddChild(_ringMesh);
 
         // 2. Translucent inner warp plane (represents crossing threshold area)
@@ -89,7 +89,7 @@ public partial class SeasonalWarpPortalNode : Node3D
         if (_ringMesh != null)
         {
             // Only the ring spins, around Z; the disc and label stay still.
-            _ringMesh.Rotation = new Vector3(0, 0, _portalRotation);
+            _ringMesh.Basis = new Basis(Vector3.Right, Mathf.Pi / 2f) * new Basis(Vector3.Up, _portalRotation);
         }
     }
 
