@@ -86,6 +86,7 @@ public class Node : GodotObject
     }
 
     public Node? GetParent() => _parent;
+    public T GetParent<T>() where T : class => (T)(object)_parent!;
 
     public Array<Node> GetChildren(bool includeInternal = false) => new(_children);
 

@@ -44,12 +44,12 @@ public partial class BomberChassisVisualNode : Node3D
         {
             // The left and right doors turn about Z with opposite signs, so they swing apart as
             // mirror images.
-            _bombBayDoorLeft.Rotation = new Vector3(0.0f, 0.0f, -_currentOpenRatio * doorAngleRad);
+            _bombBayDoorLeft.GetParent<Node3D>().Rotation = new Vector3(0.0f, 0.0f, -_currentOpenRatio * doorAngleRad);
         }
 
         if (_bombBayDoorRight is not null)
         {
-            _bombBayDoorRight.Rotation = new Vector3(0.0f, 0.0f, _currentOpenRatio * doorAngleRad);
+            _bombBayDoorRight.GetParent<Node3D>().Rotation = new Vector3(0.0f, 0.0f, _currentOpenRatio * doorAngleRad);
         }
     }
 
@@ -101,8 +101,8 @@ public partial class BomberChassisVisualNode : Node3D
             MaterialOverride = TacticalMaterialCatalog.ArmorChassisMaterial,
             Position = new Vector3(0.425f, 0.0f, 0.0f)
         };
-        // Only the door is kept in a field; the animation rotates the door about its own center,
-        // not the hinge.
+        // Only the door is kept in a field; the animation rotates the door's parent hinge, so the
+        // door swings about the hinge.
         bombBayHingeLeft.AddChild(_bombBayDoorLeft);
         AddChild(bombBayHingeLeft);
 
