@@ -68,7 +68,7 @@ public class Node : GodotObject
         ChildrenChanged();
     }
 
-    internal void RemoveChild(Node node)
+    public void RemoveChild(Node node)
     {
         if (node._parent != this) { GD.PushError($"Cannot remove child '{node._name}' as it is not a child of '{_name}'."); return; }
         if (node.Tree != null) node.PropagateExitTree();

@@ -250,10 +250,14 @@ public partial class HubDrydockTurntableNode : Node3D
 		}
 
 		// Only a direct child with this exact name is replaced, so repeated loadout applies swap
-		// the pod instead of stacking copies. QueueFree defers removal, so the old pod stays in
-		// the tree until the frame ends while the new one is added.
+		// the pod instead of stacking copies. QueueFree defers freeing, so the old pod is detached
+		// first so the new one can take its name.
 		var existing = socket.FindChild(name, false, false);
-		existing?.QueueFree();
+		if (existing != null)
+		{
+			socket.RemoveChild(existing);
+			existing.QueueFree();
+		}
 
 		socket.AddChild(new MeshInstance3D
 		{
