@@ -177,9 +177,12 @@ public partial class PilotCharacterNode : Node3D
         if (@event is InputEventKey { Pressed: true, Echo: false, PhysicalKeycode: Key.L } && _questJournal is not null)
         {
             _questJournal.ToggleJournal();
-            // The modal flag follows the journal's resulting state, so one key both opens and
-            // closes it.
-            SetModalOpen(_questJournal.IsJournalOpen);
+            // Opening sets the modal flag; closing leaves it to the journal's JournalClosed, which
+            // keeps it set while a dialogue or station screen is still shown.
+            if (_questJournal.IsJournalOpen)
+            {
+                SetModalOpen(true);
+            }
             GetViewport().SetInputAsHandled();
         }
     }

@@ -116,15 +116,14 @@ public sealed class PilotNpcInteractionCoordinator
             Name = "QuestJournal"
         };
         journal.BindCoordinator(questCoordinator, rpgCoordinator);
-        journal.JournalClosed += () => setModalOpen(false);
         uiLayer.AddChild(journal);
 
         var stations = rpgCoordinator is null ? null : HubStationScreens.CreateAndBind(uiLayer, rpgCoordinator, setModalOpen);
 
         // The caller's modal flag is cleared whenever a dialogue or the journal closes, so on-foot
-        // input can resume; a dialogue that closes on an action keeps it set while the journal or
-        // a station screen that the action opened is shown.
+        // input can resume; each keeps it set while the other or a station screen is still shown.
         dialogueBox.DialogueClosed += () => setModalOpen(journal.IsJournalOpen || stations?.IsAnyOpen == true);
+        journal.JournalClosed += () => setModalOpen(dialogueBox.Visible || stations?.IsAnyOpen == true);
 
         var tracker = new TacticalQuestTrackerNode
         {

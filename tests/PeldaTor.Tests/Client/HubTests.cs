@@ -65,6 +65,20 @@ public class HubTests
     }
 
     [Fact]
+    public void Closing_the_journal_over_a_dialogue_keeps_the_dialogue_modal()
+    {
+        using var scene = new RunningScene<SpaceportHubConcourseNode>(frames: 2);
+        OpenDialogue(scene, AtVance);
+        scene.Run("key L");
+        scene.Run("key L");
+        Assert.True(scene.Find<Control>("DialogueBox").Visible);
+        Assert.True(scene.Root.PilotNode.IsMenuOpen);
+
+        scene.Run("key Escape");
+        Assert.False(scene.Root.PilotNode.IsMenuOpen);
+    }
+
+    [Fact]
     public void A_broker_out_of_reach_gives_no_prompt_and_E_opens_nothing()
     {
         using var scene = new RunningScene<SpaceportHubConcourseNode>(frames: 2);
