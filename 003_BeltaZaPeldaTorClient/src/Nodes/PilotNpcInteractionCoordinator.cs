@@ -344,7 +344,10 @@ public sealed class PilotNpcInteractionCoordinator
             return;
         }
 
-        _highlightedNpcNode?.SetHighlighted(false);
+        if (_highlightedNpcNode != null && GodotObject.IsInstanceValid(_highlightedNpcNode))
+        {
+            _highlightedNpcNode.SetHighlighted(false);
+        }
         _highlightedNpcNode = target;
         _highlightedNpcNode?.SetHighlighted(true);
     }
