@@ -33,7 +33,10 @@ public partial class TacticalChatPanelNode : Control
         SetAnchorsPreset(LayoutPreset.BottomLeft);
         // This offset is relative to the bottom-left anchor. A height of 260 plus a 24 px margin
         // gives -284.
-        Position = new Vector2(24, -284); // Raise above bottom edge
+        OffsetLeft = 24;
+        OffsetTop = -284; // Raise above bottom edge
+        OffsetRight = 24 + 440;
+        OffsetBottom = -24;
 
         BuildHierarchy();
     }
