@@ -44,6 +44,7 @@ public class Node : GodotObject
     public virtual void _PhysicsProcess(double delta) { }
     public virtual void _Input(InputEvent @event) { }
     public virtual void _UnhandledInput(InputEvent @event) { }
+    public virtual void _EnterTree() { }
     public virtual void _ExitTree() { }
 
     public void AddChild(Node node, bool forceReadableName = false, InternalMode @internal = InternalMode.Disabled)
@@ -224,7 +225,7 @@ public class Node : GodotObject
     {
         Tree = tree;
         EnteredTree();
-        SceneTree.Safely(() => _Notification(NotificationEnterTree));
+        SceneTree.Safely(() => { _EnterTree(); _Notification(NotificationEnterTree); });
         foreach (Node child in _children.ToArray())
         {
             if (child._parent == this && child.Tree == null) child.PropagateEnterTree(tree);

@@ -31,6 +31,7 @@ public sealed partial class TacticalFlightSettingsSubPanel : VBoxContainer
     private readonly Range.ValueChangedEventHandler _deadzoneHandler;
     private readonly Action _displayModeHandler;
     private readonly Action _quitHandler;
+    private bool _signalsDetached;
 
     public TacticalFlightSettingsSubPanel() {
         _invertPitchHandler = OnInvertPitchToggled;
@@ -45,11 +46,23 @@ public sealed partial class TacticalFlightSettingsSubPanel : VBoxContainer
     }
 
     /// <summary>
-    /// The signals are detached on leaving the tree; if the panel re-enters, they stay detached,
+    /// The signals are detached on leaving the tree and attached again when the panel re-enters it,
     /// because BuildSubPanel runs only once.
     /// </summary>
+    public override void _EnterTree() {
+        base._EnterTree();
+        if (!_signalsDetached) return;
+        _signalsDetached = false;
+        _invertPitchCheck!.Toggled += _invertPitchHandler;
+        _sensitivitySlider!.ValueChanged += _sensitivityHandler;
+        _deadzoneSlider!.ValueChanged += _deadzoneHandler;
+        _displayModeButton!.Pressed += _displayModeHandler;
+        _quitButton!.Pressed += _quitHandler;
+    }
+
     public override void _ExitTree() {
         UnhookSignals();
+        _signalsDetached = true;
         base._ExitTree();
     }
 
