@@ -313,8 +313,8 @@ public partial class TacticalQuestJournalNode : Control
 
         if (_acceptButton is not null)
         {
-            // Accept is offered only for a quest that is neither active nor completed.
-            _acceptButton.Visible = !isActive && !isCompleted;
+            // Accept is offered only for a quest that is not active and either not completed or repeatable.
+            _acceptButton.Visible = !isActive && (!isCompleted || quest.IsRepeatable);
         }
     }
 
