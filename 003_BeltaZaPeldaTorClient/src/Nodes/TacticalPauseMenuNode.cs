@@ -60,6 +60,7 @@ public partial class TacticalPauseMenuNode : Control
     private readonly Range.ValueChangedEventHandler _deadzoneHandler;
     private readonly Action _displayModeHandler;
     private readonly Action _quitHandler;
+    private bool _handlersDetached;
 
     public TacticalPauseMenuNode()
     {
@@ -85,11 +86,31 @@ public partial class TacticalPauseMenuNode : Control
         Visible = false;
     }
 
+    public override void _EnterTree()
+    {
+        base._EnterTree();
+        // Handlers detached on leaving the tree are attached again when it re-enters.
+        if (!_handlersDetached) return;
+        _handlersDetached = false;
+        if (_resumeButton != null) _resumeButton.Pressed += _resumeHandler;
+        if (_resetButton != null) _resetButton.Pressed += _resetHandler;
+        if (_sandboxButton != null) _sandboxButton.Pressed += _sandboxHandler;
+        if (_hotSwapButton != null) _hotSwapButton.Pressed += _hotSwapHandler;
+        if (_groundModeButton != null) _groundModeButton.Pressed += _groundModeHandler;
+        if (_siegeButton != null) _siegeButton.Pressed += _siegeHandler;
+        if (_invertPitchCheck != null) _invertPitchCheck.Toggled += _invertPitchHandler;
+        if (_sensitivitySlider != null) _sensitivitySlider.ValueChanged += _sensitivityHandler;
+        if (_deadzoneSlider != null) _deadzoneSlider.ValueChanged += _deadzoneHandler;
+        if (_displayModeButton != null) _displayModeButton.Pressed += _displayModeHandler;
+        if (_quitButton != null) _quitButton.Pressed += _quitHandler;
+    }
+
     public override void _ExitTree()
     {
         // Detaches every handler before leaving the tree so the buttons no longer call back into
         // this node. The null checks cover a node that exits before _Ready built its controls.
         UnhookSignals();
+        _handlersDetached = true;
         base._ExitTree();
     }
 

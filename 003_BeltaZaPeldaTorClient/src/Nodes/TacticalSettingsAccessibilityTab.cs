@@ -14,6 +14,7 @@ public sealed partial class TacticalSettingsAccessibilityTab : VBoxContainer
     private OptionButton _fontSizeOption = null!;
     private OptionButton _colorblindOption = null!;
     private CheckBox _geometricShapesCheck = null!;
+    private bool _handlersDetached;
 
     public Action<float>? UiScaleChanged { get; set; }
     public Action<FontSizePreset>? FontSizeChanged { get; set; }
@@ -25,6 +26,18 @@ public sealed partial class TacticalSettingsAccessibilityTab : VBoxContainer
         BuildTab();
     }
 
+    public override void _EnterTree()
+    {
+        base._EnterTree();
+        // Handlers detached on leaving the tree are attached again when it re-enters.
+        if (!_handlersDetached) return;
+        _handlersDetached = false;
+        if (_uiScaleSlider is not null) _uiScaleSlider.ValueChanged += OnUiScaleSliderChanged;
+        if (_fontSizeOption is not null) _fontSizeOption.ItemSelected += OnFontSizeSelected;
+        if (_colorblindOption is not null) _colorblindOption.ItemSelected += OnColorblindSelected;
+        if (_geometricShapesCheck is not null) _geometricShapesCheck.Toggled += OnGeometricShapesToggled;
+    }
+
     public override void _ExitTree()
     {
         // Handlers are detached when the tab leaves the tree. The null checks cover the case where
@@ -33,6 +46,7 @@ public sealed partial class TacticalSettingsAccessibilityTab : VBoxContainer
         if (_fontSizeOption is not null) _fontSizeOption.ItemSelected -= OnFontSizeSelected;
         if (_colorblindOption is not null) _colorblindOption.ItemSelected -= OnColorblindSelected;
         if (_geometricShapesCheck is not null) _geometricShapesCheck.Toggled -= OnGeometricShapesToggled;
+        _handlersDetached = true;
         base._ExitTree();
     }
 

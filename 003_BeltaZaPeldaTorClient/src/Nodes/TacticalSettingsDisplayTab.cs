@@ -14,6 +14,7 @@ public sealed partial class TacticalSettingsDisplayTab : VBoxContainer
     private OptionButton? _windowModeOption;
     private OptionButton? _resolutionOption;
     private CheckBox? _vsyncCheck;
+    private bool _handlersDetached;
 
     /// <summary>
     /// Item ids in the resolution list equal the array index, so OnResolutionSelected can index
@@ -33,6 +34,19 @@ public sealed partial class TacticalSettingsDisplayTab : VBoxContainer
         BuildTab();
     }
 
+    public override void _EnterTree()
+    {
+        base._EnterTree();
+        if (!_handlersDetached) return;
+        _handlersDetached = false;
+        if (_windowModeOption is not null)
+            _windowModeOption.ItemSelected += OnWindowModeSelected;
+        if (_resolutionOption is not null)
+            _resolutionOption.ItemSelected += OnResolutionSelected;
+        if (_vsyncCheck is not null)
+            _vsyncCheck.Toggled += OnVsyncToggled;
+    }
+
     public override void _ExitTree()
     {
         // Unsubscribing the same handlers that BuildTab attached keeps the option buttons from
@@ -43,6 +57,7 @@ public sealed partial class TacticalSettingsDisplayTab : VBoxContainer
             _resolutionOption.ItemSelected -= OnResolutionSelected;
         if (_vsyncCheck is not null)
             _vsyncCheck.Toggled -= OnVsyncToggled;
+        _handlersDetached = true;
 
         base._ExitTree();
     }

@@ -12,6 +12,7 @@ public sealed partial class TacticalSettingsGraphicsTab : VBoxContainer
     private CheckBox? _bloomCheck;
     private OptionButton? _shadowOption;
     private OptionButton? _msaaOption;
+    private bool _handlersDetached;
 
     public bool IsBloomEnabled { get; private set; } = true;
     /// <summary>
@@ -22,6 +23,22 @@ public sealed partial class TacticalSettingsGraphicsTab : VBoxContainer
     public TacticalSettingsGraphicsTab()
     {
         BuildTab();
+    }
+
+    public override void _EnterTree()
+    {
+        base._EnterTree();
+        // Handlers detached on leaving the tree are attached again when it re-enters.
+        if (!_handlersDetached) return;
+        _handlersDetached = false;
+        if (_presetOption is not null)
+            _presetOption.ItemSelected += OnPresetSelected;
+        if (_bloomCheck is not null)
+            _bloomCheck.Toggled += OnBloomToggled;
+        if (_shadowOption is not null)
+            _shadowOption.ItemSelected += OnShadowSelected;
+        if (_msaaOption is not null)
+            _msaaOption.ItemSelected += OnMsaaSelected;
     }
 
     public override void _ExitTree()
@@ -35,6 +52,7 @@ public sealed partial class TacticalSettingsGraphicsTab : VBoxContainer
         if (_msaaOption is not null)
             _msaaOption.ItemSelected -= OnMsaaSelected;
 
+        _handlersDetached = true;
         base._ExitTree();
     }
 

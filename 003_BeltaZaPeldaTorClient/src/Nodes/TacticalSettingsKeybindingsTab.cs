@@ -17,6 +17,7 @@ public sealed partial class TacticalSettingsKeybindingsTab : VBoxContainer {
     private HSlider?  _sensitivitySlider;
     private Label?    _deadzoneLabel;
     private HSlider?  _deadzoneSlider;
+    private bool _handlersDetached;
 
     private static readonly Color CyanPrimary = new Color(0.0f, 0.941f, 1.0f, 0.95f);
     private static readonly Color AmberAccent = new Color(1.0f, 0.72f, 0.18f, 0.95f);
@@ -48,10 +49,21 @@ public sealed partial class TacticalSettingsKeybindingsTab : VBoxContainer {
         BuildTab();
     }
 
+    public override void _EnterTree() {
+        base._EnterTree();
+        // Handlers detached on leaving the tree are attached again when it re-enters.
+        if (!_handlersDetached) return;
+        _handlersDetached = false;
+        if (_invertPitchCheck is not null) _invertPitchCheck.Toggled += OnInvertPitchToggled;
+        if (_sensitivitySlider is not null) _sensitivitySlider.ValueChanged += OnSensitivityChanged;
+        if (_deadzoneSlider is not null) _deadzoneSlider.ValueChanged += OnDeadzoneChanged;
+    }
+
     public override void _ExitTree() {
         if (_invertPitchCheck is not null) _invertPitchCheck.Toggled -= OnInvertPitchToggled;
         if (_sensitivitySlider is not null) _sensitivitySlider.ValueChanged -= OnSensitivityChanged;
         if (_deadzoneSlider is not null) _deadzoneSlider.ValueChanged -= OnDeadzoneChanged;
+        _handlersDetached = true;
         base._ExitTree();
     }
 

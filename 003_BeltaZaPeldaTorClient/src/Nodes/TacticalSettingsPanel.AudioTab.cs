@@ -17,6 +17,7 @@ public sealed partial class TacticalSettingsAudioTab : VBoxContainer
     private readonly Range.ValueChangedEventHandler _engineHandler;
     private readonly Range.ValueChangedEventHandler _uiHandler;
     private readonly BaseButton.ToggledEventHandler _muteHandler;
+    private bool _handlersDetached;
 
     private HSlider? _masterSlider;
     private Label? _masterLabel;
@@ -44,6 +45,20 @@ public sealed partial class TacticalSettingsAudioTab : VBoxContainer
         BuildTab();
     }
 
+    public override void _EnterTree()
+    {
+        base._EnterTree();
+        // Handlers detached on leaving the tree are attached again when it re-enters.
+        if (!_handlersDetached) return;
+        _handlersDetached = false;
+        if (_masterSlider is not null) _masterSlider.ValueChanged += _masterHandler;
+        if (_musicSlider is not null) _musicSlider.ValueChanged += _musicHandler;
+        if (_sfxSlider is not null) _sfxSlider.ValueChanged += _sfxHandler;
+        if (_engineSlider is not null) _engineSlider.ValueChanged += _engineHandler;
+        if (_uiSlider is not null) _uiSlider.ValueChanged += _uiHandler;
+        if (_muteCheck is not null) _muteCheck.Toggled += _muteHandler;
+    }
+
     public override void _ExitTree()
     {
         if (_masterSlider is not null) _masterSlider.ValueChanged -= _masterHandler;
@@ -52,6 +67,7 @@ public sealed partial class TacticalSettingsAudioTab : VBoxContainer
         if (_engineSlider is not null) _engineSlider.ValueChanged -= _engineHandler;
         if (_uiSlider is not null) _uiSlider.ValueChanged -= _uiHandler;
         if (_muteCheck is not null) _muteCheck.Toggled -= _muteHandler;
+        _handlersDetached = true;
         base._ExitTree();
     }
 
