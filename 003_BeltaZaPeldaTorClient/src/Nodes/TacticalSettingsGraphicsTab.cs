@@ -119,29 +119,33 @@ public sealed partial class TacticalSettingsGraphicsTab : VBoxContainer
                 // Setting ButtonPressed raises Toggled, so IsBloomEnabled follows the preset
                 // through OnBloomToggled.
                 _bloomCheck!.ButtonPressed = false;
-                // Select does not raise ItemSelected, so ShadowQualityIndex and the MSAA level are
-                // not updated by a preset. Only the shadow atlas is applied directly below.
+                // Select does not raise ItemSelected, so the shadow and MSAA handlers are called
+                // directly below.
                 _shadowOption!.Select(0);
                 _msaaOption!.Select(0);
-                ApplyShadowAtlasSize(1024);
+                OnMsaaSelected(0);
+                OnShadowSelected(0);
                 break;
             case 1: // Medium
                 _bloomCheck!.ButtonPressed = true;
                 _shadowOption!.Select(1);
                 _msaaOption!.Select(1);
-                ApplyShadowAtlasSize(2048);
+                OnMsaaSelected(1);
+                OnShadowSelected(1);
                 break;
             case 2: // High
                 _bloomCheck!.ButtonPressed = true;
                 _shadowOption!.Select(2);
                 _msaaOption!.Select(2);
-                ApplyShadowAtlasSize(4096);
+                OnMsaaSelected(2);
+                OnShadowSelected(2);
                 break;
             case 3: // Ultra
                 _bloomCheck!.ButtonPressed = true;
                 _shadowOption!.Select(3);
                 _msaaOption!.Select(3);
-                ApplyShadowAtlasSize(8192);
+                OnMsaaSelected(3);
+                OnShadowSelected(3);
                 break;
         }
     }
