@@ -103,12 +103,13 @@ public class Node : GodotObject
 
     public T? GetNodeOrNull<T>(NodePath path) where T : class => ResolvePath(path.Text) as T;
 
-    // "owned" is not applied: nodes built in code have no owner, and the stand-in loads no scenes that would set one.
+    // "owned" keeps only nodes that have an owner: nodes built in code have none, and the stand-in loads no scenes
+    // that would set one, so an owned search finds nothing.
     public Node? FindChild(string pattern, bool recursive = true, bool owned = true)
     {
         foreach (Node child in _children)
         {
-            if (Match(child._name, pattern)) return child;
+            if (!owned && Match(child._name, pattern)) return child;
             if (recursive && child.FindChild(pattern, true, owned) is { } found) return found;
         }
         return null;
@@ -117,7 +118,7 @@ public class Node : GodotObject
     public Array<Node> FindChildren(string pattern, string type = "", bool recursive = true, bool owned = true)
     {
         var found = new List<Node>();
-        CollectChildren(pattern, type, recursive, found);
+        if (!owned) CollectChildren(pattern, type, recursive, found);
         return new Array<Node>(found);
     }
 

@@ -67,12 +67,12 @@ public partial class ModularFrameVisualRigNode : Node3D
 	/// </summary>
 	private void BindSockets(Node3D hull)
 	{
-		HullBodySocket = hull.FindChild("HullBodySocket", true, true) as Marker3D;
-		ArticulatedTurretSocket = hull.FindChild("ArticulatedTurretSocket", true, true) as Marker3D;
-		PrimaryMuzzleLeftSocket = hull.FindChild("PrimaryMuzzleLeftSocket", true, true) as Marker3D;
-		PrimaryMuzzleRightSocket = hull.FindChild("PrimaryMuzzleRightSocket", true, true) as Marker3D;
-		SecondaryWingLeftSocket = hull.FindChild("SecondaryWingLeftSocket", true, true) as Marker3D;
-		SecondaryWingRightSocket = hull.FindChild("SecondaryWingRightSocket", true, true) as Marker3D;
-		ThrusterExhaustSocket = hull.FindChild("ThrusterExhaustSocket", true, true) as Marker3D;
+		HullBodySocket = hull.FindChild("HullBodySocket", true, false) as Marker3D;
+		ArticulatedTurretSocket = hull.FindChild("ArticulatedTurretSocket", true, false) as Marker3D;
+		PrimaryMuzzleLeftSocket = hull.FindChild("PrimaryMuzzleLeftSocket", true, false) as Marker3D;
+		PrimaryMuzzleRightSocket = hull.FindChild("PrimaryMuzzleRightSocket", true, false) as Marker3D;
+		SecondaryWingLeftSocket = hull.FindChild("SecondaryWingLeftSocket", true, false) as Marker3D;
+		SecondaryWingRightSocket = hull.FindChild("SecondaryWingRightSocket", true, false) as Marker3D;
+		ThrusterExhaustSocket = hull.FindChild("ThrusterExhaustSocket", true, false) as Marker3D;
 	}
 }

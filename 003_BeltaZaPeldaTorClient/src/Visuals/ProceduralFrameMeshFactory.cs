@@ -85,7 +85,7 @@ public static class ProceduralFrameMeshFactory
     {
         // Only a direct child Marker3D with this name counts; any other node type with the name
         // still gets a marker added beside it, and Godot then renames the new one.
-        if (parent.FindChild(socketName, recursive: false) is Marker3D) 
+        if (parent.FindChild(socketName, recursive: false, owned: false) is Marker3D) 
         {
             return;
         }
@@ -116,7 +116,7 @@ public static class ProceduralFrameMeshFactory
         root.AddChild(CreateMesh(new BoxMesh { Size = new Vector3(0.85f, 0.95f, 5.4f) }, TacticalMaterialCatalog.TreadMaterial, new Vector3(1.9f, 0.15f, 0f)));
         
         // Armored turret dome and twin barrels mounted on top socket if present
-        var turretSocket = root.FindChild(ArticulatedTurretSocketName, recursive: true) as Node3D;
+        var turretSocket = root.FindChild(ArticulatedTurretSocketName, recursive: true, owned: false) as Node3D;
         Node gunParent = turretSocket as Node ?? root;
         
         // Turret positions are relative to the socket, so the dome sits 0.25 above the socket's

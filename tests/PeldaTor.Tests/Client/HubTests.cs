@@ -25,6 +25,7 @@ public class HubTests
         Assert.Contains("AIRSPACE ZONE 10", scene.Find<Label3D>("CatapultLaunchLabel").Text);
         Assert.NotNull(scene.Root.FiringRangeBay);
         Assert.NotNull(scene.Root.WarRoomHolotable);
+        Assert.NotNull(scene.Root.DrydockTurntable.FindChild("LeftPrimaryGunPod", true, false));
         Vector3 pilot = scene.Root.PilotNode.Position;
         Assert.Equal((6f, 0f), (pilot.X, pilot.Z));
     }
