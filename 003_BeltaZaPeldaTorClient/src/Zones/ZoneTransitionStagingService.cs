@@ -121,12 +121,12 @@ public sealed class ZoneTransitionStagingService
     public static void PreWarmShaders(Node parent)
     {
         ArgumentNullException.ThrowIfNull(parent);
-        // The hidden node keeps the two warm-up meshes in the tree with their materials assigned;
+        // The staging node keeps the two warm-up meshes in the tree with their materials assigned;
         // it is never removed here, so the caller owns its lifetime.
         var warmRoot = new Node3D
         {
             Name = "ShaderPreWarmStagingNode",
-            Visible = false,
+            Visible = true,
             ProcessMode = Node.ProcessModeEnum.Disabled // Render but don't process logic
         };
         parent.AddChild(warmRoot);
