@@ -93,9 +93,9 @@ public static class CollisionImpactResolver
 
         // 3. Shallow Scrape Sparks: Proportional mild sparks during surface rasping
         float sparkMagnitude = MathF.Round(speed * 0.15f);
-        // If the velocity was purely normal, the tangent is zero and normalizing it produces NaN
-        // components.
-        Vector3 sparkDir = Vector3.Normalize(updatedVelocity);
+        // If the velocity was purely normal, the tangent is zero and the sparks follow the surface
+        // normal instead.
+        Vector3 sparkDir = updatedVelocity.LengthSquared() > 0f ? Vector3.Normalize(updatedVelocity) : normal;
 
         var updatedKin = kin with { Position = correctedPos, LinearVelocity = updatedVelocity };
 
