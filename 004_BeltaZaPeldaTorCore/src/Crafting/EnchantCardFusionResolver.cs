@@ -122,7 +122,20 @@ public static class EnchantCardFusionResolver
             0.1f, 99);
         // The added item is built here as a consumable with weight 0.1 and stack size 99, rather
         // than taken from an item catalog.
-        inventory.TryAddItem(resultCardItem, 1, out _);
+        if (!inventory.TryAddItem(resultCardItem, 1, out _))
+        {
+            // The result could not be stored, so the base card is put back as on a failed roll.
+            if (EnchantCardCatalog.TryGetCard(recipe.BaseCardId, out var baseCard))
+            {
+                var baseCardItem = InventoryItemData.CreateConsumable(
+                    baseCard.CardId,
+                    $"{baseCard.Name} Card",
+                    0.1f, 99);
+                inventory.TryAddItem(baseCardItem, 1, out _);
+            }
+            resultCard = default;
+            return false;
+        }
         return true;
     }
 }
