@@ -75,6 +75,10 @@ public static class FactoryCraftingResolver
         // Removal below relies on this check having passed, so removal results are ignored.
         if (!CanCraft(in recipe, inventory, pilotLevel)) return false;
 
+        // The slots are copied first, so a craft whose output finds no room, even in the slots the
+        // materials free, leaves the inventory as it was.
+        InventorySlot[] before = inventory.Slots.ToArray();
+
         // Zero or negative quantities are skipped rather than passed to removal.
         if (recipe.RequiredTitaniumOre > 0) inventory.TryRemoveItem(TitaniumOreItemId, recipe.RequiredTitaniumOre);
         if (recipe.RequiredHyperAlloy > 0) inventory.TryRemoveItem(HyperAlloyItemId, recipe.RequiredHyperAlloy);
@@ -86,8 +90,9 @@ public static class FactoryCraftingResolver
         }
 
         craftedItem = recipe.OutputItem;
-        // The crafted item is returned as success even if adding it to the inventory fails.
-        inventory.TryAddItem(InventoryItemData.FromEquipment(craftedItem), 1, out _);
-        return true;
+        if (inventory.TryAddItem(InventoryItemData.FromEquipment(craftedItem), 1, out _)) return true;
+        inventory.RestoreSlots(before);
+        craftedItem = default;
+        return false;
     }
 }

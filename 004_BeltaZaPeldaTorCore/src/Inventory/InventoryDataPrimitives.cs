@@ -35,6 +35,9 @@ public sealed class InventoryBag
     /// <summary>Zero-allocation read-access handle mapping directly onto continuous managed slot blocks.</summary>
     public ReadOnlySpan<InventorySlot> Slots => _slots;
 
+    /// <summary>Puts back slots copied earlier from <see cref="Slots"/>, undoing every change since.</summary>
+    public void RestoreSlots(ReadOnlySpan<InventorySlot> saved) => saved.CopyTo(_slots);
+
     public void Clear()
     {
         for (var i = 0; i < _slots.Length; i++)

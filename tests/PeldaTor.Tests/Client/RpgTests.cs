@@ -193,6 +193,19 @@ public class RpgTests
         BenchAction(s);
         Assert.Contains("FAILED TO CRAFT: MISSING MINERALS OR RANK TOO LOW", s.Drawn(Bench));
         Assert.Equal((0, 14), (pilot.Inventory.CountItem(ViperId), pilot.Inventory.CountItem(OreId)));
+
+        // A full hold refuses the blueprint and spends nothing, unless a material stack it uses up frees a slot.
+        pilot.AddExperience(5000, out _);
+        pilot.Inventory.TryAddItem(InventoryItemData.CreateMineral(OreId, "Refined Titanium Ore", 0.5f, 999), 2, out _);
+        pilot.Inventory.TryAddItem(InventoryItemData.CreateMineral(9002, "Hyper-Alloy Scrap", 0.8f, 999), 7, out _);
+        pilot.Inventory.TryAddItem(InventoryItemData.CreateMineral(9003, "Advanced Microchip", 0.2f, 999), 3, out _);
+        while (pilot.Inventory.TryAddItem(InventoryItemData.CreateConsumable(7000, "Ballast", 1f, 1), 1, out _)) { }
+        BenchAction(s);
+        Assert.Contains("FAILED TO CRAFT", s.Drawn(Bench));
+        Assert.Equal((0, 16, 3), (pilot.Inventory.CountItem(ViperId), pilot.Inventory.CountItem(OreId), pilot.Inventory.CountItem(9003)));
+        pilot.Inventory.TryRemoveItem(9003, 1);
+        BenchAction(s);
+        Assert.Equal((1, 1, 0), (pilot.Inventory.CountItem(ViperId), pilot.Inventory.CountItem(OreId), pilot.Inventory.CountItem(9003)));
     }
 
     [Fact]
