@@ -9,8 +9,8 @@ namespace BeltaZa.PeldaTor.Core.Crafting;
 internal static class FactoryCraftingInventoryHelper
 {
     /// <summary>
-    /// Each field is checked against its own item ID. Fields that share an ID are checked
-    /// separately, not summed.
+    /// Each field is checked against its own item ID. Fields that share an ID (9002, 9003, 9004)
+    /// are checked against their sum, since both amounts are deducted from the same stack.
     /// </summary>
     internal static bool HasRequiredMaterials(in CraftingRecipe recipe, InventoryBag inventory)
     {
@@ -27,11 +27,11 @@ internal static class FactoryCraftingInventoryHelper
             return false;
 
         // Check Advanced minerals
-        if (recipe.RequiredSilicateCrystal > 0 && inventory.CountItem(9002) < recipe.RequiredSilicateCrystal)
+        if (recipe.RequiredSilicateCrystal > 0 && inventory.CountItem(9002) < recipe.RequiredSilicateCrystal + (recipe.RequiredHyperAlloy > 0 ? recipe.RequiredHyperAlloy : 0))
             return false;
-        if (recipe.RequiredCobaltiteOre > 0 && inventory.CountItem(9003) < recipe.RequiredCobaltiteOre)
+        if (recipe.RequiredCobaltiteOre > 0 && inventory.CountItem(9003) < recipe.RequiredCobaltiteOre + (recipe.RequiredMicrochips > 0 ? recipe.RequiredMicrochips : 0))
             return false;
-        if (recipe.RequiredHyperAlloyScrap > 0 && inventory.CountItem(9004) < recipe.RequiredHyperAlloyScrap)
+        if (recipe.RequiredHyperAlloyScrap > 0 && inventory.CountItem(9004) < recipe.RequiredHyperAlloyScrap + (recipe.RequiredEnergyCores > 0 ? recipe.RequiredEnergyCores : 0))
             return false;
         if (recipe.RequiredDarkMatterResidue > 0 && inventory.CountItem(9005) < recipe.RequiredDarkMatterResidue)
             return false;
