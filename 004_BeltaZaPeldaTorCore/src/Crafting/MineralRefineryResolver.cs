@@ -33,7 +33,7 @@ public static class MineralRefineryResolver
 
     /// <summary>
     /// Attempts to execute <paramref name="recipe"/> using the supplied raw ore inventory.
-    /// Returns <see langword="false"/> when the inventory cannot pay for the recipe.
+    /// Returns <see langword="false"/> when the inventory cannot pay for the recipe or hold its output.
     /// </summary>
     /// <param name="rollChance0To1">
     /// Pre-rolled value in <c>[0, 1)</c> compared against the bonus chance.
@@ -53,6 +53,9 @@ public static class MineralRefineryResolver
         if (!CanRefine(in recipe, inventory))
             return false;
 
+        // The slots are copied first, so an output that finds no room puts the inputs back.
+        InventorySlot[] before = inventory.Slots.ToArray();
+
         // Consume raw ore
         if (recipe.RawOreQuantity > 0)
         {
@@ -70,9 +73,11 @@ public static class MineralRefineryResolver
         // Produce refined output
         if (recipe.RefinedOutputQuantity > 0 && CommodityCatalog.TryGetCommodity(recipe.RefinedOutputItemId, out var outputItem))
         {
-            inventory.TryAddItem(outputItem, recipe.RefinedOutputQuantity, out _);
-            // Reports the recipe quantity even if TryAddItem could not add all of it, because the
-            // add result is discarded.
+            if (!inventory.TryAddItem(outputItem, recipe.RefinedOutputQuantity, out _))
+            {
+                inventory.RestoreSlots(before);
+                return false;
+            }
             refinedCount = recipe.RefinedOutputQuantity;
         }
 
@@ -84,8 +89,8 @@ public static class MineralRefineryResolver
             // zero chance is excluded before this point.
             if (CommodityCatalog.TryGetCommodity(recipe.BonusByproductItemId, out var bonusItem))
             {
-                inventory.TryAddItem(bonusItem, recipe.BonusByproductQuantity, out _);
-                byproductCount = recipe.BonusByproductQuantity;
+                inventory.TryAddItem(bonusItem, recipe.BonusByproductQuantity, out int unplacedByproduct);
+                byproductCount = recipe.BonusByproductQuantity - unplacedByproduct;
             }
         }
 
