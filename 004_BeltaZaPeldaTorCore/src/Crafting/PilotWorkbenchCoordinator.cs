@@ -100,6 +100,8 @@ public sealed class PilotWorkbenchCoordinator
             return false;
         }
 
+        // The slots are copied first, so a yield that finds no room puts the salvaged item back.
+        InventorySlot[] before = _rpg.Inventory.Slots.ToArray();
         // Removes one unit by item id, which may take it from a different slot holding the same
         // id.
         if (!_rpg.Inventory.TryRemoveItem(equipment.ItemId, 1))
@@ -110,29 +112,36 @@ public sealed class PilotWorkbenchCoordinator
         // The yield is computed from the item read before removal, so its upgrade level and cards
         // count.
         yield = ItemSalvageResolver.ComputeSalvageYield(in equipment);
+        bool placed = true;
         if (yield.TitaniumOre > 0)
         {
             // Outputs reuse the crafting material ids, so salvage feeds straight back into
             // recipes.
-            _rpg.Inventory.TryAddItem(InventoryItemData.CreateMineral(FactoryCraftingResolver.TitaniumOreItemId, "Refined Titanium Ore", 0.5f, 999), yield.TitaniumOre, out _);
+            placed &= _rpg.Inventory.TryAddItem(InventoryItemData.CreateMineral(FactoryCraftingResolver.TitaniumOreItemId, "Refined Titanium Ore", 0.5f, 999), yield.TitaniumOre, out _);
         }
 
         if (yield.HyperAlloyScrap > 0)
         {
-            _rpg.Inventory.TryAddItem(InventoryItemData.CreateMineral(FactoryCraftingResolver.HyperAlloyItemId, "Hyper-Alloy Scrap", 0.8f, 999), yield.HyperAlloyScrap, out _);
+            placed &= _rpg.Inventory.TryAddItem(InventoryItemData.CreateMineral(FactoryCraftingResolver.HyperAlloyItemId, "Hyper-Alloy Scrap", 0.8f, 999), yield.HyperAlloyScrap, out _);
         }
 
         if (yield.AdvancedMicrochips > 0)
         {
-            _rpg.Inventory.TryAddItem(InventoryItemData.CreateMineral(FactoryCraftingResolver.MicrochipItemId, "Advanced Microchip", 0.2f, 999), yield.AdvancedMicrochips, out _);
+            placed &= _rpg.Inventory.TryAddItem(InventoryItemData.CreateMineral(FactoryCraftingResolver.MicrochipItemId, "Advanced Microchip", 0.2f, 999), yield.AdvancedMicrochips, out _);
         }
 
         if (yield.PlasmaEnergyCores > 0)
         {
-            _rpg.Inventory.TryAddItem(InventoryItemData.CreateMineral(FactoryCraftingResolver.EnergyCoreItemId, "Plasma Energy Core", 1.5f, 999), yield.PlasmaEnergyCores, out _);
+            placed &= _rpg.Inventory.TryAddItem(InventoryItemData.CreateMineral(FactoryCraftingResolver.EnergyCoreItemId, "Plasma Energy Core", 1.5f, 999), yield.PlasmaEnergyCores, out _);
         }
 
-        return true;
+        if (!placed)
+        {
+            _rpg.Inventory.RestoreSlots(before);
+            yield = SalvageYield.Zero;
+        }
+
+        return placed;
     }
 
     public bool TryCraftRecipe(uint recipeId, out EquipmentItem craftedItem)
