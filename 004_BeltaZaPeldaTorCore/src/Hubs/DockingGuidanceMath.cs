@@ -105,6 +105,13 @@ public static class DockingGuidanceMath
 
         // Accelerate from current velocity toward maximum launch velocity along exit vector
         float targetSpeed = MathF.Min(launchSpeed, MathF.Max(currentVel.Length() + 90.0f * dt, 40.0f));
+        if (targetSpeed * dt >= distance)
+        {
+            newPos = exitPoint;
+            newVel = direction * launchSpeed;
+            clearOfBay = true;
+            return;
+        }
         newVel = direction * targetSpeed;
         newPos = currentPos + newVel * dt;
     }
