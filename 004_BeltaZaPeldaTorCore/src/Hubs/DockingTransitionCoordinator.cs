@@ -169,6 +169,7 @@ public sealed class DockingTransitionCoordinator
             {
                 CurrentPhase = DockingPhase.Undocked;
                 ActiveHub = null;
+                IsTransitReadyToHub = false;
             }
 
             updatedKinematics = currentKinematics with
