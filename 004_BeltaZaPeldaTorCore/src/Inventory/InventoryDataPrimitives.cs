@@ -13,11 +13,10 @@ public sealed class InventoryBag
     /// <summary>
     /// Initializes a fixed-capacity inventory bag with dense, pre-allocated slot containers.
     /// </summary>
-    public InventoryBag(int capacity = DefaultCapacity, float maxWeightCapacityKg = 0f)
+    public InventoryBag(int capacity = DefaultCapacity)
     {
         // Capacities of zero or below are raised to 1, so the bag always has at least one slot.
         Capacity = Math.Max(1, capacity);
-        MaxWeightCapacityKg = Math.Max(0f, maxWeightCapacityKg);
         _slots = new InventorySlot[Capacity];
         // Fills every slot with an empty record that carries its own index, so no slot is ever
         // left as a default value.
@@ -25,12 +24,6 @@ public sealed class InventoryBag
     }
 
     public int Capacity { get; }
-
-    /// <summary>
-    /// Carry limit the bag was built with; zero means none. Adds do not check it: excess weight is
-    /// a speed penalty (EvaluateOverweightPenalty), not a refusal.
-    /// </summary>
-    public float MaxWeightCapacityKg { get; }
 
     /// <summary>Zero-allocation read-access handle mapping directly onto continuous managed slot blocks.</summary>
     public ReadOnlySpan<InventorySlot> Slots => _slots;

@@ -23,9 +23,8 @@ public sealed class WarehouseTab
         // A null title becomes an empty string, so Title is never null.
         Title = title ?? string.Empty;
         Kind = kind;
-        // Every tab bag gets the fixed 8 passed as maxWeightCapacityKg, whatever capacity is
-        // requested.
-        Bag = new InventoryBag(capacity, maxWeightCapacityKg: 8);   
+        // Tab bags are bounded by slot capacity only; they carry no weight limit.
+        Bag = new InventoryBag(capacity);   
     }
 
     /// <summary>
