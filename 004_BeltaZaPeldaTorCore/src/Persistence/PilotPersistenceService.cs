@@ -70,6 +70,11 @@ public sealed class PilotPersistenceService : IDisposable
             // One entry per line; recovery reads the log line by line, so each entry must
             // serialize without line breaks, which the compact options give.
             var line = json + Environment.NewLine;
+            if (WalEndsMidLine(walPath))
+            {
+                // Start on a fresh line so a partial line left by a crash stays separate.
+                line = Environment.NewLine + line;
+            }
 
             await File.AppendAllTextAsync(walPath, line, ct).ConfigureAwait(false);
         }
@@ -198,6 +203,19 @@ public sealed class PilotPersistenceService : IDisposable
                 => current with { WarContributionPoints = current.WarContributionPoints + add },
             _ => current
         };
+    }
+
+    private static bool WalEndsMidLine(string walPath)
+    {
+        var info = new FileInfo(walPath);
+        if (!info.Exists || info.Length == 0)
+        {
+            return false;
+        }
+
+        using var fs = new FileStream(walPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+        fs.Seek(-1, SeekOrigin.End);
+        return fs.ReadByte() != '\n';
     }
 
     public void Dispose() => _lock.Dispose();
