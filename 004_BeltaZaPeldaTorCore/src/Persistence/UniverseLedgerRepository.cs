@@ -230,6 +230,18 @@ public static class ZoneWorldStateRepository
             string json = await File.ReadAllTextAsync(pathToRead, ct).ConfigureAwait(false);
             return JsonSerializer.Deserialize<ZoneWorldStateSnapshot>(json, JsonOptions);
         }
+        catch (JsonException) when (pathToRead != backupPath && File.Exists(backupPath))
+        {
+            try
+            {
+                string backupJson = await File.ReadAllTextAsync(backupPath, ct).ConfigureAwait(false);
+                return JsonSerializer.Deserialize<ZoneWorldStateSnapshot>(backupJson, JsonOptions);
+            }
+            catch (JsonException)
+            {
+                return null;
+            }
+        }
         catch (JsonException)
         {
             return null;
