@@ -149,9 +149,12 @@ public static class MobAiStepper
         Vector3 desiredVel;
         if (behavior == MobAiBehaviorKind.DogfightFlank)
         {
-            // Cross with UnitY is zero when the target is straight above or below, so Normalize
-            // gives NaN here.
-            var flankAxis = Vector3.Normalize(Vector3.Cross(toTarget, Vector3.UnitY)) * flankDir;
+            // Cross with UnitY is zero when the target is straight above or below, so UnitX
+            // stands in as the flank axis there.
+            var flankCross = Vector3.Cross(toTarget, Vector3.UnitY);
+            var flankAxis = (flankCross.LengthSquared() > 0.001f
+                ? Vector3.Normalize(flankCross)
+                : Vector3.UnitX) * flankDir;
             // Mostly sideways at 120 with a 25 closing component, circling in while flanking.
             desiredVel = flankAxis * 120.0f + (toTarget * 25.0f);
         }
