@@ -70,17 +70,16 @@ public readonly record struct MultiTargetLockState(
     public int CopyActiveSlotsTo(Span<LockTargetSlot> destination)
     {
         int copiedCount = 0;
-        // Only the first destination.Length slots are scanned, and never more than the eight that
-        // exist.
-        int maxIterate = Math.Min(8, destination.Length);
-        for (int i = 0; i < maxIterate; i++)
+        // All eight slots are scanned, stopping once destination is full.
+        int maxIterate = 8;
+        for (int i = 0; i < maxIterate && copiedCount < destination.Length; i++)
         {
             var slot = GetSlot(i);
             if (slot.IsActive)
             {
                 // Active targets are packed to the front in slot order. For example, active slots
-                // 1 and 4 land in destination[0] and destination[1]. copiedCount never exceeds i,
-                // so writes stay within destination.
+                // 1 and 4 land in destination[0] and destination[1]. The loop stops once
+                // destination is full, so writes stay within destination.
                 destination[copiedCount++] = slot;
             }
         }
