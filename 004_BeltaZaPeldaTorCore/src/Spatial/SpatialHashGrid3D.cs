@@ -40,6 +40,7 @@ public sealed class SpatialHashGrid3D
     private readonly SpatialEntityEntry[] _entries;
 
     private int _count;
+    private float _maxRadiusMeters;
 
     public SpatialHashGrid3D(
         float cellSizeMeters = DefaultCellSizeMeters,
@@ -85,6 +86,7 @@ public sealed class SpatialHashGrid3D
         // Chain links in _nextInCell need no reset because every insert overwrites the link of the
         // node it writes.
         Array.Fill(_cellHeads, -1);
+        _maxRadiusMeters = 0f;
         _count = 0;
     }
 
@@ -114,6 +116,7 @@ public sealed class SpatialHashGrid3D
         _nextInCell[nodeIdx] = _cellHeads[bucketIdx];
         _cellHeads[bucketIdx] = nodeIdx;
         _count++;
+        _maxRadiusMeters = MathF.Max(_maxRadiusMeters, radiusMeters);
 
         return true;
     }
@@ -128,13 +131,14 @@ public sealed class SpatialHashGrid3D
             return 0;
         }
 
-        // Calculate tight cell bounding box
-        int minCellX = (int)MathF.Floor((center.X - radiusMeters) * _inverseCellSize);
-        int maxCellX = (int)MathF.Floor((center.X + radiusMeters) * _inverseCellSize);
-        int minCellY = (int)MathF.Floor((center.Y - radiusMeters) * _inverseCellSize);
-        int maxCellY = (int)MathF.Floor((center.Y + radiusMeters) * _inverseCellSize);
-        int minCellZ = (int)MathF.Floor((center.Z - radiusMeters) * _inverseCellSize);
-        int maxCellZ = (int)MathF.Floor((center.Z + radiusMeters) * _inverseCellSize);
+        // Calculate cell bounding box, widened by the largest registered entity radius
+        float reach = radiusMeters + _maxRadiusMeters;
+        int minCellX = (int)MathF.Floor((center.X - reach) * _inverseCellSize);
+        int maxCellX = (int)MathF.Floor((center.X + reach) * _inverseCellSize);
+        int minCellY = (int)MathF.Floor((center.Y - reach) * _inverseCellSize);
+        int maxCellY = (int)MathF.Floor((center.Y + reach) * _inverseCellSize);
+        int minCellZ = (int)MathF.Floor((center.Z - reach) * _inverseCellSize);
+        int maxCellZ = (int)MathF.Floor((center.Z + reach) * _inverseCellSize);
 
         int written = 0;
 
