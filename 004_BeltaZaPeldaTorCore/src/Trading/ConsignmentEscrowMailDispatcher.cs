@@ -11,6 +11,8 @@ namespace BeltaZa.PeldaTor.Core.Trading
     /// </summary>
     public static class ConsignmentEscrowMailDispatcher
     {
+        private static readonly SemaphoreSlim MailboxGate = new SemaphoreSlim(1, 1);
+
         /// <summary>
         /// Sends asynchronous offline credits escrow payout deposits directly to the seller's mailbox.
         /// </summary>
@@ -23,19 +25,27 @@ namespace BeltaZa.PeldaTor.Core.Trading
             // Without a repository the proceeds are silently dropped.
             if (repo == null) return;
 
-            var mailbox = await repo.LoadEscrowMailboxAsync(sellerPilotId, ct).ConfigureAwait(false);
-            // A missing mailbox starts from zero credits and no items.
-            long currentCredits = mailbox?.UnclaimedCredits ?? 0L;
-            var currentItems = mailbox?.UnclaimedItems ?? Array.Empty<PersistentItemRecord>();
+            await MailboxGate.WaitAsync(ct).ConfigureAwait(false);
+            try
+            {
+                var mailbox = await repo.LoadEscrowMailboxAsync(sellerPilotId, ct).ConfigureAwait(false);
+                // A missing mailbox starts from zero credits and no items.
+                long currentCredits = mailbox?.UnclaimedCredits ?? 0L;
+                var currentItems = mailbox?.UnclaimedItems ?? Array.Empty<PersistentItemRecord>();
 
-            var updated = new EscrowMailboxRecord(
-                PilotId: sellerPilotId,
-                UnclaimedCredits: currentCredits + credits,
-                UnclaimedItems: currentItems);
+                var updated = new EscrowMailboxRecord(
+                    PilotId: sellerPilotId,
+                    UnclaimedCredits: currentCredits + credits,
+                    UnclaimedItems: currentItems);
 
-            // The whole mailbox is rewritten from the loaded copy, so a concurrent write between
-            // load and save is overwritten.
-            await repo.SaveEscrowMailboxAsync(updated, ct).ConfigureAwait(false);
+                // The whole mailbox is rewritten from the loaded copy; the gate keeps deliveries
+                // in this dispatcher from interleaving between load and save.
+                await repo.SaveEscrowMailboxAsync(updated, ct).ConfigureAwait(false);
+            }
+            finally
+            {
+                MailboxGate.Release();
+            }
         }
 
         /// <summary>
@@ -50,32 +60,40 @@ namespace BeltaZa.PeldaTor.Core.Trading
             // Without a repository the returned item is silently dropped.
             if (repo == null) return;
 
-            var mailbox = await repo.LoadEscrowMailboxAsync(sellerPilotId, ct).ConfigureAwait(false);
-            long currentCredits = mailbox?.UnclaimedCredits ?? 0L;
-            var currentItems = mailbox?.UnclaimedItems ?? Array.Empty<PersistentItemRecord>();
+            await MailboxGate.WaitAsync(ct).ConfigureAwait(false);
+            try
+            {
+                var mailbox = await repo.LoadEscrowMailboxAsync(sellerPilotId, ct).ConfigureAwait(false);
+                long currentCredits = mailbox?.UnclaimedCredits ?? 0L;
+                var currentItems = mailbox?.UnclaimedItems ?? Array.Empty<PersistentItemRecord>();
 
-            // Copies existing items so the loaded record is not mutated.
-            var items = new System.Collections.Generic.List<PersistentItemRecord>(currentItems);
-            // Only id, upgrade level and durability survive; instance id, slot and acquisition
-            // data are reset to 0.
-            items.Add(new PersistentItemRecord(
-                InstanceId: 0ul,
-                ItemId: item.ItemId,
-                SlotIndex: 0,
-                UpgradeLevel: item.UpgradeLevel,
-                AcquiredSector: 0u,
-                AcquiredShipClass: 0u,
-                AcquiredUtcUnix: 0L,
-                Durability: item.CurrentDurability,
-                Quantity: 1));
+                // Copies existing items so the loaded record is not mutated.
+                var items = new System.Collections.Generic.List<PersistentItemRecord>(currentItems);
+                // Only id, upgrade level and durability survive; instance id, slot and acquisition
+                // data are reset to 0.
+                items.Add(new PersistentItemRecord(
+                    InstanceId: 0ul,
+                    ItemId: item.ItemId,
+                    SlotIndex: 0,
+                    UpgradeLevel: item.UpgradeLevel,
+                    AcquiredSector: 0u,
+                    AcquiredShipClass: 0u,
+                    AcquiredUtcUnix: 0L,
+                    Durability: item.CurrentDurability,
+                    Quantity: 1));
 
-            // Credits are carried over unchanged.
-            var updated = new EscrowMailboxRecord(
-                PilotId: sellerPilotId,
-                UnclaimedCredits: currentCredits,
-                UnclaimedItems: items);
+                // Credits are carried over unchanged.
+                var updated = new EscrowMailboxRecord(
+                    PilotId: sellerPilotId,
+                    UnclaimedCredits: currentCredits,
+                    UnclaimedItems: items);
 
-            await repo.SaveEscrowMailboxAsync(updated, ct).ConfigureAwait(false);
+                await repo.SaveEscrowMailboxAsync(updated, ct).ConfigureAwait(false);
+            }
+            finally
+            {
+                MailboxGate.Release();
+            }
         }
     }
 }
