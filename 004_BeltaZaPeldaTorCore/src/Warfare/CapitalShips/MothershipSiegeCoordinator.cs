@@ -186,10 +186,12 @@ public sealed class MothershipSiegeCoordinator
         float multiplier = frameRole == FrameRole.Bomber ? BomberObjectiveMultiplier : 1.0f;
         float appliedDamage = rawDamage * multiplier;
 
-        // The ledger records this damage even if the simulator ignores it, as it does for friendly
-        // fire or after meltdown starts.
-        _mothershipSimulator.ApplyDamageToHull(appliedDamage, attackingFaction);
-        _ledger.RecordObjectiveDamage(pilotId, factionId, appliedDamage);
+        // The ledger records this damage only if the simulator accepts it, which it does not for
+        // friendly fire or after meltdown starts.
+        if (_mothershipSimulator.ApplyDamageToHull(appliedDamage, attackingFaction))
+        {
+            _ledger.RecordObjectiveDamage(pilotId, factionId, appliedDamage);
+        }
     }
 
     public void RecordFighterScreenKill(ulong pilotId, byte factionId, FrameRole frameRole)

@@ -142,18 +142,18 @@ public sealed class MothershipSimulator
         return true;
     }
 
-    public void ApplyDamageToHull(
+    public bool ApplyDamageToHull(
         float rawDamage,
         ZoneFaction attackingFaction)
     {
         if (_phase is MothershipPhaseKind.CriticalMeltdown or MothershipPhaseKind.Destroyed)
         {
-            return;
+            return false;
         }
 
         if (attackingFaction == _config.Faction || rawDamage <= 0.0f)
         {
-            return;
+            return false;
         }
 
         // Hull damage drains the shield first: with 300 shield, 500 damage leaves 0 shield and
@@ -172,6 +172,7 @@ public sealed class MothershipSimulator
         }
 
         EvaluatePhaseProgression();
+        return true;
     }
 
     public bool EvaluatePointDefense(

@@ -68,7 +68,9 @@ public class WarfareTests
 
         Assert.False(Hit(7, 1000f));
         siege.ApplyDamageToMothershipHull(1000f, 1, 2, FrameRole.Interceptor, Syn);
+        siege.ApplyDamageToMothershipHull(1000f, 4, 1, FrameRole.Interceptor, Dir);
         Assert.Equal((119_000f, 180_000f), (ship.CurrentShield, ship.CurrentHull));
+        Assert.False(siege.Ledger.TryGetPilotRecord(4, out _));
         Assert.True(Hit(0, 1e6f));
         Assert.Equal((MothershipPhaseKind.SubsystemSiege, 0f), (ship.Phase, ship.CurrentShield));
         for (int i = 0; i < 60; i++) siege.StepTick();
