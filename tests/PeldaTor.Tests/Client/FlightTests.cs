@@ -39,6 +39,23 @@ public class FlightTests
         Assert.NotEqual(heading, HeadingOf(scene));
     }
 
+    // A2: A and D turn the nose, the arrow keys pitch it.
+    [Fact]
+    public void A_and_D_yaw_and_the_arrow_keys_pitch()
+    {
+        using var scene = Start();
+        Node3D hull = scene.Find<Node3D>("PlayerFrameHullRoot");
+        scene.Run("hold A");
+        scene.Run("frames 30");
+        scene.Run("release A");
+        Assert.NotEqual("000", HeadingOf(scene));
+
+        float pitch = hull.Rotation.X;
+        scene.Run("hold Up");
+        scene.Run("frames 30");
+        Assert.True(MathF.Abs(hull.Rotation.X - pitch) > 0.1f);
+    }
+
     // A2, A10: rolled past 90 degrees the craft still flies along -Z, so the heading stays 000.
     [Fact]
     public void A_roll_past_ninety_degrees_leaves_the_heading_at_000()
