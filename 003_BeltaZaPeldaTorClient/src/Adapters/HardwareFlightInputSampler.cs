@@ -71,13 +71,13 @@ public static class HardwareFlightInputSampler
 
         bool isThrottleForwardHeld = Input.IsPhysicalKeyPressed(Key.W) || Input.IsJoyButtonPressed(0, JoyButton.DpadUp);
         bool isThrottleReverseHeld = Input.IsPhysicalKeyPressed(Key.S) || Input.IsJoyButtonPressed(0, JoyButton.DpadDown);
-        // Yaw is bound to the Up and Down arrow keys, as written. Physical keys follow keyboard
-        // position, not layout.
-        bool isYawLeftHeld = Input.IsPhysicalKeyPressed(Key.Up);
-        bool isYawRightHeld = Input.IsPhysicalKeyPressed(Key.Down);
-        // The A and D keys and the D-pad left and right map to pitch, not yaw.
-        bool isPitchUpHeld = Input.IsPhysicalKeyPressed(Key.A) || Input.IsJoyButtonPressed(0, JoyButton.DpadLeft);
-        bool isPitchDownHeld = Input.IsPhysicalKeyPressed(Key.D) || Input.IsJoyButtonPressed(0, JoyButton.DpadRight);
+        // Pitch is bound to the Up and Down arrow keys. Physical keys follow keyboard position, not
+        // layout.
+        bool isPitchUpHeld = Input.IsPhysicalKeyPressed(Key.Up);
+        bool isPitchDownHeld = Input.IsPhysicalKeyPressed(Key.Down);
+        // The A and D keys and the D-pad left and right map to yaw.
+        bool isYawLeftHeld = Input.IsPhysicalKeyPressed(Key.A) || Input.IsJoyButtonPressed(0, JoyButton.DpadLeft);
+        bool isYawRightHeld = Input.IsPhysicalKeyPressed(Key.D) || Input.IsJoyButtonPressed(0, JoyButton.DpadRight);
         bool isRollLeftHeld = Input.IsPhysicalKeyPressed(Key.Q);
         bool isRollRightHeld = Input.IsPhysicalKeyPressed(Key.E);
         bool isAfterburnerHeld = Input.IsPhysicalKeyPressed(Key.Space) || Input.IsJoyButtonPressed(0, JoyButton.A);
@@ -98,10 +98,10 @@ public static class HardwareFlightInputSampler
             new System.Numerics.Vector2(viewportSize.X, viewportSize.Y),
             isThrottleForwardHeld,
             isThrottleReverseHeld,
-            isYawLeftHeld,
-            isYawRightHeld,
             isPitchUpHeld,
             isPitchDownHeld,
+            isYawLeftHeld,
+            isYawRightHeld,
             isRollLeftHeld,
             isRollRightHeld,
             isAfterburnerHeld,
