@@ -141,8 +141,8 @@ public static class ReticleCanvasPainter
             telemetry.LockedTargetScreenPixels.X,
             telemetry.LockedTargetScreenPixels.Y);
 
-        bool isGuidance = telemetry.RadarLockState == Core.Radar.RadarLockState.Locked;
-        var lockColor = isGuidance ? AfterburnerAmberColor : CyanPrimaryColor;
+        bool isLocked = telemetry.RadarLockState == Core.Radar.RadarLockState.Locked;
+        var lockColor = isLocked ? AfterburnerAmberColor : CyanPrimaryColor;
 
         // Target frame boundaries (±24 px bounding box brackets)
         float frame = 24.0f;
@@ -165,7 +165,7 @@ public static class ReticleCanvasPainter
 
         // Indicator Text
         var font = ThemeDB.FallbackFont;
-        if (isGuidance)
+        if (isLocked)
         {
             // Estimate splits if multi-lock is acquired on this target
             var allocatedSplits = telemetry.AllocatedMissilesToCurrentTarget > 0

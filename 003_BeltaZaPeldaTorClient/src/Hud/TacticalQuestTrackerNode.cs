@@ -63,11 +63,11 @@ namespace BeltaZa.PeldaTor.Client.Hud
 
                 // This starts true, so a quest with no objectives gets the completed status line.
                 // It stays true only while every objective is complete.
-                bool anyComplete = true;
+                bool allComplete = true;
                 foreach (var obj in trackedQuest.Objectives)
                 {
                     bool complete = obj.IsCompleted;
-                    anyComplete = anyComplete && complete;
+                    allComplete = allComplete && complete;
 
                     string bullet = complete ? "◆" : "◇";
                     Color col = complete ? GreenDone : WhiteText;
@@ -83,8 +83,8 @@ namespace BeltaZa.PeldaTor.Client.Hud
                 // lines sit at 18, 34, 48 and 62, and the status line at 80, which fits the 110
                 // minimum height.
                 cursorY += 4;
-                string status = anyComplete ? "DIRECTIVE COMPLETE — WARP TO SYSTEM GATE" : "Status: Ongoing Combat Assessment Pending...";
-                Color statusCol = anyComplete ? GreenDone : GoldColor;
+                string status = allComplete ? "DIRECTIVE COMPLETE — WARP TO SYSTEM GATE" : "Status: Ongoing Combat Assessment Pending...";
+                Color statusCol = allComplete ? GreenDone : GoldColor;
                 DrawString(headerFont, new Vector2(padX, cursorY), status, HorizontalAlignment.Left, -1, 10, statusCol);
             }
         }

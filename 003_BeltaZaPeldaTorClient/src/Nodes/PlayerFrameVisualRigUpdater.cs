@@ -42,8 +42,8 @@ internal static class PlayerFrameVisualRigUpdater
 
             if (isAFrame && visualRig.AFrameTurretRoot != null)
             {
-                var tcw = rigController.Chassis.TacticalContext.TurretWorldOrientation;
-                Quaternion turretOrientation = new Quaternion(tcw.X, tcw.Y, tcw.Z, tcw.W).Normalized();
+                var turretWorldOrientation = rigController.Chassis.TacticalContext.TurretWorldOrientation;
+                Quaternion turretOrientation = new Quaternion(turretWorldOrientation.X, turretWorldOrientation.Y, turretWorldOrientation.Z, turretWorldOrientation.W).Normalized();
                 // Turret mount sits 0.95 m up and 0.4 m forward in the hull's frame, so it follows
                 // pitch and roll.
                 Vector3 turretPos = position + bodyOrientation * new Vector3(0f, 0.95f, -0.4f);

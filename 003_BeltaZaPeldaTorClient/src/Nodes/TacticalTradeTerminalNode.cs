@@ -291,7 +291,7 @@ public partial class TacticalTradeTerminalNode : Control
                 // Both parties are locked from this one terminal, PartyA first; only PartyA's
                 // message reaches the banner, so a refusal for PartyB is not shown.
                 _p2pSession.TryLockTrade(_p2pSession.PartyA.PilotId, out var msgA);
-                _p2pSession.TryLockTrade(_p2pSession.PartyB.PilotId, out var msgB);
+                _p2pSession.TryLockTrade(_p2pSession.PartyB.PilotId, out _);
                 SetStatusBanner(string.IsNullOrEmpty(msgA) ? "TRADE LOCKED." : msgA, CyanBorderColor);
             }
             else
@@ -299,7 +299,7 @@ public partial class TacticalTradeTerminalNode : Control
                 // Only PartyA's confirmation message is shown; PartyB's reply is read but never
                 // displayed.
                 _p2pSession.TryConfirmTrade(_p2pSession.PartyA.PilotId, out var confA);
-                _p2pSession.TryConfirmTrade(_p2pSession.PartyB.PilotId, out var confBMsg);
+                _p2pSession.TryConfirmTrade(_p2pSession.PartyB.PilotId, out _);
                 SetStatusBanner(string.IsNullOrEmpty(confA) ? "TERMS CONFIRMED." : confA, CyanBorderColor);
             }
 

@@ -56,7 +56,7 @@ namespace BeltaZa.PeldaTor.Core.Formations
             float leaderSpeed = leader.SpeedMetersPerSecond;
 
             FormationKind winningFormation = FormationKind.None;
-            int maxMatchedUsed = 0;
+            int bestMatchCount = 0;
             int authoritativeSlotCount = 0;
 
             // Iterate across available templates to find the best spatial fit
@@ -68,16 +68,16 @@ namespace BeltaZa.PeldaTor.Core.Formations
                 // The first template's slot count serves as the coherence denominator
                 if (fIdx == 0) authoritativeSlotCount = expected; 
 
-                if (matches > maxMatchedUsed)
+                if (matches > bestMatchCount)
                 {
-                    maxMatchedUsed = matches;
+                    bestMatchCount = matches;
                     winningFormation = candidate;
                 }
             }
 
             // Zero matches, or a first template with no slots, would make coherence meaningless or
             // divide by zero.
-            if (maxMatchedUsed == 0 || authoritativeSlotCount == 0)
+            if (bestMatchCount == 0 || authoritativeSlotCount == 0)
             {
                 return FormationEvaluationResult.Inactive;
             }
@@ -85,16 +85,16 @@ namespace BeltaZa.PeldaTor.Core.Formations
             // Coherence is measured against the first template's slot count, so a 3-slot shape
             // with 3 matches scores 3/4 = 0.75 against the 4-slot wedge; the clamp caps shapes
             // that match more than that count.
-            float coherence = Math.Clamp((float)maxMatchedUsed / authoritativeSlotCount, 0f, 1.0f);
+            float coherence = Math.Clamp((float)bestMatchCount / authoritativeSlotCount, 0f, 1.0f);
             
             // Minimum threshold validation to qualify as an active tactical formation:
             // Requires at least 2 wingmen in-position, and 50% spatial coherence.
-            bool isActive = maxMatchedUsed >= Math.Min(2, authoritativeSlotCount) && coherence >= 0.5f;
+            bool isActive = bestMatchCount >= Math.Min(2, authoritativeSlotCount) && coherence >= 0.5f;
 
             return new FormationEvaluationResult(
                 Kind: isActive ? winningFormation : FormationKind.None,
                 CoherenceRatio: coherence,
-                MatchedWingmenCount: maxMatchedUsed,
+                MatchedWingmenCount: bestMatchCount,
                 Buffs: isActive ? FormationBuffModifiers.ForFormation(winningFormation) : FormationBuffModifiers.Neutral,
                 IsFormationActive: isActive
             );
@@ -109,9 +109,9 @@ namespace BeltaZa.PeldaTor.Core.Formations
             // Ratio of wingman to leader speed, not a difference; the leader speed floor of 1
             // avoids division by zero. Example: leader 100 m/s, wingman 130 m/s gives 1.3, inside
             // the 0.6 to 1.45 band.
-            float absSpeedDelta = wingSpeed / Math.Max(leaderSpeed, 1.0f);
+            float speedRatio = wingSpeed / Math.Max(leaderSpeed, 1.0f);
 
-            return absSpeedDelta >= 0.6f && absSpeedDelta <= 1.45f;
+            return speedRatio >= 0.6f && speedRatio <= 1.45f;
         }
     }
 }

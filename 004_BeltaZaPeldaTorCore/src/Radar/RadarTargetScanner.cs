@@ -31,10 +31,10 @@ public static class RadarTargetScanner
         float maxRangeSqr = spec.MaxLockRange * spec.MaxLockRange;
         // Targets closer than one unit are rejected, which also keeps the normalisation below from
         // dividing by zero or a tiny length.
-        bool inWithinRange = distSqr <= maxRangeSqr && distSqr >= 1.0f;
+        bool isWithinRange = distSqr <= maxRangeSqr && distSqr >= 1.0f;
 
         // 3. Field of view validation
-        if (!inWithinRange) return false;
+        if (!isWithinRange) return false;
 
         // The square root is taken only after the range test passes, so out-of-range candidates
         // skip it.

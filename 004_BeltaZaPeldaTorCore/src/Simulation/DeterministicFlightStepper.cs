@@ -106,10 +106,10 @@ public sealed class DeterministicFlightStepper : IFlightKinematicsStepper
 														 _hullProfile.AfterburnerDrainPerSec,
 														 _hullProfile.SpecificEnergyRegenPerSec,
 														 fixedDeltaTimeSeconds,
-														 out bool algoActif);
+														 out bool isBoostActive);
 		var nextSpecificEnergy = _boostCapacitor.SpecificEnergy;
 
-		ComputeTargetSpeedAndMaxDelta(in currentState, in sanitizedInput, algoActif, fixedDeltaTimeSeconds, out float targetSpeed, out float maxSpeedDelta);
+		ComputeTargetSpeedAndMaxDelta(in currentState, in sanitizedInput, isBoostActive, fixedDeltaTimeSeconds, out float targetSpeed, out float maxSpeedDelta);
 
 		// Forward is local negative Z rotated by the new orientation; velocity is steered toward
 		// this heading rather than kept along the old one.

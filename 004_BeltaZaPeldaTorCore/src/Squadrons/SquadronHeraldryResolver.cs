@@ -32,13 +32,13 @@ namespace BeltaZa.PeldaTor.Core.Squadrons
             // A stored scale of 0 reads back as 100, so a zero scale never survives a round trip.
             if (scale == 0) scale = 100; // Default scale fallback
 
-            ushort primbits = (ushort)((code >> 16) & 0xFFFF);
-            ushort secbits = (ushort)((code >> 32) & 0xFFFF);
-            ushort accbits = (ushort)((code >> 48) & 0xFFFF);
+            ushort primaryBits = (ushort)((code >> 16) & 0xFFFF);
+            ushort secondaryBits = (ushort)((code >> 32) & 0xFFFF);
+            ushort accentBits = (ushort)((code >> 48) & 0xFFFF);
 
-            uint primaryColor = UnpackRgb565ToRgba(primbits);
-            uint secondaryColor = UnpackRgb565ToRgba(secbits);
-            uint accentColor = UnpackRgb565ToRgba(accbits);
+            uint primaryColor = UnpackRgb565ToRgba(primaryBits);
+            uint secondaryColor = UnpackRgb565ToRgba(secondaryBits);
+            uint accentColor = UnpackRgb565ToRgba(accentBits);
 
             return new SquadronInsignia(shape, pattern, primaryColor, secondaryColor, accentColor, scale);
         }

@@ -51,10 +51,10 @@ public static class MonteCarloBalanceEvaluator
         {
             // Odd iterations swap slots so profile1 runs as the simulator's second participant,
             // cancelling any advantage from update order within a tick.
-            bool isTeam1FirstMover = (i % 2) == 1;
+            bool isSwapped = (i % 2) == 1;
 
             CombatMatchupResult result;
-            if (isTeam1FirstMover)
+            if (isSwapped)
             {
                 result = MonteCarloCombatSimulator.Simulate1v1Duel(profile2, profile1, ref prng);
             }
@@ -65,7 +65,7 @@ public static class MonteCarloBalanceEvaluator
 
             // On swapped iterations the simulator's team numbers are reversed, so the winner is
             // mapped back to the caller's role1/role2 numbering.
-            int adjustedWinner = isTeam1FirstMover ? (result.WinnerTeam == 1 ? 2 : 1) : result.WinnerTeam;
+            int adjustedWinner = isSwapped ? (result.WinnerTeam == 1 ? 2 : 1) : result.WinnerTeam;
 
             if (adjustedWinner == 1)
             {
@@ -80,8 +80,8 @@ public static class MonteCarloBalanceEvaluator
 
             totalDurationSeconds += result.DurationSeconds;
             // Hit ratios are also mapped back to the caller's sides on swapped iterations.
-            totalTeam1HitRatio += isTeam1FirstMover ? result.Team2HitRatio : result.Team1HitRatio;
-            totalTeam2HitRatio += isTeam1FirstMover ? result.Team1HitRatio : result.Team2HitRatio;
+            totalTeam1HitRatio += isSwapped ? result.Team2HitRatio : result.Team1HitRatio;
+            totalTeam2HitRatio += isSwapped ? result.Team1HitRatio : result.Team2HitRatio;
         }
 
         // Zero iterations divides by zero and yields NaN averages, and a NaN win rate never passes
