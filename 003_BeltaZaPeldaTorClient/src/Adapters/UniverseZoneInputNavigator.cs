@@ -71,6 +71,6 @@ public static class UniverseZoneInputNavigator
         OryxCradleFlightRigController? rigController,
         Action resetAction)
     {
-        HandleJoypad(button, rigController, (TacticalModalCoordinator?)null, resetAction, InputDeviceType.PlayStation);
+        HandleJoypad(button, rigController, null, resetAction, InputDeviceType.PlayStation);
     }
 }

@@ -346,7 +346,7 @@ public partial class TargetDroneViewNode : Node3D
             EntityId: EntityId,
             Position: new System.Numerics.Vector3(GlobalPosition.X, GlobalPosition.Y, GlobalPosition.Z),
             Velocity: new System.Numerics.Vector3(AiState.DesiredVelocity.X, AiState.DesiredVelocity.Y, AiState.DesiredVelocity.Z),
-            FactionId: (byte)2,
+            FactionId: 2,
             IsActive: Vitals.IsAlive && Visible,
             IsGrounded: Archetype == MobArchetype.GroundFlakTurret,
             HasActiveFlares: false,

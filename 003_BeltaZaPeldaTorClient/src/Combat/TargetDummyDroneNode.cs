@@ -128,7 +128,7 @@ public partial class TargetDummyDroneNode : Node3D
             EntityId,
             new System.Numerics.Vector3(GlobalPosition.X, GlobalPosition.Y, GlobalPosition.Z),
             System.Numerics.Vector3.Zero,
-            (byte)2,
+            2,
             Vitals.IsAlive && Visible,
             true,
             false,

@@ -35,7 +35,7 @@ public static class SpeedLinesCanvasPainter
         {
             // The extra i × 0.13 rad offset breaks the even spacing so streaks do not look like a
             // regular star; streak 23 turns about 3 rad further than even spacing.
-            float angle = i * ((float)TwoPi / StreakCount) + (i * 0.13f);
+            float angle = i * (TwoPi / StreakCount) + (i * 0.13f);
             float cos = MathF.Cos(angle);
             float sin = MathF.Sin(angle);
 

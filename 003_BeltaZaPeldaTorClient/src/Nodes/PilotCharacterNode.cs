@@ -138,7 +138,7 @@ public partial class PilotCharacterNode : Node3D
             return;
         }
 
-        if (@event is InputEventKey key && key.Pressed && !key.Echo && (Key)key.PhysicalKeycode == Key.Escape)
+        if (@event is InputEventKey key && key.Pressed && !key.Echo && key.PhysicalKeycode == Key.Escape)
         {
             // With a modal open, Escape closes the dialogue, journal and station screens and
             // recaptures the mouse instead of toggling the cursor.

@@ -155,9 +155,9 @@ public sealed class OryxCradleFlightRigController
     {
         // Toggles between the two strategies; any role other than Interceptor switches back to the
         // interceptor strategy.
-        var strategy = _frameChassis.CurrentRole == FrameRole.Interceptor
-            ? (IFlightLocomotionStrategy)_assaultHybridStrategy
-            : (IFlightLocomotionStrategy)_interceptorStrategy;
+        IFlightLocomotionStrategy strategy = _frameChassis.CurrentRole == FrameRole.Interceptor
+            ? _assaultHybridStrategy
+            : _interceptorStrategy;
 
         // The outgoing strategy gets its base profile back, and the incoming one's profile becomes
         // the base for the effective profile.

@@ -47,7 +47,7 @@ public static class HubEnchantSurgeEvaluator
             // higher gives 2.5.
             float publicIntensity = 1.0f + (Math.Clamp(targetUpgradeRank - 10, 0, 5) * 0.3f);
             // Amber for +13 and above, cyan for standard (+10..+12)
-            uint color = (uint)(targetUpgradeRank >= 13 ? 0xFFB82EU : 0x00F0FF);
+            uint color = targetUpgradeRank >= 13 ? 0xFFB82EU : 0x00F0FF;
             return new HubEnchantSurgeNotice(
                 TargetUpgradeRank: targetUpgradeRank,
                 IsPublicBroadcastTier: true,

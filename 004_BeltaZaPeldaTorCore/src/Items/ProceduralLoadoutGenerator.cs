@@ -26,7 +26,7 @@ public static class ProceduralLoadoutGenerator
         ref Xoroshiro128StarStar prng)
     {
         // Tier 0 becomes 1 and anything above 5 becomes 5, so all helpers see 1..5.
-        uint normalizedTier = Math.Clamp(tier, (uint)1, (uint)5);
+        uint normalizedTier = Math.Clamp(tier, 1u, 5u);
 
         // This draw happens before any slot roll; moving it changes every later value from the
         // same prng state.

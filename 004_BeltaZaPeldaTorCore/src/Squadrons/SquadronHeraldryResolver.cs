@@ -26,8 +26,8 @@ namespace BeltaZa.PeldaTor.Core.Squadrons
         /// </summary>
         public static SquadronInsignia DecodeCompactCode(ulong code)
         {
-            var shape = (InsigniaShapeKind)(int)(code & 0x0F);
-            var pattern = (InsigniaPatternKind)(int)((code >> 4) & 0x0F);
+            var shape = (InsigniaShapeKind)(code & 0x0F);
+            var pattern = (InsigniaPatternKind)((code >> 4) & 0x0F);
             byte scale = (byte)((code >> 8) & 0xFF);
             // A stored scale of 0 reads back as 100, so a zero scale never survives a round trip.
             if (scale == 0) scale = 100; // Default scale fallback

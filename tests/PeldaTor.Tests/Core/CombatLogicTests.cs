@@ -61,7 +61,7 @@ public class CombatLogicTests
         Assert.Equal((RadarLockState.Locked, 7u), (rig.RadarState.CurrentState, rig.RadarState.LockedTargetEntityId));
         Assert.Equal((2, 2), (Flying(rig.MissileStepper).Length, lockEvents));
 
-        ((ISimulationEventPublisher)bus).ClearForTick();
+        bus.ClearForTick();
         Assert.True(bus.MissileLockedEvents.IsEmpty);
         rig.ResetTargeting();
         Assert.Equal(RadarLockOnFsmState.Initial, rig.RadarState);

@@ -74,11 +74,11 @@ public partial class HubDrydockTurntableNode : Node3D
 			doctrine,
 			modelId,
 			(ushort)(faction == ZoneFaction.MoorkroftIndustrial ? 2 : 1),
-			(ushort)201,
-			(ushort)301,
+			201,
+			301,
 			weaponUpgradeRank,
-			(byte)1,
-			(ushort)1);
+			1,
+			1);
 
 		// The rig is created once and reused. Later calls only update its appearance, so it
 		// rotates with the platform as its child.
