@@ -176,14 +176,12 @@ public static class SquadronTrayCanvasPainter
     private static string GetFormationBuffText(FormationKind kind)
     {
         // Any formation kind not listed yields an empty string, so no buff text is drawn.
-        var s = kind switch
+        return kind switch
         {
             FormationKind.Echelon => "+15% SPD -20% BST",
             FormationKind.VicWedge => "+15% DMG SLIPSTREAM",
             FormationKind.Diamond => "+15% DEF SHIELD",
             _ => string.Empty,
         };
-
-        return s;
     }
 }

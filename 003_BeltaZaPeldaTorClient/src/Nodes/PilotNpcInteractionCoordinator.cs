@@ -151,13 +151,11 @@ public sealed class PilotNpcInteractionCoordinator
                 }
             };
 
-        var coordinator = new PilotNpcInteractionCoordinator(prompt, dialogueBox, journal, tracker)
+        return new PilotNpcInteractionCoordinator(prompt, dialogueBox, journal, tracker)
         {
             ReticleDot = dot,
             Stations = stations
         };
-
-        return coordinator;
     }
 
     /// <summary>

@@ -257,10 +257,7 @@ public sealed class OryxCradleFlightRigController
         // 2. Chassis + Runner: calculate locomotion kinematics with coordinated ground support sub-systems inside
         var frameKinematics = _tickRunner.StepSingleTick(in currentInput);
 
-        // This value equals dtSeconds; combat and analytics must advance by the same 1/60 s as the
-        // physics step.
-        float deltaTime = 1.0f / 60.0f;
-
+        // Combat and analytics advance by the same 1/60 s as the physics step.
         // Combat executes synchronized with this tick in its own encapsulated stepper
         Quaternion activeOrientation = _frameChassis.TacticalContext.ActiveStateKind == TacticalStateKind.GroundSiege
             ? _frameChassis.TacticalContext.TurretWorldOrientation
@@ -273,13 +270,13 @@ public sealed class OryxCradleFlightRigController
             activeOrientation,
             rawSample.IsPrimaryFireHeld,
             rawSample.IsSecondaryFireHeld,
-            deltaTime,
+            dtSeconds,
             _tickRunner.CurrentTick,
             targets,
             forcedTargetId);
 
         // Step combat analytics processing
-        CombatAnalytics.StepTick(deltaTime);
+        CombatAnalytics.StepTick(dtSeconds);
 
         // Cache telemetry for HUD presentation / camera rendering
         _latestHudTelemetry = TacticalHudPresenter.ComputeTelemetry(

@@ -101,10 +101,8 @@ public static class TradePriceCalculator
         // basePriceCredits is non-negative and the multiplier is clamped, so the result is a
         // non-negative double. A result of 2^63 or more does not fit a signed 64-bit integer, so it
         // saturates at long.MaxValue instead of being converted.
-        long rounded = real >= 9.223372036854776E18
+        return real >= 9.223372036854776E18
             ? long.MaxValue
             : Math.Max(1L, (long)real);
-
-        return rounded;
     }
 }

@@ -118,14 +118,13 @@ public sealed class CobraManeuverState : IFrameTacticalState
 
         // Angular velocity is zeroed, and only the tick and energy from the locomotion step
         // survive.
-        FlightKinematics result = new FlightKinematics(
+        return new FlightKinematics(
             postLocomotionState.Tick,
             nextPosition,
             commandedOrientation,
             bledVelocity,
             Vector3.Zero,
             postLocomotionState.SpecificEnergy);
-        return result;
     }
 
     /// <summary>Resets one-shot state for framework reuse.</summary>

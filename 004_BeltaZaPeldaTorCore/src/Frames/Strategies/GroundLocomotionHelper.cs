@@ -119,15 +119,13 @@ public static class GroundLocomotionHelper
 
         // The taxi path builds its own state and advances the tick by one itself, since the aerial
         // stepper is not called here.
-        var nextState = new FlightKinematics(
+        return new FlightKinematics(
             Tick: currentState.Tick + 1u,
             Position: nextPosition,
             Orientation: nextOrientation,
             LinearVelocity: nextHorizontalVelocity,
             AngularVelocity: new Vector3(0f, yawRateCmdRadPerSec, 0f),
             SpecificEnergy: nextEnergy);
-
-        return nextState;
     }
 
     private static float ComputeTargetGroundSpeed(

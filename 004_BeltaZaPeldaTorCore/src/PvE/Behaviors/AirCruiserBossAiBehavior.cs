@@ -62,7 +62,7 @@ public sealed class AirCruiserBossAiBehavior : IMobAiBehavior
         }
 
         // 3. Compose atomic updated snapshot
-        var nextState = currentState with
+        return currentState with
         {
             Behavior = shouldDisengage ? MobAiBehaviorKind.AirspaceBackpedal : MobAiBehaviorKind.StopAndPopFire,
             TargetEntityId = highestThreatTargetId,
@@ -71,8 +71,6 @@ public sealed class AirCruiserBossAiBehavior : IMobAiBehavior
             FireCooldownSeconds = updatedCooldown,
             WantsFirePrimary = firedThisStep
         };
-
-        return nextState;
     }
 
     /// <summary>

@@ -75,7 +75,7 @@ public sealed class GroundFlakTurretAiBehavior : IMobAiBehavior
             out float updatedCooldown);
 
         // Resolve active firing directive
-        var nextState = currentState with
+        return currentState with
         {
             Behavior = MobAiBehaviorKind.TurretTrackAndFire,
             TargetEntityId = highestThreatTargetId,
@@ -84,8 +84,6 @@ public sealed class GroundFlakTurretAiBehavior : IMobAiBehavior
             FireCooldownSeconds = updatedCooldown,
             WantsFirePrimary = firedThisStep
         };
-
-        return nextState;
     }
 
     /// <summary>
