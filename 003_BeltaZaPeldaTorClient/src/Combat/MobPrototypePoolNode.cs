@@ -58,7 +58,7 @@ public partial class MobPrototypePoolNode : Node3D
     /// With the default 8 this fills six pools with 8 each, 48 inactive nodes in all. A count of
     /// zero or less adds none.
     /// </summary>
-    public void PreWarmPool(int countPerArchetype = 8)
+    public void PreWarmPool(int countPerArchetype = DefaultPrewarmPerArchetype)
     {
         EnsureStagingContainer();
 

@@ -300,7 +300,7 @@ public partial class UniverseZoneSessionNode : Node3D
             // The correction step is a fixed 1/60 s rather than this frame's delta, and the
             // corrected state is pushed back into the tick runner so the next physics tick starts
             // from inside the bounds.
-            currentKin = AirspaceBoundaryResolver.ApplyAirspaceCorrection(ref _currentBounds, in currentKin, 0.016666668f);
+            currentKin = AirspaceBoundaryResolver.ApplyAirspaceCorrection(ref _currentBounds, in currentKin, FixedTickRunner.FixedDeltaTimeSeconds);
             _rigController.TickRunner.Reset(currentKin);
         }
 

@@ -242,11 +242,11 @@ public sealed class OryxCradleFlightRigController
             HasShieldGateActive = currentVitals.HasShieldGateActive
         });
         // Field repairs heal over time and their cooldowns run down by the same fixed 1/60 s step.
-        _combatStepper.UpdateVitals(_fieldRepairs.StepTick(_combatStepper.PlayerVitals, 1.0f / 60.0f));
+        _combatStepper.UpdateVitals(_fieldRepairs.StepTick(_combatStepper.PlayerVitals, FixedTickRunner.FixedDeltaTimeSeconds));
 
         // The step is fixed at 60 Hz, so one tick lasts about 16.7 ms whatever the real frame time
         // is.
-        float dtSeconds = 1.0f / 60.0f;
+        float dtSeconds = FixedTickRunner.FixedDeltaTimeSeconds;
 
         // 1. Adapter: acquire input directly in body-space pure frame orientations (no cursor linkage offsets)
         FlightInput currentInput = _inputAdapter.SampleFlightInput(

@@ -79,15 +79,14 @@ public static class MissileThreatKlaxonCalculator
         {
             case MissileThreatUrgency.Imminent:
                 interval = ImminentIntervalSec;
-                // The pitch is 1040 / 880, about 1.18. The literal repeats ImminentToneHz, so the
-                // two must be changed together.
-                pitch = 1040f / BaseToneFrequencyHz;
+                // The pitch is 1040 / 880, about 1.18.
+                pitch = ImminentToneHz / BaseToneFrequencyHz;
                 volumeDb = -4.0f;
                 break;
             case MissileThreatUrgency.Critical:
                 interval = CriticalIntervalSec;
                 // This equals the base tone, so the pitch is exactly 1.0.
-                pitch = 880f / BaseToneFrequencyHz;
+                pitch = CriticalToneHz / BaseToneFrequencyHz;
                 volumeDb = -8.0f;
                 break;
             case MissileThreatUrgency.Approaching:
@@ -95,7 +94,7 @@ public static class MissileThreatKlaxonCalculator
             default:
                 interval = ApproachingIntervalSec;
                 // The pitch is 660 / 880, which is 0.75.
-                pitch = 660f / BaseToneFrequencyHz;
+                pitch = ApproachingToneHz / BaseToneFrequencyHz;
                 volumeDb = -12.0f;
                 break;
         }

@@ -1,5 +1,6 @@
 using System;
 using BeltaZa.PeldaTor.Core.Buffs;
+using BeltaZa.PeldaTor.Core.Simulation;
 
 namespace BeltaZa.PeldaTor.Core.Skills;
 
@@ -220,7 +221,7 @@ public readonly record struct AbilitySlotRuntime(
         }
 
         // 60 Hz simulation tick
-        return (float)(PhaseEndTick - currentTick) * 0.016666668f;
+        return (float)(PhaseEndTick - currentTick) * FixedTickRunner.FixedDeltaTimeSeconds;
     }
 
     public float GetProgressFraction(uint currentTick)

@@ -3,6 +3,7 @@ namespace BeltaZa.PeldaTor.Core.Skills;
 using System;
 using BeltaZa.PeldaTor.Core.Buffs;
 using BeltaZa.PeldaTor.Core.Frames;
+using BeltaZa.PeldaTor.Core.Simulation;
 
 /// <summary>
 /// Tracks operational pilot skill tree cooldowns and triggers abilities dynamically against spawned frames.
@@ -10,9 +11,9 @@ using BeltaZa.PeldaTor.Core.Frames;
 public sealed class PilotSkillTreeState
 {
     // Pre-allocated cooldown expiration ticks (Index = (int)SkillId)
-    private readonly uint[] _cooldownExpirationTicks = new uint[64];
+    private readonly uint[] _cooldownExpirationTicks = new uint[MaxTrackedSkills];
     /// <summary>
-    /// Must match the array length above. Skill ids at or beyond 64 are never stored and so never
+    /// The length of the array above. Skill ids at or beyond 64 are never stored and so never
     /// report a cooldown.
     /// </summary>
     private const int MaxTrackedSkills = 64;
@@ -39,7 +40,7 @@ public sealed class PilotSkillTreeState
         }
 
         // Assumes 60 ticks per second: 90 remaining ticks gives 1.5 seconds.
-        return (_cooldownExpirationTicks[index] - currentTick) * (1f / 60f);
+        return (_cooldownExpirationTicks[index] - currentTick) * FixedTickRunner.FixedDeltaTimeSeconds;
     }
 
     /// <summary>

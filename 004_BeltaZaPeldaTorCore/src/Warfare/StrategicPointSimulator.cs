@@ -22,7 +22,7 @@ public sealed class StrategicPointSimulator
     private float _syndicateDamageTotal;
 
     // Array of 4 Tesla Emitters guarding the core
-    private readonly StrategicPointShieldEmitter[] _emitters = new StrategicPointShieldEmitter[4];
+    private readonly StrategicPointShieldEmitter[] _emitters = new StrategicPointShieldEmitter[TotalEmitterCount];
     private const int TotalEmitterCount = 4;
 
     public StrategicPointStateKind State => _state;
@@ -212,7 +212,7 @@ public sealed class StrategicPointSimulator
             hullRatio,
             remainingSeconds,
             activeEmitters,
-            4,
+            TotalEmitterCount,
             statusMessage
         );
     }

@@ -47,7 +47,7 @@ public sealed class InterceptorLocomotionStrategy : IFlightLocomotionStrategy
             DefaultBarrelRollCooldownSeconds,
             doubleTapWindowSeconds: 0.35f,
             maxSingleTapHoldSeconds: 0.25f,
-            energyCost: 22.0f);
+            energyCost: BarrelRollState.EnergyCost);
         // Starts in aerial flight with zero ground heading, so a fresh strategy and a reset one
         // behave the same.
         ResetState();

@@ -229,7 +229,7 @@ public sealed class MothershipSiegeCoordinator
         {
             // Pylons sit 120 degrees apart on a 550 m ring: pylon 0 at (+550, 0, 0), pylon 1 near
             // (-275, 0, +476).
-            float angle = (float)i * (2.0f * MathF.PI / 3.0f);
+            float angle = (float)i * (2.0f * MathF.PI / PylonCount);
             Vector3 offset = new(MathF.Cos(angle) * 550.0f, 0.0f, MathF.Sin(angle) * 550.0f);
 
             _pylons[i] = new ShieldRelayPylonState(

@@ -34,14 +34,14 @@ public static class TerritoryMatrixResolver
             // Each net pilot shifts 0.05/60 per tick, capped at a 4-pilot lead, so the fastest
             // swing is 0.2 per second. Example: 6 versus 1 pilots moves both ratios by 4 *
             // 0.000833, about 0.0033.
-            dirInfluence = Math.Clamp(dirInfluence + 0.05f / 60.0f * Math.Min(pilotDelta, 4), 0.0f, 1.0f);
-            synInfluence = Math.Clamp(synInfluence - 0.05f / 60.0f * Math.Min(pilotDelta, 4), 0.0f, 1.0f);
+            dirInfluence = Math.Clamp(dirInfluence + CaptureRatePerSec / 60.0f * Math.Min(pilotDelta, 4), 0.0f, 1.0f);
+            synInfluence = Math.Clamp(synInfluence - CaptureRatePerSec / 60.0f * Math.Min(pilotDelta, 4), 0.0f, 1.0f);
         }
         else if (pilotDelta < 0)
         {
             int absDelta = -pilotDelta;
-            synInfluence = Math.Clamp(synInfluence + 0.05f / 60.0f * Math.Min(absDelta, 4), 0.0f, 1.0f);
-            dirInfluence = Math.Clamp(dirInfluence - 0.05f / 60.0f * Math.Min(absDelta, 4), 0.0f, 1.0f);
+            synInfluence = Math.Clamp(synInfluence + CaptureRatePerSec / 60.0f * Math.Min(absDelta, 4), 0.0f, 1.0f);
+            dirInfluence = Math.Clamp(dirInfluence - CaptureRatePerSec / 60.0f * Math.Min(absDelta, 4), 0.0f, 1.0f);
         }
 
         // 2. Supply Convoy Reinforcements (0.10 influence boost per arrival)
