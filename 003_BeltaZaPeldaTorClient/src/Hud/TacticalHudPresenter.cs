@@ -10,7 +10,7 @@ using System.Numerics;
 namespace BeltaZa.PeldaTor.Client.Hud;
 
 /// <summary>
-/// Computes deterministic, Godot-free tactical HUD telemetry and cursor projections (PRO-Q v0.6 §0.16).
+/// Computes deterministic, Godot-free tactical HUD telemetry and cursor projections.
 /// Separates presentation mathematics from engine Node draw calls, enabling headless unit testing.
 /// </summary>
 public static class TacticalHudPresenter
@@ -134,7 +134,7 @@ public static class TacticalHudPresenter
     }
 
     /// <summary>
-    /// Projects the world-space velocity vector into vehicle-relative screen space (PRO-Q v0.6).
+    /// Projects the world-space velocity vector into vehicle-relative screen space.
     /// Returns center [0, 0] if stationary to prevent singularities, and clamps to boundary circle.
     /// </summary>
     private static Vector2 ComputeVelocityVectorPip(in FlightKinematics kinematics, float speedMps)

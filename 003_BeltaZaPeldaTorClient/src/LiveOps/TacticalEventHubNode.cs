@@ -6,7 +6,7 @@ using Godot;
 namespace BeltaZa.PeldaTor.Client.LiveOps;
 
 /// <summary>
-/// Tactical Event Hub overlay node (§17.143). Bound to hotkey [H] On-Demand.
+/// Tactical Event Hub overlay node. Bound to hotkey [H] On-Demand.
 /// Renders a cinematic neon-navy modal displaying:
 /// - Current active seasonal event name and time-remaining countdown timers (days, hours, minutes).
 /// - Daily token cap grinding progress bars (current / cap) with holiday token totals.

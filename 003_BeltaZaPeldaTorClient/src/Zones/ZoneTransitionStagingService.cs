@@ -7,7 +7,6 @@ namespace BeltaZa.PeldaTor.Client.Zones;
 
 /// <summary>
 /// Asynchronous zone-scene staging service.
-/// Resolves Section 3.2 (Extreme Stutter During Zone Transitions).
 /// Runs background asynchronous GLB / .tscn resource streaming via Godot 4 ResourceLoader,
 /// caches loaded PackedScenes, and pre-warms shader pipelines for tactical shields/reactors.
 /// </summary>
@@ -51,7 +50,6 @@ public sealed class ZoneTransitionStagingService
 
     /// <summary>
     /// Polled from the Godot main-thread _Process to gather finished background threaded loads.
-    /// Resolves Section 3.2 (Extreme Stutter During Zone Transitions).
     /// </summary>
     public void UpdateStaging()
     {
@@ -116,7 +114,6 @@ public sealed class ZoneTransitionStagingService
 
     /// <summary>
     /// Pre-warms tactical shaders by compiling dummy instances offscreen.
-    /// Resolves Section 3.2 (Shader Compilation Stutters).
     /// </summary>
     public static void PreWarmShaders(Node parent)
     {

@@ -5,7 +5,6 @@ namespace BeltaZa.PeldaTor.Core.Items;
 /// <summary>
 /// Pure, immutable utility access catalog storing official enhancement card definitions.
 /// </summary>
-/// <see cref="docs/contracts/items.md#3-enchantment-mechanics"/>
 public static class EnchantCardCatalog
 {
     /// <summary>

@@ -8,7 +8,6 @@ namespace BeltaZa.PeldaTor.Core.Items;
 /// <param name="Kind">Card placement category layout (Prefix or Suffix).</param>
 /// <param name="Rarity">Classification rank scaling optimal numerical ranges.</param>
 /// <param name="Modifiers">Pure equipment modifier values granted upon successful affixation.</param>
-/// <see cref="docs/contracts/items.md#3-enchantment-mechanics"/>
 public readonly record struct EnchantCardDefinition(
     uint CardId,
     string Name,

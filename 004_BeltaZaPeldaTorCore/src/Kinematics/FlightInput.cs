@@ -21,8 +21,6 @@ namespace BeltaZa.PeldaTor.Core.Kinematics;
 /// <param name="SubTickFireOffsetQuantized">Quantized sub-tick fraction (see SubTickFraction) at which fire was pressed.</param>
 /// <param name="SubTickManeuverOffsetQuantized">Quantized sub-tick fraction at which the maneuver input changed.</param>
 /// <param name="RenderedSubTickAlphaQuantized">Quantized interpolation alpha of the frame the pilot saw when sampling.</param>
-/// <see cref="docs/architecture.md"/>
-/// <see cref="docs/contracts/flight-model.md"/>
 public readonly record struct FlightInput(
     uint Tick,
     Vector2 AimCursorNormalized,
@@ -43,7 +41,6 @@ public readonly record struct FlightInput(
     /// <summary>
     /// Creates a blank neutral input state.
     /// </summary>
-    /// <see cref="docs/contracts/flight-model.md#3-control-intake-pipeline"/>
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
     public static FlightInput Neutral(uint tick = 0) => new(
         Tick: tick,
@@ -62,7 +59,6 @@ public readonly record struct FlightInput(
     /// <summary>
     /// Enforces mathematical bounds on axes using deterministic math utility constraints.
     /// </summary>
-    /// <see cref="docs/contracts/flight-model.md#3-control-intake-pipeline"/>
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
     public FlightInput Sanitize()
     {
@@ -91,7 +87,6 @@ public readonly record struct FlightInput(
     /// <summary>
     /// Returns a copy of this input with adjusted throttle value.
     /// </summary>
-    /// <see cref="docs/contracts/flight-model.md#3-control-intake-pipeline"/>
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
     public FlightInput WithThrottle(float throttleAxis, bool afterburner = false, bool airBrake = false)
     {

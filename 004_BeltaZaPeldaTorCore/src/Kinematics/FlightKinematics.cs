@@ -13,7 +13,6 @@ namespace BeltaZa.PeldaTor.Core.Kinematics;
 /// <param name="LinearVelocity">Translational velocity vector in meters per second.</param>
 /// <param name="AngularVelocity">Rotational velocity components about local X, Y, Z axes in radians per second.</param>
 /// <param name="SpecificEnergy">Specific Energy Height (E_s) metric defined as v^2 / 2g + z.</param>
-/// <see cref="docs/contracts/flight-model.md"/>
 public readonly record struct FlightKinematics(
     uint Tick,
     Vector3 Position,

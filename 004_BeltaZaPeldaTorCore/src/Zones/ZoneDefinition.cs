@@ -4,8 +4,8 @@ using System.Diagnostics.CodeAnalysis;
 namespace BeltaZa.PeldaTor.Core.Zones
 {
     /// <summary>
-    /// SRD §2.1 & §4 – Composite structure aggregating zone airspace, factions, and linkages.
-    /// SDD §2.1 – Immutable record authored as pure POCO metadata.
+    /// Composite structure aggregating zone airspace, factions, and linkages.
+    /// Immutable record authored as pure POCO metadata.
     /// </summary>
     public sealed record ZoneDefinition(
         uint ZoneId,

@@ -5,14 +5,13 @@ using Godot;
 
 namespace PeldaTor.Tests.Client;
 
-// Issue 6: flight, combat, loot, quest, HUD, audio and device detection from the universe start.
+// Flight, combat, loot, quest, HUD, audio and device detection from the universe start.
 [Collection(SceneTreeCollection.Name)]
 public class FlightTests
 {
     private const string HudPath = "TacticalOsHudUniverse";
     private const string TrackerPath = "QuestTrackerUniverse";
 
-    // A2
     [Fact]
     public void Held_keys_mouse_and_joypad_axes_fly_the_craft_and_the_hud_shows_speed_and_heading()
     {
@@ -39,7 +38,7 @@ public class FlightTests
         Assert.NotEqual(heading, HeadingOf(scene));
     }
 
-    // A2: A and D turn the nose, the arrow keys pitch it.
+    // A and D turn the nose, the arrow keys pitch it.
     [Fact]
     public void A_and_D_yaw_and_the_arrow_keys_pitch()
     {
@@ -56,7 +55,7 @@ public class FlightTests
         Assert.True(MathF.Abs(hull.Rotation.X - pitch) > 0.1f);
     }
 
-    // A2, A10: rolled past 90 degrees the craft still flies along -Z, so the heading stays 000.
+    // Rolled past 90 degrees the craft still flies along -Z, so the heading stays 000.
     [Fact]
     public void A_roll_past_ninety_degrees_leaves_the_heading_at_000()
     {
@@ -67,7 +66,7 @@ public class FlightTests
         Assert.Contains("HDG 000", Hud(scene));
     }
 
-    // A3, A17: each missile of a salvo is a secondary shot for the launch sound and the accuracy.
+    // Each missile of a salvo is a secondary shot for the launch sound and the accuracy.
     [Fact]
     public void Missile_salvos_play_the_launch_sound_and_count_as_shots()
     {
@@ -79,7 +78,6 @@ public class FlightTests
         Assert.Matches(@"ACC:\s+([1-9]\d?|100)%", Hud(scene));
     }
 
-    // A3
     [Fact]
     public void Held_fire_hits_a_drone_until_it_dies_with_combat_text_tracers_and_accuracy()
     {
@@ -104,7 +102,6 @@ public class FlightTests
         Assert.Matches(@"BURST DPS:\s+\d+ \| 10s AVG:\s+[1-9]\d* \| ACC:\s+[1-9]\d*%", Hud(scene));
     }
 
-    // A4
     [Fact]
     public void The_radar_locks_a_drone_ahead_and_the_hud_draws_the_lock_bracket()
     {
@@ -117,7 +114,6 @@ public class FlightTests
         Assert.Matches(@"LOCK // \d+M", Hud(scene));
     }
 
-    // A5
     [Fact]
     public void A_killed_drone_drops_cargo_that_the_tractor_beam_puts_into_the_inventory()
     {
@@ -134,7 +130,7 @@ public class FlightTests
         Assert.Contains(cargo, scene.Drawn("TacticalInventoryGridRuntime"));
     }
 
-    // A5, A13: loot materials go under the ids the workbench counts.
+    // Loot materials go under the ids the workbench counts.
     [Fact]
     public void A_shiny_drones_looted_microchips_count_toward_the_workbench_recipe()
     {
@@ -152,7 +148,6 @@ public class FlightTests
         Assert.Matches(@"- Advanced Microchip: 2 \(Available: [1-9]", scene.Drawn("TacticalWorkbenchRuntime"));
     }
 
-    // A6
     [Fact]
     public void Kills_advance_quest_101_and_J_claims_its_reward_only_once_complete()
     {
@@ -178,7 +173,6 @@ public class FlightTests
         Assert.Equal(claimed, CharacterSheet(scene));
     }
 
-    // A9
     [Fact]
     public void Flying_out_of_the_zone_warns_and_pushes_the_craft_back()
     {
@@ -202,7 +196,6 @@ public class FlightTests
         Assert.Contains("AIRSPACE SAFE", Hud(scene));
     }
 
-    // A10
     [Fact]
     public void The_hud_shows_telemetry_reticle_radar_nav_points_and_device_glyphs()
     {
@@ -218,7 +211,6 @@ public class FlightTests
         Assert.True(Shapes(scene) > 30);
     }
 
-    // A17
     [Fact]
     public void Audio_plays_synthesised_frames_for_shots_hits_and_lock_tones()
     {
@@ -237,7 +229,6 @@ public class FlightTests
         Assert.True(Played("HitPlayer") > 0);
     }
 
-    // A18
     [Fact]
     public void A_joypad_event_switches_the_device_and_glyphs_and_a_key_switches_back()
     {

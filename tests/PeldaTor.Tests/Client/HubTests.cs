@@ -227,7 +227,7 @@ public class HubTests
         Assert.Equal(new System.Numerics.Vector3(0f, 0f, -160f), launch.LaunchKinematics.LinearVelocity);
     }
 
-    // B7: walking onto the pad replaces the hub with the flight session in the hub's zone.
+    // Walking onto the pad replaces the hub with the flight session in the hub's zone.
     [Fact]
     public void Walking_onto_the_landing_pad_replaces_the_hub_with_the_flight_session_at_the_launch_point()
     {

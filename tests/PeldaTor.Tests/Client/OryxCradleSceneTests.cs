@@ -8,7 +8,7 @@ using Godot;
 
 namespace PeldaTor.Tests.Client;
 
-// C1: the single-sandbox scene root, started by its class name as the host does.
+// The single-sandbox scene root, started by its class name as the host does.
 [Collection(SceneTreeCollection.Name)]
 public class OryxCradleSceneTests
 {

@@ -9,7 +9,7 @@ using Godot;
 
 namespace PeldaTor.Tests.Client;
 
-// Jobs A11-A16: the pause menu, the frame keys and the RPG screens of the universe session.
+// The pause menu, the frame keys and the RPG screens of the universe session.
 [Collection(SceneTreeCollection.Name)]
 public class RpgTests
 {
@@ -56,7 +56,7 @@ public class RpgTests
     private static Vector3 Position(RunningScene<UniverseZoneSessionNode> s) => s.Find<Node3D>("PlayerFrameHullRoot").Position;
 
     [Fact]
-    public void A11_pause_menu_opens_on_escape_and_each_control_reaches_its_callback()
+    public void Pause_menu_opens_on_escape_and_each_control_reaches_its_callback()
     {
         using var s = Start();
         var menu = s.Find<TacticalPauseMenuNode>("TacticalPauseMenuRuntime");
@@ -128,7 +128,7 @@ public class RpgTests
     }
 
     [Fact]
-    public void A12_frame_swap_ground_mode_siege_and_reset_keys_drive_the_chassis()
+    public void Frame_swap_ground_mode_siege_and_reset_keys_drive_the_chassis()
     {
         using var s = Start();
         Ok(s, "key Tab");
@@ -145,7 +145,7 @@ public class RpgTests
     }
 
     [Fact]
-    public void A13_workbench_upgrades_enchants_crafts_and_salvages_through_the_coordinator()
+    public void Workbench_upgrades_enchants_crafts_and_salvages_through_the_coordinator()
     {
         using var s = Start();
         var pilot = Pilot(s);
@@ -209,7 +209,7 @@ public class RpgTests
     }
 
     [Fact]
-    public void A14_character_sheet_adds_experience_allocates_a_point_and_resets()
+    public void Character_sheet_adds_experience_allocates_a_point_and_resets()
     {
         using var s = Start();
         Ok(s, "key C");
@@ -228,7 +228,7 @@ public class RpgTests
     }
 
     [Fact]
-    public void A15_inventory_unequips_a_mount_into_the_hold_and_equips_it_back()
+    public void Inventory_unequips_a_mount_into_the_hold_and_equips_it_back()
     {
         using var s = Start();
         var pilot = Pilot(s);
@@ -265,7 +265,7 @@ public class RpgTests
     }
 
     [Fact]
-    public void A16_skill_keys_and_bar_clicks_spend_energy_start_cooldowns_and_fill_the_buff_tray()
+    public void Skill_keys_and_bar_clicks_spend_energy_start_cooldowns_and_fill_the_buff_tray()
     {
         using var s = Start();
         var rig = Rig(s);

@@ -55,7 +55,7 @@ public sealed class AssaultHybridLocomotionStrategy : IFlightLocomotionStrategy
         out LocomotionDomain activeDomain,
         out float triggeredBarrelRollDirection)
     {
-        // Sanitize inputs first (B11) to ensure NaN/OOB injections cannot escape this boundary.
+        // Sanitize inputs first to ensure NaN/OOB injections cannot escape this boundary.
         var sanitizedInput = input.Sanitize();
 
         // Ground mode is only a request flag; the aerial branch runs whenever it is off,
@@ -67,7 +67,7 @@ public sealed class AssaultHybridLocomotionStrategy : IFlightLocomotionStrategy
             _wasGroundedPreviousTick = false;
             activeDomain = LocomotionDomain.Aerial;
 
-            // MUST mutate `_rollDetector` exactly once per outer fixed-tick (Core-S05) to avoid corrupting 0.25s timeout windows.
+            // MUST mutate `_rollDetector` exactly once per outer fixed-tick to avoid corrupting 0.25s timeout windows.
             triggeredBarrelRollDirection = _rollDetector.EvaluateRoll(
                 in sanitizedInput,
                 currentState.SpecificEnergy,
@@ -82,7 +82,7 @@ public sealed class AssaultHybridLocomotionStrategy : IFlightLocomotionStrategy
                 state = state with { SpecificEnergy = stabilizedPostRollEnergy };
             }
 
-            // Physical collision guard against the sensed ground contact (C-007)
+            // Physical collision guard against the sensed ground contact
             if (groundContact.IsGrounded && state.Position.Y <= groundContact.GroundHeightMeters)
             {
                 // Only clamp downward normal components; preserve forward and lateral horizontal speed.

@@ -4,7 +4,7 @@ namespace BeltaZa.PeldaTor.Core.Warfare.Balancing;
 
 /// <summary>
 /// Evaluates faction territory control and pilot population density to resolve active 
-/// SATSIM server-wide balancing mechanics (FR-54).
+/// SATSIM server-wide balancing mechanics.
 /// Zero heap allocations, completely pure logic.
 /// </summary>
 public static class UnderdogCompensationResolver

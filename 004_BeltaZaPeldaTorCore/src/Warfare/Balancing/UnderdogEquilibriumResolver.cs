@@ -3,7 +3,7 @@ using BeltaZa.PeldaTor.Core.Zones;
 namespace BeltaZa.PeldaTor.Core.Warfare.Balancing;
 
 /// <summary>
-/// Evaluates faction pilot demographics and territorial control to trigger dynamic balancing measures (FR-49).
+/// Evaluates faction pilot demographics and territorial control to trigger dynamic balancing measures.
 /// Completely pure logic, zero heap allocations.
 /// </summary>
 public static class UnderdogEquilibriumResolver
