@@ -107,7 +107,9 @@ public static class EnchantCardFusionResolver
             return false; 
 
         // The base card is removed only on success; on failure the method returns with the base
-        // card still held.
+        // card still held. The slots are copied first, so a result that finds no room puts the
+        // base card back.
+        InventorySlot[] beforeBaseCard = inventory.Slots.ToArray();
         inventory.TryRemoveItem(recipe.BaseCardId, 1);
 
         // If the result card is not in the catalog, the base card and inputs are already gone and
@@ -125,14 +127,7 @@ public static class EnchantCardFusionResolver
         if (!inventory.TryAddItem(resultCardItem, 1, out _))
         {
             // The result could not be stored, so the base card is put back as on a failed roll.
-            if (EnchantCardCatalog.TryGetCard(recipe.BaseCardId, out var baseCard))
-            {
-                var baseCardItem = InventoryItemData.CreateConsumable(
-                    baseCard.CardId,
-                    $"{baseCard.Name} Card",
-                    0.1f, 99);
-                inventory.TryAddItem(baseCardItem, 1, out _);
-            }
+            inventory.RestoreSlots(beforeBaseCard);
             resultCard = default;
             return false;
         }
