@@ -92,9 +92,6 @@ public sealed class CombatAnalyticsTracker
 
             // Advance bucket index and zero out next bucket
             _currentBucket = (_currentBucket + 1) % SlidingWindowBuckets;
-            // The bucket is cleared before the sum, so the average covers the nine finished
-            // seconds plus an empty current one; the divisor stays 10.
-            _damageBuckets[_currentBucket] = 0f;
 
             // Calculate trailing average DPS
             float totalWindowDmg = 0f;
@@ -103,8 +100,11 @@ public sealed class CombatAnalyticsTracker
                 totalWindowDmg += _damageBuckets[i];
             }
 
-            // With full buckets of 50 each over nine seconds, this gives 450 / 10 = 45.
+            // The sum covers the ten finished seconds, so full buckets of 50 each give 500 / 10 =
+            // 50.
             AggregateDps = totalWindowDmg / SlidingWindowBuckets;
+            // The oldest second is cleared only after the sum, to take the new second's damage.
+            _damageBuckets[_currentBucket] = 0f;
         }
     }
 
