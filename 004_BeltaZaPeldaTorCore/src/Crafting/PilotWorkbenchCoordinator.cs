@@ -102,9 +102,8 @@ public sealed class PilotWorkbenchCoordinator
 
         // The slots are copied first, so a yield that finds no room puts the salvaged item back.
         InventorySlot[] before = _rpg.Inventory.Slots.ToArray();
-        // Removes one unit by item id, which may take it from a different slot holding the same
-        // id.
-        if (!_rpg.Inventory.TryRemoveItem(equipment.ItemId, 1))
+        // Removes the unit from this slot, so another copy of the same id stays in its own slot.
+        if (!_rpg.Inventory.TryDeductFromSlot(slotIndex, 1))
         {
             return false;
         }

@@ -97,8 +97,8 @@ public sealed class PilotRpgCoordinator
         // Level check
         if (!equipment.CanEquip(Progression.Level)) return false;
 
-        // Attempt to remove from inventory
-        if (!Inventory.TryRemoveItem(equipment.ItemId, 1)) return false;
+        // Attempt to remove from inventory, from this slot rather than any slot holding the same id
+        if (!Inventory.TryDeductFromSlot(slotIndex, 1)) return false;
 
         // Equip to loadout
         Loadout = Loadout.Equip(equipment, out displacedEquipment);

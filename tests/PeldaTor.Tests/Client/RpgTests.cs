@@ -21,7 +21,7 @@ public class RpgTests
         Assert.StartsWith("ok", s.Run(command));
 
     // The session keeps its rig private; the tests read the game state it holds.
-    private static OryxCradleFlightRigController Rig(RunningScene<UniverseZoneSessionNode> s) =>
+    internal static OryxCradleFlightRigController Rig(RunningScene<UniverseZoneSessionNode> s) =>
         (OryxCradleFlightRigController)typeof(UniverseZoneSessionNode)
             .GetField("_rigController", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(s.Root)!;
 
@@ -170,11 +170,16 @@ public class RpgTests
         Assert.Contains("SUCCESSFULLY MANUFACTURED: SR-05 Viper Beam Cannon", s.Drawn(Bench));
         Assert.Equal((1, 3), (pilot.Inventory.CountItem(ViperId), pilot.Inventory.CountItem(OreId)));
 
+        // A second thruster of the same id in a later slot is not the one taken apart.
+        var thruster = pilot.Inventory.Slots.ToArray().First(slot => slot.Item.ItemId == 3002);
+        pilot.Inventory.TryAddItem(thruster.Item, 1, out _);
+        int copySlot = pilot.Inventory.Slots.ToArray().Last(slot => slot.Item.ItemId == 3002).SlotIndex;
         BenchTab(s, 3);
         Assert.Contains("SELECTED SCRAP: Hyper Overdrive Thruster", s.Drawn(Bench));
         ClickPanel(s, Bench, BenchSize, 130, 338);
         Assert.Contains("DISASSEMBLED! YIELDED: 22 ORE, 8 SCRAP", s.Drawn(Bench));
-        Assert.Equal((0, 25), (pilot.Inventory.CountItem(3002), pilot.Inventory.CountItem(OreId)));
+        Assert.Equal((1, 25), (pilot.Inventory.CountItem(3002), pilot.Inventory.CountItem(OreId)));
+        Assert.Equal(3002u, pilot.Inventory.GetSlot(copySlot).Item.ItemId);
     }
 
     [Fact]
@@ -238,11 +243,14 @@ public class RpgTests
         ClickPanel(s, Grid, GridSize, 100, 180);
         Assert.Contains("3. ENGINE THRUSTER | <EMPTY>", s.Drawn(Grid));
         Assert.Equal(3001u, pilot.Inventory.GetSlot(4).Item.ItemId);
+        // A copy in cell 5 stays in the hold when cell 4 is equipped.
+        pilot.Inventory.TryAddItem(pilot.Inventory.GetSlot(4).Item, 1, out _);
 
         // Cargo cell 4 is row 0, column 4.
         ClickPanel(s, Grid, GridSize, 240 + 4 * 66 + 30, 85);
         Assert.Contains("3. ENGINE THRUSTER | Ion Thruster Mk I", s.Drawn(Grid));
         Assert.True(pilot.Inventory.GetSlot(4).IsEmpty);
+        Assert.Equal(3001u, pilot.Inventory.GetSlot(5).Item.ItemId);
     }
 
     [Fact]
