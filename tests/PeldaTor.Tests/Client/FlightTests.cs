@@ -1,6 +1,7 @@
 using BeltaZa.PeldaTor.Client.Audio;
 using BeltaZa.PeldaTor.Client.Combat;
 using BeltaZa.PeldaTor.Client.Nodes;
+using BeltaZa.PeldaTor.Core.Inventory;
 using Godot;
 
 namespace PeldaTor.Tests.Client;
@@ -100,6 +101,16 @@ public class FlightTests
         Assert.True(sawShieldDrop && sawHullDrop && sawText && sawTracer);
         Assert.False(drone.Vitals.IsAlive);
         Assert.Matches(@"BURST DPS:\s+\d+ \| 10s AVG:\s+[1-9]\d* \| ACC:\s+[1-9]\d*%", Hud(scene));
+
+        // 50 damage each second reads 50 on the 10 s average once the kill has left the window.
+        var analytics = RpgTests.Rig(scene).CombatAnalytics;
+        scene.Run("frames 30");
+        for (int second = 0; second < 12; second++)
+        {
+            analytics.RecordDamageDealt(50f, false);
+            scene.Run("frames 60");
+        }
+        Assert.Matches(@"10s AVG:\s+50 \|", Hud(scene));
     }
 
     [Fact]
@@ -124,7 +135,17 @@ public class FlightTests
             n => n.Name.ToString() == "LootBox_103000");
         string cargo = loot.Container.Item.Name[..8];
 
+        // A hold with room for one unit takes one; the box keeps the rest until a slot frees up.
+        InventoryBag bag = RpgTests.Rig(scene).RpgCoordinator.Inventory;
+        InventoryItemData item = loot.Container.Item;
+        int dropped = loot.Container.Quantity;
+        bag.Clear();
+        bag.TryAddItem(item, item.MaxStack - 1, out _);
+        while (bag.TryAddItem(InventoryItemData.CreateConsumable(7000, "Ballast", 1f, 1), 1, out _)) { }
+        PullIn(scene, loot, () => loot.Container.Quantity == dropped - 1);
+        bag.TryDeductFromSlot(1, 1);
         PullIn(scene, loot);
+        Assert.Equal(item.MaxStack - 1 + dropped, bag.CountItem(item.ItemId));
         scene.Run("key I");
         scene.Run("frames 1");
         Assert.Contains(cargo, scene.Drawn("TacticalInventoryGridRuntime"));
@@ -294,10 +315,11 @@ public class FlightTests
     }
 
     // Flies at the box with the cursor on it, then brakes so the tractor beam reaches it.
-    private static void PullIn(RunningScene<UniverseZoneSessionNode> scene, FloatingCargoContainerViewNode loot)
+    private static void PullIn(RunningScene<UniverseZoneSessionNode> scene, FloatingCargoContainerViewNode loot, Func<bool>? done = null)
     {
+        done ??= () => loot.Container.IsCollected;
         scene.Run("hold W");
-        for (int i = 0; i < 120 && GodotObject.IsInstanceValid(loot) && loot.IsInsideTree(); i++)
+        for (int i = 0; i < 120 && !done() && GodotObject.IsInstanceValid(loot) && loot.IsInsideTree(); i++)
         {
             PointAt(scene, loot);
             if (loot.GlobalPosition.DistanceTo(scene.Find<Node3D>("PlayerFrameHullRoot").GlobalPosition) < 95f)
@@ -308,7 +330,7 @@ public class FlightTests
             scene.Run("frames 10");
         }
 
-        Assert.True(loot.Container.IsCollected);
+        Assert.True(done());
     }
 
     // Puts the cursor on the target's place on screen.

@@ -79,12 +79,16 @@ public static class TractorBeamResolver
             {
                 // Reached player collection radius: transfer directly into inventory bag.
                 bool added = targetInventory.TryAddItem(container.Item, container.Quantity, out int remaining);
-                // A partial add leaves the container active with its original quantity, so it is
-                // offered again next tick; any amount the bag accepted is not subtracted here.
+                // A partial add leaves the container active with only the units the bag refused,
+                // so they are offered again next tick.
                 if (added && remaining == 0)
                 {
                     container = container.AsCollected();
                     pickedUpCount++;
+                }
+                else
+                {
+                    container = container with { Quantity = remaining };
                 }
             }
             else if (distSq <= attractionRadiusSq)
