@@ -20,6 +20,8 @@ public static class MobVitalsFactory
 
         switch (archetype)
         {
+            // The siege tank shares the turret's ground-plane vitals, as it shares its flak cannon.
+            case MobArchetype.GroundSiegeTank:
             case MobArchetype.GroundFlakTurret:
                 baseMaxHealth = 2500.0f;
                 baseMaxShield = 3500.0f;
