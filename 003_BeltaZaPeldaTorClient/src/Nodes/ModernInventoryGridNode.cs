@@ -95,7 +95,7 @@ public partial class ModernInventoryGridNode : Control
         if (_hoveredSlot >= 0 && _inventory != null && _hoveredSlot < _inventory.Capacity)
         {
             var hoveredSlot = _inventory.GetSlot(_hoveredSlot);
-            if (!hoveredSlot.IsEmpty)
+            if (IsShown(in hoveredSlot))
             {
                 DrawSideBySideDiffCard(font, in hoveredSlot);
             }
@@ -137,7 +137,7 @@ public partial class ModernInventoryGridNode : Control
                 if (_inventory != null && index < _inventory.Capacity)
                 {
                     var slot = _inventory.GetSlot(index);
-                    if (!slot.IsEmpty)
+                    if (IsShown(in slot))
                     {
                         // Only the first four characters fit in a slot. Names shorter than four
                         // characters are shown whole.
@@ -208,7 +208,7 @@ public partial class ModernInventoryGridNode : Control
         if (_inventory != null && index < _inventory.Capacity)
         {
             var slot = _inventory.GetSlot(index);
-            if (!slot.IsEmpty)
+            if (IsShown(in slot))
             {
                 var rarity = slot.Item.EquipmentData?.Rarity ?? ItemRarity.Standard;
                 return ResolveRarityColor(rarity);
@@ -219,6 +219,20 @@ public partial class ModernInventoryGridNode : Control
         // transparent cyan.
         return _cyanBorder * 0.4f;
     }
+
+    /// <summary>
+    /// A slot is drawn only when it holds an item that the active filter tab lets through.
+    /// </summary>
+    private bool IsShown(in InventorySlot slot) => !slot.IsEmpty && _activeTab switch
+    {
+        InventoryFilterTab.Primary1x1 => slot.Item.EquipmentData?.SlotKind == EquipmentSlotKind.StandardPrimaryWeapon,
+        InventoryFilterTab.Secondary2x1 => slot.Item.EquipmentData?.SlotKind == EquipmentSlotKind.AdvancedSecondaryWeapon,
+        InventoryFilterTab.Engines => slot.Item.EquipmentData?.SlotKind == EquipmentSlotKind.EngineThruster,
+        InventoryFilterTab.Armors => slot.Item.EquipmentData?.SlotKind == EquipmentSlotKind.ArmorPlating,
+        InventoryFilterTab.EnchantCards => slot.Item.ItemType == InventoryItemType.Consumable && EnchantCardCatalog.TryGetCard(slot.Item.ItemId, out _),
+        InventoryFilterTab.Minerals => slot.Item.ItemType == InventoryItemType.Mineral,
+        _ => true
+    };
 
     private static Color ResolveRarityColor(ItemRarity rarity) => rarity switch
     {

@@ -151,6 +151,12 @@ public class HubTests
         MouseClick(scene, 640, 400); // first vault slot
         Assert.Equal(10, rpg.Inventory.CountItem(8001));
 
+        // The minerals tab draws the ore and leaves the repair kits out.
+        Stations(scene).WarehouseCargo.SetFilter(InventoryFilterTab.Minerals);
+        scene.Run("frames 1");
+        Assert.Contains("Refi", scene.Drawn("WarehouseCargo"));
+        Assert.DoesNotContain("Nani", scene.Drawn("WarehouseCargo"));
+
         var generalTab = Stations(scene).Vault.GetTab(0).Bag;
         for (uint id = 1; id <= 48; id++)
         {
