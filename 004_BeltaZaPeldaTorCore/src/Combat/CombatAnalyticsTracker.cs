@@ -90,7 +90,7 @@ public sealed class CombatAnalyticsTracker
                 PeakBurstDps = BurstDps;
             }
 
-            // Advance bucket index and zero out next bucket
+            // Advance bucket index; the bucket it lands on is zeroed after the sum below
             _currentBucket = (_currentBucket + 1) % SlidingWindowBuckets;
 
             // Calculate trailing average DPS
